@@ -1,0 +1,13 @@
+namespace Ixtelin.Evnelia.ImportLibrary
+{
+    /// <summary>
+    /// Boost others data.
+    /// </summary>
+    public class BoostOthers : BoostObject
+    {
+        /// <summary>
+        /// Gets or Sets the object id.
+        /// </summary>
+        public int ID { get; set; }
+    }
+}

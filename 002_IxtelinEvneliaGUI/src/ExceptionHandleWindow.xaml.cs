@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using Ixtelin.GameBooster.Model;
+using Ixtelin.GameBooster.View;
+using Ixtelin.ExceptionHandle;
+using Ixtelin.Evnelia.HookManager;
+
+namespace Ixtelin.Evnelia.GUI
+{
+    /// <summary>
+    /// ExceptionHandleWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class ExceptionHandleWindow : Window
+    {
+        /// <summary>
+        /// Window with no controls or handlers of its own; its whole content comes from the XAML
+        /// markup.
+        /// </summary>
+        public ExceptionHandleWindow()
+        {
+            // Required so the XAML-defined layout is loaded into this instance.
+            InitializeComponent();
+        }
+    }
+}

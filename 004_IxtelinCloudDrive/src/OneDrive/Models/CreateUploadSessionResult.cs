@@ -1,0 +1,12 @@
+namespace Ixtelin.CloudDrive.OneDrive.Models
+{
+    /// <summary>
+    /// 建立大档案上传返回
+    /// </summary>
+    public class CreateUploadSessionResult
+    {
+        public string uploadUrl { get; set; }
+        public string expirationDateTime { get; set; }
+        public string nextExpectedRanges { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.Model.BigData.Interfaces
+{
+	public interface IDiagnoseDetectModule : IDetectModule
+	{
+		void PerformDiagnose();
+	}
+}

@@ -1,0 +1,13 @@
+namespace Ixtelin.Evnelia.Model.BigData.Interfaces
+{
+    public interface IWindowDetectModule : IDetectModule
+    {
+        void MaximumViaMainUI();
+        void NormalSizeViaMainUI();
+        void HideViaMainUI();
+        void HideViaAuto();
+        void ShowViaSystray();
+        void ShowViaSystrayMinWindow();
+        void ShowViaAuto();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum BoostTypes
+	{
+		AutoViaMainUI,
+		AutoViaExternally,
+		ManuallyViaMainUI,
+		ManuallyViaSystray,
+		ManuallyViaKeyboardShortcut
+	}
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum ClientManagerActionTypes
+	{
+		Install,
+		Cancel
+	}
+}

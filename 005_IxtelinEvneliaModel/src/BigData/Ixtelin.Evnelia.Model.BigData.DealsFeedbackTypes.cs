@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum DealsFeedbackTypes
+	{
+		Cover,
+		Price
+	}
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum DealsGameClickTypes
+	{
+		DetailClicked,
+		ImageOrVideoClicked,
+		ComparePriceClicked
+	}
+}

@@ -1,0 +1,11 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum GameCasterActionTypes
+	{
+		StartRecording,
+		StopRecording,
+		StartStreaming,
+		StopStreaming,
+		CaptureImage
+	}
+}

@@ -1,0 +1,13 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum GameInformationActionTypes
+	{
+		AddToFavorite,
+		RemoveFromFavorite,
+		AddManually,
+		AddManuallyFailed,
+		Delete,
+		Changed,
+		Init
+	}
+}

@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum NavigationBarActionTypes
+	{
+		CurrentPageChanged
+	}
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum OnboardingFeatureActionTypes
+	{
+		Open,
+		GoThrough,
+		Skip
+	}
+}

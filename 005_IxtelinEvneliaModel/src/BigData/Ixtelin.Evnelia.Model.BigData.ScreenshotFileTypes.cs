@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum ScreenshotFileTypes
+	{
+		BMP,
+		JPEG,
+		PNG
+	}
+}

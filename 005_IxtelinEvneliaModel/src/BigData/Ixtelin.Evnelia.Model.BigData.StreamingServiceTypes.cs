@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum StreamingServiceTypes
+	{
+		Twitch,
+		Youtube,
+		Azubu,
+		IxtelinTV,
+		Hitbox,
+		CustomRTMP
+	}
+}

@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum TweaksActionTypes
+	{
+		Import,
+		Export,
+		CustomOptimized,
+		RecommendedOptimized,
+		RevertToWindowsDefault,
+		RevertToIxtelinDefault
+	}
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum UITypes
+	{
+		MainUI,
+		SystrayMiniWindow,
+		Systray,
+		Auto
+	}
+}

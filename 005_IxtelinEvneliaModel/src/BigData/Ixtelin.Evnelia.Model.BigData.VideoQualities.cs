@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum VideoQualities
+	{
+		Standard,
+		High,
+		VeryHigh,
+		UltraHigh
+	}
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum VideoSettingAspectRatios
+	{
+		Orignal,
+		Medium,
+		Small,
+		Smallest
+	}
+}

@@ -1,0 +1,11 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum VideoSettingQualities
+	{
+		Highest,
+		High,
+		Normal,
+		Low,
+		Lowest
+	}
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum WebcamBackgroundModes
+	{
+		Original,
+		IntelRealSenseDynamicBackgroundRemoval,
+		ChromaKey
+	}
+}

@@ -1,0 +1,11 @@
+namespace Ixtelin.Evnelia.Model.BigData
+{
+	public enum WindowActionTypes
+	{
+		Maximum,
+		Minmum,
+		Normal,
+		Hide,
+		Show
+	}
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.ClientManager
+{
+    public enum DetectModes
+    {
+        OnlyRegistry,
+        FileExist
+    }
+}

@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+
+namespace Ixtelin.Evnelia.Model.Community
+{
+    public class FacebookShareFileInfo : ShareFileInfoBase
+    {
+        public FacebookShareFileInfo()
+            :base()
+        { 
+        }
+
+    }
+}

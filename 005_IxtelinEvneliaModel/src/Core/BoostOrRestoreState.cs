@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.Core
+{
+    public enum BoostOrRestoreState
+    {
+        Boosting,
+        Boosted,
+        Restoring,
+        Restored,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.Core
+{
+    public enum FpsPosition
+    {
+        LeftTop,
+        LeftBottom,
+        RightTop,
+        RightBottom
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.Core
+{
+    public enum GameGroupType
+    {
+        Favorite,
+        Normal,
+        Deleted
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.Core
+{
+    public enum HookState
+    {
+        Open,
+        Close
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.Core
+{
+    public enum VideoResolution
+    {
+        GameResolution,
+        Medium,
+        Small,
+        Smallest
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.FPS
+{
+    public enum PrimaryColor
+    {
+        Red,
+        Green,
+        Blue,
+        None
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.FPS
+{
+    public enum Quality
+    {
+        Standard,
+        High,
+        VeryHigh,
+        UltraHigh
+    }
+}

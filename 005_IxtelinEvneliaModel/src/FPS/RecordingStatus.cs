@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.FPS
+{
+    public enum RecordingStatus
+    {
+        Started,
+        Stopped
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.FPS
+{
+    public enum RecordingViewType
+    {
+        All,
+        Video,
+        Screenshot
+    }
+}

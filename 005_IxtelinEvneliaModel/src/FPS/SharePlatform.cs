@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.FPS
+{
+    public enum SharePlatform
+    {
+        Facebook,
+        Youtube,
+        Twitter
+    }
+}

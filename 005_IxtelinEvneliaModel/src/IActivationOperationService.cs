@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+namespace Ixtelin.Evnelia.Model
+{
+	public interface IActivationOperationService
+	{
+		Task Verify();
+
+		Task<bool> Active(string key);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.Model
+{
+	public interface IComponentDiagnoseItem
+	{
+		ComponentDiagnoseInfo GetInfo();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.Model
+{
+	public interface IFPSService
+	{
+		void InitGameCatcher();
+	}
+}

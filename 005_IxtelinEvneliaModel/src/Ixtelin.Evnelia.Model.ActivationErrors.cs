@@ -1,0 +1,14 @@
+namespace Ixtelin.Evnelia.Model
+{
+	public enum ActivationErrors
+	{
+		None,
+		Http,
+		WrongKey,
+		System,
+		UsedKey,
+		LifeTimeKey,
+		BeyondTime,
+		BeyondTimeMonth
+	}
+}

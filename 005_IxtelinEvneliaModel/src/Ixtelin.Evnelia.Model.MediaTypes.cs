@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model
+{
+	public enum MediaTypes
+	{
+		All,
+		Video,
+		Picture
+	}
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.SSO
+{
+    public enum UserGender
+    {
+        Male,
+        Female
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.Settings
+{
+    public enum AppState
+    {
+        Uninstall,
+        Downloading,
+        Installing,
+        Installed
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Model.System
+{
+    public enum DialogResult
+    {
+        Cancel,
+        Confirm
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.System
+{
+    public enum ImageType
+    {
+        BMP,
+        JPEG,
+        PNG = 3
+    }
+}

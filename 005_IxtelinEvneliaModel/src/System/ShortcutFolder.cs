@@ -1,0 +1,11 @@
+namespace Ixtelin.Evnelia.Model.System
+{
+    public enum ShortcutFolder
+    {
+        MyComputer,
+        MyDocuments,
+        Desktop,
+        UserProfile,
+        None
+    }
+}

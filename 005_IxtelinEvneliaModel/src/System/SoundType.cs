@@ -1,0 +1,11 @@
+namespace Ixtelin.Evnelia.Model.System
+{
+    public enum SoundType
+    {
+        OKClick,
+        Cancel,
+        ItemChange,
+        FalseClick,
+        None
+    }
+}

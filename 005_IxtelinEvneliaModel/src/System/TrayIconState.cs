@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.Model.System
+{
+    public enum TrayIconState
+    {
+        Boosted,
+        Offline,
+        SyncingGameSaves,
+        Normal
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.Model.Utilities
+{
+    public enum SaveGamesMigrateStep
+    {
+        Login,
+        GetTargetAcountInfoFailed,
+        SpaceEnough,
+        SpaceNotEnough,
+        Migrate,
+        Finish
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Model.Utilities
+{
+    public enum SyncingGameSaveProcessMode
+    {
+        WaitForCompleted,
+        RunGameImmediate,
+        SyncCompleted
+    }
+}

@@ -1,0 +1,37 @@
+namespace Ixtelin.Evnelia.Model.VR
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Windows;
+    using System.Windows.Controls;
+    using Ixtelin.VR;
+
+    public class VRUserWrapper : VRModelWrapper
+    {
+        public VRUser Model
+        {
+            get { return base.Model as VRUser; }
+        }
+
+        public VRUserWrapper(VRUser user) : base(user)
+        {
+        }
+
+        public void AddProduct(int id)
+        {
+            var owner = Model;
+
+            if (owner.Products.Contains(id))
+            {
+                return;
+            }
+
+            owner.Products.Add(id);
+        }
+
+        public bool IsOwnedProduct(int id)
+        {
+            return Model.Products.Contains(id);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+/*
+ * Builds a diagnosis record for the X264_64 component by copying its name, download type, file
+ * path and version from the shared default settings, with the result flag set to false.
+ */
+using Ixtelin.Evnelia.Model.Properties;
+
+namespace Ixtelin.Evnelia.Model
+{
+    public class X264_64Component : IComponentDiagnoseItem
+    {
+        public ComponentDiagnoseInfo GetInfo()
+        {
+            // Settings.Default is the shared settings instance, so each call reads the values
+            // currently stored.
+            Settings config = Settings.Default;
+            ComponentDiagnoseInfo info = new ComponentDiagnoseInfo();
+
+            info.Name = config.X264_64Name;
+            info.DownloadFileType = config.X264_64DownloadType;
+            info.FileDir = config.X264_64FilePath;
+            info.Version = config.X264_64Version;
+            info.DiagnoseResult = false;
+            return info;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Services.BigData
+{
+    public interface IDefragDetectModule : IDetectModule
+    {
+        void PerformDefrag();
+        void AddCustomFolder(); 
+    }
+}

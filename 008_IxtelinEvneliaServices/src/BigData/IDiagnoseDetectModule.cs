@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.Services.BigData
+{
+    public interface IDiagnoseDetectModule : IDetectModule
+    {
+        void PerformDiagnose();    
+    }
+}

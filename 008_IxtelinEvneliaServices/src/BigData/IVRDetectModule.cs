@@ -1,0 +1,15 @@
+using Ixtelin.Evnelia.Model.BigData;
+using Ixtelin.VR;
+
+namespace Ixtelin.Evnelia.Services.BigData
+{
+    public interface IVRDetectModule : IDetectModule
+    {
+        void Search(string key);
+        void VRGoToDetail(Product p);
+        void VRInstallation(Product p);
+        void VRComment(Product p,double ratingScore);
+        void VRDeviceAdd(Device d);
+        void VRDeviceDelete(Device d);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Ixtelin.Evnelia.Services.BigData
+{
+    public interface IWindowDetectModule : IDetectModule
+    {
+        void MaximumViaMainUI();
+        void NormalSizeViaMainUI();
+        void HideViaMainUI();
+        void HideViaAuto();
+        void ShowViaSystray();
+        void ShowViaSystrayMinWindow();
+        void ShowViaAuto();
+    }
+}

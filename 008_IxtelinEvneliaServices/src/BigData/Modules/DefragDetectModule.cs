@@ -1,0 +1,48 @@
+namespace Ixtelin.Evnelia.Services.BigData.Modules
+{
+    using Model.BigData;
+    using Model.BigData.Interfaces;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Threading.Tasks;
+    using Ixtelin.DCS;
+
+    internal class DefragDetectModule : BaseDetectModule, IDefragDetectModule
+    {
+        private const string DefragAvroFileName = "Defrag.avro";
+        private IList<Defrag> _defrags = new List<Defrag>();
+
+        public override Task SerializeAvroDataToFileAync()
+        {
+            if (_defrags.Count == 0)
+            {
+                return Task.FromResult<object>(null);
+            }
+
+            var fullPath = Path.Combine(Directory, DefragAvroFileName);
+            return dcsService.SerializeAvroDataToFileAync(_defrags, DCSService.Metas, fullPath);
+        }
+
+        public async void PerformDefrag()
+        {
+            _defrags.Add(new Defrag()
+            {
+                Timestamp = DCSFormater.GetUtcNow(),
+                DefragType = DefragActionTypes.Perform
+            });
+
+            await TrySerializeAvroDataToFileAync();
+        }
+
+        public async void AddCustomFolder()
+        {
+            _defrags.Add(new Defrag()
+            {
+                Timestamp = DCSFormater.GetUtcNow(),
+                DefragType = DefragActionTypes.Add
+            });
+
+            await TrySerializeAvroDataToFileAync();
+        }
+    }
+}

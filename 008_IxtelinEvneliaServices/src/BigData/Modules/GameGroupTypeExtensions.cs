@@ -1,0 +1,24 @@
+using Ixtelin.Evnelia.Model.BigData;
+using Ixtelin.Evnelia.Model.Core;
+
+namespace Ixtelin.Evnelia.Services.BigData.Modules
+{
+    internal static class GameGroupTypeExtensions
+    {
+        public static GameGroups ToGameGroups(this GameGroupType group)
+        {
+            switch(group)
+            {
+                case GameGroupType.Favorite:
+                    return GameGroups.Favorite;
+                case GameGroupType.NotFavorite:
+                    return GameGroups.NotFavorite;
+                case GameGroupType.RemovedFroMgame:
+                    return GameGroups.Deleted;
+                default:
+                    return GameGroups.NotFavorite;
+            }
+        }
+    }
+
+}

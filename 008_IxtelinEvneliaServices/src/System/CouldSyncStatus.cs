@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Services.System
+{
+    public enum CouldSyncStatus
+    {
+        Failed,
+        Succeed
+    };
+}

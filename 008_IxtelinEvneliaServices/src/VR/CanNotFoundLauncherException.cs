@@ -1,0 +1,15 @@
+using System;
+
+namespace Ixtelin.Evnelia.Services.VR
+{
+    public class CanNotFoundLauncherException : Exception
+    {
+        public override string Message
+        {
+            get
+            {
+                return "Can not found launcher.";
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Ixtelin.Evnelia.Services.VR
+{
+    public enum VRServiceStatuses
+    {
+        NotInitialized,
+        Initializing,
+        Initialized
+    }
+
+    public enum DeviceFilters
+    {
+        MyDevices,
+        AllDevices
+    }
+}

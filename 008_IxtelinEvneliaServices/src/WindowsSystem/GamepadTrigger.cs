@@ -1,0 +1,52 @@
+/*
+ * Runs its actions when one chosen gamepad button is pressed on or inside the attached element. It
+ * sees the press even when an inner handler has already handled it.
+ */
+using Ixtelin.Evnelia.Services;
+using System;
+using System.Windows;
+using System.Windows.Interactivity;
+
+namespace Ixtelin.Evnelia.Services.WindowsSystem
+{
+	public class GamepadTrigger : TriggerBase<UIElement>
+	{
+		public GamepadButton GameButton
+		{
+			get;
+			set;
+		}
+
+		public Boolean Handled
+		{
+			get;
+			set;
+		}
+
+		public GamepadButtonRoutedEventArgs Args
+		{
+			get;
+			private set;
+		}
+
+		protected override void OnAttached()
+		{
+			base.OnAttached();
+			this.AssociatedObject.AddHandler(Gamepad.ButtonPressedEvent, new GamepadButtonEventHandler(On_GamepadButtonPressed), true);
+		}
+
+		private void On_GamepadButtonPressed(object sender, GamepadButtonRoutedEventArgs args)
+		{
+			if ((args.Button == GameButton))
+			{
+				// Args is stored before InvokeActions because PreviewInvoke handlers, such as
+				// IgnoreIsPopup_Behavior, read it to decide whether to cancel.
+				this.Args = args;
+				base.InvokeActions(args);
+				// Handled is assigned outright, so this trigger's setting replaces whatever
+				// earlier handlers left in the event.
+				args.Handled = this.Handled;
+			}
+		}
+	}
+}

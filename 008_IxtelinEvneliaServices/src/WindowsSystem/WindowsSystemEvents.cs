@@ -1,0 +1,4 @@
+namespace Ixtelin.Evnelia.Services.WindowsSystem
+{
+	public delegate void GamepadButtonEventHandler(object sender, GamepadButtonRoutedEventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.Toolkit.Controls
+{
+    public enum AsyncBitmapStatuses
+    {
+        Success,
+        Cancel,
+        Error
+    }
+}

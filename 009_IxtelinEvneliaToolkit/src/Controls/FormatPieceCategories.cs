@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Toolkit.Controls
+{
+    internal enum FormatPieceCategories
+    {
+        Text,
+        Parameter
+    }
+}

@@ -1,0 +1,25 @@
+using Ixtelin.Evnelia.Services.System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Ixtelin.Evnelia.View.Commons
+{
+	/// <summary>
+	/// DialogWindow.xaml 的互動邏輯
+	/// </summary>
+	public partial class DialogWindow : UserControl
+	{
+		public DialogWindow()
+		{
+			InitializeComponent();
+			Loaded += DialogWindow_Loaded;
+		}
+
+		private void DialogWindow_Loaded(object sender, RoutedEventArgs e)
+		{
+			PlaySoundService.PlaySoundAsync(Kel.Model.System.SoundType.TMan_Open_320k_100vol);
+			this.Width = this.ActualWidth;
+		}
+
+	}
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using Ixtelin.Evnelia.ViewModel.VR.Controls;
+
+namespace Ixtelin.Evnelia.View.VR.Controls
+{
+    /// <summary>
+    /// Comment Detail for comments and replies
+    /// </summary>
+    public partial class CommentDetail : UserControl
+    {
+        public CommentDetail()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Ixtelin.Evnelia.ViewModel.GameCast
+{
+    public class VMPreviewOverlay : SlideBaseViewModel
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixtelin.Evnelia.ViewModel.GameStore
+{
+	public enum LastestLoadStatuses
+	{
+		Loading,
+		Loaded,
+		Cancel,
+		LoadFailed
+	}
+}

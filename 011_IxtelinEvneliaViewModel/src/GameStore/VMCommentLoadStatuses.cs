@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.ViewModel.GameStore
+{
+    /// <summary>
+    /// Comment loading stattuses.
+    /// </summary>
+    public enum VMCommentLoadStatuses
+    {
+        Loading,
+        Successed,
+        Failed
+    }
+}

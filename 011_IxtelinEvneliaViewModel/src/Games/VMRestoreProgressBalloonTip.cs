@@ -1,0 +1,6 @@
+namespace Ixtelin.Evnelia.ViewModel.Games
+{
+    public class VMRestoreProgressBalloonTip : VMBoostAndRestoreProgress
+    {
+    }
+}

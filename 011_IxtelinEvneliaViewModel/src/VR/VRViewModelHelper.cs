@@ -1,0 +1,49 @@
+using Ixtelin.Emily.Common;
+using Ixtelin.Evnelia.Services.System;
+using Ixtelin.Evnelia.Services.Timer;
+using Ixtelin.Evnelia.Services.VR;
+using Ixtelin.Evnelia.TemporaryObsolete.Procedure;
+using Ixtelin.Evnelia.ViewModel.Commons;
+using Ixtelin.VR;
+using Ixtelin.VR.Commons;
+using Ixtelin.WPF.Library;
+using Ixtelin.WPF.Library.Controls;
+using Ixtelin.WPF.Library.Logging;
+using Ixtelin.WPF.Library.MVVM;
+using Ixtelin.WPF.Library.MVVM.Coercion;
+using Ixtelin.WPF.Library.MVVM.Command;
+using Ixtelin.WPF.Library.MVVM.Messaging;
+using Ixtelin.WPF.Library.MVVM.Threading;
+using System.Windows;
+
+namespace Ixtelin.Evnelia.ViewModel.VR
+{
+    public static class VRViewModelHelper
+    {
+        public static bool CheckIsOffline()
+        {
+            var theAppBarVM = DataRepository.Default["AppBarVM"] as VMApplicationBar;
+            if (theAppBarVM != null && theAppBarVM.NetworkStatus == Kel.Model.System.NetworkStatus.NoNetworkConnect)
+            {
+                return true;
+            }
+            return false;
+        }
+        public static bool ShowOfflineMessage()
+        {
+            if (CheckIsOffline())
+            {
+                ShowMessageDialog("OfflineNetworkOperateTip");
+                return true;
+            }
+            return false;
+        }
+
+        static void ShowMessageDialog(string messageKey)
+        {
+            VMDialogWindow dialogVM = ViewModelLocator.DialogWindowVM;
+            dialogVM.Content = UtilityHelper.GetStringResources(messageKey);
+            dialogVM.Show();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Evnelia.ViewModel
+{
+    class ViewModelTemplate
+    {
+        public ViewModelTemplate()
+        {
+        }
+    }
+}

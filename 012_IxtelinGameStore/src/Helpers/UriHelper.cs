@@ -1,0 +1,25 @@
+using System;
+
+namespace Ixtelin.GameStore.Helpers
+{
+    internal static class UriHelper
+    {
+        public static Uri CreateUri(string url)
+        {
+            if (string.IsNullOrWhiteSpace(url))
+            {
+                return null;
+            }
+            Uri targetUri = null;
+            try
+            {
+                targetUri = new Uri(url, UriKind.RelativeOrAbsolute);
+            }
+            catch
+            {
+                return null;
+            }
+            return targetUri;
+        }
+    }
+}
