@@ -42,7 +42,7 @@ namespace Ixtelin.GameScannerCommon
             }
             catch (InvalidOperationException)
             {
-                return SerializeObject2Bytes(objType, obj);
+                return null;
             }
         }
         //-------------------------------------------------------------------------------
