@@ -1,0 +1,19 @@
+// Stand-in: starts the stand-in servers on 127.0.0.1 (port from the first argument, default 18080) until Enter or kill.
+using System;
+using System.Threading;
+
+namespace Ixtelin.Stubs.Servers
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 18080;
+            using (var server = new StubServer(port).Start())
+            {
+                Console.WriteLine("Stand-in servers at " + server.BaseAddress + " (data in " + server.DataDirectory + ")");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}
