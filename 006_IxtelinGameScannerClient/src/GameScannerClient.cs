@@ -55,7 +55,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerClient()
             : base(RzServiceType.RZ_SERVICE_TYPE_GAME, PipeName)
         {
-            GameScannerClient_Init(AppName.RzApp_Default, null);
+            GameScannerClient_Init(AppName.Custom, null);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace Ixtelin.GameScannerClient
 
                 if (!isConnected)
                 {
-                    LogMessage("RazergameScannerServiceClient", "Could not connect to Game Scanner Service", 0);
+                    LogMessage("IxtelinGameScannerServiceClient", "Could not connect to Game Scanner Service", 0);
                     // GSSIsUp false here only reflects the failed pipe attempt. The first
                     // heartbeat tick replaces it with the actual service state.
                     GSSIsUp = false;
@@ -331,10 +331,10 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_Config(string mglPath)
         {
             LogMessage("RzGSC_Config", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             // Same pattern in every request method below. EnsureConnected is called with
             // ReconnectTimeout, and a fresh handler is built on m_socket. Any exception, including
-            // a failed connection, becomes RzGSC_ERR_INVALID_SERVICE_CLIENT. RzGSC_ERR_UNKNOWN is
+            // a failed connection, becomes GSC_IPC_SERVICE_NOT_AVAILABLE. GS_UNKNOWN is
             // only the starting value and is replaced by the handler's result on success.
             try
             {
@@ -342,11 +342,11 @@ namespace Ixtelin.GameScannerClient
                 EnsureConnected(ReconnectTimeout, "Ixtelin Game Scanner Service");
 
                 RZGSC_ConfigHandler handler = new RZGSC_ConfigHandler(m_socket);
-                retCode = handler.Execute("%ProgramData%\\Ixtelin\\GameScanner\\MasterGameList.xml");
+                retCode = handler.Execute(mglPath);
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -358,7 +358,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_ConfigSetUniqueUserID(AppName appName, string id)
         {
             LogMessage("RzGSC_ConfigSetUniqueUserID", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -369,7 +369,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -381,7 +381,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_StartScan()
         {
             LogMessage("RzGSC_StartScan", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -392,7 +392,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -404,7 +404,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_StartExtScan()
         {
             LogMessage("RzGSC_StartExtScan", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -415,7 +415,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -427,7 +427,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_StopScan()
         {
             LogMessage("RzGSC_StopScan", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -438,7 +438,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -471,7 +471,7 @@ namespace Ixtelin.GameScannerClient
         /// </summary>
         public string RzGSC_GetMasterGameListVersion()
         {
-            LogMessage("RzGSC_GetMasterGameListExtVersion", "...");
+            LogMessage("RzGSC_GetMasterGameListVersion", "...");
             string version = String.Empty;
             try
             {
@@ -516,7 +516,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_UtilMergeUGL(string oldPath, bool deleteAfterMerge)
         {
             LogMessage("RzGSC_MergeUGL", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -527,7 +527,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -539,7 +539,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_UtilMergeGSL(string oldPath, bool deleteAfterMerge)
         {
             LogMessage("RzGSC_MergeGSL", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -550,7 +550,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -583,7 +583,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_AddGame2UserGameList(GameSignature signature)
         {
             LogMessage("RzGSC_AddGame2UserGameList", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -594,7 +594,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -606,7 +606,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_AddDetectedGame(string exePath)
         {
             LogMessage("RzGSC_AddDetectedGame", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -617,7 +617,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -629,7 +629,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_RemoveGameInLocalGamelist(GameSignature signature)
         {
             LogMessage("RzGSC_RemoveGameInLocalGameList", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -640,7 +640,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -652,7 +652,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_RemoveGameInUserGameList(GameSignature signature)
         {
             LogMessage("RzGSC_RemoveGameInUserGameList", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -663,19 +663,19 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
 
         /// <summary>
         /// Takes no arguments; a connection failure still comes back as
-        /// RzGSC_ERR_INVALID_SERVICE_CLIENT.
+        /// GSC_IPC_SERVICE_NOT_AVAILABLE.
         /// </summary>
         public GameScannerErrorCode RzGSC_ClearUserGameList()
         {
             LogMessage("RzGSC_ClearUserGameList", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -686,7 +686,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -721,7 +721,7 @@ namespace Ixtelin.GameScannerClient
         public Ixtelin.GameScannerCommon.Common.GameScannerErrorCode RzGSC_ClearLocalGameList()
         {
             LogMessage("RzGSC_ClearLocalGameList", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -732,7 +732,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -743,7 +743,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_DisableUpdate()
         {
             LogMessage("RzGSC_DisableUpdate", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -754,7 +754,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -766,7 +766,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_EnableUpdate(int updateFrequency)
         {
             LogMessage("RzGSC_EnableUpdate", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -777,7 +777,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1130,7 +1130,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SaveLocalGameList(string fileName)
         {
             LogMessage("RzGSC_SaveLocalGameList", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1141,7 +1141,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1152,7 +1152,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_Alias(GameInfo gameInfo, string alias)
         {
             LogMessage("RzGSC_SET_Alias", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1163,7 +1163,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1174,7 +1174,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_FavoriteState(GameInfo gameInfo, bool newState)
         {
             LogMessage("RzGSC_SET_FavoriteState", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1185,7 +1185,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1193,7 +1193,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_HiddenState(GameInfo gameInfo, bool newState)
         {
             LogMessage("RzGSC_SET_HiddenState", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1204,7 +1204,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1212,7 +1212,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_HWBoostState(GameInfo gameInfo, bool newState)
         {
             LogMessage("RzGSC_SET_HWBoostState", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1223,7 +1223,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1234,7 +1234,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_InteractTime(GameInfo gameInfo, DateTime dateTime)
         {
             LogMessage("RzGSC_SET_InteractTime", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1245,7 +1245,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1256,7 +1256,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_LastPlayedGame(GameInfo gameInfo, DateTime dateTime)
         {
             LogMessage("RzGSC_SET_LastPlayedGame", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1267,7 +1267,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1275,7 +1275,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_OverlayState(GameInfo gameInfo, bool newState)
         {
             LogMessage("RzGSC_SET_OverlayState", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1286,7 +1286,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1294,7 +1294,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_UserLastInteractTime(GameInfo gameInfo, DateTime dateTime)
         {
             LogMessage("RzGSC_SET_UserLastInteractTime", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1305,7 +1305,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1313,7 +1313,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_UserLaunchParameters(GameInfo gameInfo, string newLaunchParams)
         {
             LogMessage("RzGSC_SET_UserLaunchParameters", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1324,7 +1324,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1335,7 +1335,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_UserTotalPlayedTime(GameInfo gameInfo, int minutes)
         {
             LogMessage("RzGSC_SET_UserTotalPlayedTime", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1346,7 +1346,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1354,7 +1354,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SET_WorkingDirectory(GameInfo gameInfo, string workingDirectory)
         {
             LogMessage("RzGSC_SET_WorkingDirectory", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1365,19 +1365,19 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
 
         /// <summary>
         /// Takes no game argument; a failed connection still maps to
-        /// RzGSC_ERR_INVALID_SERVICE_CLIENT.
+        /// GSC_IPC_SERVICE_NOT_AVAILABLE.
         /// </summary>
         public GameScannerErrorCode RzGSC_SETTINGS_ClearGameSettings()
         {
             LogMessage("RzGSC_SETTINGS_ClearGameSettings", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1388,7 +1388,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1418,7 +1418,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_SETTINGS_RemoveGameSettings(GameInfo gameInfo)
         {
             LogMessage("RzGSC_SETTINGS_RemoveGameSettings", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1429,7 +1429,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1441,7 +1441,7 @@ namespace Ixtelin.GameScannerClient
         public GameScannerErrorCode RzGSC_UPDATE_GameParameters(GameInfo gameInfo, string newAlias, string newLaunchParams, bool newOverlayState)
         {
             LogMessage("RzGSC_UPDATE_GameParameters", "...");
-            GameScannerErrorCode retCode = GameScannerErrorCode.RzGSC_ERR_UNKNOWN;
+            GameScannerErrorCode retCode = GameScannerErrorCode.GS_UNKNOWN;
             try
             {
                 //Must be connected!
@@ -1452,7 +1452,7 @@ namespace Ixtelin.GameScannerClient
             }
             catch (Exception ex)
             {
-                retCode = GameScannerErrorCode.RzGSC_ERR_INVALID_SERVICE_CLIENT;
+                retCode = GameScannerErrorCode.GSC_IPC_SERVICE_NOT_AVAILABLE;
             }
             return retCode;
         }
@@ -1742,7 +1742,7 @@ namespace Ixtelin.GameScannerClient
 
             // Only event packets are handled here; every other packet type is ignored by this
             // override.
-            if (packetType == RzGSPacketType.RzGS_PACKET_TYPE_EVENT_RESP)
+            if (packetType == RzGSPacketType.GS_TYPE_EVENT)
             {
                 if (bodyLength > 0)
                 {
@@ -1766,7 +1766,7 @@ namespace Ixtelin.GameScannerClient
         {
             switch (cmdID)
             {
-                case RzGSPacketCmdID.RzGSCID_SCAN_FINISH:
+                case RzGSPacketCmdID.GS_SCAN_FINISH_EVENT:
                     {
                         LogMessage("HandleEvent", "Scan Finish Event");
                         List<GameSignature> signatures = new List<GameSignature>();
@@ -1779,7 +1779,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_GAME_FOUND:
+                case RzGSPacketCmdID.GS_GAME_FOUND_EVENT:
                     {
                         LogMessage("HandleEvent", "Game Found Event");
                         GameSignature sig = new GameSignature();
@@ -1791,7 +1791,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_LOCAL_GAME_LIST_UPDATED:
+                case RzGSPacketCmdID.GS_LGL_UPDATED_EVENT:
                     {
                         LogMessage("HandleEvent", "Local Game List Updated Event");
                         List<GameSignature> signatures = new List<GameSignature>();
@@ -1804,7 +1804,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_LOCAL_GAME_LIST_XML_UPDATED:
+                case RzGSPacketCmdID.GS_LGL_XML_UPDATED_EVENT:
                     {
                         LogMessage("HandleEvent", "Local Game List XML Updated Event");
                         List<GameSignature> signatures = new List<GameSignature>();
@@ -1815,7 +1815,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_USER_GAME_LIST_XML_UPDATED:
+                case RzGSPacketCmdID.GS_UGL_XML_UPDATED_EVENT:
                     {
                         LogMessage("HandleEvent", "User Game List XML Updated Event");
                         List<GameSignature> signatures = new List<GameSignature>();
@@ -1826,7 +1826,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_MASTER_GAME_LIST_XML_UPDATED:
+                case RzGSPacketCmdID.GS_MGL_XML_UPDATED_EVENT:
                     {
                         LogMessage("HandleEvent", "Master Game List XML Updated Event");
                         // Decoded as UTF-16 little-endian; the service must encode the text the
@@ -1838,7 +1838,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_FILE_DOWNLOAD_COMPLETE:
+                case RzGSPacketCmdID.GS_FILE_DOWNLOAD_COMPLETE_EVENT:
                     {
                         LogMessage("HandleEvent", "File Download Complete Event");
                         // Same UTF-16 decoding; the resulting file name is the event sender.
@@ -1849,17 +1849,17 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_UPDATE_CHECKING_COMPLETE:
+                case RzGSPacketCmdID.GS_UPDATE_CHECKING_COMPLETE_EVENT:
                     {
                         LogMessage("HandleEvent", "Update Checking Complete Event");
-                        int gameCount = Convert.ToInt32(realData);
+                        int gameCount = BitConverter.ToInt32(realData, 0);
                         if (RGSSC_UpdateCheckingCompleteNotification != null)
                         {
                             this.RGSSC_UpdateCheckingCompleteNotification(gameCount, EventArgs.Empty);
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_SETTINGS_LIST_UPDATE:
+                case RzGSPacketCmdID.GS_SETTINGS_LIST_UPDATE_EVENT:
                     {
                         LogMessage("HandleEvent", "Settings List Update Event");
                         GameSettings settings = new GameSettings();
@@ -1872,7 +1872,7 @@ namespace Ixtelin.GameScannerClient
                         }
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_GAME_STARTED:
+                case RzGSPacketCmdID.GS_GAME_STARTED_EVENT:
                     {
                         LogMessage("HandleEvent", "Game Started Event");
                         // The start and stop cases hand the raw body to helpers that skip
@@ -1880,33 +1880,33 @@ namespace Ixtelin.GameScannerClient
                         HandleGameStartedEvent(realData);
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_GAME_STOPPED:
+                case RzGSPacketCmdID.GS_GAME_STOPPED_EVENT:
                     {
                         LogMessage("HandleEvent", "Game Stopped Event");
                         HandleGameStoppedEvent(realData);
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_LOL_STARTED:
+                case RzGSPacketCmdID.GS_LOL_START_EVENT:
                     {
                         LogMessage("HandleEvent", "League of Legends Started Event");
 
                         HandleLoLStartedEvent(realData);
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_LOL_STOPPED:
+                case RzGSPacketCmdID.GS_LOL_STOP_EVENT:
                     {
                         LogMessage("HandleEvent", "League of Legends Stopped Event");
                         HandleLoLStoppedEvent(realData);
                         break;
                     }
-                case RzGSPacketCmdID.RzGSCID_GAME_STARTED_WITH_PID:
+                case RzGSPacketCmdID.GS_GAME_STARTED_WITH_PID_EVENT:
                     {
                         LogMessage("HandleEvent", "Game Started With Pid Event");
                         HandleGameStartedWithPidEvent(realData);
                         break;
                     }
 
-                case RzGSPacketCmdID.RzGSCID_GAME_STOPPED_WITH_PID:
+                case RzGSPacketCmdID.GS_GAME_STOPPED_WITH_PID_EVENT:
                     {
                         LogMessage("HandleEvent", "Game Stopped With Pid Event");
                         HandleGameStoppedWithPidEvent(realData);
@@ -1949,7 +1949,7 @@ namespace Ixtelin.GameScannerClient
 
         private void HandleLoLStartedEvent(byte[] data)
         {
-            LogMessage("HandleGameStartedEvent", "League of Legends Started Event");
+            LogMessage("HandleLoLStartedEvent", "League of Legends Started Event");
             if (LoLStarted == null) return;
 
             var signature = Common.DeserializeBytes2Object(typeof(GameSignature), data) as GameSignature;

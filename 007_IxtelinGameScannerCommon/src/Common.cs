@@ -233,14 +233,18 @@ namespace Ixtelin.GameScannerCommon
         {
             FALSE = 0,
             TRUE = 1,
-            NOT_FOUND = 2
+            NOT_FOUND = 2,
+            /// <summary>Set by the client when the request failed (no service, bad reply); the service never sends it.</summary>
+            RzGSC_ATTRIBUTE_OPTION_ERROR = 3
         }
 
         public enum GameAttributeState
         {
             FALSE = 0,
             TRUE = 1,
-            NOT_FOUND = 2
+            NOT_FOUND = 2,
+            /// <summary>Set by the client when the request failed (no service, bad reply); the service never sends it.</summary>
+            RzGSC_ATTRIBUTE_STATE_ERROR = 3
         }
 
         /// <summary>
