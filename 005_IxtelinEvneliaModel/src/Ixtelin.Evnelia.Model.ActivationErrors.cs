@@ -9,6 +9,9 @@ namespace Ixtelin.Evnelia.Model
 		UsedKey,
 		LifeTimeKey,
 		BeyondTime,
-		BeyondTimeMonth
+		BeyondTimeMonth,
+		MachineNotFound,
+		NotInitialized,
+		UserNotFound
 	}
 }

@@ -12,7 +12,7 @@ namespace Ixtelin.Evnelia.Model
         {
             // Settings.Default is the shared settings instance, so each call reads the values
             // currently stored.
-            Settings config = Settings.Default;
+            Properties.Settings config = Properties.Settings.Default;
 
             ComponentDiagnoseInfo info = new ComponentDiagnoseInfo();
 

@@ -8,7 +8,7 @@
  */
 namespace Ixtelin.Evnelia.Model.BigData
 {
-	using System;
+	using global::System;
 	using Avro;
 	using Avro.Specific;
 	
@@ -18,7 +18,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 		/// Parsed once, when the class is first used, and returned by the Schema property of every
 		/// instance. Only Timestamp is a union with null, so it alone may be left unset.
 		/// </summary>
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"ApplicationLifecycle\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Time when get this data\",\"type\":[\"string\",\"null\"]},{\"name\":\"ActionType\",\"doc\":\"[Startup] this application is start, [Quit] user quit application\",\"type\":{\"type\":\"enum\",\"name\":\"ApplicationLifecycleActionTypes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"Startup\",\"Quit\"]}},{\"name\":\"IsProVersion\",\"doc\":\"Is pro version\",\"type\":\"boolean\"},{\"name\":\"UIType\",\"type\":{\"type\":\"enum\",\"name\":\"UITypes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"MainUI\",\"SystrayMiniWindow\",\"Systray\",\"Auto\"]}}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"ApplicationLifecycle\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Time when get this data\",\"type\":[\"string\",\"null\"]},{\"name\":\"ActionType\",\"doc\":\"[Startup] this application is start, [Quit] user quit application\",\"type\":{\"type\":\"enum\",\"name\":\"ApplicationLifecycleActionTypes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"Startup\",\"Quit\"]}},{\"name\":\"IsProVersion\",\"doc\":\"Is pro version\",\"type\":\"boolean\"},{\"name\":\"UIType\",\"type\":{\"type\":\"enum\",\"name\":\"UITypes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"MainUI\",\"SystrayMiniWindow\",\"Systray\",\"Auto\"]}}]}");
 		private string _Timestamp;
 		private ApplicationLifecycleActionTypes _ActionType;
 		private bool _IsProVersion;
@@ -98,9 +98,9 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-				case 0: this.Timestamp = (System.String)fieldValue; break;
+				case 0: this.Timestamp = (global::System.String)fieldValue; break;
 				case 1: this.ActionType = (ApplicationLifecycleActionTypes)fieldValue; break;
-				case 2: this.IsProVersion = (System.Boolean)fieldValue; break;
+				case 2: this.IsProVersion = (global::System.Boolean)fieldValue; break;
 				case 3: this.UIType = (UITypes)fieldValue; break;
 				default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			}

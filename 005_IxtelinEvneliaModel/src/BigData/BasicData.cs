@@ -8,7 +8,7 @@
  */
 namespace Ixtelin.Evnelia.Model.BigData
 {
-	using System;
+	using global::System;
 	using Avro;
 	using Avro.Specific;
 	
@@ -20,7 +20,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 		/// booleans are not nullable and are written as false if never assigned, and ActionType
 		/// always holds a value of its enum type.
 		/// </summary>
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"BasicData\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when get this data\",\"type\":[\"string\",\"null\"]},{\"name\":\"CortexVersion\",\"type\":[\"string\",\"null\"]},{\"name\":\"OperationSystemName\",\"doc\":\"Operation system name, such as  'Windows 8.1 Enterprise 64Bit\",\"type\":[\"string\",\"null\"]},{\"name\":\"OperationSystemVersion\",\"doc\":\"Operation system version, such as  'Microsoft Windows NT 6.3.9600.0\",\"type\":[\"string\",\"null\"]},{\"name\":\"MacAddress\",\"doc\":\"The mac address of this marchine\",\"type\":[\"string\",\"null\"]},{\"name\":\"StartWithWindows\",\"type\":\"boolean\"},{\"name\":\"MinmumToSystemTrayWhenStartWithWindows\",\"type\":\"boolean\"},{\"name\":\"EnableSound\",\"doc\":\"Whether play sound effect\",\"type\":\"boolean\"},{\"name\":\"ActionType\",\"doc\":\"Changed indicate user has changed basic setting, Init indicate this is the first time get this data\",\"type\":{\"type\":\"enum\",\"name\":\"BasicDataActionTypes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"Changed\",\"Init\"]}}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"BasicData\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when get this data\",\"type\":[\"string\",\"null\"]},{\"name\":\"CortexVersion\",\"type\":[\"string\",\"null\"]},{\"name\":\"OperationSystemName\",\"doc\":\"Operation system name, such as  'Windows 8.1 Enterprise 64Bit\",\"type\":[\"string\",\"null\"]},{\"name\":\"OperationSystemVersion\",\"doc\":\"Operation system version, such as  'Microsoft Windows NT 6.3.9600.0\",\"type\":[\"string\",\"null\"]},{\"name\":\"MacAddress\",\"doc\":\"The mac address of this marchine\",\"type\":[\"string\",\"null\"]},{\"name\":\"StartWithWindows\",\"type\":\"boolean\"},{\"name\":\"MinmumToSystemTrayWhenStartWithWindows\",\"type\":\"boolean\"},{\"name\":\"EnableSound\",\"doc\":\"Whether play sound effect\",\"type\":\"boolean\"},{\"name\":\"ActionType\",\"doc\":\"Changed indicate user has changed basic setting, Init indicate this is the first time get this data\",\"type\":{\"type\":\"enum\",\"name\":\"BasicDataActionTypes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"Changed\",\"Init\"]}}]}");
 		private string _Timestamp;
 		private string _CortexVersion;
 		private string _OperationSystemName;
@@ -173,14 +173,14 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-				case 0: this.Timestamp = (System.String)fieldValue; break;
-				case 1: this.CortexVersion = (System.String)fieldValue; break;
-				case 2: this.OperationSystemName = (System.String)fieldValue; break;
-				case 3: this.OperationSystemVersion = (System.String)fieldValue; break;
-				case 4: this.MacAddress = (System.String)fieldValue; break;
-				case 5: this.StartWithWindows = (System.Boolean)fieldValue; break;
-				case 6: this.MinmumToSystemTrayWhenStartWithWindows = (System.Boolean)fieldValue; break;
-				case 7: this.EnableSound = (System.Boolean)fieldValue; break;
+				case 0: this.Timestamp = (global::System.String)fieldValue; break;
+				case 1: this.CortexVersion = (global::System.String)fieldValue; break;
+				case 2: this.OperationSystemName = (global::System.String)fieldValue; break;
+				case 3: this.OperationSystemVersion = (global::System.String)fieldValue; break;
+				case 4: this.MacAddress = (global::System.String)fieldValue; break;
+				case 5: this.StartWithWindows = (global::System.Boolean)fieldValue; break;
+				case 6: this.MinmumToSystemTrayWhenStartWithWindows = (global::System.Boolean)fieldValue; break;
+				case 7: this.EnableSound = (global::System.Boolean)fieldValue; break;
 				case 8: this.ActionType = (BasicDataActionTypes)fieldValue; break;
 				default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			}

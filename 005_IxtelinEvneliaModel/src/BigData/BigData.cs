@@ -10,7 +10,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsAddComment : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsAddComment"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user add a comment to a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""Grade"",""doc"":""Game grade, 0 to 5"",""type"":""double""}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsAddComment"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user add a comment to a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""Grade"",""doc"":""Game grade, 0 to 5"",""type"":""double""}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private double _Grade;
@@ -68,9 +68,9 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
-			case 2: this.Grade = (System.Double)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
+			case 2: this.Grade = (global::System.Double)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
@@ -78,7 +78,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsComparePrice : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsComparePrice"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user click the game to switch to compare price page"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsComparePrice"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user click the game to switch to compare price page"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]}]}");
 		private string _Timestamp;
 		private string _GameName;
 		public virtual global::Avro.Schema Schema
@@ -123,8 +123,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
@@ -132,7 +132,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsFeedback : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsFeedback"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user submit a feedback for game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""DealsFeedbackType"",""type"":{""type"":""enum"",""name"":""DealsFeedbackTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Cover"",""Price""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsFeedback"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user submit a feedback for game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""DealsFeedbackType"",""type"":{""type"":""enum"",""name"":""DealsFeedbackTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Cover"",""Price""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private global::Ixtelin.Evnelia.Model.BigData.DealsFeedbackTypes _DealsFeedbackType;
@@ -190,8 +190,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
 			case 2: this.DealsFeedbackType = (global::Ixtelin.Evnelia.Model.BigData.DealsFeedbackTypes)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -200,7 +200,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsNavigateToBuyPage : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsNavigateToBuyPage"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when open up the store page"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""Distributor"",""doc"":""The distributor of this game"",""type"":[""string"",""null""]},{""name"":""Url"",""doc"":""store url"",""type"":[""string"",""null""]}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsNavigateToBuyPage"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when open up the store page"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""Distributor"",""doc"":""The distributor of this game"",""type"":[""string"",""null""]},{""name"":""Url"",""doc"":""store url"",""type"":[""string"",""null""]}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private string _Distributor;
@@ -271,10 +271,10 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
-			case 2: this.Distributor = (System.String)fieldValue; break;
-			case 3: this.Url = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
+			case 2: this.Distributor = (global::System.String)fieldValue; break;
+			case 3: this.Url = (global::System.String)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
@@ -282,7 +282,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsRecommended : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsRecommended"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user click a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""GameId"",""type"":""int""},{""name"":""ActionType"",""doc"":""[DetailClicked] the games which user clicks on,[ImageOrVideoClicked] the images/videos which user clicks on,[ComparePriceClicked] the games which user views the price comparison"",""type"":{""type"":""enum"",""name"":""DealsGameClickTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""DetailClicked"",""ImageOrVideoClicked"",""ComparePriceClicked""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsRecommended"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user click a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""GameId"",""type"":""int""},{""name"":""ActionType"",""doc"":""[DetailClicked] the games which user clicks on,[ImageOrVideoClicked] the images/videos which user clicks on,[ComparePriceClicked] the games which user views the price comparison"",""type"":{""type"":""enum"",""name"":""DealsGameClickTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""DetailClicked"",""ImageOrVideoClicked"",""ComparePriceClicked""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private int _GameId;
@@ -353,9 +353,9 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
-			case 2: this.GameId = (System.Int32)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
+			case 2: this.GameId = (global::System.Int32)fieldValue; break;
 			case 3: this.ActionType = (global::Ixtelin.Evnelia.Model.BigData.DealsGameClickTypes)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -364,7 +364,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsRelatedGames : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsRelatedGames"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user click a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""GameId"",""type"":""int""},{""name"":""ActionType"",""doc"":""[DetailClicked] the games which user clicks on,[ImageOrVideoClicked] the images/videos which user clicks on,[ComparePriceClicked] the games which user views the price comparison"",""type"":{""type"":""enum"",""name"":""DealsGameClickTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""DetailClicked"",""ImageOrVideoClicked"",""ComparePriceClicked""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsRelatedGames"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user click a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""GameId"",""type"":""int""},{""name"":""ActionType"",""doc"":""[DetailClicked] the games which user clicks on,[ImageOrVideoClicked] the images/videos which user clicks on,[ComparePriceClicked] the games which user views the price comparison"",""type"":{""type"":""enum"",""name"":""DealsGameClickTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""DetailClicked"",""ImageOrVideoClicked"",""ComparePriceClicked""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private int _GameId;
@@ -435,9 +435,9 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
-			case 2: this.GameId = (System.Int32)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
+			case 2: this.GameId = (global::System.Int32)fieldValue; break;
 			case 3: this.ActionType = (global::Ixtelin.Evnelia.Model.BigData.DealsGameClickTypes)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -446,7 +446,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsSearch : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsSearch"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user search game"",""type"":[""string"",""null""]},{""name"":""Key"",""doc"":""The user search key"",""type"":[""string"",""null""]}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsSearch"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user search game"",""type"":[""string"",""null""]},{""name"":""Key"",""doc"":""The user search key"",""type"":[""string"",""null""]}]}");
 		private string _Timestamp;
 		private string _Key;
 		public virtual global::Avro.Schema Schema
@@ -491,8 +491,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.Key = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.Key = (global::System.String)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
@@ -500,7 +500,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsSetting : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsSetting"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when get this data"",""type"":[""string"",""null""]},{""name"":""IsEnableWishlistNotification"",""doc"":""Is notify user when games from my wishlist are on sale"",""type"":""boolean""},{""name"":""ActionType"",""doc"":""Changed indicate user has changed deals setting, Init indicate this is the first time get this data"",""type"":{""type"":""enum"",""name"":""DealsSettingActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Changed"",""Init""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsSetting"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when get this data"",""type"":[""string"",""null""]},{""name"":""IsEnableWishlistNotification"",""doc"":""Is notify user when games from my wishlist are on sale"",""type"":""boolean""},{""name"":""ActionType"",""doc"":""Changed indicate user has changed deals setting, Init indicate this is the first time get this data"",""type"":{""type"":""enum"",""name"":""DealsSettingActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Changed"",""Init""]}}]}");
 		private string _Timestamp;
 		private bool _IsEnableWishlistNotification;
 		private global::Ixtelin.Evnelia.Model.BigData.DealsSettingActionTypes _ActionType;
@@ -558,8 +558,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.IsEnableWishlistNotification = (System.Boolean)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.IsEnableWishlistNotification = (global::System.Boolean)fieldValue; break;
 			case 2: this.ActionType = (global::Ixtelin.Evnelia.Model.BigData.DealsSettingActionTypes)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -568,7 +568,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsShare : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsShare"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user share a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""SocialNetwork"",""type"":{""type"":""enum"",""name"":""SharingSocialNetworks"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Facebook"",""YouTube"",""Twitter""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsShare"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user share a game"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""SocialNetwork"",""type"":{""type"":""enum"",""name"":""SharingSocialNetworks"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Facebook"",""YouTube"",""Twitter""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private global::Ixtelin.Evnelia.Model.BigData.SharingSocialNetworks _SocialNetwork;
@@ -626,8 +626,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
 			case 2: this.SocialNetwork = (global::Ixtelin.Evnelia.Model.BigData.SharingSocialNetworks)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -636,7 +636,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class DealsWishlist : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsWishlist"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user add game to wishlist or remove game from list"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""[Add] user add game to wishlist, [Remove] user remove game from wishlist"",""type"":{""type"":""enum"",""name"":""DealsWishlistActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Add"",""Remove""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""DealsWishlist"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when user add game to wishlist or remove game from list"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""[Add] user add game to wishlist, [Remove] user remove game from wishlist"",""type"":{""type"":""enum"",""name"":""DealsWishlistActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Add"",""Remove""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private global::Ixtelin.Evnelia.Model.BigData.DealsWishlistActionTypes _ActionType;
@@ -694,8 +694,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
 			case 2: this.ActionType = (global::Ixtelin.Evnelia.Model.BigData.DealsWishlistActionTypes)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -704,7 +704,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class Defrag : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""Defrag"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""type"":[""string"",""null""]},{""name"":""DefragType"",""type"":{""type"":""enum"",""name"":""DefragActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""PerformDefrag"",""AddedCustomFolder""]}}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""Defrag"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""type"":[""string"",""null""]},{""name"":""DefragType"",""type"":{""type"":""enum"",""name"":""DefragActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""PerformDefrag"",""AddedCustomFolder""]}}]}");
 		private string _Timestamp;
 		private global::Ixtelin.Evnelia.Model.BigData.DefragActionTypes _DefragType;
 		public virtual global::Avro.Schema Schema
@@ -749,7 +749,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
 			case 1: this.DefragType = (global::Ixtelin.Evnelia.Model.BigData.DefragActionTypes)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
@@ -758,11 +758,11 @@ namespace Ixtelin.Evnelia.Model.BigData
 
 	public class Diagnose : global::Avro.Specific.ISpecificRecord
 	{
-		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""Diagnose"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""DiagnoseTimestamp"",""doc"":""The time when get this data"",""type"":[""string"",""null""]},{""name"":""OperationSystemName"",""doc"":""Operation system name, such as 'Windows 8.1 Enterprise 64Bit"",""type"":[""string"",""null""]},{""name"":""OperationSystemVersion"",""doc"":""Operation system version, such as 'Microsoft Windows NT 6.3.9600.0"",""type"":[""string"",""null""]},{""name"":""SystemRAM"",""doc"":""System total ram size(mega byte)"",""type"":""double""},{""name"":""CPUName"",""doc"":""CPU name, such as 'AMD Athlon<tm> II X4 630 Processor"",""type"":[""string"",""null""]},{""name"":""PhysicalCPUCount"",""doc"":""Physical cpu count"",""type"":""int""},{""name"":""GraphicCardName"",""doc"":""Graphic card name, such as 'NVIDIA GeForce 210"",""type"":[""string"",""null""]},{""name"":""GraphicCardCount"",""doc"":""Graphic card count"",""type"":""int""},{""name"":""PrimaryDisplayResolutionWidth"",""doc"":""Primary display resolution width(pixel), such as 1680"",""type"":""long""},{""name"":""PrimaryDisplayResolutionHeight"",""doc"":""Primary display resolution height(pixel), such as 1050"",""type"":""long""},{""name"":""MultiMonitorDesktopResolutionWidth"",""doc"":""Multi-Monitor desktop resolution width(pixel), such as 3360"",""type"":""long""},{""name"":""MultiMonitorDesktopResolutionHeight"",""doc"":""Multi-Monitor desktop resolution height(pixel), such as 1050"",""type"":""long""},{""name"":""FreeHardDriveSpace:"",""doc"":""Free hard drive space(giga byte)"",""type"":""double""},{""name"":""TotalHardDriveSpace:"",""doc"":""Total hard drive space(giga byte)"",""type"":""double""}]}");
+		public static global::Avro.Schema _SCHEMA = global::Avro.Schema.Parse(@"{""type"":""record"",""name"":""Diagnose"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""DiagnoseTimestamp"",""doc"":""The time when get this data"",""type"":[""string"",""null""]},{""name"":""OperationSystemName"",""doc"":""Operation system name, such as 'Windows 8.1 Enterprise 64Bit"",""type"":[""string"",""null""]},{""name"":""OperationSystemVersion"",""doc"":""Operation system version, such as 'Microsoft Windows NT 6.3.9600.0"",""type"":[""string"",""null""]},{""name"":""SystemRAM"",""doc"":""System total ram size(mega byte)"",""type"":""double""},{""name"":""CPUName"",""doc"":""CPU name, such as 'AMD Athlon<tm> II X4 630 Processor"",""type"":[""string"",""null""]},{""name"":""PhysicalCPUCount"",""doc"":""Physical cpu count"",""type"":""int""},{""name"":""GraphicCardName"",""doc"":""Graphic card name, such as 'NVIDIA GeForce 210"",""type"":[""string"",""null""]},{""name"":""GraphicCardCount"",""doc"":""Graphic card count"",""type"":""int""},{""name"":""PrimaryDisplayResolutionWidth"",""doc"":""Primary display resolution width(pixel), such as 1680"",""type"":""long""},{""name"":""PrimaryDisplayResolutionHeight"",""doc"":""Primary display resolution height(pixel), such as 1050"",""type"":""long""},{""name"":""MultiMonitorDesktopResolutionWidth"",""doc"":""Multi-Monitor desktop resolution width(pixel), such as 3360"",""type"":""long""},{""name"":""MultiMonitorDesktopResolutionHeight"",""doc"":""Multi-Monitor desktop resolution height(pixel), such as 1050"",""type"":""long""},{""name"":""FreeHardDriveSpace:"",""doc"":""Free hard drive space(giga byte)"",""type"":""double""},{""name"":""TotalHardDriveSpace:"",""doc"":""Total hard drive space(giga byte)"",""type"":""double""}]}");
 		private string _DiagnoseTimestamp;
 		private string _OperationSystemName;
 		private string _OperationSystemVersion;
-		private System.Double _SystemRAM;
+		private global::System.Double _SystemRAM;
 		private string _CPUName;
 		private int _PhysicalCPUCount;
 		private string _GraphicCardName;
@@ -813,7 +813,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 				this._OperationSystemVersion = value;
 			}
 		}
-		public System.Double SystemRAM
+		public global::System.Double SystemRAM
 		{
 			get
 			{
@@ -959,20 +959,20 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-			case 0: this.DiagnoseTimestamp = (System.String)fieldValue; break;
-			case 1: this.OperationSystemName = (System.String)fieldValue; break;
-			case 2: this.OperationSystemVersion = (System.String)fieldValue; break;
-			case 3: this.SystemRAM = (System.Double)fieldValue; break;
-			case 4: this.CPUName = (System.String)fieldValue; break;
-			case 5: this.PhysicalCPUCount = (System.Int32)fieldValue; break;
-			case 6: this.GraphicCardName = (System.String)fieldValue; break;
-			case 7: this.GraphicCardCount = (System.Int32)fieldValue; break;
-			case 8: this.PrimaryDisplayResolutionWidth = (System.Int64)fieldValue; break;
-			case 9: this.PrimaryDisplayResolutionHeight = (System.Int64)fieldValue; break;
-			case 10: this.MultiMonitorDesktopResolutionWidth = (System.Int64)fieldValue; break;
-			case 11: this.MultiMonitorDesktopResolutionHeight = (System.Int64)fieldValue; break;
-			case 12: this.FreeHardDriveSpace = (System.Double)fieldValue; break;
-			case 13: this.TotalHardDriveSpace = (System.Double)fieldValue; break;
+			case 0: this.DiagnoseTimestamp = (global::System.String)fieldValue; break;
+			case 1: this.OperationSystemName = (global::System.String)fieldValue; break;
+			case 2: this.OperationSystemVersion = (global::System.String)fieldValue; break;
+			case 3: this.SystemRAM = (global::System.Double)fieldValue; break;
+			case 4: this.CPUName = (global::System.String)fieldValue; break;
+			case 5: this.PhysicalCPUCount = (global::System.Int32)fieldValue; break;
+			case 6: this.GraphicCardName = (global::System.String)fieldValue; break;
+			case 7: this.GraphicCardCount = (global::System.Int32)fieldValue; break;
+			case 8: this.PrimaryDisplayResolutionWidth = (global::System.Int64)fieldValue; break;
+			case 9: this.PrimaryDisplayResolutionHeight = (global::System.Int64)fieldValue; break;
+			case 10: this.MultiMonitorDesktopResolutionWidth = (global::System.Int64)fieldValue; break;
+			case 11: this.MultiMonitorDesktopResolutionHeight = (global::System.Int64)fieldValue; break;
+			case 12: this.FreeHardDriveSpace = (global::System.Double)fieldValue; break;
+			case 13: this.TotalHardDriveSpace = (global::System.Double)fieldValue; break;
 			default: throw new global::Avro.AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}

@@ -1,11 +1,11 @@
 namespace Ixtelin.Evnelia.Model.BigData {
-	using System;
-	using System.Collections.Generic;
+	using global::System;
+	using global::System.Collections.Generic;
 	using Avro;
 	using Avro.Specific;
 	
 	public class GameCasterSimbaConfig : ISpecificRecord {
-		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameCasterSimbaConfig"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""IsSendAudioToStreamOnly"",""type"":""boolean""},{""name"":""IsKeepAspectRatio"",""type"":""boolean""}]}");
+		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameCasterSimbaConfig"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""IsSendAudioToStreamOnly"",""type"":""boolean""},{""name"":""IsKeepAspectRatio"",""type"":""boolean""}]}");
 		private bool _IsSendAudioToStreamOnly;
 		private bool _IsKeepAspectRatio;
 		public virtual Schema Schema
@@ -50,15 +50,15 @@ namespace Ixtelin.Evnelia.Model.BigData {
 		{
 			switch (fieldPos)
 			{
-			case 0: this.IsSendAudioToStreamOnly = (System.Boolean)fieldValue; break;
-			case 1: this.IsKeepAspectRatio = (System.Boolean)fieldValue; break;
+			case 0: this.IsSendAudioToStreamOnly = (global::System.Boolean)fieldValue; break;
+			case 1: this.IsKeepAspectRatio = (global::System.Boolean)fieldValue; break;
 			default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
 	}
 	
 	public class GameCasterStreamConfig : ISpecificRecord {
-		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameCasterStreamConfig"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""StartStopStreamingShortcutKey"",""type"":[""string"",""null""]},{""name"":""IsSaveCopyToPC"",""type"":""boolean""},{""name"":""IsAutomaticStreamSetting"",""type"":""boolean""},{""name"":""StreamingVideoResolution"",""type"":[""string"",""null""]},{""name"":""StreamingVideoFPS"",""type"":""int""},{""name"":""StreamingCodec"",""type"":[""string"",""null""]},{""name"":""IsStreamDelay"",""type"":""boolean""},{""name"":""StreamDelaySeconds"",""type"":""int""},{""name"":""ChatWindowColors"",""type"":[""string"",""null""]},{""name"":""IsRemoveWatermark"",""type"":""boolean""}]}");
+		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameCasterStreamConfig"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""StartStopStreamingShortcutKey"",""type"":[""string"",""null""]},{""name"":""IsSaveCopyToPC"",""type"":""boolean""},{""name"":""IsAutomaticStreamSetting"",""type"":""boolean""},{""name"":""StreamingVideoResolution"",""type"":[""string"",""null""]},{""name"":""StreamingVideoFPS"",""type"":""int""},{""name"":""StreamingCodec"",""type"":[""string"",""null""]},{""name"":""IsStreamDelay"",""type"":""boolean""},{""name"":""StreamDelaySeconds"",""type"":""int""},{""name"":""ChatWindowColors"",""type"":[""string"",""null""]},{""name"":""IsRemoveWatermark"",""type"":""boolean""}]}");
 		private string _StartStopStreamingShortcutKey;
 		private bool _IsSaveCopyToPC;
 		private bool _IsAutomaticStreamSetting;
@@ -207,23 +207,23 @@ namespace Ixtelin.Evnelia.Model.BigData {
 		{
 			switch (fieldPos)
 			{
-			case 0: this.StartStopStreamingShortcutKey = (System.String)fieldValue; break;
-			case 1: this.IsSaveCopyToPC = (System.Boolean)fieldValue; break;
-			case 2: this.IsAutomaticStreamSetting = (System.Boolean)fieldValue; break;
-			case 3: this.StreamingVideoResolution = (System.String)fieldValue; break;
-			case 4: this.StreamingVideoFPS = (System.Int32)fieldValue; break;
-			case 5: this.StreamingCodec = (System.String)fieldValue; break;
-			case 6: this.IsStreamDelay = (System.Boolean)fieldValue; break;
-			case 7: this.StreamDelaySeconds = (System.Int32)fieldValue; break;
-			case 8: this.ChatWindowColors = (System.String)fieldValue; break;
-			case 9: this.IsRemoveWatermark = (System.Boolean)fieldValue; break;
+			case 0: this.StartStopStreamingShortcutKey = (global::System.String)fieldValue; break;
+			case 1: this.IsSaveCopyToPC = (global::System.Boolean)fieldValue; break;
+			case 2: this.IsAutomaticStreamSetting = (global::System.Boolean)fieldValue; break;
+			case 3: this.StreamingVideoResolution = (global::System.String)fieldValue; break;
+			case 4: this.StreamingVideoFPS = (global::System.Int32)fieldValue; break;
+			case 5: this.StreamingCodec = (global::System.String)fieldValue; break;
+			case 6: this.IsStreamDelay = (global::System.Boolean)fieldValue; break;
+			case 7: this.StreamDelaySeconds = (global::System.Int32)fieldValue; break;
+			case 8: this.ChatWindowColors = (global::System.String)fieldValue; break;
+			case 9: this.IsRemoveWatermark = (global::System.Boolean)fieldValue; break;
 			default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
 	}
 	
 	public class GameDistributionClientInstallation : ISpecificRecord {
-		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameDistributionClientInstallation"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when got this data"",""type"":[""string"",""null""]},{""name"":""DistributionPlatform"",""doc"":""Origin means this is Origin installation state, Steam means this is Steam installation state, GameFly means this is GameFly installation state"",""type"":{""type"":""enum"",""name"":""GameDistributionPlatforms"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Direct"",""Origin"",""Steam"",""GameFly"",""Playfire"",""BattleNet"",""Uplay"",""Unkown""]}},{""name"":""IsInstalled"",""doc"":""Whether this game distribution client was installed"",""type"":""boolean""}]}");
+		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameDistributionClientInstallation"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when got this data"",""type"":[""string"",""null""]},{""name"":""DistributionPlatform"",""doc"":""Origin means this is Origin installation state, Steam means this is Steam installation state, GameFly means this is GameFly installation state"",""type"":{""type"":""enum"",""name"":""GameDistributionPlatforms"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Direct"",""Origin"",""Steam"",""GameFly"",""Playfire"",""BattleNet"",""Uplay"",""Unkown""]}},{""name"":""IsInstalled"",""doc"":""Whether this game distribution client was installed"",""type"":""boolean""}]}");
 		private string _Timestamp;
 		private GameDistributionPlatforms _DistributionPlatform;
 		private bool _IsInstalled;
@@ -281,16 +281,16 @@ namespace Ixtelin.Evnelia.Model.BigData {
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
 			case 1: this.DistributionPlatform = (GameDistributionPlatforms)fieldValue; break;
-			case 2: this.IsInstalled = (System.Boolean)fieldValue; break;
+			case 2: this.IsInstalled = (global::System.Boolean)fieldValue; break;
 			default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
 	}
 	
 	public class GameInformation : ISpecificRecord {
-		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameInformation"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when get this data"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""Nickname"",""doc"":""The nickname of this Game"",""type"":[""string"",""null""]},{""name"":""LaunchExePath"",""doc"":""Game launcher exe file path"",""type"":[""string"",""null""]},{""name"":""LaunchParameters"",""doc"":""Game launcher paramters"",""type"":[""string"",""null""]},{""name"":""WorkPath"",""doc"":""Game work directory path"",""type"":[""string"",""null""]},{""name"":""Description"",""doc"":""Action failed description"",""type"":[""string"",""null""]},{""name"":""CoverType"",""doc"":""Game Cover type"",""type"":{""type"":""enum"",""name"":""GameCoverTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""DefaultCover"",""CustomCover"",""Icon""]}},{""name"":""Group"",""doc"":""Normal means this game is in user game list, Favorite means this game is in user game list and marked as favorite, Deleted means user has deleted this game from game list"",""type"":{""type"":""enum"",""name"":""GameGroups"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Normal"",""Favorite"",""Deleted""]}},{""name"":""DistributionPlatform"",""doc"":""[Direct] indicates this game is direct installed by user, [Origin] indicates this game belongs to Origin, [Steam] indicates this game belongs to Steam, [GameFly] indicates this game belongs to GameFly, [Playfire] indicates this game belongs to Playfire, [BattleNet] indicates this game belongs to BattleNet, [Uplay] indicates this game belongs to Uplay,[Unkown] indicates this game distributor is unkown"",""type"":{""type"":""enum"",""name"":""GameDistributionPlatforms"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Direct"",""Origin"",""Steam"",""GameFly"",""Playfire"",""BattleNet"",""Uplay"",""Unkown""]}},{""name"":""ActionType"",""doc"":""[AddToFavorite] indicates user add this game to favorite, [RemoveFromFavorite] indicates user remove this game from favorite, [AddManually] indicates user add this game to game list manually, [Changed] use to indicate user has changed this game information, [Init] used to initialize all game information when first bigdata update or game list is refreshed"",""type"":{""type"":""enum"",""name"":""GameInformationActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""AddToFavorite"",""RemoveFromFavorite"",""AddManually"",""AddManuallyFailed"",""Delete"",""Changed"",""Init""]}}]}");
+		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameInformation"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when get this data"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""Nickname"",""doc"":""The nickname of this Game"",""type"":[""string"",""null""]},{""name"":""LaunchExePath"",""doc"":""Game launcher exe file path"",""type"":[""string"",""null""]},{""name"":""LaunchParameters"",""doc"":""Game launcher paramters"",""type"":[""string"",""null""]},{""name"":""WorkPath"",""doc"":""Game work directory path"",""type"":[""string"",""null""]},{""name"":""Description"",""doc"":""Action failed description"",""type"":[""string"",""null""]},{""name"":""CoverType"",""doc"":""Game Cover type"",""type"":{""type"":""enum"",""name"":""GameCoverTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""DefaultCover"",""CustomCover"",""Icon""]}},{""name"":""Group"",""doc"":""Normal means this game is in user game list, Favorite means this game is in user game list and marked as favorite, Deleted means user has deleted this game from game list"",""type"":{""type"":""enum"",""name"":""GameGroups"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Normal"",""Favorite"",""Deleted""]}},{""name"":""DistributionPlatform"",""doc"":""[Direct] indicates this game is direct installed by user, [Origin] indicates this game belongs to Origin, [Steam] indicates this game belongs to Steam, [GameFly] indicates this game belongs to GameFly, [Playfire] indicates this game belongs to Playfire, [BattleNet] indicates this game belongs to BattleNet, [Uplay] indicates this game belongs to Uplay,[Unkown] indicates this game distributor is unkown"",""type"":{""type"":""enum"",""name"":""GameDistributionPlatforms"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Direct"",""Origin"",""Steam"",""GameFly"",""Playfire"",""BattleNet"",""Uplay"",""Unkown""]}},{""name"":""ActionType"",""doc"":""[AddToFavorite] indicates user add this game to favorite, [RemoveFromFavorite] indicates user remove this game from favorite, [AddManually] indicates user add this game to game list manually, [Changed] use to indicate user has changed this game information, [Init] used to initialize all game information when first bigdata update or game list is refreshed"",""type"":{""type"":""enum"",""name"":""GameInformationActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""AddToFavorite"",""RemoveFromFavorite"",""AddManually"",""AddManuallyFailed"",""Delete"",""Changed"",""Init""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private string _Nickname;
@@ -452,13 +452,13 @@ namespace Ixtelin.Evnelia.Model.BigData {
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
-			case 2: this.Nickname = (System.String)fieldValue; break;
-			case 3: this.LaunchExePath = (System.String)fieldValue; break;
-			case 4: this.LaunchParameters = (System.String)fieldValue; break;
-			case 5: this.WorkPath = (System.String)fieldValue; break;
-			case 6: this.Description = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
+			case 2: this.Nickname = (global::System.String)fieldValue; break;
+			case 3: this.LaunchExePath = (global::System.String)fieldValue; break;
+			case 4: this.LaunchParameters = (global::System.String)fieldValue; break;
+			case 5: this.WorkPath = (global::System.String)fieldValue; break;
+			case 6: this.Description = (global::System.String)fieldValue; break;
 			case 7: this.CoverType = (GameCoverTypes)fieldValue; break;
 			case 8: this.Group = (GameGroups)fieldValue; break;
 			case 9: this.DistributionPlatform = (GameDistributionPlatforms)fieldValue; break;
@@ -469,7 +469,7 @@ namespace Ixtelin.Evnelia.Model.BigData {
 	}
 	
 	public class GameSaveSimple : ISpecificRecord {
-		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameSaveSimple"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when get this data"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""ManualSync means user triggered a manual sync, EnableGameSave means user enabled this feature, DisableGameSave means user disabled this feature"",""type"":{""type"":""enum"",""name"":""GameSaveSimpleActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""ManualSync"",""EnableGameSave"",""DisableGameSave""]}},{""name"":""CloudKind"",""doc"":""type of storage cloud"",""type"":[""string"",""null""]}]}");
+		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameSaveSimple"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when get this data"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""ManualSync means user triggered a manual sync, EnableGameSave means user enabled this feature, DisableGameSave means user disabled this feature"",""type"":{""type"":""enum"",""name"":""GameSaveSimpleActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""ManualSync"",""EnableGameSave"",""DisableGameSave""]}},{""name"":""CloudKind"",""doc"":""type of storage cloud"",""type"":[""string"",""null""]}]}");
 		private string _Timestamp;
 		private GameSaveSimpleActionTypes _ActionType;
 		private string _CloudKind;
@@ -527,16 +527,16 @@ namespace Ixtelin.Evnelia.Model.BigData {
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
 			case 1: this.ActionType = (GameSaveSimpleActionTypes)fieldValue; break;
-			case 2: this.CloudKind = (System.String)fieldValue; break;
+			case 2: this.CloudKind = (global::System.String)fieldValue; break;
 			default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};
 		}
 	}
 	
 	public class GameSaveSyncInformation : ISpecificRecord {
-		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameSaveSyncInformation"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when get this data"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""SaveSize"",""doc"":""Size of game save(byte)"",""default"":0,""type"":""long""},{""name"":""SaveLocations"",""doc"":""Locations of game save"",""type"":{""type"":""array"",""items"":[""string"",""null""]}},{""name"":""IsManualSaveLocations"",""doc"":""Whether user manually configured this game"",""default"":false,""type"":""boolean""},{""name"":""IsSyncEnabled"",""doc"":""Whether sync feature of this game was enabled"",""default"":true,""type"":""boolean""},{""name"":""ActionType"",""doc"":""ChangeIsSyncEnabled means user eanble or disable this feature, ChangeSaveLocations means user triggers a manual sync, Init use to initialize all game save syncing information when game list changed or gamesave feature is eanbled"",""type"":{""type"":""enum"",""name"":""GameSaveSyncInformationActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""ChangeIsSyncEnabled"",""ChangeSaveLocations"",""Init""]}}]}");
+		public static Schema _SCHEMA = Avro.Schema.Parse(@"{""type"":""record"",""name"":""GameSaveSyncInformation"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when get this data"",""type"":[""string"",""null""]},{""name"":""GameName"",""type"":[""string"",""null""]},{""name"":""SaveSize"",""doc"":""Size of game save(byte)"",""default"":0,""type"":""long""},{""name"":""SaveLocations"",""doc"":""Locations of game save"",""type"":{""type"":""array"",""items"":[""string"",""null""]}},{""name"":""IsManualSaveLocations"",""doc"":""Whether user manually configured this game"",""default"":false,""type"":""boolean""},{""name"":""IsSyncEnabled"",""doc"":""Whether sync feature of this game was enabled"",""default"":true,""type"":""boolean""},{""name"":""ActionType"",""doc"":""ChangeIsSyncEnabled means user eanble or disable this feature, ChangeSaveLocations means user triggers a manual sync, Init use to initialize all game save syncing information when game list changed or gamesave feature is eanbled"",""type"":{""type"":""enum"",""name"":""GameSaveSyncInformationActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""ChangeIsSyncEnabled"",""ChangeSaveLocations"",""Init""]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private long _SaveSize;
@@ -646,12 +646,12 @@ namespace Ixtelin.Evnelia.Model.BigData {
 		{
 			switch (fieldPos)
 			{
-			case 0: this.Timestamp = (System.String)fieldValue; break;
-			case 1: this.GameName = (System.String)fieldValue; break;
-			case 2: this.SaveSize = (System.Int64)fieldValue; break;
-			case 3: this.SaveLocations = (IList<System.String>)fieldValue; break;
-			case 4: this.IsManualSaveLocations = (System.Boolean)fieldValue; break;
-			case 5: this.IsSyncEnabled = (System.Boolean)fieldValue; break;
+			case 0: this.Timestamp = (global::System.String)fieldValue; break;
+			case 1: this.GameName = (global::System.String)fieldValue; break;
+			case 2: this.SaveSize = (global::System.Int64)fieldValue; break;
+			case 3: this.SaveLocations = (IList<global::System.String>)fieldValue; break;
+			case 4: this.IsManualSaveLocations = (global::System.Boolean)fieldValue; break;
+			case 5: this.IsSyncEnabled = (global::System.Boolean)fieldValue; break;
 			case 6: this.ActionType = (GameSaveSyncInformationActionTypes)fieldValue; break;
 			default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			};

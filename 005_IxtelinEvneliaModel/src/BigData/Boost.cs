@@ -7,7 +7,7 @@
  */
 namespace Ixtelin.Evnelia.Model.BigData
 {
-	using System;
+	using global::System;
 	using Avro;
 	using Avro.Specific;
 	
@@ -18,7 +18,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 		/// integer. The schema documents FreedRAM in megabytes, so freeing 1.5 GB is recorded as
 		/// 1536.
 		/// </summary>
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"Boost\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when boost\",\"type\":[\"string\",\"null\"]},{\"name\":\"GameName\",\"doc\":\"The game name are boosted automatically\",\"type\":[\"string\",\"null\"]},{\"name\":\"SuspendedProcessCount\",\"doc\":\"Suspended process count\",\"type\":\"int\"},{\"name\":\"FreedRAM\",\"doc\":\"The MB of RAM freed\",\"type\":\"int\"},{\"name\":\"ActionType\",\"doc\":\"[AutoViaMainUI] Automatically because of a game launched via this software��s primary interface, [AutoViaExternally] Automatically because of a game launched externally ,[ManuallyViaMainUI] Manually through the primary user interface of this software ,  [ManuallyViaSystray] Manually through the systray , [ManuallyViaKeyboardShortcut] Manually through a keyboard shortcut\",\"type\":{\"type\":\"enum\",\"name\":\"BoostTypes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"AutoViaMainUI\",\"AutoViaExternally\",\"ManuallyViaMainUI\",\"ManuallyViaSystray\",\"ManuallyViaKeyboardShortcut\"]}}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"Boost\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when boost\",\"type\":[\"string\",\"null\"]},{\"name\":\"GameName\",\"doc\":\"The game name are boosted automatically\",\"type\":[\"string\",\"null\"]},{\"name\":\"SuspendedProcessCount\",\"doc\":\"Suspended process count\",\"type\":\"int\"},{\"name\":\"FreedRAM\",\"doc\":\"The MB of RAM freed\",\"type\":\"int\"},{\"name\":\"ActionType\",\"doc\":\"[AutoViaMainUI] Automatically because of a game launched via this software��s primary interface, [AutoViaExternally] Automatically because of a game launched externally ,[ManuallyViaMainUI] Manually through the primary user interface of this software ,  [ManuallyViaSystray] Manually through the systray , [ManuallyViaKeyboardShortcut] Manually through a keyboard shortcut\",\"type\":{\"type\":\"enum\",\"name\":\"BoostTypes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"AutoViaMainUI\",\"AutoViaExternally\",\"ManuallyViaMainUI\",\"ManuallyViaSystray\",\"ManuallyViaKeyboardShortcut\"]}}]}");
 		private string _Timestamp;
 		private string _GameName;
 		private int _SuspendedProcessCount;
@@ -114,10 +114,10 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-				case 0: this.Timestamp = (System.String)fieldValue; break;
-				case 1: this.GameName = (System.String)fieldValue; break;
-				case 2: this.SuspendedProcessCount = (System.Int32)fieldValue; break;
-				case 3: this.FreedRAM = (System.Int32)fieldValue; break;
+				case 0: this.Timestamp = (global::System.String)fieldValue; break;
+				case 1: this.GameName = (global::System.String)fieldValue; break;
+				case 2: this.SuspendedProcessCount = (global::System.Int32)fieldValue; break;
+				case 3: this.FreedRAM = (global::System.Int32)fieldValue; break;
 				case 4: this.ActionType = (BoostTypes)fieldValue; break;
 				default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			}

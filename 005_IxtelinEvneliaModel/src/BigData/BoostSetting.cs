@@ -8,8 +8,8 @@
  */
 namespace Ixtelin.Evnelia.Model.BigData
 {
-	using System;
-	using System.Collections.Generic;
+	using global::System;
+	using global::System.Collections.Generic;
 	using Avro;
 	using Avro.Specific;
 	
@@ -20,7 +20,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 		/// may be null. The arrays themselves are not unions with null, so each list must be
 		/// assigned before the record is written; an empty list is a valid Avro array.
 		/// </summary>
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"BoostSetting\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Time when get this data\",\"type\":[\"string\",\"null\"]},{\"name\":\"AutomaticBoost\",\"type\":\"boolean\"},{\"name\":\"BoostHotkey\",\"doc\":\"The hotkey use to boost\",\"type\":[\"string\",\"null\"]},{\"name\":\"RestoreHotkey\",\"doc\":\"The hotkey use to restore\",\"type\":[\"string\",\"null\"]},{\"name\":\"ExitGameDesktopHotkey\",\"doc\":\"The hotkey use to exit game desktop\",\"type\":[\"string\",\"null\"]},{\"name\":\"BoostMode\",\"doc\":\"The boost mode\",\"type\":{\"type\":\"enum\",\"name\":\"BoostModes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"Recommend\",\"Custom\"]}},{\"name\":\"BoostProcesses\",\"type\":{\"type\":\"array\",\"items\":[\"string\",\"null\"]}},{\"name\":\"BoostServices\",\"type\":{\"type\":\"array\",\"items\":[\"string\",\"null\"]}},{\"name\":\"OtherSettings\",\"type\":{\"type\":\"array\",\"items\":[\"string\",\"null\"]}},{\"name\":\"ActionType\",\"doc\":\"[Changed] indicate user has changed boost setting, [Init] indicate this is the first time get this data\",\"type\":{\"type\":\"enum\",\"name\":\"BoostSettingActionTypes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"Changed\",\"Init\"]}}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"BoostSetting\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Time when get this data\",\"type\":[\"string\",\"null\"]},{\"name\":\"AutomaticBoost\",\"type\":\"boolean\"},{\"name\":\"BoostHotkey\",\"doc\":\"The hotkey use to boost\",\"type\":[\"string\",\"null\"]},{\"name\":\"RestoreHotkey\",\"doc\":\"The hotkey use to restore\",\"type\":[\"string\",\"null\"]},{\"name\":\"ExitGameDesktopHotkey\",\"doc\":\"The hotkey use to exit game desktop\",\"type\":[\"string\",\"null\"]},{\"name\":\"BoostMode\",\"doc\":\"The boost mode\",\"type\":{\"type\":\"enum\",\"name\":\"BoostModes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"Recommend\",\"Custom\"]}},{\"name\":\"BoostProcesses\",\"type\":{\"type\":\"array\",\"items\":[\"string\",\"null\"]}},{\"name\":\"BoostServices\",\"type\":{\"type\":\"array\",\"items\":[\"string\",\"null\"]}},{\"name\":\"OtherSettings\",\"type\":{\"type\":\"array\",\"items\":[\"string\",\"null\"]}},{\"name\":\"ActionType\",\"doc\":\"[Changed] indicate user has changed boost setting, [Init] indicate this is the first time get this data\",\"type\":{\"type\":\"enum\",\"name\":\"BoostSettingActionTypes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"Changed\",\"Init\"]}}]}");
 		private string _Timestamp;
 		private bool _AutomaticBoost;
 		private string _BoostHotkey;
@@ -182,15 +182,15 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-				case 0: this.Timestamp = (System.String)fieldValue; break;
-				case 1: this.AutomaticBoost = (System.Boolean)fieldValue; break;
-				case 2: this.BoostHotkey = (System.String)fieldValue; break;
-				case 3: this.RestoreHotkey = (System.String)fieldValue; break;
-				case 4: this.ExitGameDesktopHotkey = (System.String)fieldValue; break;
+				case 0: this.Timestamp = (global::System.String)fieldValue; break;
+				case 1: this.AutomaticBoost = (global::System.Boolean)fieldValue; break;
+				case 2: this.BoostHotkey = (global::System.String)fieldValue; break;
+				case 3: this.RestoreHotkey = (global::System.String)fieldValue; break;
+				case 4: this.ExitGameDesktopHotkey = (global::System.String)fieldValue; break;
 				case 5: this.BoostMode = (BoostModes)fieldValue; break;
-				case 6: this.BoostProcesses = (IList<System.String>)fieldValue; break;
-				case 7: this.BoostServices = (IList<System.String>)fieldValue; break;
-				case 8: this.OtherSettings = (IList<System.String>)fieldValue; break;
+				case 6: this.BoostProcesses = (IList<global::System.String>)fieldValue; break;
+				case 7: this.BoostServices = (IList<global::System.String>)fieldValue; break;
+				case 8: this.OtherSettings = (IList<global::System.String>)fieldValue; break;
 				case 9: this.ActionType = (BoostSettingActionTypes)fieldValue; break;
 				default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			}

@@ -5,13 +5,13 @@
  */
 namespace Ixtelin.Evnelia.Model.BigData
 {
-	using System;
+	using global::System;
 	using Avro;
 	using Avro.Specific;
 	
 	public class CaptureScreenshot : ISpecificRecord
 	{
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"CaptureScreenshot\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when screenshot is created\",\"type\":[\"string\",\"null\"]},{\"name\":\"GameName\",\"doc\":\"The game name of screenshot\",\"type\":[\"string\",\"null\"]}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"CaptureScreenshot\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when screenshot is created\",\"type\":[\"string\",\"null\"]},{\"name\":\"GameName\",\"doc\":\"The game name of screenshot\",\"type\":[\"string\",\"null\"]}]}");
 		private string _Timestamp;
 		private string _GameName;
 		public virtual Schema Schema
@@ -60,8 +60,8 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-				case 0: this.Timestamp = (System.String)fieldValue; break;
-				case 1: this.GameName = (System.String)fieldValue; break;
+				case 0: this.Timestamp = (global::System.String)fieldValue; break;
+				case 1: this.GameName = (global::System.String)fieldValue; break;
 				default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			}
 		}

@@ -5,7 +5,7 @@
  */
 namespace Ixtelin.Evnelia.Model.BigData
 {
-	using System;
+	using global::System;
 	using Avro;
 	using Avro.Specific;
 	
@@ -16,7 +16,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 		/// Nothing here checks that the end comes after the start or parses either string as a
 		/// time.
 		/// </summary>
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"CaptureVideo\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"StartTime\",\"doc\":\"Timestamp when video capture start\",\"type\":[\"string\",\"null\"]},{\"name\":\"EndTime\",\"doc\":\"Timestamp when video capture end\",\"type\":[\"string\",\"null\"]},{\"name\":\"GameName\",\"doc\":\"The game name of video\",\"type\":[\"string\",\"null\"]}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"CaptureVideo\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"StartTime\",\"doc\":\"Timestamp when video capture start\",\"type\":[\"string\",\"null\"]},{\"name\":\"EndTime\",\"doc\":\"Timestamp when video capture end\",\"type\":[\"string\",\"null\"]},{\"name\":\"GameName\",\"doc\":\"The game name of video\",\"type\":[\"string\",\"null\"]}]}");
 		private string _StartTime;
 		private string _EndTime;
 		private string _GameName;
@@ -78,9 +78,9 @@ namespace Ixtelin.Evnelia.Model.BigData
 		{
 			switch (fieldPos)
 			{
-				case 0: this.StartTime = (System.String)fieldValue; break;
-				case 1: this.EndTime = (System.String)fieldValue; break;
-				case 2: this.GameName = (System.String)fieldValue; break;
+				case 0: this.StartTime = (global::System.String)fieldValue; break;
+				case 1: this.EndTime = (global::System.String)fieldValue; break;
+				case 2: this.GameName = (global::System.String)fieldValue; break;
 				default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
 			}
 		}

@@ -5,7 +5,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class GameCasterBasicConfig : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""GameCasterBasicConfig"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""IsEnableGamecaster"",""type"":""boolean""},{""name"":""IsShowOverlayByDefault"",""type"":""boolean""},{""name"":""IsIncludeOverlayInStreamsAndCaptures"",""type"":""boolean""},{""name"":""ShowHideOverlayShortcutKey"",""type"":[""string"",""null""]},{""name"":""IsAllowGameSwitching"",""type"":""boolean""},{""name"":""IsShowPersonalisedLogo"",""type"":""boolean""},{""name"":""IsShowBRBScreen"",""type"":""boolean""}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""GameCasterBasicConfig"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""IsEnableGamecaster"",""type"":""boolean""},{""name"":""IsShowOverlayByDefault"",""type"":""boolean""},{""name"":""IsIncludeOverlayInStreamsAndCaptures"",""type"":""boolean""},{""name"":""ShowHideOverlayShortcutKey"",""type"":[""string"",""null""]},{""name"":""IsAllowGameSwitching"",""type"":""boolean""},{""name"":""IsShowPersonalisedLogo"",""type"":""boolean""},{""name"":""IsShowBRBScreen"",""type"":""boolean""}]}");
         private bool _IsEnableGamecaster;
         private bool _IsShowOverlayByDefault;
         private bool _IsIncludeOverlayInStreamsAndCaptures;

@@ -5,7 +5,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class GameCasterFPSConfig : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""GameCasterFPSConfig"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""IsShowFPSOverlay"",""type"":""boolean""},{""name"":""ShowHideFPSShortcutKey"",""type"":[""string"",""null""]}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""GameCasterFPSConfig"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""IsShowFPSOverlay"",""type"":""boolean""},{""name"":""ShowHideFPSShortcutKey"",""type"":[""string"",""null""]}]}");
         private bool _IsShowFPSOverlay;
         private string _ShowHideFPSShortcutKey;
         public virtual Schema Schema

@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class NavigationBar : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""NavigationBar"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when got this data"",""type"":[""string"",""null""]},{""name"":""FirstLevelPage"",""doc"":""Current first level page name, for example: GAMES, DEALS, GAMECASTER, BOOST, VR"",""type"":[""string"",""null""]},{""name"":""SecondLevelPage"",""doc"":""Current second level page name, for example: MY GAMES, SYNC SAVEGAMES, FEATURED, EXCLUSIVE, ALL GAMES, RECOMMENDED, WISHLIST, IN-GAME, MEDIA, SHORTCUT KEYS, BOOST, DIAGNOSE, TWEAK, DRFRAG, ALL VR, GUIDE"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""The operation types of NavigationBar"",""type"":{""type"":""enum"",""name"":""NavigationBarActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""CurrentPageChanged""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""NavigationBar"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when got this data"",""type"":[""string"",""null""]},{""name"":""FirstLevelPage"",""doc"":""Current first level page name, for example: GAMES, DEALS, GAMECASTER, BOOST, VR"",""type"":[""string"",""null""]},{""name"":""SecondLevelPage"",""doc"":""Current second level page name, for example: MY GAMES, SYNC SAVEGAMES, FEATURED, EXCLUSIVE, ALL GAMES, RECOMMENDED, WISHLIST, IN-GAME, MEDIA, SHORTCUT KEYS, BOOST, DIAGNOSE, TWEAK, DRFRAG, ALL VR, GUIDE"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""The operation types of NavigationBar"",""type"":{""type"":""enum"",""name"":""NavigationBarActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""CurrentPageChanged""]}}]}");
         private string _Timestamp;
         private string _FirstLevelPage;
         private string _SecondLevelPage;
@@ -77,9 +77,9 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.Timestamp = (System.String)fieldValue; break;
-                case 1: this.FirstLevelPage = (System.String)fieldValue; break;
-                case 2: this.SecondLevelPage = (System.String)fieldValue; break;
+                case 0: this.Timestamp = (global::System.String)fieldValue; break;
+                case 1: this.FirstLevelPage = (global::System.String)fieldValue; break;
+                case 2: this.SecondLevelPage = (global::System.String)fieldValue; break;
                 case 3: this.ActionType = (NavigationBarActionTypes)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
             }

@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class OnboardingFeature : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""OnboardingFeature"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""FeatureName"",""doc"":""The feature name"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""The action(Open,GoThrough,Skip)"",""type"":{""type"":""enum"",""name"":""OnboardingFeatureActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Open"",""GoThrough"",""Skip""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""OnboardingFeature"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""FeatureName"",""doc"":""The feature name"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""The action(Open,GoThrough,Skip)"",""type"":{""type"":""enum"",""name"":""OnboardingFeatureActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Open"",""GoThrough"",""Skip""]}}]}");
         private string _FeatureName;
         private OnboardingFeatureActionTypes _ActionType;
         public virtual Schema Schema
@@ -51,7 +51,7 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.FeatureName = (System.String)fieldValue; break;
+                case 0: this.FeatureName = (global::System.String)fieldValue; break;
                 case 1: this.ActionType = (OnboardingFeatureActionTypes)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
             }

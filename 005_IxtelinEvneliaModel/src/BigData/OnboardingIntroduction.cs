@@ -5,7 +5,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class OnboardingIntroduction : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""OnboardingIntroduction"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""ActionType"",""doc"":""The action(Close)"",""type"":{""type"":""enum"",""name"":""OnboardingIntroductionActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Close""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""OnboardingIntroduction"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""ActionType"",""doc"":""The action(Close)"",""type"":{""type"":""enum"",""name"":""OnboardingIntroductionActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Close""]}}]}");
         private OnboardingIntroductionActionTypes _ActionType;
         public virtual Schema Schema
         {

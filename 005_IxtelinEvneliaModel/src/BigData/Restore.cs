@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class Restore : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""Restore"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when restore"",""type"":[""string"",""null""]},{""name"":""GameName"",""doc"":""The game name are restored automatically"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""[Auto] Automatically because of a game exit,[ManuallyViaMainUI] Manually through the primary user interface of this software ,  [ManuallyViaSystray] Manually through the systray , [ManuallyViaKeyboardShortcut] Manually through a keyboard shortcut"",""type"":{""type"":""enum"",""name"":""RestoreTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Auto"",""ManuallyViaMainUI"",""ManuallyViaSystray"",""ManuallyViaKeyboardShortcut""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""Restore"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when restore"",""type"":[""string"",""null""]},{""name"":""GameName"",""doc"":""The game name are restored automatically"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""[Auto] Automatically because of a game exit,[ManuallyViaMainUI] Manually through the primary user interface of this software ,  [ManuallyViaSystray] Manually through the systray , [ManuallyViaKeyboardShortcut] Manually through a keyboard shortcut"",""type"":{""type"":""enum"",""name"":""RestoreTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Auto"",""ManuallyViaMainUI"",""ManuallyViaSystray"",""ManuallyViaKeyboardShortcut""]}}]}");
         private string _Timestamp;
         private string _GameName;
         private RestoreTypes _ActionType;
@@ -64,8 +64,8 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.Timestamp = (System.String)fieldValue; break;
-                case 1: this.GameName = (System.String)fieldValue; break;
+                case 0: this.Timestamp = (global::System.String)fieldValue; break;
+                case 1: this.GameName = (global::System.String)fieldValue; break;
                 case 2: this.ActionType = (RestoreTypes)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
             }

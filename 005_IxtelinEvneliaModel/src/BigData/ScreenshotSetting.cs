@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class ScreenshotSetting : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""ScreenshotSetting"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""type"":[""string"",""null""]},{""name"":""EnableScreenshot"",""type"":""boolean""},{""name"":""Shortcut"",""doc"":""The shortcut use to capture screenshot"",""type"":[""string"",""null""]},{""name"":""SaveDirectory"",""doc"":""The directory to save screenshots"",""type"":[""string"",""null""]},{""name"":""FileType"",""doc"":""The screenshot file type"",""type"":{""type"":""enum"",""name"":""ScreenshotFileTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""BMP"",""JPEG"",""PNG""]}},{""name"":""ActionType"",""doc"":""Changed indicates user has changed screenshot capturing setting, Init indicates this is the first time get this data"",""type"":{""type"":""enum"",""name"":""ScreenshotSettingActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Changed"",""Init""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""ScreenshotSetting"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""type"":[""string"",""null""]},{""name"":""EnableScreenshot"",""type"":""boolean""},{""name"":""Shortcut"",""doc"":""The shortcut use to capture screenshot"",""type"":[""string"",""null""]},{""name"":""SaveDirectory"",""doc"":""The directory to save screenshots"",""type"":[""string"",""null""]},{""name"":""FileType"",""doc"":""The screenshot file type"",""type"":{""type"":""enum"",""name"":""ScreenshotFileTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""BMP"",""JPEG"",""PNG""]}},{""name"":""ActionType"",""doc"":""Changed indicates user has changed screenshot capturing setting, Init indicates this is the first time get this data"",""type"":{""type"":""enum"",""name"":""ScreenshotSettingActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Changed"",""Init""]}}]}");
         private string _Timestamp;
         private bool _EnableScreenshot;
         private string _Shortcut;
@@ -103,10 +103,10 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.Timestamp = (System.String)fieldValue; break;
-                case 1: this.EnableScreenshot = (System.Boolean)fieldValue; break;
-                case 2: this.Shortcut = (System.String)fieldValue; break;
-                case 3: this.SaveDirectory = (System.String)fieldValue; break;
+                case 0: this.Timestamp = (global::System.String)fieldValue; break;
+                case 1: this.EnableScreenshot = (global::System.Boolean)fieldValue; break;
+                case 2: this.Shortcut = (global::System.String)fieldValue; break;
+                case 3: this.SaveDirectory = (global::System.String)fieldValue; break;
                 case 4: this.FileType = (ScreenshotFileTypes)fieldValue; break;
                 case 5: this.ActionType = (ScreenshotSettingActionTypes)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");

@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class Sharing : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""Sharing"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when the screenshots/videos are shared"",""type"":[""string"",""null""]},{""name"":""GameName"",""doc"":""The game of video or screenshot"",""type"":[""string"",""null""]},{""name"":""ContentType"",""doc"":""Screenshot indicates user share content is screenshot, Video means user share content is video"",""type"":{""type"":""enum"",""name"":""SharingContentTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Screenshot"",""Video""]}},{""name"":""SocialNetwork"",""doc"":""Sharing social network"",""type"":{""type"":""enum"",""name"":""SharingSocialNetworks"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Facebook"",""YouTube"",""Twitter""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""Sharing"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Timestamp when the screenshots/videos are shared"",""type"":[""string"",""null""]},{""name"":""GameName"",""doc"":""The game of video or screenshot"",""type"":[""string"",""null""]},{""name"":""ContentType"",""doc"":""Screenshot indicates user share content is screenshot, Video means user share content is video"",""type"":{""type"":""enum"",""name"":""SharingContentTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Screenshot"",""Video""]}},{""name"":""SocialNetwork"",""doc"":""Sharing social network"",""type"":{""type"":""enum"",""name"":""SharingSocialNetworks"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Facebook"",""YouTube"",""Twitter""]}}]}");
         private string _Timestamp;
         private string _GameName;
         private SharingContentTypes _ContentType;
@@ -77,8 +77,8 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.Timestamp = (System.String)fieldValue; break;
-                case 1: this.GameName = (System.String)fieldValue; break;
+                case 0: this.Timestamp = (global::System.String)fieldValue; break;
+                case 1: this.GameName = (global::System.String)fieldValue; break;
                 case 2: this.ContentType = (SharingContentTypes)fieldValue; break;
                 case 3: this.SocialNetwork = (SharingSocialNetworks)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");

@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class SimbaPlugEvent : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""SimbaPlugEvent"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when got this data"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""The action(PlugIn/PlugOut)"",""type"":{""type"":""enum"",""name"":""SimbaPlugEventActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""PlugIn"",""PlugOut""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""SimbaPlugEvent"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""doc"":""Time when got this data"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""The action(PlugIn/PlugOut)"",""type"":{""type"":""enum"",""name"":""SimbaPlugEventActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""PlugIn"",""PlugOut""]}}]}");
         private string _Timestamp;
         private SimbaPlugEventActionTypes _ActionType;
         public virtual Schema Schema
@@ -51,7 +51,7 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.Timestamp = (System.String)fieldValue; break;
+                case 0: this.Timestamp = (global::System.String)fieldValue; break;
                 case 1: this.ActionType = (SimbaPlugEventActionTypes)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
             }

@@ -4,7 +4,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
 	public class VRDevice : ISpecificRecord
 	{
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRDevice\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user comment this vr content\",\"type\":[\"string\",\"null\"]},{\"name\":\"DeviceName\",\"type\":[\"string\",\"null\"]},{\"name\":\"ActionType\",\"doc\":\"[Add] user add device, [Delete] user delete device\",\"type\":{\"type\":\"enum\",\"name\":\"VRDeviceActionTypes\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"symbols\":[\"Add\",\"Delete\"]}}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRDevice\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user comment this vr content\",\"type\":[\"string\",\"null\"]},{\"name\":\"DeviceName\",\"type\":[\"string\",\"null\"]},{\"name\":\"ActionType\",\"doc\":\"[Add] user add device, [Delete] user delete device\",\"type\":{\"type\":\"enum\",\"name\":\"VRDeviceActionTypes\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"symbols\":[\"Add\",\"Delete\"]}}]}");
 		private string _Timestamp;
 		private string _DeviceName;
 		private VRDeviceActionTypes _ActionType;

@@ -4,7 +4,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
 	public class VRGoToDetail : ISpecificRecord
 	{
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRGoToDetail\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user go to vr content detail page\",\"type\":[\"string\",\"null\"]},{\"name\":\"ProductName\",\"type\":[\"string\",\"null\"]},{\"name\":\"PublisherName\",\"type\":[\"string\",\"null\"]},{\"name\":\"DeveloperName\",\"type\":[\"string\",\"null\"]}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRGoToDetail\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user go to vr content detail page\",\"type\":[\"string\",\"null\"]},{\"name\":\"ProductName\",\"type\":[\"string\",\"null\"]},{\"name\":\"PublisherName\",\"type\":[\"string\",\"null\"]},{\"name\":\"DeveloperName\",\"type\":[\"string\",\"null\"]}]}");
 		private string _Timestamp;
 		private string _ProductName;
 		private string _PublisherName;

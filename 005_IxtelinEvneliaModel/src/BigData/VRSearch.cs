@@ -4,7 +4,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
 	public class VRSearch : ISpecificRecord
 	{
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRSearch\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user search vr content\",\"type\":[\"string\",\"null\"]},{\"name\":\"Key\",\"doc\":\"The user search key\",\"type\":[\"string\",\"null\"]}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRSearch\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user search vr content\",\"type\":[\"string\",\"null\"]},{\"name\":\"Key\",\"doc\":\"The user search key\",\"type\":[\"string\",\"null\"]}]}");
 		private string _Timestamp;
 		private string _Key;
 		public virtual Schema Schema

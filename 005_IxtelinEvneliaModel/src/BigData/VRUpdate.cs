@@ -4,7 +4,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
 	public class VRUpdate : ISpecificRecord
 	{
-		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRUpdate\",\"namespace\":\"Ixtelin.Kel.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user request install\",\"type\":[\"string\",\"null\"]},{\"name\":\"Application\",\"doc\":\"The application user use to request install\",\"type\":[\"string\",\"null\"]},{\"name\":\"ProductName\",\"type\":[\"string\",\"null\"]},{\"name\":\"PublisherName\",\"type\":[\"string\",\"null\"]},{\"name\":\"DeveloperName\",\"type\":[\"string\",\"null\"]}]}");
+		public static Schema _SCHEMA = Schema.Parse("{\"type\":\"record\",\"name\":\"VRUpdate\",\"namespace\":\"Ixtelin.Evnelia.Model.BigData\",\"fields\":[{\"name\":\"Timestamp\",\"doc\":\"Timestamp when user request install\",\"type\":[\"string\",\"null\"]},{\"name\":\"Application\",\"doc\":\"The application user use to request install\",\"type\":[\"string\",\"null\"]},{\"name\":\"ProductName\",\"type\":[\"string\",\"null\"]},{\"name\":\"PublisherName\",\"type\":[\"string\",\"null\"]},{\"name\":\"DeveloperName\",\"type\":[\"string\",\"null\"]}]}");
 		private string _Timestamp;
 		private string _Application;
 		private string _ProductName;

@@ -6,7 +6,7 @@ namespace Ixtelin.Evnelia.Model.BigData
 {
     public class VideoSetting : ISpecificRecord
     {
-        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""VideoSetting"",""namespace"":""Ixtelin.Kel.Model.BigData"",""fields"":[{""name"":""Timestamp"",""type"":[""string"",""null""]},{""name"":""EnableVideoCapture"",""type"":""boolean""},{""name"":""Shortcut"",""doc"":""The shortcut use to capture video"",""type"":[""string"",""null""]},{""name"":""SaveDirectory"",""doc"":""The directory to save videos"",""type"":[""string"",""null""]},{""name"":""AspectRatio"",""doc"":""The aspect ratio of video capturing"",""type"":[""string"",""null""]},{""name"":""Quality"",""doc"":""The quality of video caturing"",""type"":[""string"",""null""]},{""name"":""AudioDevice"",""doc"":""The audio device use to capture video"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""Changed indicates user has changed video capturing setting, Init indicates this is the first time get this data"",""type"":{""type"":""enum"",""name"":""VideoSettingActionTypes"",""namespace"":""Ixtelin.Kel.Model.BigData"",""symbols"":[""Changed"",""Init""]}}]}");
+        public static Schema _SCHEMA = Schema.Parse(@"{""type"":""record"",""name"":""VideoSetting"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""fields"":[{""name"":""Timestamp"",""type"":[""string"",""null""]},{""name"":""EnableVideoCapture"",""type"":""boolean""},{""name"":""Shortcut"",""doc"":""The shortcut use to capture video"",""type"":[""string"",""null""]},{""name"":""SaveDirectory"",""doc"":""The directory to save videos"",""type"":[""string"",""null""]},{""name"":""AspectRatio"",""doc"":""The aspect ratio of video capturing"",""type"":[""string"",""null""]},{""name"":""Quality"",""doc"":""The quality of video caturing"",""type"":[""string"",""null""]},{""name"":""AudioDevice"",""doc"":""The audio device use to capture video"",""type"":[""string"",""null""]},{""name"":""ActionType"",""doc"":""Changed indicates user has changed video capturing setting, Init indicates this is the first time get this data"",""type"":{""type"":""enum"",""name"":""VideoSettingActionTypes"",""namespace"":""Ixtelin.Evnelia.Model.BigData"",""symbols"":[""Changed"",""Init""]}}]}");
         private string _Timestamp;
         private bool _EnableVideoCapture;
         private string _Shortcut;
@@ -129,13 +129,13 @@ namespace Ixtelin.Evnelia.Model.BigData
         {
             switch (fieldPos)
             {
-                case 0: this.Timestamp = (System.String)fieldValue; break;
-                case 1: this.EnableVideoCapture = (System.Boolean)fieldValue; break;
-                case 2: this.Shortcut = (System.String)fieldValue; break;
-                case 3: this.SaveDirectory = (System.String)fieldValue; break;
-                case 4: this.AspectRatio = (System.String)fieldValue; break;
-                case 5: this.Quality = (System.String)fieldValue; break;
-                case 6: this.AudioDevice = (System.String)fieldValue; break;
+                case 0: this.Timestamp = (global::System.String)fieldValue; break;
+                case 1: this.EnableVideoCapture = (global::System.Boolean)fieldValue; break;
+                case 2: this.Shortcut = (global::System.String)fieldValue; break;
+                case 3: this.SaveDirectory = (global::System.String)fieldValue; break;
+                case 4: this.AspectRatio = (global::System.String)fieldValue; break;
+                case 5: this.Quality = (global::System.String)fieldValue; break;
+                case 6: this.AudioDevice = (global::System.String)fieldValue; break;
                 case 7: this.ActionType = (VideoSettingActionTypes)fieldValue; break;
                 default: throw new AvroRuntimeException("Bad index " + fieldPos + " in Put()");
             }

@@ -510,11 +510,11 @@ namespace Ixtelin.Evnelia.Model.ClientManager
 
         public const string DetectModePropertyName = "DetectMode";
 
-        private System.Version _adaptiveVersion;
+        private global::System.Version _adaptiveVersion;
         /// <summary>
         /// The adaptive program version, if not special, treat as the matched one
         /// </summary>
-        public System.Version AdaptiveVersion
+        public global::System.Version AdaptiveVersion
         {
             get
             {

@@ -1,4 +1,3 @@
-using Ixtelin.Evnelia.Model.Framework;
 using System;
 
 namespace Ixtelin.Evnelia.Model.Community

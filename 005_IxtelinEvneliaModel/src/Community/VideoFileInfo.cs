@@ -2,8 +2,6 @@
  * Adds a playing length to the inherited media file details and raises a change notice through
  * RaisePropertyChanged only when a different value is assigned.
  */
-using Ixtelin.Evnelia.Api;
-using Ixtelin.Evnelia.Model.Base;
 
 namespace Ixtelin.Evnelia.Model.Community
 {

@@ -1,4 +1,3 @@
-using Ixtelin.Evnelia.Model.Framework;
 
 namespace Ixtelin.Evnelia.Model.Core
 {

@@ -14,7 +14,8 @@ namespace Ixtelin.Evnelia.Model.Core
         Uplay,
         Nexon,
         Goggalaxy,
-        Garena
+        Garena,
+        URL
     }
 
     public enum VideoQuality

@@ -4,6 +4,7 @@ namespace Ixtelin.Evnelia.Model.Core
     {
         Icon,
         DefaultCover,
-        CustomCover
+        CustomCover,
+        VR
     }
 }

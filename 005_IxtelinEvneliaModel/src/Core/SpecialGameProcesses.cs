@@ -1,4 +1,3 @@
-using Ixtelin.Evnelia.Model.Framework;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

@@ -1,4 +1,3 @@
-using Ixtelin.Evnelia.Model.Framework;
 using Ixtelin.Evnelia.Model.System;
 using System.Collections.ObjectModel;
 

@@ -29,7 +29,8 @@ namespace Ixtelin.Evnelia.Model.System
                 AutoSignIn = AutoSignIn,
                 UserAccount = UserAccount,
                 AppRunTimes = AppRunTimes,
-                AppVersion = AppVersion
+                AppVersion = AppVersion,
+                LatestAvroUploadTimeUtc = LatestAvroUploadTimeUtc
             };
         }
 

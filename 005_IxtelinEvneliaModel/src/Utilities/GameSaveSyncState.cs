@@ -15,6 +15,9 @@ namespace Ixtelin.Evnelia.Model.Utilities
         Syncing,
 
         //同步结束
-        EndSync
+        EndSync,
+        //sent while saves migrate: stop / resume checking the target cloud space
+        StopCheckTargetCloudSpace,
+        CanCheckTargetCloudSpace
     }
 }

@@ -1,5 +1,3 @@
-using Ixtelin.Evnelia.Model.Storage;
-using Ixtelin.Evnelia.Model.Util;
 
 namespace Ixtelin.Evnelia.Model.Utilities
 {

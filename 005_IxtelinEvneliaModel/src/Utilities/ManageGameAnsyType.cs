@@ -9,6 +9,7 @@ namespace Ixtelin.Evnelia.Model.Utilities
         ManageGame_Download,
         ManageGame_Conflict,
         ManageGame_GetSyncInfoError,
-        ManageGame_None
+        ManageGame_None,
+        ManageGame_CreateDirError
     }
 }

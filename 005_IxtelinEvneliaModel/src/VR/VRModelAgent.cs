@@ -38,7 +38,7 @@ namespace Ixtelin.Evnelia.Model.VR
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)
             {
-                System.Windows.Threading.Dispatcher dispatcher = Ixtelin.WPF.Library.MVVM.Threading.DispatcherHelper.UIDispatcher;
+                global::System.Windows.Threading.Dispatcher dispatcher = Ixtelin.WPF.Library.MVVM.Threading.DispatcherHelper.UIDispatcher;
                 if (dispatcher.CheckAccess())
                 {
                     handler.Invoke(this, new PropertyChangedEventArgs(propertyName));

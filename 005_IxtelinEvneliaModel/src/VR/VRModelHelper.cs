@@ -1,11 +1,11 @@
 namespace Ixtelin.Evnelia.Model.VR
 {
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Linq;
-    using System.Runtime.CompilerServices;
-    using System.Text;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Linq;
+    using global::System.Runtime.CompilerServices;
+    using global::System.Text;
 
     public static class VRModelHelper
     {

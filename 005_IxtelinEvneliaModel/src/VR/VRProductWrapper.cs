@@ -1,15 +1,15 @@
 namespace Ixtelin.Evnelia.Model.VR
 {
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Runtime.CompilerServices;
-    using System.Runtime.InteropServices;
-    using System.Threading;
-    using System.Threading.Tasks;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Media.Imaging;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Runtime.CompilerServices;
+    using global::System.Runtime.InteropServices;
+    using global::System.Threading;
+    using global::System.Threading.Tasks;
+    using global::System.Windows;
+    using global::System.Windows.Controls;
+    using global::System.Windows.Media.Imaging;
     using Ixtelin.VR;
     using Ixtelin.WPF.Library.Helper;
 
@@ -152,7 +152,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ProductDownloadingPath, string.Format("{0}_{1}.tmp", Model.RootName, Model.Package.Version));
+                return global::System.IO.Path.Combine(Library.ProductDownloadingPath, string.Format("{0}_{1}.tmp", Model.RootName, Model.Package.Version));
             }
         }
 
@@ -164,10 +164,10 @@ namespace Ixtelin.Evnelia.Model.VR
 
                 if (package.Format == ProductPackageFormats.Zip)
                 {
-                    return System.IO.Path.Combine(Library.ProductDownloadingPath, string.Format("{0}_{1}.zip", Model.RootName, package.Version));
+                    return global::System.IO.Path.Combine(Library.ProductDownloadingPath, string.Format("{0}_{1}.zip", Model.RootName, package.Version));
                 }
 
-                return System.IO.Path.Combine(Library.ProductDownloadingPath, string.Format("{0}_{1}.exe", Model.RootName, package.Version));
+                return global::System.IO.Path.Combine(Library.ProductDownloadingPath, string.Format("{0}_{1}.exe", Model.RootName, package.Version));
             }
         }
 
@@ -175,7 +175,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}", Model.RootName));
+                return global::System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}", Model.RootName));
             }
         }
 
@@ -183,7 +183,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Content", Model.RootName));
+                return global::System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Content", Model.RootName));
             }
         }
 
@@ -191,7 +191,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Covers", Model.RootName));
+                return global::System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Covers", Model.RootName));
             }
         }
 
@@ -199,7 +199,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Covers\\big.png", Model.RootName));
+                return global::System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Covers\\big.png", Model.RootName));
             }
         }
 
@@ -207,7 +207,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Content", Model.RootName), Model.Package.LauncherPath);
+                return global::System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Content", Model.RootName), Model.Package.LauncherPath);
             }
         }
 
@@ -215,7 +215,7 @@ namespace Ixtelin.Evnelia.Model.VR
         {
             get
             {
-                return System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Content", Model.RootName), Model.Package.UninstallerPath);
+                return global::System.IO.Path.Combine(Library.ContentPath, Model.LibraryContentFolderName, string.Format("{0}\\Content", Model.RootName), Model.Package.UninstallerPath);
             }
         }
 

@@ -1,9 +1,9 @@
 namespace Ixtelin.Evnelia.Model.VR
 {
-    using System;
-    using System.Runtime.CompilerServices;
-    using System.Windows;
-    using System.Windows.Controls;
+    using global::System;
+    using global::System.Runtime.CompilerServices;
+    using global::System.Windows;
+    using global::System.Windows.Controls;
     using Ixtelin.VR;
 
     public class VRUserWrapper : VRModelWrapper

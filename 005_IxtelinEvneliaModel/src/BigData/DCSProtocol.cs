@@ -1,0 +1,7 @@
+// The usage-data protocol that DCSProtocolCallback derives from; it declares no messages.
+namespace Ixtelin.Evnelia.Model.BigData
+{
+    public abstract class DCSProtocol
+    {
+    }
+}
