@@ -144,7 +144,7 @@ namespace Ixtelin.GameStore
 
         public void ResetBaseUrl(string url)
         {
-            _baseClient.BaseUrl = url;
+            _baseClient.BaseUrl = new Uri(url);
         }
 
         #endregion

@@ -14,5 +14,11 @@ namespace Ixtelin.WPF.Library
         {
             PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
         }
+
+        /// <summary>Tells bindings that the named property (all of them when empty) has to be read again.</summary>
+        public void InvalidateProperty(string propertyName = "")
+        {
+            RaisePropertyChanged(propertyName);
+        }
     }
 }

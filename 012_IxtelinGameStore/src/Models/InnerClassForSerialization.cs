@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ixtelin.GameStore.Clients;
 using Ixtelin.GameStore.Helpers;
 
 // ReSharper disable once CheckNamespace
@@ -306,7 +305,7 @@ namespace Ixtelin.GameStore.Models
             {
                 PlatForm = Distributor,
                 IsConnect = Status == 1,
-                SyncOption = _importType == 1 ? GamePlatformSyncOptions.Wishlist : GamePlatformSyncOptions.Libray
+                SyncOption = _importType == 1 ? GamePlatformSyncOptions.Wishlist : GamePlatformSyncOptions.GameList
             };
         }
     }
@@ -481,7 +480,7 @@ namespace Ixtelin.GameStore.Models
             {
                 IsEnableWishlistNotification = _notice == 1,
                 IsSignUpNewsletter = _newsletter == 1,
-                WishlistPrivacy = _wishlistPolicy == 1 ? WishlistPrivacy.Available : WishlistPrivacy.Unavaliable,
+                WishlistPrivacy = _wishlistPolicy == 1 ? WishlistPrivacy.Public : WishlistPrivacy.Private,
                 IsSyncGameToDeals = _syncCortexGames == 1,
                 Region = _location,
                 Language = _language,
@@ -663,7 +662,7 @@ namespace Ixtelin.GameStore.Models
                 Type = CommentTypeEnum,
                 User = user
             };
-            comment.UsefulMark = (!UserMaked.HasValue) ? CommentUsefulMarks.Nan : (UserMaked.Value != 0 ? CommentUsefulMarks.Useful : CommentUsefulMarks.Unuseful);
+            comment.UsefulMark = (!UserMaked.HasValue) ? CommentUsefulMarks.Unmark : (UserMaked.Value != 0 ? CommentUsefulMarks.Useful : CommentUsefulMarks.Unuseful);
             comment.InappropriateMarked = UserFlagInappropriate;
             comment.UsefulMarkCount = MakeUsefulNum;
             comment.UnusefulMarkCount = MakeUnusefulNum;
@@ -778,7 +777,7 @@ namespace Ixtelin.GameStore.Models
             userSettings.IsEnableWishlistNotification = _notice == 1;
             userSettings.IsSignUpNewsletter = _newsletter == 1;
             userSettings.IsSyncGameToDeals = _syncCortexGames == 1;
-            userSettings.WishlistPrivacy = _wishlistPolicy == 1 ? WishlistPrivacy.Available : WishlistPrivacy.Unavaliable;
+            userSettings.WishlistPrivacy = _wishlistPolicy == 1 ? WishlistPrivacy.Public : WishlistPrivacy.Private;
 
             userSettings.Region = Location;
             userSettings.Language = Language;
@@ -794,7 +793,7 @@ namespace Ixtelin.GameStore.Models
                 Notice = settings.IsEnableWishlistNotification ? 1 : 0,
                 Newsletter = settings.IsSignUpNewsletter ? 1 : 0,
                 SyncCortexGames = settings.IsSyncGameToDeals ? 1 : 0,
-                WishlistPolicy = settings.WishlistPrivacy == WishlistPrivacy.Available ? 1 : 0
+                WishlistPolicy = settings.WishlistPrivacy == WishlistPrivacy.Public ? 1 : 0
             };
             result.Location = (settings.Region ?? String.Empty).ToLowerInvariant();
             result.Language = (settings.Language ?? String.Empty).ToLowerInvariant();

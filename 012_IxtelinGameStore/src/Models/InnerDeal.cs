@@ -228,7 +228,7 @@ namespace Ixtelin.GameStore.Models
                 SystemRequirement = SystemRequirement,
                 UpdateTime = TimeHelper.ConvertToLocalTime(PriceUpdateTime),
                 Type = ItemType,
-                ContentType = ItemContentType == 0 ? GameContentTypes.Game : GameContentTypes.DLC,
+                ContentType = ItemContentType == 0 ? GameContentTypes.FullGame : GameContentTypes.DLC,
                 OriginalUri = UriHelper.CreateUri(OriginalUrl),
                 PromotionTime = TimeHelper.ConvertToLocalTime(ItemPromotionTime),
                 IsReleased = Unreleased == 0,

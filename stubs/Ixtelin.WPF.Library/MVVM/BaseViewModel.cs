@@ -33,5 +33,11 @@ namespace Ixtelin.WPF.Library.MVVM
         {
             PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
         }
+
+        /// <summary>Tells bindings that the named property (all of them when empty) has to be read again.</summary>
+        public void InvalidateProperty(string propertyName = "")
+        {
+            RaisePropertyChanged(propertyName);
+        }
     }
 }
