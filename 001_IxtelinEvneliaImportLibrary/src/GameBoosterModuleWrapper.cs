@@ -93,6 +93,8 @@ namespace Ixtelin.Evnelia.ImportLibrary
         //Game already added
         GameAlreadyAdded = 30,
 
+        Exist = GameAlreadyAdded,
+
         //Download faild
         DownloadFailed = 41,
 

@@ -1,0 +1,55 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace Ixtelin.Evnelia.Tests.ImportLibrary
+{
+    /// <summary>
+    /// Scratch folders, waiting and processes for the tests of the native modules.
+    /// </summary>
+    internal static class NativeTestHelper
+    {
+        public static string NewDirectory()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "importlib-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds)
+                {
+                    return false;
+                }
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Starts a copy of sleep under a name of its own, so that only this process answers to it.
+        /// </summary>
+        public static Process StartNamedSleeper(string dir, out string name)
+        {
+            name = "sleeper" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string path = Path.Combine(dir, name);
+            File.Copy("/bin/sleep", path);
+            Process.Start("chmod", "755 " + path).WaitForExit();
+            return Process.Start(new ProcessStartInfo(path, "60") { UseShellExecute = false });
+        }
+
+        /// <summary>
+        /// The process state letter from /proc (T = stopped).
+        /// </summary>
+        public static char ProcessState(int pid)
+        {
+            string stat = File.ReadAllText("/proc/" + pid + "/stat");
+            return stat[stat.LastIndexOf(')') + 2];
+        }
+    }
+}
