@@ -8,7 +8,7 @@ namespace Ixtelin.SNS
 
     internal static class FacebookAPI
     {
-        private static readonly string BaseUri = "https://graph.facebook.com/{0}";
+        private static string BaseUri { get { return Properties.Settings.Default.FacebookGraphBaseAddress + "{0}"; } }
 
         public static readonly string PostText = "me/feed";
 

@@ -4,7 +4,7 @@ namespace Ixtelin.SNS
 {
     internal static class TwitterAPI
     {
-        private static readonly string BaseUri = "https://api.twitter.com/1.1/{0}.json";
+        private static string BaseUri { get { return Properties.Settings.Default.TwitterBaseAddress + "1.1/{0}.json"; } }
         private static readonly string PostText = "statuses/update";
         private static readonly string PostPicture = "statuses/update_with_media";
         private static readonly string PostPictrueOrVideo = "http://api.twitpic.com/1/uploadAndPost.json";

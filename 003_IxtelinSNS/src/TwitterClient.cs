@@ -29,9 +29,9 @@ namespace Ixtelin.SNS
         private string ConsumerKey;
         private string ConsumerSecret;
         private readonly string OAuthVersion = "1.0";
-        private readonly string RequestTokenUrl = "https://api.twitter.com/oauth/request_token";
-        private readonly string AuthorizeUrl = "https://api.twitter.com/oauth/authorize";
-        private readonly string AccessTokenUrl = "https://api.twitter.com/oauth/access_token";
+        private readonly string RequestTokenUrl = Properties.Settings.Default.TwitterBaseAddress + "oauth/request_token";
+        private readonly string AuthorizeUrl = Properties.Settings.Default.TwitterBaseAddress + "oauth/authorize";
+        private readonly string AccessTokenUrl = Properties.Settings.Default.TwitterBaseAddress + "oauth/access_token";
         private readonly string TwitPicAPIKey = "YOUR_TWITPIC_API_KEY";
         /// <summary>
         /// Holds the request token from GetRequestToken until AnalyseLoginResultAsync overwrites it
@@ -240,14 +240,33 @@ namespace Ixtelin.SNS
                     }
                 };
                 
+                // The page the authorize step sends the browser on to carries the verifier; its
+                // exchange for access tokens decides the outcome and closes the window.
+                vc.OAuthWebBrowser.FrameLoadStart += async (s, e) =>
+                {
+                    if (!e.Url.Contains("oauth_verifier"))
+                        return;
+                    bool? result = null;
+                    try
+                    {
+                        result = await AnalyseLoginResultAsync(new Uri(e.Url));
+                    }
+                    catch
+                    {
+                    }
+                    vc.OAuthWindow.Dispatcher.BeginInvoke(new Action(() => vc.OAuthWindow.Close()));
+                    oauthResult(result == true ? AuthResult.Succeed : AuthResult.Failed);
+                };
+
                 Uri oauthUri = await GetLoginUriAsync();
+                vc.OAuthWebBrowser.Address = oauthUri.AbsoluteUri;
 
                 // ShowDialog blocks until the user closes the sign-in window.
                 vc.OAuthWindow.ShowDialog();
             }
             catch
             {
-                // Only exceptions lead to a Failed report.
+                // An exception here leads to a Failed report.
                 oauthResult(AuthResult.Failed);
             }
 
@@ -676,6 +695,8 @@ namespace Ixtelin.SNS
             string commonHeaderString = UtilityHelper.ToFormUrlEncodedQuery(dicCommonHeader);
             //2.Generate signature
             string sigBaseString = string.Format("POST&{0}&{1}", Uri.EscapeDataString(AccessTokenUrl), Uri.EscapeDataString(commonHeaderString));
+            // This request is signed with the request token's secret.
+            _accessTokenSecret = _oauthTokenSecret;
             string signatrueKey = GenerateSingnatrueKey();
             string oauthSignature = SignatrueInputString(signatrueKey, sigBaseString);
             //3.Request

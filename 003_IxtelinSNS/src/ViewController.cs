@@ -1,11 +1,17 @@
 using System;
 using System.Windows;
+using CefSharp.Wpf;
 
 namespace Ixtelin.SNS
 {
     internal class ViewController
     {
         internal Window OAuthWindow { get; private set; }
+
+        /// <summary>
+        /// The browser that shows the sign-in pages, the window's content.
+        /// </summary>
+        internal ChromiumWebBrowser OAuthWebBrowser { get; private set; }
 
         internal ViewController()
         {
@@ -19,6 +25,7 @@ namespace Ixtelin.SNS
 
         private void CreateAOuthWindow()
         {
+            this.OAuthWebBrowser = new ChromiumWebBrowser();
             this.OAuthWindow = new ContentWindow()
             {
                 SizeToContent = SizeToContent.Manual,
@@ -26,7 +33,8 @@ namespace Ixtelin.SNS
                 WindowState = WindowState.Normal,
                 WindowStyle = WindowStyle.SingleBorderWindow,
                 ResizeMode = ResizeMode.CanResize,
-                Title = "Ixtelin Cortex"
+                Title = "Ixtelin Cortex",
+                Content = this.OAuthWebBrowser
             };
             this.OAuthWindow.Closed += new EventHandler(OAuthWindow_Closed);
         }
@@ -43,6 +51,7 @@ namespace Ixtelin.SNS
             {
                 try
                 {
+                    this.OAuthWebBrowser.Dispose();
                 }
                 catch
                 { }

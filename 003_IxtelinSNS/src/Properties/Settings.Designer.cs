@@ -36,5 +36,50 @@ namespace Ixtelin.SNS.Properties {
                 this["YoutubeToken"] = value;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.twitter.com/")]
+        public string TwitterBaseAddress {
+            get {
+                return ((string)(this["TwitterBaseAddress"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.facebook.com/")]
+        public string FacebookBaseAddress {
+            get {
+                return ((string)(this["FacebookBaseAddress"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://graph.facebook.com/")]
+        public string FacebookGraphBaseAddress {
+            get {
+                return ((string)(this["FacebookGraphBaseAddress"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://accounts.google.com/")]
+        public string GoogleAccountsBaseAddress {
+            get {
+                return ((string)(this["GoogleAccountsBaseAddress"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://uploads.gdata.youtube.com/")]
+        public string YoutubeUploadBaseAddress {
+            get {
+                return ((string)(this["YoutubeUploadBaseAddress"]));
+            }
+        }
     }
 }
