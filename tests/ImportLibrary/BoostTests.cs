@@ -34,14 +34,14 @@ namespace Ixtelin.Evnelia.Tests.ImportLibrary
                     Assert.Equal(NativeOperateResult.Success, boost.Item1);
                     Assert.Equal(NativeBoostState.Boosted, boost.Item2);
                     Assert.True(controller.CheckIsBoosted());
-                    Assert.Equal('T', NativeTestHelper.ProcessState(game.Id));
+                    Assert.Equal('T', NativeTestHelper.ProcessState(game.Id, 'T'));
                     Assert.Equal(new[] { 100, 1, 1 }, new[] { _progress.Last()[0], _progress.Last()[4], _progress.Last()[5] });
 
                     var restore = controller.RestoreFromBoost();
                     Assert.Equal(NativeOperateResult.Success, restore.Item1);
                     Assert.Equal(NativeBoostState.Normal, restore.Item2);
                     Assert.False(controller.CheckIsBoosted());
-                    Assert.NotEqual('T', NativeTestHelper.ProcessState(game.Id));
+                    Assert.Equal('S', NativeTestHelper.ProcessState(game.Id, 'S'));
                 }
                 finally
                 {

@@ -46,10 +46,18 @@ namespace Ixtelin.Evnelia.Tests.ImportLibrary
         /// <summary>
         /// The process state letter from /proc (T = stopped).
         /// </summary>
-        public static char ProcessState(int pid)
+        /// <summary>The process's state letter; waits up to two seconds for the awaited one, as signals land asynchronously.</summary>
+        public static char ProcessState(int pid, char awaited = '\0')
         {
-            string stat = File.ReadAllText("/proc/" + pid + "/stat");
-            return stat[stat.LastIndexOf(')') + 2];
+            char state = '\0';
+            for (int i = 0; i < 40 && state != awaited; i++)
+            {
+                if (i > 0) System.Threading.Thread.Sleep(50);
+                string stat = File.ReadAllText("/proc/" + pid + "/stat");
+                state = stat[stat.LastIndexOf(')') + 2];
+                if (awaited == '\0') break;
+            }
+            return state;
         }
     }
 }
