@@ -1,5 +1,4 @@
 using Ixtelin.Evnelia.Model;
-using Ixtelin.Evnelia.Model.AccountSystem;
 using IxtelinTVSupport;
 using System;
 using System.Net;

@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using Ixtelin.Evnelia.ImportLibrary;
 using Ixtelin.WPF.Library.Helper;
-using Ixtelin.GameBooster.ImportLibrary;
 using Color = System.Windows.Media.Color;
 using System.Diagnostics;
 using System.Security;
@@ -36,7 +35,7 @@ namespace Ixtelin.Evnelia.Services
             try
             {
                 WinApi.GetFileInfo(path, 0, ref infos, Marshal.SizeOf(infos), SHGFI_ICON);
-                BitmapSource result = Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.FromHandle(infos.hIcon).ToBitmap().GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
+                BitmapSource result = Imaging.CreateBitmapSourceFromHBitmap(global::System.Drawing.Icon.FromHandle(infos.hIcon).ToBitmap().GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
                                                                             BitmapSizeOptions.FromEmptyOptions());
                 result.Freeze();
 
@@ -55,7 +54,7 @@ namespace Ixtelin.Evnelia.Services
 
             try
             {
-                BitmapSource result = Imaging.CreateBitmapSourceFromHIcon(System.Drawing.Icon.ExtractAssociatedIcon(path).Handle, Int32Rect.Empty,
+                BitmapSource result = Imaging.CreateBitmapSourceFromHIcon(global::System.Drawing.Icon.ExtractAssociatedIcon(path).Handle, Int32Rect.Empty,
                                                                             BitmapSizeOptions.FromEmptyOptions());
                 result.Freeze();
 
@@ -80,11 +79,11 @@ namespace Ixtelin.Evnelia.Services
                     return Ixtelin.WPF.Library.Helper.ImageHelper.CreateThumbnail(path, 96, 96, BitmapCacheOption.OnLoad);
                 }
 
-                System.Drawing.Icon icon = null;
+                global::System.Drawing.Icon icon = null;
                 switch (ext)
                 {
                     case ".ico":
-                        icon = new System.Drawing.Icon(path);
+                        icon = new global::System.Drawing.Icon(path);
                         break;
                     case ".exe":
                         IconExtractor extractor = new IconExtractor(path);
@@ -96,11 +95,11 @@ namespace Ixtelin.Evnelia.Services
                 }
                 if (icon != null)
                 {
-                    System.Drawing.Icon[] icons = IconUtil.Split(icon);
+                    global::System.Drawing.Icon[] icons = IconUtil.Split(icon);
 
-                    System.Drawing.Icon selected = null;
+                    global::System.Drawing.Icon selected = null;
                     int bpp = 0;
-                    foreach (System.Drawing.Icon i in icons)
+                    foreach (global::System.Drawing.Icon i in icons)
                     {
                         FieldInfo fld = i.GetType().GetField("bestBitDepth", BindingFlags.Instance | BindingFlags.NonPublic);
                         int bitDepth = 0;

@@ -20,7 +20,6 @@ using Microsoft.Win32;
 using Ixtelin.Evnelia.Model.Core;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services.Core;
-using Ixtelin.Evnelia.Services.GameStore.Entities;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.WPF.Library.Helper;
 using Ixtelin.WPF.Library.Logging;
@@ -175,7 +174,7 @@ namespace Ixtelin.Evnelia.Services
 
                 PrintLog(String.Concat("CREATE_BREAKAWAY_FROM_JOB: ", CREATE_BREAKAWAY_FROM_JOB));
                 //重启进程，出来的新进程相对当前进程是独立的,主要处理WIN7 归属于任务中的进程问题
-                if (game.Category == GameCategory.Web)
+                if (game.Category == Model.Core.GameCategory.URL)
                 {
                     string path = string.Format("explorer.exe {0}", game.LaunchUrl);
                     WinApi.CreateProcess(null, path, IntPtr.Zero, IntPtr.Zero, false, CREATE_BREAKAWAY_FROM_JOB, IntPtr.Zero, null, ref sInfo, out pInfo);
@@ -197,7 +196,7 @@ namespace Ixtelin.Evnelia.Services
                     else
                     {
                         string path = string.Empty;
-                        if (SystemInfo.SystemVersion == OSVersion.Windows7)
+                        if (SystemInfo.SystemVersion == OSVersion.Win7)
                         {
                             Shortcut short1 = new Shortcut();
                             short1.Arguments = game.LaunchParams;
@@ -563,11 +562,19 @@ namespace Ixtelin.Evnelia.Services
 
         #region rtslog
 
-        public static void PrintLog(string content, ConsoleColor? color = null, bool printReleaseLog = false)
+        public static void PrintLog(this string content, ConsoleColor? color = null, bool writable = false, bool console = false, bool exceptionLog = false, bool isOnlyDebug = false, bool isDebug = false)
         {
             try
             {
-                if (printReleaseLog)
+                if (console)
+                {
+                    Console.WriteLine(content);
+                }
+                if (isOnlyDebug || isDebug)
+                {
+                    Debug.WriteLine(content);
+                }
+                if (writable || exceptionLog)
                 {
                     Singleton<Log4netLogger>.Instance.LogInfo("\r\n****** Ixtelin Cortex Version: {0} ******\r\n{1}\r\n", Assembly.GetEntryAssembly().GetName().Version.ToString(), content);
                 }

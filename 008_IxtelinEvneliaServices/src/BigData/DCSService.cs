@@ -9,7 +9,6 @@ using System.Reflection;
 using Ixtelin.Evnelia.Model.System;
 using System.IO;
 using System.Threading.Tasks;
-using Ixtelin.Evnelia.Model.Extensions;
 using Ixtelin.Evnelia.Services.Helper;
 using System.Timers;
 
@@ -37,6 +36,7 @@ namespace Ixtelin.Evnelia.Services.BigData
 
         static DCSService()
         {
+            timer.Elapsed += (s, e) => DoUploadOtherFileAsync();
             //context
             metas.Add("razercortex.version", Assembly.GetEntryAssembly().GetName().Version.ToString());
             try
@@ -62,6 +62,7 @@ namespace Ixtelin.Evnelia.Services.BigData
             }
             isRunning = true;
             DoUploadOtherFileAsync();
+            timer.Start();
         }
 
         public static async Task Stop()
@@ -107,7 +108,7 @@ namespace Ixtelin.Evnelia.Services.BigData
 
             var dcsAppConfig = new Ixtelin.DCS.AppConfig()
             {
-                Host = "https://datacapture.example/",
+                Host = Properties.Settings.Default.BigDataServer,
                 S3ApiUrl = "/api/upload_uri/",
                 ClientSerect = "<client-secret>",
                 ClientId = "<client-id>",
@@ -395,7 +396,7 @@ namespace Ixtelin.Evnelia.Services.BigData
                     while (isExists)
                     {
                         suffix += 1;
-                        newFileName = $"{fileItem}{suffix}";
+                        newFileName = $"{formateType}{suffix}{fileItem.Extension}";
                         newFilePath = Path.Combine(finalParentDirectory, newFileName);
                         isExists = File.Exists(newFilePath);
                     }

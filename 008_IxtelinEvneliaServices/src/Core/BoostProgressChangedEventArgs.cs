@@ -2,18 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using Ixtelin.Evnelia.Model.Core;
-using Ixtelin.Evnelia.Lib.WMI;
 using Ixtelin.Evnelia.Model;
-using Ixtelin.Evnelia.Lib.Data;
-using Ixtelin.Evnelia.Lib.Common;
-using Ixtelin.Evnelia.Model.Data;
-using Ixtelin.Evnelia.Services.Service;
-using EXM.Base.Common;
-using EXM.Base.Helpers;
-using Ixtelin.Evnelia.Lib.Utility;
 using System.IO.Pipes;
 using System.Management;
-using StreamInfo = Ixtelin.GameBooster.Model.DataContracts.StreamInfo;
 
 namespace Ixtelin.Evnelia.Services.Core
 {

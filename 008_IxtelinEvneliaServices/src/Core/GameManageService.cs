@@ -54,7 +54,7 @@ namespace Ixtelin.Evnelia.Services.Core
                             var game = GenerateGameFromScanGame(item);
                             // Scanned games prefer a cover image from the default cover directory
                             // and fall back to the small icon.
-                            game.IconSource = GenerateGameIcon(item.GUID, item.Icon);
+                            game.IconSource = GenerateGameIcon(game.GUID.ToString(), item.Icon);
                             list.Add(game);
                         }
                     }
@@ -76,12 +76,12 @@ namespace Ixtelin.Evnelia.Services.Core
                 }
 
                 Game result = null;
-                // Exist is handled like Success, so adding a game that is already present still
-                // returns it as a Game while the caller can still see the Exist state.
-                if (addGameResult.Item1 == NativeOperateResult.Success || addGameResult.Item1 == NativeOperateResult.Exist)
+                // GameAlreadyAdded is handled like Success, so adding a game that is already present still
+                // returns it as a Game while the caller can still see the GameAlreadyAdded state.
+                if (addGameResult.Item1 == NativeOperateResult.Success || addGameResult.Item1 == NativeOperateResult.GameAlreadyAdded)
                 {
                     result = GenerateGameFromScanGame(addGameResult.Item2);
-                    result.IconSource = GenerateGameSmallIcon(result.GUID, result.Icon);
+                    result.IconSource = GenerateGameSmallIcon(result.GUID.ToString(), addGameResult.Item2.Icon);
                 }
 
                 return new Tuple<OperateResult, Game>(GetOperateState(addGameResult.Item1), result);
@@ -129,7 +129,7 @@ namespace Ixtelin.Evnelia.Services.Core
             ValuesCollection valueCollection = new ValuesCollection();
             foreach (Game game in filterGames)
             {
-                valueCollection.Values.Add(game.LaunchFile);
+                valueCollection.Values.Add(game.LaunchExe);
             }
             var xml = await XmlHelper.SerializeAsync(valueCollection);
 
@@ -182,7 +182,7 @@ namespace Ixtelin.Evnelia.Services.Core
             });
             // Only the first entry of the returned collection is used. The native call reports a
             // result per file path.
-            if (result.Item1 == NativeOperateResult.Success && result.Item2 != null)
+            if (result.Item1 == NativeOperateResult.Success && result.Item2 != null && result.Item2.Count > 0)
             {
                 var game = new InstalledGame
                 {
@@ -207,10 +207,10 @@ namespace Ixtelin.Evnelia.Services.Core
             {
                 var gameExtInfo = new GameExtInfo
                 {
-                    GUID = game.GUID,
+                    GUID = game.GUID.ToString(),
                     Group = game.Group,
                     ExternalDevice = game.SupportExternalDevice,
-                    Playtime = game.Playtime,
+                    Playtime = (long)game.Playtime,
                     RecentlyPlayedTime = game.RecentlyPlayedTime
                 };
                 gameExtInfos.Add(gameExtInfo);
@@ -218,6 +218,15 @@ namespace Ixtelin.Evnelia.Services.Core
             // Rewrites the extend-info file from the given games only. Games not in the sequence
             // are not written to it.
             await ConfigService.GenerateConfigFileAsync(ConstantResource.GameExtendInfoFilePath, gameExtInfos);
+        }
+
+        public async Task<GameExtInfos> ReadGameExtendInfoAsync()
+        {
+            if (!File.Exists(ConstantResource.GameExtendInfoFilePath))
+            {
+                return new GameExtInfos();
+            }
+            return await ConfigService.ReadConfigAsync<GameExtInfos>(ConstantResource.GameExtendInfoFilePath) ?? new GameExtInfos();
         }
 
         public override void FreeModule()
@@ -228,20 +237,17 @@ namespace Ixtelin.Evnelia.Services.Core
 
         private Game GenerateGameFromScanGame(ScanGames scanGame)
         {
+            Guid guid;
             var game = new Game
             {
-                GUID = scanGame.GUID,
+                GUID = Guid.TryParse(scanGame.GUID, out guid) ? guid : Guid.Empty,
                 ID = scanGame.ID,
                 Name = scanGame.Name,
-                Description = scanGame.Description,
-                IsUserGame = scanGame.IsUserGame,
-                Genre = scanGame.Genre,
-                LaunchFile = scanGame.LaunchFile,
-                Param = scanGame.Param,
-                Vendor = scanGame.Vendor,
-                MonitorFiles = scanGame.MonitorFiles,
+                OriginName = scanGame.Name,
+                LaunchExe = scanGame.LaunchFile,
+                LaunchParams = scanGame.Param,
                 Category = GetGameCategory(scanGame.Category),
-                Icon = scanGame.Icon,
+                DisplayIconPath = scanGame.Icon,
             };
 
             // An explicit work path wins. Otherwise a launch file ending in ".exe" (compared
@@ -255,9 +261,9 @@ namespace Ixtelin.Evnelia.Services.Core
                 {
                     game.WorkPath = Path.GetDirectoryName(scanGame.LaunchFile);
                 }
-                else if (game.MonitorFiles.Count > 0)
+                else if (scanGame.MonitorFiles.Count > 0)
                 {
-                    foreach (var monitorFile in game.MonitorFiles)
+                    foreach (var monitorFile in scanGame.MonitorFiles)
                     {
                         if (!string.IsNullOrEmpty(monitorFile))
                         {
@@ -277,9 +283,18 @@ namespace Ixtelin.Evnelia.Services.Core
 
         private Model.Core.GameCategory GetGameCategory(ImportLibrary.GameCategory category)
         {
-            // Converts by numeric value, so both enums must keep the same underlying numbers. An
-            // unmatched value is kept as an undefined member rather than rejected.
-            return (Model.Core.GameCategory)Enum.ToObject(typeof(Model.Core.GameCategory), (int)category);
+            // The two enums list their members in another order, so they are mapped by name.
+            switch (category)
+            {
+                case ImportLibrary.GameCategory.Steam:
+                    return Model.Core.GameCategory.Steam;
+                case ImportLibrary.GameCategory.Origin:
+                    return Model.Core.GameCategory.Origin;
+                case ImportLibrary.GameCategory.Url:
+                    return Model.Core.GameCategory.URL;
+                default:
+                    return Model.Core.GameCategory.Direct;
+            }
         }
 
         private BitmapSource GenerateGameIcon(string imageName, string path)

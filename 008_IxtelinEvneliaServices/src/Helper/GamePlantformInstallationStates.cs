@@ -1,4 +1,3 @@
-using Ixtelin.Evnelia.Common.Services;
 using System;
 using System.IO;
 using System.Text.RegularExpressions;

@@ -159,6 +159,38 @@ namespace Ixtelin.Evnelia.Services.System
         }
 
         /// <summary>
+        ///     Gets the game icon cache directory.
+        /// </summary>
+        public static string GameIconDirectory
+        {
+            get { return string.Format("{0}\\GameIcon", ConfigDirectory); }
+        }
+
+        /// <summary>
+        ///     Gets the game extend information file path.
+        /// </summary>
+        public static string GameExtendInfoFilePath
+        {
+            get { return string.Format("{0}\\GameExtendInfo.xml", CurrentUserConfigDirectory); }
+        }
+
+        /// <summary>
+        ///     Gets the tweaks database file path.
+        /// </summary>
+        public static string TweakDBFilePath
+        {
+            get { return string.Format("{0}\\Tweaks.xml", ConfigDirectory); }
+        }
+
+        /// <summary>
+        ///     Gets the file path of the values saved before tweaking.
+        /// </summary>
+        public static string TweakBackupFilePath
+        {
+            get { return string.Format("{0}\\TweaksBackup.xml", ConfigDirectory); }
+        }
+
+        /// <summary>
         ///      Gets the DCS Image(Portrait + Landscape) cache directory .
         /// </summary>
         public static string DCSCacheDirectory

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using Ixtelin.GoogleAnalytics.Core;
+using Ixtelin.Evnelia.Services.IxtelinCloudservices;
 using Ixtelin.Evnelia.Model.Utilities;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.WPF.Library.Helper;
@@ -245,12 +245,12 @@ namespace Ixtelin.Evnelia.Services.Utilities
                 }
                 else
                 {
-                    return GameSaveCloudKind.None;
+                    return GameSaveCloudKind.NotInit;
                 }
             }
             catch
             {
-                return GameSaveCloudKind.None;
+                return GameSaveCloudKind.NotInit;
             }
         }
 

@@ -1,13 +1,8 @@
 using Microsoft.Win32;
-using Ixtelin.GameBooster.Services.Serializers;
-using Ixtelin.Evnelia.Model.GameBoost;
-using Ixtelin.Evnelia.Model.ResSelector;
 using Ixtelin.Evnelia.Model.Utilities;
-using Ixtelin.Evnelia.Services.DataStructureConvertion;
 using Ixtelin.Evnelia.Services.IxtelinCloudservices;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.Utilities;
-using Ixtelin.Services.IxtelinDataStorage;
 using System;
 using System.Collections.Generic;
 using System.IO;

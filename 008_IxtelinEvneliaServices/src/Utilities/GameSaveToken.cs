@@ -5,7 +5,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
     public class GameSaveToken
     {
         public GameSaveCloudKind Kind { get; set; }
-        public string EvneliaAccount { get; set; }
+        public string KelAccount { get; set; }
         public string DropboxToken { get; set; }
         public string DropboxRefreshToken { get; set; }
         public string GoogleDriveToken { get; set; }
@@ -15,8 +15,8 @@ namespace Ixtelin.Evnelia.Services.Utilities
 
         public GameSaveToken()
         {
-            this.Kind = GameSaveCloudKind.None;
-            this.EvneliaAccount = null;
+            this.Kind = GameSaveCloudKind.NotInit;
+            this.KelAccount = null;
             this.DropboxToken = null;
             this.DropboxRefreshToken = null;
             this.GoogleDriveToken = null;
@@ -29,7 +29,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
         {
             switch (kind)
             {
-                case GameSaveCloudKind.DropBox:
+                case GameSaveCloudKind.Dropbox:
                     this.DropboxToken = token;
                     this.DropboxRefreshToken = refreshToken;
                     break;
@@ -53,7 +53,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
         {
             switch (kind)
             {
-                case GameSaveCloudKind.DropBox:
+                case GameSaveCloudKind.Dropbox:
                     this.GoogleDriveToken = "";
                     this.GoogleDriveRefreshToken = "";
                     this.OneDriveToken = "";

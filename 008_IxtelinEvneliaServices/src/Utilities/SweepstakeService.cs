@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using Ixtelin.Evnelia.Model.SSO;
 using Ixtelin.Evnelia.Model.System;
+using Ixtelin.Evnelia.Services.IxtelinCloudservices;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.Helper;
@@ -20,8 +21,8 @@ namespace Ixtelin.Evnelia.Services.Utilities
     {
         public static SweepstakeService Default { get; private set; }
 
-        public static readonly string SweepstakeEnrollBaseUrl = "http://www.sweepstake-host.example/game-booster-sweepstake/";
-        public static readonly string SweepstakeStateBaseUrl = "http://www.sweepstake-host.example/";
+        public static string SweepstakeEnrollBaseUrl { get { return Properties.Settings.Default.SweepstakeEnrollBaseUrl; } }
+        public static string SweepstakeStateBaseUrl { get { return Properties.Settings.Default.SweepstakeStateBaseUrl; } }
 
         private SweepstakeConfig _configCache;
         private SweepstakeStates _sweepstakeState = SweepstakeStates.NotOn;
@@ -97,8 +98,9 @@ namespace Ixtelin.Evnelia.Services.Utilities
             Messenger.Default.Unregister(this);
         }
 
-        public void RefreshSweepstakeStateAsync()
+        public async void RefreshSweepstakeStateAsync()
         {
+            SweepstakeState = await InnerGetSweepstakeStateAsync();
         }
 
         public Uri GetSweepstakeStateUri()

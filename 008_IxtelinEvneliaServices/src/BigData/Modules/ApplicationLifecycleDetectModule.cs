@@ -17,7 +17,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             if (_datas.Count == 0) return Task.FromResult<object>(null);
             var avroDataFilePath = Path.Combine(Directory, AvroDataFileName);
-            return dcsService.SerializeAvroDataToFileAync(_datas, DCSKernel.DCSService.Metas, avroDataFilePath);
+            return dcsService.SerializeAvroDataToFileAync(_datas, DCSService.Metas, avroDataFilePath);
         }
 
         public void Startup(bool isProVersion)
@@ -25,7 +25,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             if (IsStarted) return;
             ApplicationLifecycle data = new ApplicationLifecycle()
             {
-                Timestamp = DCSKernel.DCSFormater.GetUtcNow(),
+                Timestamp = DCSFormater.GetUtcNow(),
                 ActionType = ApplicationLifecycleActionTypes.Startup,
                 UIType = UITypes.Cortex,
                 IsProVersion = isProVersion,
@@ -37,7 +37,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             ApplicationLifecycle data = new ApplicationLifecycle()
             {
-                Timestamp = DCSKernel.DCSFormater.GetUtcNow(),
+                Timestamp = DCSFormater.GetUtcNow(),
                 ActionType = ApplicationLifecycleActionTypes.Quit,
                 UIType = UITypes.MianUI
             };
@@ -47,7 +47,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             ApplicationLifecycle data = new ApplicationLifecycle()
             {
-                Timestamp = DCSKernel.DCSFormater.GetUtcNow(),
+                Timestamp = DCSFormater.GetUtcNow(),
                 ActionType = ApplicationLifecycleActionTypes.Quit,
                 UIType = UITypes.SystemTray
             };

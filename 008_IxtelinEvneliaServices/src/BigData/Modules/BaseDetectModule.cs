@@ -2,9 +2,9 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 {
     using Microsoft.Win32;
     using Model.BigData.Interfaces;
-    using System;
-    using System.Threading.Tasks;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Threading.Tasks;
+    using global::System.Windows.Input;
     using Model.System;
     using Ixtelin.DCS;
 

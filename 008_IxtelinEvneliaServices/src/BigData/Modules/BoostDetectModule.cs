@@ -1,7 +1,7 @@
 using Ixtelin.Evnelia.Model.BigData;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.System;
-using Ixtelin.Evnelia.Services.BigData.DCSKernel;
+using Ixtelin.Evnelia.Services.BigData;
 using System;
 using System.Collections.Generic;
 using System.IO;

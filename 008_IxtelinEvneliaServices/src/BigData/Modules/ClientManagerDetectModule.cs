@@ -1,6 +1,6 @@
 using Ixtelin.Evnelia.Model.BigData;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
-using Ixtelin.Evnelia.Services.BigData.DCSKernel;
+using Ixtelin.Evnelia.Services.BigData;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;

@@ -2,10 +2,10 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 {
     using Model.BigData;
     using Model.BigData.Interfaces;
-    using System.Linq;
-    using System.Threading.Tasks;
-    using System.Collections.Generic;
-    using System.IO;
+    using global::System.Linq;
+    using global::System.Threading.Tasks;
+    using global::System.Collections.Generic;
+    using global::System.IO;
     using Ixtelin.DCS;
 
     internal class DealsDetectModule : BaseDetectModule, IDealsDetectModule

@@ -2,9 +2,9 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 {
     using Model.BigData;
     using Model.BigData.Interfaces;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Threading.Tasks;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Threading.Tasks;
     using Ixtelin.DCS;
 
     internal class DefragDetectModule : BaseDetectModule, IDefragDetectModule

@@ -3,10 +3,10 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
     using Microsoft.Win32;
     using Model.BigData;
     using Model.BigData.Interfaces;
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Threading.Tasks;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Threading.Tasks;
     using Ixtelin.DCS;
 
     internal class DiagnoseDetectModule : BaseDetectModule, IDiagnoseDetectModule

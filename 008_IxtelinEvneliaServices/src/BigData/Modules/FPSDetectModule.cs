@@ -5,13 +5,13 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
     using Model.BigData.Interfaces;
     using Model.Core;
     using Model.System;
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Text;
-    using System.Text.RegularExpressions;
-    using System.Threading.Tasks;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Text;
+    using global::System.Text.RegularExpressions;
+    using global::System.Threading.Tasks;
+    using global::System.Windows.Input;
     using Ixtelin.DCS;
 
     internal class FPSDetectModule : BaseDetectModule, IFPSDetectModule

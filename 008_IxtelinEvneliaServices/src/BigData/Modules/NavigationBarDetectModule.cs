@@ -1,9 +1,8 @@
 using Ixtelin.Evnelia.Model.BigData;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.System;
-using Ixtelin.Evnelia.Services.BigData.DCSKernel;
+using Ixtelin.Evnelia.Services.BigData;
 using Ixtelin.Evnelia.Services.Helper;
-using Ixtelin.Evnelia.Services.ResourceLanguage;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,11 +30,11 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             }
         }
 
-        public override System.Threading.Tasks.Task SerializeAvroDataToFileAync()
+        public override global::System.Threading.Tasks.Task SerializeAvroDataToFileAync()
         {
             if (_navigationBarDatas.Count <= 0) return Task.FromResult<object>(null);
             var avroDataFilePath = Path.Combine(Directory, NavigationBarAvroFileName);
-            return dcsService.SerializeAvroDataToFileAync(_navigationBarDatas, DCSKernel.DCSService.Metas, avroDataFilePath);
+            return dcsService.SerializeAvroDataToFileAync(_navigationBarDatas, DCSService.Metas, avroDataFilePath);
         }
 
         public void PageChanged(object firstLevelPage, object secondLevelPage)
@@ -44,7 +43,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             var secondLevel = GetPageName(secondLevelPage);
             NavigationBar navigation = new NavigationBar()
             {
-                Timestamp = DCSKernel.DCSFormater.GetUtcNow(),
+                Timestamp = DCSFormater.GetUtcNow(),
                 FirstLevelPage = firstLevel,
                 SecondLevelPage = secondLevel,
                 ActionType = NavigationBarActionTypes.Navigate

@@ -58,8 +58,8 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             var introductionFilePath = Path.Combine(Directory, OnboardingIntroductionFileName);
             var featureFilePath = Path.Combine(Directory, OnboardingFeatureFileName);
             List<Task> tasks = new List<Task>();
-            if (_introductions.Count > 0) tasks.Add(dcsService.SerializeAvroDataToFileAync(_introductions, DCSKernel.DCSService.Metas, introductionFilePath));
-            if (_features.Count > 0) tasks.Add(dcsService.SerializeAvroDataToFileAync(_features, DCSKernel.DCSService.Metas, featureFilePath));
+            if (_introductions.Count > 0) tasks.Add(dcsService.SerializeAvroDataToFileAync(_introductions, DCSService.Metas, introductionFilePath));
+            if (_features.Count > 0) tasks.Add(dcsService.SerializeAvroDataToFileAync(_features, DCSService.Metas, featureFilePath));
             if (tasks.Count > 0) return Task.WhenAll(tasks);
             return Task.FromResult<object>(null);
         }

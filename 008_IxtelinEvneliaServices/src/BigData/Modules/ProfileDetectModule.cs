@@ -15,7 +15,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
     {
         private const string AvroDataFileName = "Profile.avro";
         private IList<Profile> _profiles = new List<Profile>();
-        private static CountryList CountryList = new CountryList(LanguageType.EN);
+        private static CountryList CountryList = new CountryList(LanguageType.en);
 
         public override Task SerializeAvroDataToFileAync()
         {

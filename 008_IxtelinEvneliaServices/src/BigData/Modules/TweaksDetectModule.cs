@@ -1,7 +1,5 @@
 using Ixtelin.Evnelia.Model.BigData;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
-using Ixtelin.Evnelia.Services.BigData.DCS;
-using Ixtelin.Evnelia.Services.BigData.Platform;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.Services.Commons
+{
+    public enum AppCoreStatuses
+    {
+        Uninitialized,
+        Initialized
+    }
+}
