@@ -37,7 +37,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
                 "SoundType",
                 typeof(SoundType),
                 typeof(MouseoverPlaySoundBehavior),
-                new PropertyMetadata(SoundType.Mouseover));
+                new PropertyMetadata(SoundType.ItemChange));
 
         public SoundType SoundType
         {

@@ -43,6 +43,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             InitCef();
 
             _browser = new ChromiumWebBrowser();
+            _browser.LoadError += ChromiumWebBrowser_LoadError;
             Content = _browser;
 
             Browser = _browser;

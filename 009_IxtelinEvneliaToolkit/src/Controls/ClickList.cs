@@ -195,7 +195,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                     // the list still needs more items.
                     LoadMoreItems();
                 }
-                else if (_incrementalLoadingSource.Status == IncrementalLoadingStatuses.Reseted)
+                else if (_incrementalLoadingSource.Status == IncrementalLoadingStatuses.Initializing)
                 {
                     // A fetch that ended in a reset skips its own cleanup, so the busy flag and
                     // LoadingStatus are restored here. This is also the only path that moves the
@@ -264,7 +264,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 LoadingStatus == LoadingItemsStatuses.NoItems || // all items has be loaded
                 LoadingStatus == LoadingItemsStatuses.FailedFromStart || // the start load failed, show the fail button to retry
                 _incrementalLoadingSource == null || // no source
-                _incrementalLoadingSource.Status == IncrementalLoadingStatuses.Reseted ||
+                _incrementalLoadingSource.Status == IncrementalLoadingStatuses.Initializing ||
                 !_incrementalLoadingSource.HasMoreItems)
             {
                 return;

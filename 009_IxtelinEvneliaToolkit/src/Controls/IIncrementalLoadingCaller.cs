@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Ixtelin.Evnelia.Toolkit.Utility;
 using Ixtelin.Evnelia.Services.Core;
 
 namespace Ixtelin.Evnelia.Toolkit.Controls

@@ -461,7 +461,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             var sb = new System.Text.StringBuilder();
             foreach(FormatPiece piece in formatPieces)
             {
-                if (piece.Category == FormatPieceCategories.RawText)
+                if (piece.Category == FormatPieceCategories.Text)
                 {
                     sb.Append(piece.Text);
                     continue;

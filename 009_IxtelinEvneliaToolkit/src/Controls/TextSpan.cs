@@ -329,7 +329,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 // Traced on the pieces raw "Hello ", parameter 0, raw " ", parameter 1, with
                 // TextParameter0 a Bold element and TextParameter1 = 5: the children become
                 // TextRun "Hello ", the Bold itself, TextRun " " and TextRun "5".
-                if (part.Category == FormatPieceCategories.RawText)
+                if (part.Category == FormatPieceCategories.Text)
                 {
                     // The new run is not loaded yet, so setting OrignalText does not build its
                     // Text; that happens on the run's own Loaded event after it joins this loaded

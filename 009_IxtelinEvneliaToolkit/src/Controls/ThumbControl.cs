@@ -188,7 +188,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                     Button btn;
                     do
                     {
-                        btn = this.Template.FindName("btnUp", this) as Button;
+                        btn = this.Dispatcher.Invoke(() => this.Template?.FindName("btnUp", this)) as Button;
                         if (btn == null)
                         {
                             Task.Delay(100).Wait();

@@ -444,7 +444,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             }
 
             base.OnSelectionChanged(e);
-            Ixtelin.Evnelia.Services.System.PlaySoundService.PlaySoundAsync(Kel.Model.System.SoundType.Navigate);
+            Ixtelin.Evnelia.Services.System.PlaySoundService.PlaySoundAsync(Ixtelin.Evnelia.Model.System.SoundType.ItemChange);
         }
 
         protected override DependencyObject GetContainerForItemOverride()

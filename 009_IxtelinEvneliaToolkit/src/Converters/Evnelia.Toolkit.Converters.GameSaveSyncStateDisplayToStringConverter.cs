@@ -17,19 +17,19 @@ namespace Ixtelin.Evnelia.Toolkit.Converters
             try
             {
                 var status = (GameSaveSyncStateDislpay)value;
-                if (status == GameSaveSyncStateDislpay.CONFLICT)
+                if (status == GameSaveSyncStateDislpay.SyncConflic)
                 {
                     state = UtilityHelper.GetStringResources("SaveGames_SyncConflict");
                 }
-                else if (status == GameSaveSyncStateDislpay.BACKEDUP)
+                else if (status == GameSaveSyncStateDislpay.Synced)
                 {
                     state = UtilityHelper.GetStringResources("SaveGames_Synced");
                 }
-                else if (status == GameSaveSyncStateDislpay.SYNCING)
+                else if (status == GameSaveSyncStateDislpay.Syncing)
                 {
                     state = UtilityHelper.GetStringResources("SaveGames_Syncing");
                 }        
-                else if (status == GameSaveSyncStateDislpay.LOCATIONNOTFOUND)
+                else if (status == GameSaveSyncStateDislpay.LocationNotFound)
                 {
                     state = UtilityHelper.GetStringResources("SaveGames_LocationNotFound");
                 }

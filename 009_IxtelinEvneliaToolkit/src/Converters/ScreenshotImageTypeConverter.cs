@@ -8,11 +8,11 @@ namespace Ixtelin.Evnelia.Toolkit.Converters {
 	public class ScreenshotImageTypeConverter : IValueConverter {
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
 			switch ((ImageType)Enum.Parse(typeof(ImageType), value.ToString())) {
-				case ImageType.PngFormat:
+				case ImageType.PNG:
 					return 0;
-				case ImageType.JpgFormat:
+				case ImageType.JPEG:
 					return 1;
-				case ImageType.BmpFormat:
+				case ImageType.BMP:
 					return 2;
 			}
 			//default
@@ -22,14 +22,14 @@ namespace Ixtelin.Evnelia.Toolkit.Converters {
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
 			switch (int.Parse(value.ToString())) {
 				case 0:
-					return ImageType.PngFormat;
+					return ImageType.PNG;
 				case 1:
-					return ImageType.JpgFormat;
+					return ImageType.JPEG;
 				case 2:
-					return ImageType.BmpFormat;
+					return ImageType.BMP;
 			}
 			//default
-			return ImageType.PngFormat;
+			return ImageType.PNG;
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Windows;
-using Ixtelin.Evnelia.Toolkit.Utility;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 
