@@ -1,9 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Ixtelin.GameBooster.Model;
-using Ixtelin.GameBooster.View;
-using Ixtelin.ExceptionHandle;
-using Ixtelin.Evnelia.HookManager;
 
 namespace Ixtelin.Evnelia.GUI
 {

@@ -1,5 +1,4 @@
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Interface;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
@@ -10,7 +9,7 @@ using Ixtelin.Emily.Common;
 
 namespace Ixtelin.Evnelia.ViewModel
 {
-    public class VMSignUpOrLogin : BaseViewModel
+    public class VMSignUpOrLogin : BaseNavigationViewModel
     {
         public VMSignUpOrLogin()
         {

@@ -1,0 +1,64 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Ixtelin.Evnelia.GUI
+{
+    /// <summary>
+    /// The main window: shows <c>ViewModelLocator.MainWindowVM.ActiveVM</c> and carries out the AppCommands
+    /// that view models send to <c>Application.Current.MainWindow</c>.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            // The window's own close button quits the program the same way as AppCommands.Close.
+            if (!App.Current.IsExiting)
+            {
+                e.Cancel = true;
+                App.Current.Quit();
+            }
+            base.OnClosing(e);
+        }
+
+        private void ShowCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Show();
+            if (WindowState == WindowState.Minimized)
+            {
+                WindowState = WindowState.Normal;
+            }
+            Activate();
+        }
+
+        private void HideCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Hide();
+        }
+
+        private void MinimizeCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            WindowState = WindowState.Minimized;
+        }
+
+        private void MaximizeCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            WindowState = WindowState.Maximized;
+        }
+
+        private void NormalCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            WindowState = WindowState.Normal;
+        }
+
+        private void CloseCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            App.Current.Quit();
+        }
+    }
+}
