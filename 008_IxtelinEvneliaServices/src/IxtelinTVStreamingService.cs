@@ -1,4 +1,5 @@
 using Ixtelin.Evnelia.Model;
+using Ixtelin.Evnelia.Model.AccountSystem;
 using IxtelinTVSupport;
 using System;
 using System.Net;

@@ -74,7 +74,7 @@ namespace Ixtelin.Evnelia.Services
                             string dir = dirObj == null ? string.Empty : dirObj.ToString();
                             if (!string.IsNullOrEmpty(dir))
                             {
-                                steamPath = System.IO.Path.Combine(dir, "Steam.exe");
+                                steamPath = global::System.IO.Path.Combine(dir, "Steam.exe");
                             }
 
                             return steamPath;
@@ -189,8 +189,8 @@ namespace Ixtelin.Evnelia.Services
 
             foreach (long possibleFolderName in possibleFolderNames)
             {
-                userDataPath = System.IO.Path.Combine(steamPath, "userdata", possibleFolderName.ToString());
-                if (System.IO.Directory.Exists(userDataPath))
+                userDataPath = global::System.IO.Path.Combine(steamPath, "userdata", possibleFolderName.ToString());
+                if (global::System.IO.Directory.Exists(userDataPath))
                 {
                     return userDataPath;
                 }

@@ -42,7 +42,7 @@ namespace Ixtelin.Evnelia.Services
         {
             if (path == null)
             {
-                throw new System.ArgumentNullException("path");
+                throw new global::System.ArgumentNullException("path");
             }
 
             Match m = Regex.Match(path, @"^\s*(?<propertyName>\w+)\s*(/(?<subPath>.+))?\s*$");

@@ -2,7 +2,7 @@
 // the service the usage-data detect modules are handed on start.
 namespace Ixtelin.DCS
 {
-    public class DataCaptureService
+    public partial class DataCaptureService
     {
     }
 }

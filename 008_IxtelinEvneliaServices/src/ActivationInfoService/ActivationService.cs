@@ -203,7 +203,7 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                 activationData.Error = ActivationErrors.None;
                 if (LicenseService == null)
                 {
-                    activationData.Error = ActivationErrors.ActiveFailed_ServerProcess;
+                    activationData.Error = ActivationErrors.System;
                     return false;
                 }
                 try
@@ -232,7 +232,7 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                     }
                     else
                     {
-                        activationData.Error = ActivationErrors.ActiveFailed_ServerProcess;
+                        activationData.Error = ActivationErrors.System;
                         PrintLog("Active error : null result");
                     }
                 }
@@ -243,7 +243,7 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                 catch (Exception ex)
                 {
                     PrintLog("Active http error : "+ex.Message + ex.StackTrace);
-                    activationData.Error = ActivationErrors.ActiveFailed_HTTP;
+                    activationData.Error = ActivationErrors.Http;
                     return false;
                 }
 
@@ -298,7 +298,7 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                 }
                 try
                 {
-                    var data = await LicenseService.GetCurrentLicenseAsync(SystemInfo.GetMachineID());
+                    var data = await LicenseService.GetCurrentLicenseAsync(Ixtelin.Emily.Common.SystemInfo.GetMachineID());
                     if (null != data)
                     {
                         ActivationInfo info = new ActivationInfo();
@@ -418,31 +418,31 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                         switch (ex.ResultCode)
                         {
                             case -52://证书找不到此机器
-                                activationData.Error = ActivationErrors.ActiveFailed_MachineNotFound;
+                                activationData.Error = ActivationErrors.MachineNotFound;
                                 return false;
                             case -51://使用的证书不是正确的key
-                                activationData.Error = ActivationErrors.ActiveFailed_KeyError;
+                                activationData.Error = ActivationErrors.WrongKey;
                                 return false;
                             case -21://licenseHistory未初始化
-                                activationData.Error = ActivationErrors.ActiveFailed_NotInitialized;
+                                activationData.Error = ActivationErrors.NotInitialized;
                                 return false;
                             case -24://当前授权不存在
-                                activationData.Error = ActivationErrors.ActiveFailed_Full;
+                                activationData.Error = ActivationErrors.UsedKey;
                                 return false;
                             case -7://指定用户没有权限
                             case -5://服务代码不存在
                             case -1://服务处理内部错误
-                                activationData.Error = ActivationErrors.ActiveFailed_ServerProcess;
+                                activationData.Error = ActivationErrors.System;
                                 return false;
                             case -6://超过最大许可数量
                             case -3://应用程序不存在
-                                activationData.Error = ActivationErrors.ActiveFailed_Full;
+                                activationData.Error = ActivationErrors.UsedKey;
                                 return false;
                             case -2://指定的应用程序覆盖的用户标识不存在
-                                activationData.Error = ActivationErrors.ActiveFailed_UserNotFound;
+                                activationData.Error = ActivationErrors.UserNotFound;
                                 return false;
                             case 5://已过期
-                                activationData.Error = ActivationErrors.ActiveFailed_UserNotFound;
+                                activationData.Error = ActivationErrors.UserNotFound;
                                 this.SuspendedPro();
                                 return false;
                             default:
@@ -451,7 +451,7 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                     }
                     else//发生系统异常
                     {
-                        activationData.Error = ActivationErrors.ActiveFailed_ServerProcess;
+                        activationData.Error = ActivationErrors.System;
                         PrintLog("Active system error : " +
                                  " error Code:" + ex.ErrorCode +
                                   " uuid :" + user.ServerID +
@@ -465,7 +465,7 @@ namespace Ixtelin.Evnelia.Services.ActivationInfoService
                 else//发生网络异常
                 {
                     PrintLog("Active error : http error");
-                    activationData.Error = ActivationErrors.ActiveFailed_HTTP;
+                    activationData.Error = ActivationErrors.Http;
                     return false;
                 }
             }

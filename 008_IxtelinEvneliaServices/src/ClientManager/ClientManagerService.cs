@@ -697,7 +697,7 @@ namespace Ixtelin.Evnelia.Services.ClientManager
                     {
                         switch (client.DetectMode)
                         {
-                            case DetectModes.Registry:
+                            case DetectModes.OnlyRegistry:
                                 {
                                     if (!match.Groups["valueName"].Success)
                                     {
@@ -718,7 +718,7 @@ namespace Ixtelin.Evnelia.Services.ClientManager
                                     result = (registryValue.ToString().ToLower() == match.Groups["value"].Value.ToLower());
                                     return result;
                                 }
-                            case DetectModes.File:
+                            case DetectModes.FileExist:
                                 {
                                     if (!match.Groups["valueName"].Success)
                                     {

@@ -13,6 +13,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using Credentials = Amazon.SecurityToken.Model.Credentials;
 
 namespace Ixtelin.Evnelia.Services.DataTracking
 {

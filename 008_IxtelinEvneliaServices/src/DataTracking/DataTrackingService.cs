@@ -118,7 +118,7 @@ namespace Ixtelin.Evnelia.Services.DataTracking
                 {
                     GameStoreClientEx client = new GameStoreClientEx(new AccountService());
                     IGameStoreResponse response = await client.Heartbeat();
-                    if (response.Status != GameStoreResponseStatuses.OK)
+                    if (response.Status != GameStoreResponseStatuses.Success)
                     {
                         UtilityHelper.PrintLog(string.Format(@"[DataTrackingService] HeartbeatTimeCallback failed, status:{0}, http code:{1}", response.Status, response.HttpStatusCode));
                     }

@@ -18,7 +18,6 @@ using Ixtelin.GameStore.Models;
 using Ixtelin.GameScannerCommon;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.MVVM.Messaging;
-using Ixtelin.Evnelia.Services.GameStore.Helper;
 using Ixtelin.Evnelia.Services.Properties;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices;
@@ -220,7 +219,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 			{
 				return new GameStoreResponse<LoginResult>
 				{
-					Status = GameStoreResponseStatuses.Error,
+					Status = GameStoreResponseStatuses.Failed,
 					Description = "User not login"
 				};
 			}
@@ -233,7 +232,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 					{
 						return new GameStoreResponse<LoginResult>
 						{
-							Status = GameStoreResponseStatuses.Error,
+							Status = GameStoreResponseStatuses.Failed,
 							Description = "LoginResult is null"
 						};
 					}
@@ -248,13 +247,13 @@ namespace Ixtelin.Evnelia.Services.GameStore
 
 		private async Task<bool> InnerIsValidAccount(string email)
 		{
-			IGameStoreResponse marshal = await _client.LoginAsync(account: email, md5Password: string.Empty, serverToken: string.Empty, nickname: string.Empty);
+			IGameStoreResponse marshal = await _client.LoginAsync(email, string.Empty, string.Empty, string.Empty);
 			switch (marshal.Status)
 			{
 			case GameStoreResponseStatuses.Success:
-			case GameStoreResponseStatuses.Error:
-			case GameStoreResponseStatuses.Forbidden:
-			case GameStoreResponseStatuses.ExpireProfile:
+			case GameStoreResponseStatuses.Failed:
+			case GameStoreResponseStatuses.AccountFrozen:
+			case GameStoreResponseStatuses.NotReviewAccount:
 				return true;
 			default:
 				return false;
@@ -842,7 +841,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 												 where filters.Any((string x) => x == p.TwoLetterISORegionName)
 												 select p;
             mapping = from p in mapping
-                      where p.ServerState != ServerStates.Unsupport
+                      where p.ServerState != ServerStates.Close
                       select p;
 			_regionCountryMapping = new List<RegionCountryMappingItem>(mapping);
 			if (mapping == null || !mapping.Any())
@@ -899,9 +898,9 @@ namespace Ixtelin.Evnelia.Services.GameStore
             }
             if (twoletterISORegionName == MainRegionInfo.TwoLetterISORegionName)
             {
-                return ServerStates.Done;
+                return ServerStates.Normal;
             }
-            return ServerStates.Unsupport;
+            return ServerStates.Close;
 		}
 
 		public void ClearWishlistSearchTips()
@@ -1106,7 +1105,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 						{
 							game.IsUserOwned = (game.IsAlreadyOwn = true);
 							GameDistributors distributors;
-							if (Enum.TryParse(gameSignature.SourceEx.ToString(), true, out distributors))
+							if (Enum.TryParse(gameSignature.Source.ToString(), true, out distributors))
 							{
 								game.UserOwnedGamePlatform = distributors;
 							}

@@ -41,7 +41,7 @@ namespace Ixtelin.Evnelia.Services.Helper
             }
             catch (Exception exc)
             {
-                UtilityHelper.PrintLog(String.Format("[InitGlobalTime] {0}", exc), isWriteFile: true);
+                UtilityHelper.PrintLog(String.Format("[InitGlobalTime] {0}", exc), writable: true);
                 return false;
             }
 

@@ -81,7 +81,7 @@ namespace Ixtelin.Evnelia.Services.Helper
                             }
                             catch (Exception e)
                             {
-                                UtilityHelper.PrintLog(string.Format("Combine path({0}) failed:{1}", value, e), isWriteFile: true);
+                                UtilityHelper.PrintLog(string.Format("Combine path({0}) failed:{1}", value, e), writable: true);
                             }
 
                             if (!string.IsNullOrEmpty(path))
@@ -106,7 +106,7 @@ namespace Ixtelin.Evnelia.Services.Helper
                             }
                             catch (Exception e)
                             {
-                                UtilityHelper.PrintLog(string.Format("Combine path({0}) failed:{1}", value, e), isWriteFile: true);
+                                UtilityHelper.PrintLog(string.Format("Combine path({0}) failed:{1}", value, e), writable: true);
                             }
 
                             if (!string.IsNullOrEmpty(path))

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Ixtelin.Bolt.Model;
 using Ixtelin.Emily.Common;
-using Ixtelin.Emily.Common.Configure;
-using Ixtelin.GoogleAnalytics.Core;
-using Ixtelin.Evnelia.Services.AnalyticsService;
 using Ixtelin.Evnelia.Services.Helper;
-using Ixtelin.Evnelia.Services.Models;
 using Ixtelin.UpdateClient;
 using IxtelinCortex.GoogleAnalytics;
 
@@ -109,7 +104,7 @@ namespace Ixtelin.Evnelia.Services.System
 
             if (updateResult != UpdateResultStatus.RZ_UPDATE_RESULT_SUCCESS)
             {
-                UtilityHelper.PrintLog("Ixtelin Cortex Update failed. Status code: " + updateResult.ToString(), isWriteFile: true);
+                UtilityHelper.PrintLog("Ixtelin Cortex Update failed. Status code: " + updateResult.ToString(), writable: true);
             }
         }
 

@@ -12,16 +12,16 @@ namespace Ixtelin.Evnelia.Services.System
         static IxtelinUpdaterLocalizationService()
         {
             LocalizationPairValues = new Dictionary<LanguageType, Tuple<string, string>>();
-            LocalizationPairValues.Add(LanguageType.German, new Tuple<string, string>("German", "1031"));
-            LocalizationPairValues.Add(LanguageType.English, new Tuple<string, string>("English", "1033"));
-            LocalizationPairValues.Add(LanguageType.Spanish, new Tuple<string, string>("Spanish", "1034"));
-            LocalizationPairValues.Add(LanguageType.French, new Tuple<string, string>("French", "1036"));
-            LocalizationPairValues.Add(LanguageType.Japanese, new Tuple<string, string>("Japanese", "1041"));
-            LocalizationPairValues.Add(LanguageType.Korean, new Tuple<string, string>("Korean", "1042"));
-            LocalizationPairValues.Add(LanguageType.Portuguese, new Tuple<string, string>("Portuguese", "1046"));
-            LocalizationPairValues.Add(LanguageType.Russian, new Tuple<string, string>("Russian", "1049"));
-            LocalizationPairValues.Add(LanguageType.SimplifiedChinese, new Tuple<string, string>("Simplified Chinese", "2052"));
-            LocalizationPairValues.Add(LanguageType.TraditionalChinese, new Tuple<string, string>("Traditional Chinese", "1028"));
+            LocalizationPairValues.Add(LanguageType.de, new Tuple<string, string>("German", "1031"));
+            LocalizationPairValues.Add(LanguageType.en, new Tuple<string, string>("English", "1033"));
+            LocalizationPairValues.Add(LanguageType.es, new Tuple<string, string>("Spanish", "1034"));
+            LocalizationPairValues.Add(LanguageType.fr, new Tuple<string, string>("French", "1036"));
+            LocalizationPairValues.Add(LanguageType.ja, new Tuple<string, string>("Japanese", "1041"));
+            LocalizationPairValues.Add(LanguageType.ko, new Tuple<string, string>("Korean", "1042"));
+            LocalizationPairValues.Add(LanguageType.pt_BR, new Tuple<string, string>("Portuguese", "1046"));
+            LocalizationPairValues.Add(LanguageType.ru, new Tuple<string, string>("Russian", "1049"));
+            LocalizationPairValues.Add(LanguageType.zh_CN, new Tuple<string, string>("Simplified Chinese", "2052"));
+            LocalizationPairValues.Add(LanguageType.zh_TW, new Tuple<string, string>("Traditional Chinese", "1028"));
         }
 
 

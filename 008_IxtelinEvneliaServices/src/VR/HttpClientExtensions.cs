@@ -34,7 +34,7 @@ namespace Ixtelin.Evnelia.Services.VR
         }
 
         public static async Task DownloadAsync(this HttpClient client, string url, 
-            string path, CancellationToken ct, bool isRetry, Action<long, double> notifyAction)
+            string path, CancellationToken ct, bool isRetry, Action<long, double> notifyAction = null)
         {
             long downloadedBytes = 0;
             var retryDelay = 1000;

@@ -28,14 +28,14 @@ namespace Ixtelin.Evnelia.Services.VR
         /// </summary>
         public bool MessageSuppressed { get; set; }
         /// <summary>
-        /// Returns the first wrapper whose SpaceStatus is still _None, or null when the list is
+        /// Returns the first wrapper whose SpaceStatus is still None, or null when the list is
         /// empty or every library has another status.
         /// </summary>
         public VRLibraryWrapper GetSpaceNeedUpdate()
         {
             lock (_items)
             {
-                return _items.FirstOrDefault(p => p.SpaceStatus == VRLibrarySpaceStatuses._None);
+                return _items.FirstOrDefault(p => p.SpaceStatus == VRLibrarySpaceStatuses.None);
             }
         }
         public VRLibraryWrapper Get(int id)
@@ -191,7 +191,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 return _items.ToList().GetEnumerator();
             }
         }       
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
         {
             lock (_items)
             {

@@ -168,7 +168,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 return _items.ToList().GetEnumerator();
             }
         }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
         {
             lock (_items)
             {

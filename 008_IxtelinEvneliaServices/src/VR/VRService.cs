@@ -54,7 +54,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 foreach (VRProduct product in vrProducts)
                 {
                     VRProductWrapper wrapper = _products.Add(product);
-                    wrapper.Status = VRProductWrapperStatuses.NotInstalled;
+                    wrapper.Status = VRProductWrapperStatuses.Normal;
                     wrapper.Library = libraryWrapper;
                 }
             }
@@ -133,7 +133,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 LibraryID = libraryID,
                 RootName = libraryWrapper.GetNewProductRootName(product),
                 LibraryContentFolderName = libraryWrapper.GetProductContentFolderName(product),
-                Status = VRProductStatuses.NotInstalled
+                Status = VRProductStatuses.Installing
             };
             vrProduct.Save2(libraryWrapper.ContentDBPath);
             wrapper = new VRProductWrapper(vrProduct);
@@ -141,7 +141,7 @@ namespace Ixtelin.Evnelia.Services.VR
             wrapper.Library.ProductCount++;
             wrapper.PrepareInstallation(product);
             wrapper.Request = VRProductWrapperRequests.Install;
-            wrapper.Status = VRProductWrapperStatuses.NotInstalled;
+            wrapper.Status = VRProductWrapperStatuses.InstallWating;
             wrapper.ResetCancellationSource();
             _products.Add(wrapper);
             DownloadProductCover(wrapper);
@@ -172,7 +172,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 throw new BussyException();
             }
             wrapper.Request = VRProductWrapperRequests.Install;
-            wrapper.Status = VRProductWrapperStatuses.NotInstalled;
+            wrapper.Status = VRProductWrapperStatuses.InstallWating;
             wrapper.ResetCancellationSource();
             DownloadProductCover(wrapper);
             ProcessProductRequest();
@@ -204,7 +204,7 @@ namespace Ixtelin.Evnelia.Services.VR
             wrapper.Model.IsNeedUpdating = true;
             wrapper.Model.Save2(wrapper.Library.ContentDBPath);
             wrapper.Request = VRProductWrapperRequests.Update;
-            wrapper.Status = VRProductWrapperStatuses.Update;
+            wrapper.Status = VRProductWrapperStatuses.UpdateWating;
             wrapper.ResetCancellationSource();
             ProcessProductRequest();
         }
@@ -231,7 +231,7 @@ namespace Ixtelin.Evnelia.Services.VR
             try
             {
                 await UninstallProductAsync(wrapper);
-                wrapper.Library.SpaceStatus = VRLibrarySpaceStatuses.NotCauculate;
+                wrapper.Library.SpaceStatus = VRLibrarySpaceStatuses.None;
                 CaculateLibrariesSpace();
             }
             catch (Exception ex)
@@ -272,7 +272,7 @@ namespace Ixtelin.Evnelia.Services.VR
             {
                 if (wrapper.IsInstalled)
                 {
-                    wrapper.Status = VRProductWrapperStatuses.Installed;
+                    wrapper.Status = VRProductWrapperStatuses.Normal;
                     wrapper.Model.IsNeedUpdating = false;
                     wrapper.Model.Save2(wrapper.Library.ContentDBPath);
                     var newWrapper = wrapper.NewVersionProduct;
@@ -342,11 +342,11 @@ namespace Ixtelin.Evnelia.Services.VR
             {
                 if (wrapper.IsInstalling)
                 {
-                    wrapper.Status = VRProductWrapperStatuses.InstallPaused;
+                    wrapper.Status = VRProductWrapperStatuses.InstallStoped;
                 }
                 else if (wrapper.IsUpdating)
                 {
-                    wrapper.Status = VRProductWrapperStatuses.UpdatePaused;
+                    wrapper.Status = VRProductWrapperStatuses.UpdateStoped;
                 }
             }
         }
@@ -538,17 +538,17 @@ namespace Ixtelin.Evnelia.Services.VR
             var newWrapper = cw.NewVersionProduct;
             try
             {
-                cw.Status = VRProductWrapperStatuses.Updating;
+                cw.Status = VRProductWrapperStatuses.UpdatePreparing;
                 cw.Library.CreateDirectory();
                 await DownloadProduct(cw);
-                cw.Status = VRProductWrapperStatuses.Unpacking;
+                cw.Status = VRProductWrapperStatuses.Updating;
                 await InstallProductAsync(cw);
                 //新数据写入本地数据库和模型对象中
                 cw.Model = newWrapper.Model;
                 cw.Model.Save2(cw.Library.ContentDBPath);
                 cw.NewVersionProduct = null;
-                cw.Status = VRProductWrapperStatuses.Installed;
-                cw.Library.SpaceStatus = VRLibrarySpaceStatuses.NotCauculate;
+                cw.Status = VRProductWrapperStatuses.Normal;
+                cw.Library.SpaceStatus = VRLibrarySpaceStatuses.None;
                 cw.CanUpdate = false;
                 CaculateLibrariesSpace();
                 try
@@ -566,11 +566,11 @@ namespace Ixtelin.Evnelia.Services.VR
                 UtilityHelper.PrintLog(string.Format("[VRService] [Update] failed: [GameID:{0}], {1}", cw.Model.ID, ex), color: ConsoleColor.Red, writable: true);
                 if (cw.Request == VRProductWrapperRequests.Stop)
                 {
-                    cw.Status = VRProductWrapperStatuses.UpdatePaused;
+                    cw.Status = VRProductWrapperStatuses.UpdateStoped;
                 }
                 else if (cw.Request == VRProductWrapperRequests.Cancel)
                 {
-                    cw.Status = VRProductWrapperStatuses.Installed;
+                    cw.Status = VRProductWrapperStatuses.Normal;
                     cw.Model.IsNeedUpdating = false;
                     cw.Model.Save2(cw.Library.ContentDBPath);
                     try
@@ -599,15 +599,15 @@ namespace Ixtelin.Evnelia.Services.VR
         {
             try
             {
-                cw.Status = VRProductWrapperStatuses.Installing;
+                cw.Status = VRProductWrapperStatuses.InstallPreparing;
                 cw.Library.CreateDirectory();
                 await DownloadProduct(cw);
-                cw.Status = VRProductWrapperStatuses.Unpacking;
+                cw.Status = VRProductWrapperStatuses.Installing;
                 await InstallProductAsync(cw);
-                cw.Model.Status = VRProductStatuses.Local;
+                cw.Model.Status = VRProductStatuses.Installed;
                 cw.Model.Save2(cw.Library.ContentDBPath);
-                cw.Status = VRProductWrapperStatuses.Installed;
-                cw.Library.SpaceStatus = VRLibrarySpaceStatuses.NotCauculate;
+                cw.Status = VRProductWrapperStatuses.Normal;
+                cw.Library.SpaceStatus = VRLibrarySpaceStatuses.None;
                 SendProductInstalledMessage(cw);
                 CaculateLibrariesSpace();
                 try
@@ -624,7 +624,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 UtilityHelper.PrintLog(string.Format("[VRService] [Install] failed: [GameID:{0}]\r\n{1}", cw.Model.ID, ex), color: ConsoleColor.Red, writable: true);
                 if (cw.Request == VRProductWrapperRequests.Stop)
                 {
-                    cw.Status = VRProductWrapperStatuses.InstallPaused;
+                    cw.Status = VRProductWrapperStatuses.InstallStoped;
                 }
                 else if (cw.Request == VRProductWrapperRequests.Cancel)
                 {
@@ -748,7 +748,7 @@ namespace Ixtelin.Evnelia.Services.VR
         private void UninstallCustomExe(VRProductWrapper cw)
         {
             VRPackage package = cw.Model.Package;
-            Process process = Process.Start(cw.PackagePath, package.SilentUninstallParameter);
+            Process process = Process.Start(cw.UninstallerPath, package.SilentUninstallParameter);
             process.WaitForExit();
         }
 
@@ -822,11 +822,11 @@ namespace Ixtelin.Evnelia.Services.VR
         {
             await GetTotalSize(cw);
             cw.UpdateDownloadState();
-            if (cw.Status == VRProductWrapperStatuses.Installing)
+            if (cw.Status == VRProductWrapperStatuses.InstallPreparing)
             {
-                cw.Status = VRProductWrapperStatuses.Downloading;
+                cw.Status = VRProductWrapperStatuses.InstallDownloading;
             }
-            else if (cw.Status == VRProductWrapperStatuses.Updating)
+            else if (cw.Status == VRProductWrapperStatuses.UpdatePreparing)
             {
                 cw.Status = VRProductWrapperStatuses.UpdateDownloading;
             }
@@ -1337,9 +1337,12 @@ namespace Ixtelin.Evnelia.Services.VR
             try
             {
                 ResetUser();
+                await InitCommon();
                 await InitRegion();
+                await InitCurrency();
                 await InitDeviceTypes();
                 await InitAllDevices();
+                await InitUserDevices();
                 _remoteStatus = VRServiceStatuses.Initialized;
                 SendRemoteInitStatusChangedMessage(_remoteStatus);
             }
@@ -1709,13 +1712,13 @@ namespace Ixtelin.Evnelia.Services.VR
                 foreach (VRProduct product in vrProducts)
                 {
                     VRProductWrapper pw = _products.Add(product);
-                    pw.Status = VRProductWrapperStatuses.NotInstalled;
+                    pw.Status = VRProductWrapperStatuses.Normal;
                     pw.Library = wrapper;
                 }
                 CheckInstallationAndUpdating();
             }
             wrapper.CreateDirectory();
-            wrapper.SpaceStatus = VRLibrarySpaceStatuses.NotCauculate;
+            wrapper.SpaceStatus = VRLibrarySpaceStatuses.None;
             CaculateLibrariesSpace();
         }
 
@@ -1770,7 +1773,7 @@ namespace Ixtelin.Evnelia.Services.VR
             }
             foreach (var library in _libraries)
             {
-                library.SpaceStatus = VRLibrarySpaceStatuses.NotCauculate;
+                library.SpaceStatus = VRLibrarySpaceStatuses.None;
             }
             CaculateLibrariesSpace();
         }
@@ -1800,12 +1803,12 @@ namespace Ixtelin.Evnelia.Services.VR
                     }
                     try
                     {
-                        wrapper.SpaceStatus = VRLibrarySpaceStatuses.Calculating;
+                        wrapper.SpaceStatus = VRLibrarySpaceStatuses.Caculating;
                         DirectoryInfo di = new DirectoryInfo(wrapper.Model.Path);
                         DriveInfo drive = new DriveInfo(di.Root.Name);
                         wrapper.AvailableBytes = drive.AvailableFreeSpace;
                         wrapper.UsedBytes = CaculateDirectorySize(di);
-                        wrapper.SpaceStatus = VRLibrarySpaceStatuses.Caculated;
+                        wrapper.SpaceStatus = VRLibrarySpaceStatuses.Normal;
                     }
                     catch
                     {

@@ -13,7 +13,7 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
     {
         #region IValueConverter Members
 
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, global::System.Globalization.CultureInfo culture)
         {
             bool isFocused = (bool)value;
             if (bool.Parse(parameter.ToString()))
@@ -34,7 +34,7 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
             return false;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, global::System.Globalization.CultureInfo culture)
         {
             throw new NotSupportedException();
         }

@@ -27,7 +27,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 Timestamp = DCSFormater.GetUtcNow(),
                 ActionType = ApplicationLifecycleActionTypes.Startup,
-                UIType = UITypes.Cortex,
+                UIType = UITypes.Auto,
                 IsProVersion = isProVersion,
             };
             _datas.Add(data);
@@ -39,7 +39,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 Timestamp = DCSFormater.GetUtcNow(),
                 ActionType = ApplicationLifecycleActionTypes.Quit,
-                UIType = UITypes.MianUI
+                UIType = UITypes.MainUI
             };
             _datas.Add(data);
         }
@@ -49,7 +49,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 Timestamp = DCSFormater.GetUtcNow(),
                 ActionType = ApplicationLifecycleActionTypes.Quit,
-                UIType = UITypes.SystemTray
+                UIType = UITypes.Systray
             };
             _datas.Add(data);
         }

@@ -83,10 +83,10 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             BoostSetting setting = new BoostSetting()
             {
-                ActionType = BoostSettingActionTypes.InitSetting,
+                ActionType = BoostSettingActionTypes.Init,
                 AutomaticBoost = AutomaticBoost,
                 BoostHotkey = GetHotkeyString(BoostHotkey),
-                BoostMode = isCustom ? BoostModes.Custom : BoostModes.Smart,
+                BoostMode = isCustom ? BoostModes.Custom : BoostModes.Recommend,
                 BoostProcesses = BoostProcesses,
                 BoostServices = BoostServices,
                 ExitGameDesktopHotkey = GetHotkeyString(ExitGameDesktopHotkey),
@@ -109,10 +109,10 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             BoostSetting setting = new BoostSetting()
             {
-                ActionType = BoostSettingActionTypes.ChangeSetting,
+                ActionType = BoostSettingActionTypes.Changed,
                 AutomaticBoost = AutomaticBoost,
                 BoostHotkey = GetHotkeyString(BoostHotkey),
-                BoostMode = isCustom ? BoostModes.Custom : BoostModes.Smart,
+                BoostMode = isCustom ? BoostModes.Custom : BoostModes.Recommend,
                 BoostProcesses = BoostProcesses,
                 BoostServices = BoostServices,
                 ExitGameDesktopHotkey = GetHotkeyString(ExitGameDesktopHotkey),

@@ -4,10 +4,11 @@ using Ixtelin.Evnelia.Services.BigData;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using ClientManager = Ixtelin.Evnelia.Model.BigData.ClientManager;
 
 namespace Ixtelin.Evnelia.Services.BigData.Modules
 {
+    using ClientManager = Ixtelin.Evnelia.Model.BigData.ClientManager;
+
     class ClientManagerDetectModule : BaseDetectModule, IClientManagerDetectModule
     {
         private const string ClientManagerDataFilePath = "ClientManager.avro";

@@ -132,7 +132,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             _settings.Add(new DealsSetting()
             {
                 Timestamp = DCSFormater.GetUtcNow(),
-                ActionType = DealsSettingActionTypes.Change,
+                ActionType = DealsSettingActionTypes.Changed,
                 IsEnableWishlistNotification = isNotifyWishlistGame
             });
 
@@ -174,7 +174,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 Timestamp = DCSFormater.GetUtcNow(),
                 GameName = gameName,
-                DealsFeedbackType = DealsFeedbackTypes.GameCover
+                DealsFeedbackType = DealsFeedbackTypes.Cover
             });
 
             await TrySerializeAvroDataToFileAync();

@@ -28,7 +28,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             _defrags.Add(new Defrag()
             {
                 Timestamp = DCSFormater.GetUtcNow(),
-                DefragType = DefragActionTypes.Perform
+                DefragType = DefragActionTypes.PerformDefrag
             });
 
             await TrySerializeAvroDataToFileAync();
@@ -39,7 +39,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             _defrags.Add(new Defrag()
             {
                 Timestamp = DCSFormater.GetUtcNow(),
-                DefragType = DefragActionTypes.Add
+                DefragType = DefragActionTypes.AddedCustomFolder
             });
 
             await TrySerializeAvroDataToFileAync();

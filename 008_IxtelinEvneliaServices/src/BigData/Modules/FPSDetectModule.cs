@@ -43,7 +43,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         public void Change(UserConfig userConfig)
         {
             var item = UserConfigToFPSConfig(userConfig);
-            item.ActionType = FPSConfigActionTypes.Change;
+            item.ActionType = FPSConfigActionTypes.Changed;
             _fpsConfigs.Add(item);
         }
 

@@ -19,7 +19,6 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
     using Ixtelin.Evnelia.Services.GameStore;
 
     using Ixtelin.Evnelia.Model.BigData.Interfaces;
-    using Ixtelin.Evnelia.Model.GameStore;
 
     using Ixtelin.Evnelia.Services.SSO;
 
@@ -166,7 +165,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             try
             {
-                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient();
+                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient(false);
                 RecordVideoStartData recordVideoStartData = new RecordVideoStartData()
                 {
                     GameName = gameName,
@@ -229,7 +228,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             try
             {
-                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient();
+                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient(false);
                 StreamingStartData streamingStartData = new StreamingStartData()
                 {
                     GameName = gameName,
@@ -271,8 +270,8 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 GameStoreClientEx gameStoreClient = new GameStoreClientEx(new AccountService());
                 var response = await gameStoreClient.PostStreamingUserData
-                    (Ixtelin.GameStore.Models.StreamingActions.StartStreaming, sessionID, streamingPlatform.ToString(), gameName, deviceName);
-                if (response.Status != Ixtelin.GameStore.GameStoreResponseStatuses.OK)
+                    (Ixtelin.GameStore.Models.StreamingActions.Start, sessionID, streamingPlatform.ToString(), gameName, deviceName);
+                if (response.Status != Ixtelin.GameStore.GameStoreResponseStatuses.Success)
                 {
                     throw new Exception($"PostStreamingUserData failed, status:{response.Status}, http code:{response.HttpStatusCode}, message:{response.Description}");
                 }
@@ -343,7 +342,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             try
             {
-                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient();
+                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient(false);
                 RecordVideoEndData recordVideoEndData = new RecordVideoEndData()
                 {
                     GameName = gameName,
@@ -404,7 +403,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             try
             {
-                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient();
+                DataTrackingClient dataTrackingClient = DataTrackingService.Default.GetClient(false);
                 StreamingEndData streamingEndData = new StreamingEndData()
                 {
                     GameName = gameName,
@@ -441,8 +440,8 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 GameStoreClientEx gameStoreClient = new GameStoreClientEx(new AccountService());
                 var response = await gameStoreClient.PostStreamingUserData
-                    (Ixtelin.GameStore.Models.StreamingActions.StopStreaming, sessionID, string.Empty, gameName, string.Empty);
-                if (response.Status != Ixtelin.GameStore.GameStoreResponseStatuses.OK)
+                    (Ixtelin.GameStore.Models.StreamingActions.End, sessionID, string.Empty, gameName, string.Empty);
+                if (response.Status != Ixtelin.GameStore.GameStoreResponseStatuses.Success)
                 {
                     throw new Exception($"PostStreamingUserData failed, status:{response.Status}, http code:{response.HttpStatusCode}, message:{response.Description}");
                 }
@@ -546,8 +545,8 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
                 {
                     GameStoreClientEx gameStoreClient = new GameStoreClientEx(new AccountService());
                     var response = await gameStoreClient.PostStreamingUserData
-                        (Ixtelin.GameStore.Models.StreamingActions.StopStreaming, sessionID, string.Empty, lastGameName ?? string.Empty, string.Empty);
-                    if (response.Status != Ixtelin.GameStore.GameStoreResponseStatuses.OK)
+                        (Ixtelin.GameStore.Models.StreamingActions.End, sessionID, string.Empty, lastGameName ?? string.Empty, string.Empty);
+                    if (response.Status != Ixtelin.GameStore.GameStoreResponseStatuses.Success)
                     {
                         throw new Exception($"PostStreamingUserData failed, status:{response.Status}, http code:{response.HttpStatusCode}, message:{response.Description}");
                     }

@@ -88,7 +88,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 			gameInformation.WorkPath = ((workPath == null) ? string.Empty : workPath);
 			gameInformation.Group = GameGroups.Favorite;
 			gameInformation.DistributionPlatform = distribution;
-			gameInformation.ActionType = GameInformationActionTypes.Favourite;
+			gameInformation.ActionType = GameInformationActionTypes.AddToFavorite;
 			gameInformation.CoverType = coverType;
 			gameInformation.Description = string.Empty;
 			GameInformation item = gameInformation;
@@ -114,7 +114,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 			gameInformation.WorkPath = ((workPath == null) ? string.Empty : workPath);
 			gameInformation.Group = GameGroups.NotFavorite;
 			gameInformation.DistributionPlatform = distribution;
-			gameInformation.ActionType = GameInformationActionTypes.RemoveFromTheFavourite;
+			gameInformation.ActionType = GameInformationActionTypes.RemoveFromFavorite;
 			gameInformation.CoverType = coverType;
 			gameInformation.Description = string.Empty;
 			GameInformation item = gameInformation;
@@ -213,7 +213,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 			gameInformation.WorkPath = ((workPath == null) ? string.Empty : workPath);
 			gameInformation.Group = group;
 			gameInformation.DistributionPlatform = distribution;
-			gameInformation.ActionType = GameInformationActionTypes.Change;
+			gameInformation.ActionType = GameInformationActionTypes.Changed;
 			gameInformation.CoverType = coverType;
 			gameInformation.Description = string.Empty;
 			GameInformation item = gameInformation;

@@ -54,7 +54,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             GameSaveSimple item = new GameSaveSimple
             {
                 Timestamp = DCSFormater.GetUtcNow(),
-                ActionType = GameSaveSimpleActionTypes.Enable,
+                ActionType = GameSaveSimpleActionTypes.EnableGameSave,
                 CloudKind = cloudKind
             };
             _gameSaveSimples.Add(item);
@@ -66,7 +66,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             GameSaveSimple item = new GameSaveSimple
             {
                 Timestamp = DCSFormater.GetUtcNow(),
-                ActionType = GameSaveSimpleActionTypes.Disable,
+                ActionType = GameSaveSimpleActionTypes.DisableGameSave,
                 CloudKind = cloudKind
             };
             _gameSaveSimples.Add(item);

@@ -46,7 +46,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
                 Timestamp = DCSFormater.GetUtcNow(),
                 FirstLevelPage = firstLevel,
                 SecondLevelPage = secondLevel,
-                ActionType = NavigationBarActionTypes.Navigate
+                ActionType = NavigationBarActionTypes.CurrentPageChanged
             };
             _navigationBarDatas.Add(navigation);
         }

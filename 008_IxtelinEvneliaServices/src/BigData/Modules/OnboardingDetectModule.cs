@@ -19,7 +19,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             var feature = new OnboardingFeature
             {
                 FeatureName = featureName,
-                ActionType = OnboardingFeatureActionTypes.BeenGoThrough
+                ActionType = OnboardingFeatureActionTypes.GoThrough
             };
             _features.Add(feature);
         }

@@ -37,7 +37,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         public void Change(UserProfile profile)
         {
             Profile p = GetProfile(profile);
-            p.ActionType = ProfileActionTypes.Change;
+            p.ActionType = ProfileActionTypes.Changed;
             _profiles.Add(p);
         }
 
@@ -54,7 +54,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
                 BirthDay = $"{profile.BirthYear}-{profile.BirthMonth}-{profile.BirthDay}",
                 City = profile.City,
                 Country = ((country != null) ? country.LongName : profile.Country),
-                Gender = ((profile.Gender != UserGender.Female) ? Genders.Male : Genders.FeMale),
+                Gender = ((profile.Gender != UserGender.Female) ? Genders.Male : Genders.Female),
                 Language = profile.Language.ToString(),
                 Timestamp = DCSFormater.GetUtcNow()
             };

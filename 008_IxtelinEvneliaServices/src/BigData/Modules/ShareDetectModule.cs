@@ -127,7 +127,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
                                       Shortcut = GetHotkeyString(shortcut) ?? string.Empty,
                                       SaveDirectory = saveDirectory ?? string.Empty,
                                       FileType = fileType,
-                                      ActionType = ScreenshotSettingActionTypes.Change,
+                                      ActionType = ScreenshotSettingActionTypes.Changed,
                                       Timestamp = DCSFormater.GetUtcNow()
                                   };
             _screenshotSettings.Add(screenshotSetting);
@@ -161,7 +161,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
                                  AspectRatio = aspectRatio,
                                  Quality = quality,
                                  AudioDevice = audioDevice ?? string.Empty,
-                                 ActionType = VideoSettingActionTypes.Change,
+                                 ActionType = VideoSettingActionTypes.Changed,
                                  Timestamp = DCSFormater.GetUtcNow()
                              };
             _videoSettings.Add(videoSetting);

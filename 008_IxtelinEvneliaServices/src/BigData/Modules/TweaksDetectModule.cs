@@ -40,32 +40,32 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             if (isCustom)
             {
-                AddModel(TweaksActionTypes.OptimizeCustom);
+                AddModel(TweaksActionTypes.CustomOptimized);
             }
             else
             {
-                AddModel(TweaksActionTypes.OptimizeAll);
+                AddModel(TweaksActionTypes.RecommendedOptimized);
             }
         }
 
         public void ImportTweaks()
         {
-            AddModel(TweaksActionTypes.ImportTweaks);
+            AddModel(TweaksActionTypes.Import);
         }
 
         public void ExportTweaks()
         {
-            AddModel(TweaksActionTypes.ExportTweaks);
+            AddModel(TweaksActionTypes.Export);
         }
 
         public void RevertToWindowsDefault()
         {
-            AddModel(TweaksActionTypes.RevertToWindowsModel);
+            AddModel(TweaksActionTypes.RevertToWindowsDefault);
         }
 
         public void RevertToIxtelinDefault()
         {
-            AddModel(TweaksActionTypes.RevertToIxtelinModel);
+            AddModel(TweaksActionTypes.RevertToIxtelinDefault);
         }
 
         #endregion
