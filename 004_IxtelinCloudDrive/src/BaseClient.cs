@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using RestSharp;
+using RestSharp.Authenticators;
 using Ixtelin.CloudDrive.InterfaceDefine;
 using System.Net;
 using System.Threading;
@@ -182,7 +183,7 @@ namespace Ixtelin.CloudDrive
         {
             var client = new RestClient();
             Authenticate(client);
-            client.BaseUrl = baseUrl;
+            client.BaseUrl = new Uri(baseUrl);
 
             return client.Execute(request);
         }
@@ -195,11 +196,18 @@ namespace Ixtelin.CloudDrive
         {
             var client = new RestClient();
             Authenticate(client);
-            client.BaseUrl = baseUrl;
+            client.BaseUrl = new Uri(baseUrl);
             if (tokenSource != null)
             {
-                var response = await client.ExecuteTaskAsync(request, tokenSource.Token);
-                return response;
+                try
+                {
+                    var response = await client.ExecuteTaskAsync(request, tokenSource.Token);
+                    return response;
+                }
+                catch (OperationCanceledException)
+                {
+                    return new RestResponse { Request = request, ResponseStatus = ResponseStatus.Aborted };
+                }
             }
             else
             {
@@ -219,7 +227,7 @@ namespace Ixtelin.CloudDrive
         {
             var client = new RestClient();
             Authenticate(client);
-            client.BaseUrl = baseUrl;
+            client.BaseUrl = new Uri(baseUrl);
 
             return client.Execute<T>(request);
         }
@@ -232,14 +240,21 @@ namespace Ixtelin.CloudDrive
         {
             var client = new RestClient();
             Authenticate(client);
-            client.BaseUrl = baseUrl;
+            client.BaseUrl = new Uri(baseUrl);
 
 
 
             if (tokenSource != null)
             {
-                var response = await client.ExecuteTaskAsync<T>(request, tokenSource.Token);
-                return response;
+                try
+                {
+                    var response = await client.ExecuteTaskAsync<T>(request, tokenSource.Token);
+                    return response;
+                }
+                catch (OperationCanceledException)
+                {
+                    return new RestResponse<T> { Request = request, ResponseStatus = ResponseStatus.Aborted };
+                }
             }
             else
             {
@@ -249,12 +264,17 @@ namespace Ixtelin.CloudDrive
         }
 
         #region Session & Cookie
+        /// <summary>
+        /// Part of the cookie domain of the drive's login pages: DeleteCookie removes those cookies.
+        /// </summary>
+        protected abstract string CookieKey { get; }
+
         protected void DeleteCookie()
         {
             ICookieManager manager = Cef.GetGlobalCookieManager();
             if (manager != null)
             {
-                manager.VisitAllCookies(new CefCookieVisitorImp());
+                manager.VisitAllCookies(new CefCookieVisitorImp(CookieKey));
             }
             
         }

@@ -13,14 +13,14 @@ using Ixtelin.CloudDrive.ToolKit;
 using System.Windows;
 using System.Windows.Threading;
 using System.Threading.Tasks;
-using Ixtelin.CloudDrive.Dropbox.Authenticators;
+using OAuth2AuthorizationFlow = Ixtelin.CloudDrive.OneDrive.Helpers.OAuth20TokenFlows;
 
 namespace Ixtelin.CloudDrive.Dropbox
 {
     public class DropboxClient : BaseClient
     {
-        private const string ApiBaseUrl = "https://api.dropbox.com";
-        private const string ApiContentBaseUrl = "https://api-content.dropbox.com";
+        private static string ApiBaseUrl { get { return Properties.Settings.Default.DropboxApiBaseUrl; } }
+        private static string ApiContentBaseUrl { get { return Properties.Settings.Default.DropboxApiContentBaseUrl; } }
 
         private const string Version = "1";
 
@@ -119,6 +119,19 @@ namespace Ixtelin.CloudDrive.Dropbox
             }
 
             return new LoginResult(InterfaceDefine.CustomErrorCodeEnum.Success, 0, string.Empty, null, authInfo.Access_Token, string.Empty);
+        }
+
+        /// <summary>
+        /// The login window is modal on the caller's (UI) thread, so the async form runs it there too.
+        /// </summary>
+        protected override Task<LoginResult> InnerLoginAsync()
+        {
+            return Task.FromResult(InnerLogin());
+        }
+
+        protected override string CookieKey
+        {
+            get { return "dropbox"; }
         }
         #endregion
 
@@ -682,7 +695,7 @@ namespace Ixtelin.CloudDrive.Dropbox
             {
                 long totalLength = 0;
                 var request = _requestHelper.CreateGetFileRequest(path, Root);
-                request.ResponseWriter = (stream, httpResponse) =>
+                request.AdvancedResponseWriter = (stream, httpResponse) =>
                 {
                     totalLength = httpResponse.ContentLength;
                     if (useResponseSize)
@@ -709,7 +722,7 @@ namespace Ixtelin.CloudDrive.Dropbox
         private IRestResponse GetFile(string path, Stream saveStream, long startByte, long endByte, string rev = null)
         {
             var request = _requestHelper.CreateGetFileRequest(path, Root, startByte, endByte, rev);
-            request.ResponseWriter = (stream, httpResponse) =>
+            request.AdvancedResponseWriter = (stream, httpResponse) =>
             {
                 ProcessResponseStream(saveStream, stream);
             };
@@ -1160,7 +1173,7 @@ namespace Ixtelin.CloudDrive.Dropbox
             {
                 long totalLength = 0;
                 var request = _requestHelper.CreateGetFileRequest(path, Root);
-                request.ResponseWriter = (stream, httpResponse) =>
+                request.AdvancedResponseWriter = (stream, httpResponse) =>
                 {
                     totalLength = httpResponse.ContentLength;
 
@@ -1196,7 +1209,7 @@ namespace Ixtelin.CloudDrive.Dropbox
         private Task<IRestResponse> GetFileTask(string path, Stream saveStream, long startByte, long endByte, string rev, CancellationTokenSource tokenSource)
         {
             var request = _requestHelper.CreateGetFileRequest(path, Root, startByte, endByte, rev);
-            request.ResponseWriter = (stream, httpResponse) =>
+            request.AdvancedResponseWriter = (stream, httpResponse) =>
             {
                 ProcessResponseStream(saveStream, stream, tokenSource == null ? CancellationToken.None : tokenSource.Token);
             };

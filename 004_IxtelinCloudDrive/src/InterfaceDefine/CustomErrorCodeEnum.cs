@@ -11,6 +11,15 @@ namespace Ixtelin.CloudDrive.InterfaceDefine
         NotFound,
         Exception,
         NoLogin,
-        UnknowError
+        UnknowError,
+        CLOUD_COVER_FAILED,
+
+        // Names the callers use for the same results.
+        OK = Success,
+        SUCCESS = Success,
+        FILE_NOT_FAOUNT = NotFound,
+        ErrorDirectory = NotFound,
+        CLOUD_CANCEL = Cancel,
+        OperationCancel = Cancel
     }
 }

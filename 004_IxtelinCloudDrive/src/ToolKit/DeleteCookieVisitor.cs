@@ -22,7 +22,8 @@ namespace Ixtelin.CloudDrive.ToolKit
                 return true;
             }
 
-            return false;
+            // false would stop the visit here, leaving the later cookies of the key
+            return true;
         }
     }
 

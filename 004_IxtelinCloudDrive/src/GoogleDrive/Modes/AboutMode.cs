@@ -2,6 +2,26 @@ namespace Ixtelin.CloudDrive.GoogleDrive.Modes
 {
     using System.Collections.Generic;
 
+    /// <summary>
+    /// The drive's about resource: the user and the quota (bytes).
+    /// </summary>
+    public class AboutMode
+    {
+        public AboutUser user { get; set; }
+
+        public long quotaBytesTotal { get; set; }
+
+        public long quotaBytesUsed { get; set; }
+
+        public List<AboutImportFormats> importFormats { get; set; }
+
+        public List<AboutRoleInfo> additionalRoleInfo { get; set; }
+
+        public List<AboutFeatures> features { get; set; }
+
+        public List<AboutMaxUploadSizes> maxUploadSizes { get; set; }
+    }
+
     public class AboutUserPicture
     {
         public string url { get; set; }

@@ -12,6 +12,8 @@ namespace Ixtelin.CloudDrive.GoogleDrive.Modes
 
         public string Title { get; set; }
 
+        public long FileSize { get; set; }
+
         public ChildrenInfo(string id, string downloadUrl, string title, bool isdir)
         {
             this.ID = id;

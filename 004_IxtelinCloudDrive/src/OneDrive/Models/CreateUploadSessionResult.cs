@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Ixtelin.CloudDrive.OneDrive.Models
 {
     /// <summary>
@@ -7,6 +9,6 @@ namespace Ixtelin.CloudDrive.OneDrive.Models
     {
         public string uploadUrl { get; set; }
         public string expirationDateTime { get; set; }
-        public string nextExpectedRanges { get; set; }
+        public List<string> nextExpectedRanges { get; set; }
     }
 }

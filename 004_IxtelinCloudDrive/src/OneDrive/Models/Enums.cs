@@ -1,11 +1,5 @@
 namespace Ixtelin.CloudDrive.OneDrive.Models
 {
-    public enum ImageSizeTypes
-    {
-        //http://msdn.microsoft.com/en-us/library/live/hh243648.aspx
-        full, normal, album, thumbnail
-    }
-
     public enum MetadataTypes
     {
         // http://msdn.microsoft.com/library/685d62da-0948-4d02-b67f-51b299b1ff56#bkmk_types

@@ -18,7 +18,9 @@ namespace Ixtelin.CloudDrive.OneDrive.Models
         /// <summary>
         /// 档案转换类
         /// </summary>
-        transformation
+        transformation,
+        //http://msdn.microsoft.com/en-us/library/live/hh243648.aspx
+        full, normal, album
     }
 
     /// <summary>
