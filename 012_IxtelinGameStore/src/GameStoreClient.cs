@@ -82,9 +82,9 @@ namespace Ixtelin.GameStore
         {
             _baseClient = new RestClient(baseApiUrl);
             _baseClient.Proxy = Proxy;
-            _baseClient.AddDefaultParameter(new Parameter() { Name = "Account", Value = account, Type = ParameterType.HttpHeader });
-            _baseClient.AddDefaultParameter(new Parameter() { Name = "Token", Value = token, Type = ParameterType.HttpHeader });
-            _baseClient.AddDefaultParameter(new Parameter() { Name = "UserID", Value = userId, Type = ParameterType.HttpHeader });
+            _baseClient.AddDefaultParameter(new Parameter("Account", account, ParameterType.HttpHeader));
+            _baseClient.AddDefaultParameter(new Parameter("Token", token, ParameterType.HttpHeader));
+            _baseClient.AddDefaultParameter(new Parameter("UserID", userId, ParameterType.HttpHeader));
 
             //To add tolerance for timeout exception, the client timeout is 1 min
             const int t = 60000;

@@ -82,6 +82,7 @@ namespace Ixtelin.GameStore.Models
 
     public enum GameDistributors
     {
+        Other = 0,
         Steam = 1,
         GOG,
         Origin,
