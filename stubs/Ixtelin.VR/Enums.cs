@@ -11,6 +11,8 @@ namespace Ixtelin.VR
     public enum ProductCategories
     {
         Games,
-        Applications
+        Applications,
+        Game,
+        Service
     }
 }

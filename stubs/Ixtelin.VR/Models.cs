@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Ixtelin.VR
 {
-    public class Product
+    public partial class Product
     {
         public int ID { get; set; }
         public string Name { get; set; }

@@ -106,7 +106,7 @@ namespace Ixtelin.Evnelia.Services.DataTracking
 
             using (MemoryStream dataStream = new MemoryStream(Encoding.UTF8.GetBytes(record)))
             {
-                using (AmazonKinesisClient kinesisClient = new AmazonKinesisClient(cred, RegionEndpoint.USEast1))
+                using (AmazonKinesisClient kinesisClient = new AmazonKinesisClient(cred, ClientConfig<AmazonKinesisConfig>()))
                 {
                     PutRecordRequest recordReq = new PutRecordRequest()
                     {
@@ -122,6 +122,21 @@ namespace Ixtelin.Evnelia.Services.DataTracking
                     }
                 }
             }
+        }
+
+        private static T ClientConfig<T>() where T : ClientConfig, new()
+        {
+            T config = new T();
+            string serviceURL = Ixtelin.Evnelia.Services.Properties.Settings.Default.DataTrackingServiceURL;
+            if (string.IsNullOrEmpty(serviceURL))
+            {
+                config.RegionEndpoint = RegionEndpoint.USEast1;
+            }
+            else
+            {
+                config.ServiceURL = serviceURL;
+            }
+            return config;
         }
 
         private async Task<Credentials> GetCredentialsAsync()
@@ -146,7 +161,7 @@ namespace Ixtelin.Evnelia.Services.DataTracking
             AnonymousAWSCredentials anonymousCred = new AnonymousAWSCredentials();
 
             GetOpenIdTokenResponse tokenResp;
-            using (AmazonCognitoIdentityClient cognitoClient = new AmazonCognitoIdentityClient(anonymousCred, RegionEndpoint.USEast1))
+            using (AmazonCognitoIdentityClient cognitoClient = new AmazonCognitoIdentityClient(anonymousCred, ClientConfig<AmazonCognitoIdentityConfig>()))
             {
                 GetIdRequest idReq = new GetIdRequest();
                 idReq.IdentityPoolId = IdentityPoolID;
@@ -166,7 +181,7 @@ namespace Ixtelin.Evnelia.Services.DataTracking
             }
 
             AssumeRoleWithWebIdentityResponse stsResp;
-            using (AmazonSecurityTokenServiceClient stsClient = new AmazonSecurityTokenServiceClient(anonymousCred, RegionEndpoint.USEast1))
+            using (AmazonSecurityTokenServiceClient stsClient = new AmazonSecurityTokenServiceClient(anonymousCred, ClientConfig<AmazonSecurityTokenServiceConfig>()))
             {
                 AssumeRoleWithWebIdentityRequest stsReq = new AssumeRoleWithWebIdentityRequest();
                 stsReq.RoleArn = RoleArn;

@@ -129,5 +129,15 @@ namespace Ixtelin.Evnelia.Services.Properties {
                 return ((double)(this["BigDataUploadInterval"]));
             }
         }
+
+        /// <summary>Host of the realtime telemetry stream; empty: the cloud SDK's own hosts for the region DataTrackingClient names.</summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string DataTrackingServiceURL {
+            get {
+                return ((string)(this["DataTrackingServiceURL"]));
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Ixtelin.Evnelia.Model.System;
 
 namespace Ixtelin.Evnelia.Services.System
@@ -47,5 +48,29 @@ namespace Ixtelin.Evnelia.Services.System
                 return OSVersion.None;
             }
         }
+
+        /// <summary>
+        /// Whether the machine has a ready touch digitizer (GetSystemMetrics(SM_DIGITIZER))
+        /// </summary>
+        public static bool IsSupportTouch
+        {
+            get
+            {
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                {
+                    return false;
+                }
+                int digitizer = GetSystemMetrics(SM_DIGITIZER);
+                return (digitizer & NID_READY) != 0 && (digitizer & (NID_INTEGRATED_TOUCH | NID_EXTERNAL_TOUCH)) != 0;
+            }
+        }
+
+        private const int SM_DIGITIZER = 94;
+        private const int NID_INTEGRATED_TOUCH = 0x01;
+        private const int NID_EXTERNAL_TOUCH = 0x02;
+        private const int NID_READY = 0x80;
+
+        [DllImport("user32.dll")]
+        private static extern int GetSystemMetrics(int nIndex);
     }
 }

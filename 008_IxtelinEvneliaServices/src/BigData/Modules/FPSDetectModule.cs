@@ -62,16 +62,16 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             switch (position)
             {
-                case FpsPosition.Center:
-                    return FPSDisplayPositions.Center;
-                case FpsPosition.BottomLeft:
-                    return FPSDisplayPositions.BottomLeft;
-                case FpsPosition.BottomRight:
-                    return FPSDisplayPositions.BottomRight;
-                case FpsPosition.TopLeft:
+                case FpsPosition.LeftTop:
                     return FPSDisplayPositions.TopLeft;
+                case FpsPosition.LeftBottom:
+                    return FPSDisplayPositions.BottomLeft;
+                case FpsPosition.RightBottom:
+                    return FPSDisplayPositions.BottomRight;
+                case FpsPosition.RightTop:
+                    return FPSDisplayPositions.TopRight;
                 default:
-                    return FPSDisplayPositions.Center;
+                    return FPSDisplayPositions.TopLeft;
             }
         }
 

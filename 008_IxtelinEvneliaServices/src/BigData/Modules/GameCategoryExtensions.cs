@@ -9,18 +9,20 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             switch (category)
             {
-                case GameCategory.Custom:
-                    return GameDistributionPlatforms.Other;
+                case GameCategory.Direct:
+                    return GameDistributionPlatforms.Direct;
                 case GameCategory.Steam:
                     return GameDistributionPlatforms.Steam;
                 case GameCategory.Origin:
                     return GameDistributionPlatforms.Origin;
-                case GameCategory.GameStore:
-                    return GameDistributionPlatforms.GameStore;
-                case GameCategory.Epic:
-                    return GameDistributionPlatforms.Epic;
+                case GameCategory.GameFly:
+                    return GameDistributionPlatforms.GameFly;
+                case GameCategory.BattleNet:
+                    return GameDistributionPlatforms.BattleNet;
+                case GameCategory.Uplay:
+                    return GameDistributionPlatforms.Uplay;
                 default:
-                    return GameDistributionPlatforms.Other;
+                    return GameDistributionPlatforms.Unkown;
             }
         }
     }

@@ -9,14 +9,14 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
         {
             switch(value)
             {
-                case GameCoverType.Vertical:
-                    return GameCoverTypes.Vertical;
-                case GameCoverType.Horizontal:
-                    return GameCoverTypes.Horizontal;
-                case GameCoverType.Hero:
-                    return GameCoverTypes.Hero;
+                case GameCoverType.DefaultCover:
+                    return GameCoverTypes.DefaultCover;
+                case GameCoverType.CustomCover:
+                    return GameCoverTypes.CustomCover;
+                case GameCoverType.Icon:
+                    return GameCoverTypes.Icon;
                 default:
-                    return GameCoverTypes.Vertical;
+                    return GameCoverTypes.DefaultCover;
             }
         }
     }

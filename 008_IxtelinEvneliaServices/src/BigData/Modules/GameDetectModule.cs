@@ -112,7 +112,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 			gameInformation.LaunchExePath = ((lanchExePath == null) ? string.Empty : lanchExePath);
 			gameInformation.LaunchParameters = ((lanchParameters == null) ? string.Empty : lanchParameters);
 			gameInformation.WorkPath = ((workPath == null) ? string.Empty : workPath);
-			gameInformation.Group = GameGroups.NotFavorite;
+			gameInformation.Group = GameGroups.Normal;
 			gameInformation.DistributionPlatform = distribution;
 			gameInformation.ActionType = GameInformationActionTypes.RemoveFromFavorite;
 			gameInformation.CoverType = coverType;
@@ -185,7 +185,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 			gameInformation.LaunchExePath = ((lanchExePath == null) ? string.Empty : lanchExePath);
 			gameInformation.LaunchParameters = ((lanchParameters == null) ? string.Empty : lanchParameters);
 			gameInformation.WorkPath = ((workPath == null) ? string.Empty : workPath);
-			gameInformation.Group = GameGroups.NotFavorite;
+			gameInformation.Group = GameGroups.Normal;
 			gameInformation.DistributionPlatform = distribution;
 			gameInformation.ActionType = GameInformationActionTypes.AddManually;
 			gameInformation.CoverType = coverType;

@@ -11,12 +11,12 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             {
                 case GameGroupType.Favorite:
                     return GameGroups.Favorite;
-                case GameGroupType.NotFavorite:
-                    return GameGroups.NotFavorite;
-                case GameGroupType.RemovedFroMgame:
+                case GameGroupType.Normal:
+                    return GameGroups.Normal;
+                case GameGroupType.Deleted:
                     return GameGroups.Deleted;
                 default:
-                    return GameGroups.NotFavorite;
+                    return GameGroups.Normal;
             }
         }
     }

@@ -71,15 +71,15 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             if (resourceDic == null) return;
 
             //MainNavigationType
-            AddPageName(MainNavigationType.MyGames, resourceDic, "MainNavigation_Games");
+            AddPageName(MainNavigationType.Games, resourceDic, "MainNavigation_Games");
             AddPageName(MainNavigationType.GameCast, resourceDic, "GameCast_GameCast_upper");
             AddPageName(MainNavigationType.Utilities, resourceDic, "MainNavigation_Utilities");
             AddPageName(MainNavigationType.GameStore, resourceDic, "MainNavigation_GameStore");
             AddPageName(MainNavigationType.VR, resourceDic, "MainNavigation_VR");
-            AddPageName(MainNavigationType.Setting, resourceDic, "Settings_Settings");
+            AddPageName(MainNavigationType.Settings, resourceDic, "Settings_Settings");
             //GamesNavigationType
             AddPageName(GamesNavigationType.MyGames, resourceDic, "Games_MyGames_upper");
-            AddPageName(GamesNavigationType.SaveGames, resourceDic, "SaveGames_SyncTipCaption");
+            AddPageName(GamesNavigationType.SyncSaveGames, resourceDic, "SaveGames_SyncTipCaption");
             //GameCastNavigationTypes
             AddPageName(GameCastNavigationTypes.InGame, resourceDic, "GameCast_InGame_upper");
             AddPageName(GameCastNavigationTypes.Recordings, resourceDic, "GameCast_Recordings_upper");
@@ -90,21 +90,21 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
             AddPageName(UtilitiesNavigationType.Tweak, resourceDic, "UtilitiesNavigation_Tweak");
             AddPageName(UtilitiesNavigationType.Defrag, resourceDic, "UtilitiesNavigation_Defrag");
             //GameStoreNavigationType
-            AddPageName(GameStoreNavigationType.LatestDeals, resourceDic, "GameStore_LatestDeals");
+            AddPageName(GameStoreNavigationType.Latest, resourceDic, "GameStore_LatestDeals");
             AddPageName(GameStoreNavigationType.AllGames, resourceDic, "GameStore_ALLGames");
-            AddPageName(GameStoreNavigationType.IxtelinExclusive, resourceDic, "GameStore_Exclusives");
+            AddPageName(GameStoreNavigationType.Promotions, resourceDic, "GameStore_Exclusives");
             AddPageName(GameStoreNavigationType.Recommended, resourceDic, "GameStore_Recommended_upper");
             AddPageName(GameStoreNavigationType.WishList, resourceDic, "GameStore_WishList");
             //VRNavigationType
-            AddPageName(VRNavigationType.NEWS, resourceDic, "VR_Featured");
+            AddPageName(VRNavigationType.Featured, resourceDic, "VR_Featured");
             AddPageName(VRNavigationType.AllVR, resourceDic, "VR_AllVR");
-            AddPageName(VRNavigationType.GUIDE, resourceDic, "VR_Guide");
+            AddPageName(VRNavigationType.Guide, resourceDic, "VR_Guide");
             //SettingNavigationType
             AddPageName(SettingNavigationType.General, resourceDic, "Settings_General");
-            AddPageName(SettingNavigationType.GamesBackup, resourceDic, "ClientManager_GameClients_upper");
-            AddPageName(SettingNavigationType.GameStore, resourceDic, "MainNavigation_GameStore");
+            AddPageName(SettingNavigationType.GameLogins, resourceDic, "ClientManager_GameClients_upper");
+            AddPageName(SettingNavigationType.Wishlist, resourceDic, "MainNavigation_GameStore");
             AddPageName(SettingNavigationType.VR, resourceDic, "MainNavigation_VR");
-            AddPageName(SettingNavigationType.Account, resourceDic, "Settings_Accounts");
+            AddPageName(SettingNavigationType.Accounts, resourceDic, "Settings_Accounts");
             AddPageName(SettingNavigationType.Profile, resourceDic, "Settings_Profile");
             AddPageName(SettingNavigationType.Feedback, resourceDic, "FeedBackTitle");
             AddPageName(SettingNavigationType.About, resourceDic, "Settings_About");

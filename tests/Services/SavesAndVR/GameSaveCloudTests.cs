@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Ixtelin.CloudDrive.InterfaceDefine;
+using Ixtelin.Evnelia.Model.Utilities;
+using Ixtelin.Evnelia.Services.Utilities;
+using Ixtelin.WPF.Library.Helper;
+using Xunit;
+using DriveSettings = Ixtelin.CloudDrive.Properties.Settings;
+
+namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
+{
+    /// <summary>
+    /// A game's saves backed up to a linked drive, read back (restore), and moved to a second drive, through the
+    /// game-save cloud service against the drive stand-ins.
+    /// </summary>
+    [Collection("SavesAndVR")]
+    public class GameSaveCloudTests
+    {
+        private readonly SavesAndVRFixture fixture;
+
+        public GameSaveCloudTests(SavesAndVRFixture fixture)
+        {
+            this.fixture = fixture;
+            var settings = DriveSettings.Default;
+            settings.DropboxApiBaseUrl = fixture.Server.BaseAddress + "dropbox/api";
+            settings.DropboxApiContentBaseUrl = fixture.Server.BaseAddress + "dropbox/content";
+            settings.OneDriveApiBaseUrl = fixture.Server.BaseAddress + "onedrive/v1.0";
+        }
+
+        /// <summary>Links the drive as the program does after a log-in: the token saved, the cloud kind set.</summary>
+        private static async Task<GameSaveThirdPartyCloudService> Link(GameSaveCloudKind kind, string token)
+        {
+            var linking = new GameSaveThirdPartyCloudService(kind);
+            await linking.SaveToken(token, null);
+            await linking.SetClient();
+            return new GameSaveThirdPartyCloudService(kind);
+        }
+
+        /// <summary>The upload folder of a game as GameSaveDirectoryService makes it: the zip and the sync info.</summary>
+        private string UploadFolder(string game, byte[] zip)
+        {
+            string dir = fixture.NewFolder();
+            File.WriteAllBytes(Path.Combine(dir, game + ".zip"), zip);
+            XmlHelper.Serialize(Path.Combine(dir, game + ".xml"), new GameSaveSyncInfo(null, game, DateTime.UtcNow, "now", DateTime.Now, "UTC", zip.Length, "md5-" + game));
+            return dir;
+        }
+
+        [Fact]
+        public async Task SavesAreBackedUpRestoredAndMovedToAnotherDrive()
+        {
+            string game = "Game" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            byte[] zip = new byte[300 * 1024];
+            new Random(7).NextBytes(zip);
+
+            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
+            Assert.True(dropbox.IsLogin());
+            Assert.Equal(GameSaveCloudKind.Dropbox, await GameSaveIxtelinCloudService.GetThirdPartCloudKind());
+            var upload = await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, zip));
+            Assert.Equal(CustomErrorCodeEnum.OK, upload.CustomErrorCode);
+
+            var info = await dropbox.GetGameCloudInformationAsync(game);
+            Assert.Equal(CustomErrorCodeEnum.OK, info.Item1.CustomErrorCode);
+            Assert.Equal("md5-" + game, info.Item2.FileMD5);
+            string restore = fixture.NewFolder();
+            Assert.Equal(CustomErrorCodeEnum.OK, (await dropbox.DownloadFileAsync(dropbox.GetCloudBaseDirectory() + game + "/" + game + ".zip", restore)).CustomErrorCode);
+            Assert.Equal(zip, File.ReadAllBytes(Path.Combine(restore, game + ".zip")));
+
+            // Migrate: the source's files go up to the second drive under its own folder.
+            var oneDrive = new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive);
+            await oneDrive.SaveToken("onedrive-token", null);
+            oneDrive = new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive);
+            Assert.True(oneDrive.IsLogin());
+            string moved = fixture.NewFolder();
+            await dropbox.DownloadFileAsync(dropbox.GetCloudBaseDirectory() + game + "/" + game + ".zip", moved);
+            await dropbox.DownloadFileAsync(dropbox.GetCloudBaseDirectory() + game + "/" + game + ".xml", moved);
+            Assert.Equal(CustomErrorCodeEnum.OK, (await oneDrive.UploadDirectoryAsync(oneDrive.GetCloudBaseDirectory() + game, moved)).CustomErrorCode);
+            var movedInfo = await oneDrive.GetGameCloudInformationAsync(game);
+            Assert.Equal("md5-" + game, movedInfo.Item2.FileMD5);
+
+            Assert.Equal(CustomErrorCodeEnum.NotFound, (await dropbox.GetGameCloudInformationAsync("NoSuchGame")).Item1.CustomErrorCode);
+            dropbox.ClearSession();
+            Assert.False(new GameSaveThirdPartyCloudService(GameSaveCloudKind.Dropbox).IsLogin());
+        }
+    }
+}

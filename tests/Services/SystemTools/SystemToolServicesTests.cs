@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Ixtelin.Evnelia.Model.Core;
+using Ixtelin.Evnelia.Services.Core;
+using Ixtelin.Evnelia.Services.System;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Ixtelin.Evnelia.Tests.Services.SystemTools
+{
+    /// <summary>The system-tool services of 008 over the native stand-ins (lib*.so beside the tests).</summary>
+    [Collection("SystemTools")]
+    public class SystemToolServicesTests
+    {
+        private static string Unix(string path)
+        {
+            return path.Replace('\\', '/');
+        }
+
+        /// <summary>A long-running process under a name of its own, so boost touches nothing else.</summary>
+        private static Process StartDummy(string name)
+        {
+            string exe = Path.Combine(Path.GetTempPath(), name);
+            File.Copy("/bin/sleep", exe, true);
+            return Process.Start(new ProcessStartInfo(exe, "60") { UseShellExecute = false });
+        }
+
+        private static char ProcState(int pid)
+        {
+            string stat = File.ReadAllText("/proc/" + pid + "/stat");
+            return stat[stat.LastIndexOf(')') + 2];
+        }
+
+        [Fact]
+        public void Boost_suspends_the_chosen_process_with_progress_and_restore_resumes_it()
+        {
+            string name = "ixb" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var dummy = StartDummy(name);
+            var service = new GameBoostService();
+            try
+            {
+                var process = service.GetProcesses().Item2.Single(p => p.Pid == dummy.Id);
+                process.NeedBoost = true;
+                Assert.Equal(OperateResult.Success, service.SetProcessStatus(process));
+                Assert.True(service.GetProcesses().Item2.Single(p => p.Pid == dummy.Id).NeedBoost);
+
+                var progress = new List<BoostProgressChangedEventArgs>();
+                service.BoostProgressChanged += (s, e) => progress.Add(e);
+                var boost = service.StartBoost();
+                Assert.Equal(OperateResult.Success, boost.Item1);
+                Assert.Equal(BoostState.Boosted, boost.Item2);
+                Assert.True(service.CheckIsBoosted());
+                Assert.Equal('T', ProcState(dummy.Id));
+                Assert.Equal(100, progress.Last().MainProgress);
+                Assert.Equal(100, progress.Last().SuspendProcessesProgress);
+
+                progress.Clear();
+                var restore = service.RestoreFromBoost();
+                Assert.Equal(BoostState.Normal, restore.Item2);
+                Assert.False(service.CheckIsBoosted());
+                Assert.NotEqual('T', ProcState(dummy.Id));
+                Assert.Equal(100, progress.Last().MainProgress);
+            }
+            finally
+            {
+                process_cleanup(service, dummy, name);
+            }
+        }
+
+        private static void process_cleanup(GameBoostService service, Process dummy, string name)
+        {
+            var process = service.GetProcesses().Item2.FirstOrDefault(p => p.Pid == dummy.Id);
+            if (process != null)
+            {
+                process.NeedBoost = false;
+                service.SetProcessStatus(process);
+            }
+            dummy.Kill();
+            File.Delete(Path.Combine(Path.GetTempPath(), name));
+        }
+
+        [Fact]
+        public void A_started_process_raises_the_monitor_event()
+        {
+            var service = new ProcessMonitorService();
+            var started = new ManualResetEventSlim();
+            int pid = 0;
+            service.ProcessStateChanged += (s, e) =>
+            {
+                if (e.Process.Startup == 1 && e.Process.Pid == pid.ToString())
+                {
+                    started.Set();
+                }
+            };
+            var dummy = Process.Start(new ProcessStartInfo("/bin/sleep", "5") { UseShellExecute = false });
+            pid = dummy.Id;
+            try
+            {
+                Assert.True(started.Wait(5000));
+            }
+            finally
+            {
+                dummy.Kill();
+                service.FreeModule();
+            }
+        }
+
+        [Fact]
+        public void Diagnose_reports_items_as_a_tree()
+        {
+            var service = new DiagnoseService();
+            var items = new List<DiagnoseItem>();
+            service.ReportDiagnosedItem += (s, e) => { lock (items) items.Add(e.Item); };
+            Assert.Equal(OperateResult.Success, service.StartDiagnoseAsync().Result);
+            SpinWait.SpinUntil(() => { lock (items) return items.Count > 3; }, 5000);
+            service.StopDiagnose();
+            lock (items)
+            {
+                Assert.NotEmpty(items);
+                Assert.Contains(items, i => !items.Any(p => p.ID == i.ParentID));
+                Assert.Contains(items, i => items.Any(p => p.ID == i.ParentID));
+            }
+        }
+
+        [Fact]
+        public void Driver_scan_maps_the_modules_and_a_broken_db_raises_the_crash_event()
+        {
+            string dbPath = Unix(ConstantResource.ConfigDirectory + @"\DriverData.db");
+            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            File.WriteAllText(dbPath, "not a driver list");
+            try
+            {
+                var service = new DriverService();
+                string crashLog = null;
+                service.NativeDllCrashed += (s, e) => crashLog = e.LogFilePath;
+                var broken = service.ScanDrivers();
+                Assert.NotEqual(OperateResult.Success, broken.Item1);
+                Assert.False(string.IsNullOrEmpty(crashLog));
+                service.FreeModule();
+
+                File.WriteAllText(dbPath, "<DriverCollection></DriverCollection>");
+                service = new DriverService();
+                var result = service.ScanDriversAsync().Result;
+                Assert.Equal(OperateResult.Success, result.Item1);
+                Assert.NotNull(result.Item2);
+                service.FreeModule();
+            }
+            finally
+            {
+                File.Delete(dbPath);
+            }
+        }
+    }
+}
