@@ -40,12 +40,14 @@ namespace Ixtelin.Evnelia.Tests.ImportLibrary
             string path = Path.Combine(dir, name);
             File.Copy("/bin/sleep", path);
             Process.Start("chmod", "755 " + path).WaitForExit();
-            return Process.Start(new ProcessStartInfo(path, "60") { UseShellExecute = false });
+            var process = Process.Start(new ProcessStartInfo(path, "60") { UseShellExecute = false });
+            // Until the child has exec'd it still carries the parent's name, and a boost would not find it.
+            string comm = name.Length > 15 ? name.Substring(0, 15) : name;
+            for (int i = 0; i < 100 && File.ReadAllText("/proc/" + process.Id + "/comm").Trim() != comm; i++)
+                System.Threading.Thread.Sleep(20);
+            return process;
         }
 
-        /// <summary>
-        /// The process state letter from /proc (T = stopped).
-        /// </summary>
         /// <summary>The process's state letter; waits up to two seconds for the awaited one, as signals land asynchronously.</summary>
         public static char ProcessState(int pid, char awaited = '\0')
         {

@@ -7,6 +7,7 @@ using System.Threading;
 using Ixtelin.Evnelia.Model.Core;
 using Ixtelin.Evnelia.Services.Core;
 using Ixtelin.Evnelia.Services.System;
+using Ixtelin.Evnelia.Tests.ImportLibrary;
 using Microsoft.Win32;
 using Xunit;
 
@@ -21,25 +22,12 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
             return path.Replace('\\', '/');
         }
 
-        /// <summary>A long-running process under a name of its own, so boost touches nothing else.</summary>
-        private static Process StartDummy(string name)
-        {
-            string exe = Path.Combine(Path.GetTempPath(), name);
-            File.Copy("/bin/sleep", exe, true);
-            return Process.Start(new ProcessStartInfo(exe, "60") { UseShellExecute = false });
-        }
-
-        private static char ProcState(int pid)
-        {
-            string stat = File.ReadAllText("/proc/" + pid + "/stat");
-            return stat[stat.LastIndexOf(')') + 2];
-        }
-
         [Fact]
         public void Boost_suspends_the_chosen_process_with_progress_and_restore_resumes_it()
         {
-            string name = "ixb" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var dummy = StartDummy(name);
+            // A long-running process under a name of its own, so boost touches nothing else.
+            string name;
+            var dummy = NativeTestHelper.StartNamedSleeper(NativeTestHelper.NewDirectory(), out name);
             var service = new GameBoostService();
             try
             {
@@ -54,7 +42,7 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
                 Assert.Equal(OperateResult.Success, boost.Item1);
                 Assert.Equal(BoostState.Boosted, boost.Item2);
                 Assert.True(service.CheckIsBoosted());
-                Assert.Equal('T', ProcState(dummy.Id));
+                Assert.Equal('T', NativeTestHelper.ProcessState(dummy.Id, 'T'));
                 Assert.Equal(100, progress.Last().MainProgress);
                 Assert.Equal(100, progress.Last().SuspendProcessesProgress);
 
@@ -62,7 +50,7 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
                 var restore = service.RestoreFromBoost();
                 Assert.Equal(BoostState.Normal, restore.Item2);
                 Assert.False(service.CheckIsBoosted());
-                Assert.NotEqual('T', ProcState(dummy.Id));
+                Assert.Equal('S', NativeTestHelper.ProcessState(dummy.Id, 'S'));
                 Assert.Equal(100, progress.Last().MainProgress);
             }
             finally
@@ -80,7 +68,6 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
                 service.SetProcessStatus(process);
             }
             dummy.Kill();
-            File.Delete(Path.Combine(Path.GetTempPath(), name));
         }
 
         [Fact]
