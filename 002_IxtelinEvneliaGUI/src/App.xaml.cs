@@ -18,6 +18,7 @@ using Ixtelin.Evnelia.Services.Commons;
 using Ixtelin.Evnelia.Services.DataTracking;
 using Ixtelin.Evnelia.Services.SSO;
 using Ixtelin.Evnelia.Services.System;
+using Ixtelin.Evnelia.Services.Utilities;
 using Ixtelin.Evnelia.Toolkit.Controls;
 using Ixtelin.Evnelia.View.Main;
 using Ixtelin.Evnelia.ViewModel;
@@ -205,6 +206,7 @@ namespace Ixtelin.Evnelia.GUI
 
             ViewModelLocator.MainWindowVM.ActiveVM = ViewModelLocator.MainNavigationVM;
 
+            SweepstakeService.Default.Init(user.ServerID, Dispatcher);
             StartServices(user);
         }
 
@@ -213,6 +215,7 @@ namespace Ixtelin.Evnelia.GUI
             ViewModelLocator.SignUpOrLoginVM.ActiveVM = ViewModelLocator.LoginVM;
             ViewModelLocator.MainWindowVM.ActiveVM = ViewModelLocator.SignUpOrLoginVM;
 
+            SweepstakeService.Default.Reset();
             await DCSService.Stop();
             await ClientManagerService.Default.StopListenAsync();
         }
