@@ -193,7 +193,9 @@ namespace Ixtelin.Evnelia.GUI
             appConfig.AppRunTimes++;
             await ConfigService.SaveAppConfigAsync(appConfig);
 
-            DataRepository.Default["UserConfig"] = await ConfigService.ReadUserConfigAsync() ?? new UserConfig();
+            var userConfig = await ConfigService.ReadUserConfigAsync() ?? new UserConfig();
+            DataRepository.Default["UserConfig"] = userConfig;
+            PlaySoundService.EnableSound = userConfig.EnableSound;
             UserProfile userProfile = user.OfflineMode
                 ? await ConfigService.ReadUserProfileAsync()
                 : await ServiceLocator.AccountService.GetUserInfoAsync();
