@@ -3,7 +3,6 @@
  * that do no validation. The screenshot factories return untyped objects, and NavigateToIntro runs
  * the stored navigation delegate only when one has been assigned.
  */
-using Ixtelin.WPF.Library.Command;
 using System;
 using System.ComponentModel;
 

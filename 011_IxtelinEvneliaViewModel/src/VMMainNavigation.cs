@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
-using Ixtelin.GoogleAnalytics.Core;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Helpers.DeviceStatus;
 using Ixtelin.Evnelia.Services.Utilities;
 using Ixtelin.Evnelia.ViewModel;
 using Ixtelin.Evnelia.ViewModel.Community;

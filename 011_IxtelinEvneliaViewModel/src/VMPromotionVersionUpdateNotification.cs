@@ -3,7 +3,6 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Input;
-using Ixtelin.GoogleAnalytics.Core.Customized;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
 

@@ -1,11 +1,5 @@
 using Ninject;
 using Ixtelin.Component.FPSServiceEx;
-using Ixtelin.GameBooster.Model;
-using Ixtelin.GameBooster.Toolkit;
-using Ixtelin.GameBooster.WpfControls;
-using Ixtelin.GameScanner.Common;
-using Ixtelin.GameStore.Common.Models.GameModel;
-using Ixtelin.Evnelia.ServiceAgent;
 using Ixtelin.Evnelia.Services.GameStore;
 using Ixtelin.Evnelia.ViewModel.Commons;
 using Ixtelin.Evnelia.ViewModel.Community;

@@ -1,17 +1,12 @@
 namespace Ixtelin.Evnelia.ViewModel.GameCast {
     using Ixtelin.Evnelia.Model;
-    using Ixtelin.Evnelia.Model.Common.RCException;
     using Ixtelin.Evnelia.Model.Community;
     using Ixtelin.Evnelia.Model.FPS;
-    using Ixtelin.Evnelia.Model.Social;
     using Ixtelin.Evnelia.Model.System;
     using Ixtelin.Evnelia.Services;
     using Ixtelin.Evnelia.Services.Community;
-    using Ixtelin.Evnelia.Services.Social;
-    using Ixtelin.Evnelia.Services.Social.SNS;
     using Ixtelin.Evnelia.Services.System;
     using Ixtelin.Evnelia.ViewModel.Community;
-    using Ixtelin.Evnelia.ViewModel.Community.Scenes;
     using Ixtelin.SNS;
     using Ixtelin.WPF.Library.MVVM;
     using Ixtelin.WPF.Library.MVVM.Command;

@@ -5,9 +5,7 @@ using Ixtelin.WPF.Library.MVVM.Command;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.View.Cortex;
 using Microsoft.Win32;
-using RzStorage;
 
 namespace Ixtelin.Evnelia.ViewModel.GameCast
 {

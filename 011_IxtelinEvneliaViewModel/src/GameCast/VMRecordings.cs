@@ -1,5 +1,4 @@
 using Ixtelin.Component.FPSServiceEx;
-using Ixtelin.GoogleAnalytics.Core;
 using Ixtelin.Evnelia.Model.Community;
 using Ixtelin.Evnelia.Model.FPS;
 using Ixtelin.Evnelia.Model.System;

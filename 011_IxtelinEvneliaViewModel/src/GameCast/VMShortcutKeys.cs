@@ -1,15 +1,12 @@
 using System;
-using IxtelinCortex.GoogleAnalytics.Model;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.Component.FPSServiceEx;
-using Ixtelin.Evnelia.DataModel.GameCast;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.MVVM.Command;
 using System.Windows;
 using System.Windows.Input;
-using Ixtelin.Evnelia.GoogleAnalytics.Model;
 
 namespace Ixtelin.Evnelia.ViewModel.GameCast
 {

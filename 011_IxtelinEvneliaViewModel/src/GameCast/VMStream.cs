@@ -11,7 +11,6 @@ using Ixtelin.Evnelia.Model.FPS;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.System;
-using Ixtelin.Evnelia.Toolkit.Resource;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
 using Ixtelin.WPF.Library.MVVM.Messaging;

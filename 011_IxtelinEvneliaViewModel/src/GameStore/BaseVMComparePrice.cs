@@ -1,9 +1,7 @@
 using Ninject;
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
-using Ixtelin.Evnelia.Model.GameStore;
 using Ixtelin.Evnelia.Services.GameStore;
-using RestSharp.Contrib;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -11,11 +9,9 @@ using System.Diagnostics;
 using System.Windows;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services.System;
-using Ixtelin.Evnelia.Services.MVVM;
 using Ixtelin.Evnelia.Model.BigData;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Services.BigData;
-using Ixtelin.Evnelia.Model.Report.HttpParams;
 using Ixtelin.Evnelia.Services;
 
 namespace Ixtelin.Evnelia.ViewModel.GameStore

@@ -1,6 +1,5 @@
 namespace Ixtelin.Evnelia.ViewModel.GameStore
 {
-    using Ixtelin.Evnelia.Model.Enums;
 
     public class EnumItem : Ixtelin.WPF.Library.ObservableObject
     {

@@ -1,8 +1,6 @@
 namespace Ixtelin.Evnelia.ViewModel.GameStore
 {
     using Ixtelin.GameStore.Models;
-    using Ixtelin.Evnelia.Model.Enums;
-    using Ixtelin.Evnelia.Toolkit.Marshalling;
     using Ixtelin.WPF.Library;
 
     public class GameEx : ObservableObject

@@ -2,9 +2,7 @@
  * Turns a latest-games group into a recommendations group by giving it a recommendations games
  * source and making its more action always available, where it opens the full recommended view.
  */
-using Ixtelin.GameBooster.Toolkit.WPF;
 using Ixtelin.GameStore.Models;
-using Ixtelin.WPF.Library.Commands;
 using Ixtelin.Evnelia.Toolkit;
 using Ixtelin.Evnelia.Toolkit.Controls;
 

@@ -11,19 +11,11 @@ using Ixtelin.Evnelia.Model;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
 using Ixtelin.WPF.Library.MVVM.Messaging;
-using Ixtelin.Evnelia.Services.UserData;
-using Ixtelin.Evnelia.ViewModel.Setting;
 using Ixtelin.WPF.Library;
-using Ixtelin.Evnelia.View.GameStore;
-using RzCommon;
-using Ixtelin.Evnelia.Events;
-using Ixtelin.Evnelia.View;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.BigData;
 using Ixtelin.GameStore;
-using RzStorage;
 using Ixtelin.GameStore.Models;
-using RzLog;
 using Ixtelin.Evnelia.Services.GameStore;
 
 namespace Ixtelin.Evnelia.ViewModel.GameStore

@@ -11,14 +11,12 @@ using Ixtelin.GameStore.Models;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
 using Ixtelin.WPF.Library.MVVM.Messaging;
-using Ixtelin.Evnelia.Model.Result;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.GameStore;
 using Ixtelin.Evnelia.Services.Core;
 using Ixtelin.Evnelia.Services.Games;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.ViewModel.Games;
-using Ixtelin.Evnelia.Services.Messages;
 
 namespace Ixtelin.Evnelia.ViewModel.GameStore
 {

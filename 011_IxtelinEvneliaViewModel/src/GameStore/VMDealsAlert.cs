@@ -3,7 +3,6 @@ using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.BigData;
 using Ixtelin.Evnelia.Services.GameStore;
-using Ixtelin.Evnelia.Toolkit.Event;
 using Ixtelin.Evnelia.Toolkit.Helper;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;

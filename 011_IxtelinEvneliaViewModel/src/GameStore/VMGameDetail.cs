@@ -2,7 +2,6 @@ using Ninject;
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
-using Ixtelin.Evnelia.Model.Game;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.BigData;
 using Ixtelin.Evnelia.Services.Core;

@@ -7,10 +7,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
     using System.Windows.Input;
     
     using Ixtelin.WPF.Library.MVVM.Command;
-    using Ixtelin.WPF.Library.ObservableModel;
     using Ixtelin.GameStore.Models;
-    using CommonService = Ixtelin.GameBooster.Services.Common;
-    using DataService = Ixtelin.GameBooster.Services.Data;
     
     public class VMLatestHeader : VMLatestGameGroup
     {

@@ -1,6 +1,5 @@
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
-using Ixtelin.Evnelia.Services.AppList;
 using Ixtelin.Evnelia.Services.BigData;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.MVVM;

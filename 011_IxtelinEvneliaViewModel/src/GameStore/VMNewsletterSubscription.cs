@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.GameStore;
 using Ixtelin.WPF.Library.MVVM.Command;
-using Ixtelin.WPF.Library.MVVM.Data;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.GameStore;
 using Ixtelin.Evnelia.Services.Games;

@@ -13,10 +13,7 @@ using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.GameStore;
 using Ixtelin.Evnelia.Services.Games;
 using Ixtelin.WPF.Library.MVVM;
-using Ixtelin.WPF.Library.MVVM.Collections;
 using Ixtelin.WPF.Library.MVVM.Command;
-using Ixtelin.WPF.Library.MVVM.CustomValidation;
-using Ixtelin.WPF.Library.MVVM.Data;
 using Ixtelin.WPF.Library.MVVM.Threading;
 
 namespace Ixtelin.Evnelia.ViewModel.GameStore

@@ -1,8 +1,6 @@
 using Ninject;
-using Ixtelin.GameBooster.Model;
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
-using Ixtelin.Evnelia.Model.BigData.DCS;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.BigData;
@@ -18,8 +16,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Ixtelin.Evnelia.Model;
-using Ixtelin.WPF.Library.MVVM.Common;
-using Ixtelin.Evnelia.Services.Models;
 namespace Ixtelin.Evnelia.ViewModel.GameStore
 {
     /// <summary>

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
-using Ixtelin.Evnelia.Services.Cloud.GameStore;
-using Ixtelin.GameStore.Model.ThirdpartWishlistSync;
 using Ixtelin.WPF.Library.MVVM.Messaging;
 
 namespace Ixtelin.Evnelia.ViewModel.GameStore

@@ -1,8 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell;
-using Ixtelin.GameBooster.Model.Core;
-using Ixtelin.GameBooster.Services;
-using Ixtelin.GameBooster.Toolkit.Collections;
-using Ixtelin.GameBooster.Toolkit.Extensions;
 using Ixtelin.Evnelia.Model.Core;
 using Ixtelin.Evnelia.Model.VR;
 using Ixtelin.Evnelia.Services;

@@ -1,11 +1,7 @@
 using System;
 using Ixtelin.WPF.Library.MVVM;
-using Ixtelin.Evnelia.Model.Hardware;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Telemetry;
 using Ixtelin.Evnelia.Model;
-using Ixtelin.Evnelia.ViewModel.NotInstalled;
-using Ixtelin.Evnelia.ViewModel.Local;
 using Ixtelin.Evnelia.ViewModel.GameStore;
 using Ixtelin.WPF.Library;
 using Ixtelin.Evnelia.Model.System;

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using Ixtelin.Emily.Common;
-using Ixtelin.GoogleAnalytics.Core;
 using Ixtelin.Evnelia.Model.BigData;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.Core;

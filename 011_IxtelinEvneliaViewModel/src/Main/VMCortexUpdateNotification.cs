@@ -1,8 +1,6 @@
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Interface;
 using Ixtelin.Evnelia.Services.System;
-using Ixtelin.Evnelia.Services.SystemInfo;
 using Ixtelin.Evnelia.ViewModel.Settings;
 using Ixtelin.UpdateClient;
 using Ixtelin.WPF.Library;

@@ -10,8 +10,6 @@
  */
 using Ixtelin.CloudDrive;
 using Ixtelin.CloudDrive.InterfaceDefine;
-using Ixtelin.CloudDrive.Models;
-using Ixtelin.CloudDrive.ViewModel;
 using Ixtelin.WPF.Library.Helper;
 
 
@@ -24,7 +22,6 @@ using Ixtelin.Evnelia.Model.Utilities;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.Utilities;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.ViewModel.Dialog;
 using Ixtelin.Evnelia.Model;
 
 namespace Ixtelin.Evnelia.ViewModel.Utilities

@@ -11,7 +11,6 @@ using Ixtelin.Evnelia.Model.Core;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.Utilities;
-using Ixtelin.Evnelia.View;
 using Ixtelin.Evnelia.ViewModel.Games;
 
 namespace Ixtelin.Evnelia.ViewModel.Utilities

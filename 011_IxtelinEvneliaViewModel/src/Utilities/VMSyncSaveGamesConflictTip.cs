@@ -1,5 +1,4 @@
 using Ixtelin.Evnelia.Model.Utilities;
-using Ixtelin.Evnelia.Model.WindowsManager;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
 using System;

@@ -9,9 +9,7 @@ using Ixtelin.WPF.Library.MVVM.Messaging;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.WPF.Library.MVVM.Coercion;
 using Ixtelin.WPF.Library.MVVM.Threading;
-using Ixtelin.Evnelia.TemporaryObsolete.Procedure;
 
 namespace Ixtelin.Evnelia.ViewModel.VR
 {

@@ -9,10 +9,8 @@ using Ixtelin.VR;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
-using Ixtelin.WPF.Library.MVVM.Coercion;
 using Ixtelin.WPF.Library.MVVM.Messaging;
 using Ixtelin.WPF.Library.MVVM.Threading;
-using Ixtelin.Evnelia.Storage;
 
 namespace Ixtelin.Evnelia.ViewModel.VR
 {

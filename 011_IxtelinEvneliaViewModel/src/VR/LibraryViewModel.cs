@@ -1,6 +1,5 @@
 using Ixtelin.Emily.Common;
 using Ixtelin.Evnelia.Model.VR;
-using Ixtelin.VR.Services.Functional;
 using Ixtelin.WPF.Library;
 using System.ComponentModel;
 

@@ -1,7 +1,6 @@
 using System;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Apps;
 using Ixtelin.Evnelia.ViewModel.Commons;
 using Ixtelin.VR;
 using Ixtelin.WPF.Library;
