@@ -59,6 +59,11 @@ namespace Ixtelin.Evnelia.ViewModel
             Bind<VMGameBox>().ToSelf().InSingletonScope();
             Bind<VMSaveGames>().ToSelf().InSingletonScope();
             Bind<VMShareIndicatorGroup>().ToSelf().InSingletonScope();
+
+            // One state that several view models and views share: the balloon tip that VMGameBox fills and its views show,
+            // the wishlist settings that the settings page, the wishlist and the subscriptions change
+            Bind<VMRestoreProgressBalloonTip>().ToSelf().InSingletonScope();
+            Bind<VMThirdpartWishlistSync>().ToSelf().InSingletonScope();
         }
     }
 }

@@ -1,7 +1,7 @@
 using Ixtelin.Emily.Common;
+using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.Exceptions;
 using Ixtelin.Evnelia.Services.System;
-using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.Evnelia.ViewModel.Commons;
 using Ixtelin.Storage;
 using Ixtelin.Storage.Feedback;

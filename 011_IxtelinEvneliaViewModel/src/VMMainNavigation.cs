@@ -79,7 +79,7 @@ namespace Ixtelin.Evnelia.ViewModel
 
             switch (param)
             {
-                case MainNavigationType.Home:
+                case MainNavigationType.Games:
                 default:
                     ActiveVM = GamesNavigationVM;
                     GamesNavigationVM.ParentVM = this;
@@ -98,6 +98,9 @@ namespace Ixtelin.Evnelia.ViewModel
                     break;
                 case MainNavigationType.GameCast:
                     ActiveVM = GameCastNavigationVM;
+                    break;
+                case MainNavigationType.Settings:
+                    ActiveVM = ViewModelLocator.SettingsNavigationVM;
                     break;
             }
 
@@ -169,9 +172,9 @@ namespace Ixtelin.Evnelia.ViewModel
 
         void ReceivedLockNavigationMessage(LockNavigationMessage msg)
         {
-            if (msg.LockedUIContainer.ContainsKey(SystemNavigation.Header))
+            if (msg.LockedUIContainer.ContainsKey(SystemNavigation.Main))
             {
-                IsUnlockedUI = msg.LockedUIContainer[SystemNavigation.Header];
+                IsUnlockedUI = msg.LockedUIContainer[SystemNavigation.Main];
             }
         }
         #endregion

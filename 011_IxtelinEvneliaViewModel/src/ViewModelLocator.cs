@@ -129,25 +129,25 @@ namespace Ixtelin.Evnelia.ViewModel
         /// <summary>
         /// Boost and Restore progress
         /// </summary>
-        public static VMBoostRestoreProgressTip BoostAndRestoreProgressVM
+        public static VMBoostAndRestoreProgress BoostAndRestoreProgressVM
         {
-            get { return KernelLoader.Kernel.Get<VMBoostRestoreProgressTip>(); }
+            get { return KernelLoader.Kernel.Get<VMBoostAndRestoreProgress>(); }
         }
 
         /// <summary>
         /// Boost and Restore balloon tip
         /// </summary>
-        public static VMBoostRestoreBalloonTip RestoreProgressBalloonTipVM
+        public static VMRestoreProgressBalloonTip RestoreProgressBalloonTipVM
         {
-            get { return KernelLoader.Kernel.Get<VMBoostRestoreBalloonTip>(); }
+            get { return KernelLoader.Kernel.Get<VMRestoreProgressBalloonTip>(); }
         }
 
         /// <summary>
         /// Game detail
         /// </summary>
-        public static Games.VMGameDetail GameDetailVM
+        public static GameStore.VMGameDetail GameDetailVM
         {
-            get { return KernelLoader.Kernel.Get<Games.VMGameDetail>(); }
+            get { return KernelLoader.Kernel.Get<GameStore.VMGameDetail>(); }
         }
 
         /// <summary>

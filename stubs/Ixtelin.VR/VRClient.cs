@@ -35,9 +35,13 @@ namespace Ixtelin.VR
 
         Task PostUserDeviceAsync(int deviceId);
 
+        Task DeleteUserDeviceAsync(int deviceId);
+
         Task PostDeviceFeedbackAsync(string name, string type, string comment);
 
         Task<CommentsPage> GetCommentsAsync(int offset, int count, int reviewId);
+
+        Task PostCommentAsync(int reviewId, string content);
 
         Task ReportReviewAsync(int reviewId, ReportStatuses report);
 
@@ -138,6 +142,11 @@ namespace Ixtelin.VR
             return SendAsync<JToken>(HttpMethod.Post, "user/devices", new JObject { ["ID"] = deviceId });
         }
 
+        public Task DeleteUserDeviceAsync(int deviceId)
+        {
+            return SendAsync<JToken>(HttpMethod.Delete, "user/devices" + Query("id", deviceId), null);
+        }
+
         public Task PostDeviceFeedbackAsync(string name, string type, string comment)
         {
             return SendAsync<JToken>(HttpMethod.Post, "devices/feedback", new JObject { ["Name"] = name, ["Type"] = type, ["Comment"] = comment });
@@ -146,6 +155,11 @@ namespace Ixtelin.VR
         public Task<CommentsPage> GetCommentsAsync(int offset, int count, int reviewId)
         {
             return SendAsync<CommentsPage>(HttpMethod.Get, "reviews/" + reviewId + "/comments" + Query("offset", offset, "count", count), null);
+        }
+
+        public Task PostCommentAsync(int reviewId, string content)
+        {
+            return SendAsync<JToken>(HttpMethod.Post, "reviews/" + reviewId + "/comments", new JObject { ["Content"] = content });
         }
 
         public Task ReportReviewAsync(int reviewId, ReportStatuses report)

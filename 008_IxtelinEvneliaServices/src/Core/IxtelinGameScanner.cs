@@ -188,6 +188,15 @@ namespace Ixtelin.Evnelia.Services.Core
         }
 
         /// <summary>
+        /// 从用户游戏列表中移除游戏
+        /// </summary>
+        public bool RemoveUserGame(Guid entryGuid)
+        {
+            var signature = Client.RzGSC_GetGameSignature(entryGuid);
+            return signature != null && Client.RzGSC_RemoveGameInUserGameList(signature) == GameScannerErrorCode.GS_SUCCESS;
+        }
+
+        /// <summary>
         /// 保存添加游戏时选定的封面：上传的封面保存为自定义封面，选取的背景色保存到封面背景配置
         /// </summary>
         public async Task SetGameCover(Guid gameGuid, GameCoverType coverType, BitmapSource coverSource, Brush coverBackground)

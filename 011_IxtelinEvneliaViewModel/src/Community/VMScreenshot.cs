@@ -723,7 +723,7 @@ namespace Ixtelin.Evnelia.ViewModel.Community
                 case ImageType.BMP:
                     return ScreenshotFileTypes.BMP;
                 case ImageType.JPEG:
-                    return ScreenshotFileTypes.JPG;
+                    return ScreenshotFileTypes.JPEG;
                 case ImageType.PNG:
                     return ScreenshotFileTypes.PNG;
                 default:

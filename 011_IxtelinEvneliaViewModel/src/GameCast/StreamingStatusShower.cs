@@ -83,7 +83,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
             }
         }
 
-        private StreamingStatus status = StreamingStatus.NotLiving;
+        private StreamingStatus status = StreamingStatus.Complete;
         public StreamingStatus Status
         {
             get
@@ -97,7 +97,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                 {
                     status = value;
 
-                    if (status != StreamingStatus.NotLiving)
+                    if (status != StreamingStatus.Complete)
                     {
                         IsStreaming = true;
                         IsRecording = false;
@@ -114,7 +114,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
         }
 
 
-        private RecordingStatus recordStatus = RecordingStatus.NotRecording;
+        private RecordingStatus recordStatus = RecordingStatus.Stopped;
         public RecordingStatus RecordStatus
         {
             get
@@ -128,7 +128,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                 {
                     recordStatus = value;
 
-                    if (recordStatus == RecordingStatus.Recording)
+                    if (recordStatus == RecordingStatus.Started)
                     {
                         this.IsRecording = true;
                         IsStreaming = false;
@@ -199,7 +199,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
         {
             RecordStatus = e;
 
-            if (RecordStatus == RecordingStatus.Recording)
+            if (RecordStatus == RecordingStatus.Started)
             {
                 StreamingTime = TimeSpan.Zero;
                 timer.Start();
@@ -214,7 +214,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
         void Instance_StreamingStatusChanged(object sender, StreamingStatus e)
         {
             Status = e;
-            if (Status == StreamingStatus.Living)
+            if (Status == StreamingStatus.Live)
             {
                 StreamingTime = TimeSpan.Zero;
                 timer.Start();

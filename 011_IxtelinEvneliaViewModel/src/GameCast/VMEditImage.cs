@@ -76,10 +76,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         {
                             switch (EditImageType)
                             {
-                                case EditImageTypes.BRBImage:
+                                case EditImageTypes.BRB:
                                     ImagePath = FPSConfigManager.DefaultBRBPath;
                                     break;
-                                case EditImageTypes.WaterMarkImage:
+                                case EditImageTypes.WaterMark:
                                     ImagePath = FPSConfigManager.DefaultWatermarkPath;
                                     break;
                             }
@@ -89,10 +89,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             bool isCanReset = false;
                             switch (EditImageType)
                             {
-                                case EditImageTypes.BRBImage:
+                                case EditImageTypes.BRB:
                                     isCanReset = ImagePath != FPSConfigManager.DefaultBRBPath;
                                     break;
-                                case EditImageTypes.WaterMarkImage:
+                                case EditImageTypes.WaterMark:
                                     isCanReset = ImagePath != FPSConfigManager.DefaultWatermarkPath;
                                     break;
                             }
@@ -118,10 +118,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             {
                                 switch (EditImageType)
                                 {
-                                    case EditImageTypes.BRBImage:
+                                    case EditImageTypes.BRB:
                                         Parent.BrbPath = imagePath;
                                         break;
-                                    case EditImageTypes.WaterMarkImage:
+                                    case EditImageTypes.WaterMark:
                                         Parent.WaterMarkPath = imagePath;
                                         break;
                                 }
@@ -134,10 +134,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             bool isCanSave = false;
                             switch (EditImageType)
                             {
-                                case EditImageTypes.BRBImage:
+                                case EditImageTypes.BRB:
                                     isCanSave = ImagePath != Parent.BrbPath;
                                     break;
-                                case EditImageTypes.WaterMarkImage:
+                                case EditImageTypes.WaterMark:
                                     isCanSave = ImagePath != Parent.WaterMarkPath;
                                     break;
                             }

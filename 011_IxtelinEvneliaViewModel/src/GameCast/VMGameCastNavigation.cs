@@ -72,7 +72,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
             }
             switch (param)
             {
-                case GameCastNavigationTypes.Ingame:
+                case GameCastNavigationTypes.InGame:
                     ActiveVM = ViewModelLocator.GameCastInGameVM;
                     CurrentPage = param;
                     break;

@@ -72,11 +72,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
 
             if (type == MediaTypes.Video)
             {
-                videoExtension = new string[] { };
-            }
-            else if (type == MediaTypes.Image)
-            {
                 imageExtension = new string[] { };
+            }
+            else if (type == MediaTypes.Picture)
+            {
+                videoExtension = new string[] { };
             }
 
             return MediaFileService.GetRecordingFiles(mediaFileDirectory, imageExtension, videoExtension, gameName);
@@ -123,12 +123,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             if (result != null)
             {
                 if (result == true)
-                    return AuthResults.Success;
+                    return AuthResults.Succeed;
 
-                return AuthResults.Error;
+                return AuthResults.Failed;
             }
 
-            return AuthResults.InvalidResult;
+            return AuthResults.None;
         }
 
         public async Task<bool> ShareTextToTwitter(string content)
@@ -164,19 +164,19 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             if (result != null)
             {
                 if (result == true)
-                    return AuthResults.Success;
+                    return AuthResults.Succeed;
                 else
                 {
                     if (feedbackFragment.Query.Contains("user_denied"))
                     {
-                        return AuthResults.UserCancel;
+                        return AuthResults.Canceled;
                     }
 
-                    return AuthResults.Error;
+                    return AuthResults.Failed;
                 }
             }
 
-            return AuthResults.InvalidResult;
+            return AuthResults.None;
         }
 
         public AuthResults SetYoutubeToken(Uri feedbackFragment, string documentTitle)
@@ -186,12 +186,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             if (result != null)
             {
                 if (result == true)
-                    return AuthResults.Success; 
+                    return AuthResults.Succeed; 
 
-                return AuthResults.Error;
+                return AuthResults.Failed;
             }
 
-            return AuthResults.InvalidResult;
+            return AuthResults.None;
         }
 
         public bool ShareMediaToFaceBook(string name, string fullPath, string title, string description, ShareCommandType type)
@@ -222,7 +222,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             vmFacebookSharing.OnShareProcessChaged += shareIndicatorItemVM_OnShareProcessChaged;
             vmFacebookSharing.OnShareProcessComplete += shareIndicatorItemVM_OnShareProcessComplete;
 
-            if (type == ShareCommandType.Picture)
+            if (type == ShareCommandType.ShareScreenshotToFacebook)
             {
                 vmFacebookSharing.SharePictureToFacebook();
             }
@@ -240,7 +240,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             this.CancelSharing(type, fullPath);
         }
 
-        public bool ShareMediaToYouTube(string name, string fullPath, string title, string description, ShareCommandType type = ShareCommandType.Video)
+        public bool ShareMediaToYouTube(string name, string fullPath, string title, string description, ShareCommandType type = ShareCommandType.ShareVideoToYouTube)
         {
             var item = this.GetSharingCurrentFile(type, fullPath);
             if (item != null)
@@ -260,7 +260,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
                 Name = name,
                 Title = title,
                 Description = desc,
-                YouTubeShareCategory = YouTubeShareCategory.Gaming
+                YouTubeShareCategory = YouTubeShareCategory.Games
             };
 
             var vmYouTubeSharing = ViewModelLocator.YouTubeShareIndicatorItemVM;
@@ -275,13 +275,13 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             return true;
         }
 
-        public void CancelShareMediaToYouTube(string fullPath, ShareCommandType type = ShareCommandType.Video)
+        public void CancelShareMediaToYouTube(string fullPath, ShareCommandType type = ShareCommandType.ShareVideoToYouTube)
         {
 
             this.CancelSharing(type, fullPath);
         }
 
-        public bool SharePictureToTwitter(string fullPath, string description, ShareCommandType type = ShareCommandType.Twitter)
+        public bool SharePictureToTwitter(string fullPath, string description, ShareCommandType type = ShareCommandType.SharePictureToTwitter)
         {
             var item = this.GetSharingCurrentFile(type, fullPath);
             if (item != null)
@@ -315,7 +315,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast {
             return true;
         }
 
-        public void CancelSharePictureToTwitter(string fullPath, ShareCommandType type = ShareCommandType.Twitter)
+        public void CancelSharePictureToTwitter(string fullPath, ShareCommandType type = ShareCommandType.SharePictureToTwitter)
         {
             this.CancelSharing(type, fullPath);
         }

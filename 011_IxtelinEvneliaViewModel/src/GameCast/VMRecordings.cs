@@ -673,7 +673,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
             if (viewType != RecordingViewType.All)
             {
-                if (viewType == RecordingViewType.Image && e.Item is VideoFileInfo)
+                if (viewType == RecordingViewType.Screenshot && e.Item is VideoFileInfo)
                 {
                     e.Accepted = false;
                 }

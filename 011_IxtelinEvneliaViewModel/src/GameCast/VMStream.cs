@@ -551,10 +551,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                                                                         editImage.Parent = this;
                                                                         switch (type)
                                                                         { 
-                                                                            case EditImageTypes.EditBRBImage:
+                                                                            case EditImageTypes.BRB:
                                                                                 editImage.ImagePath = BrbPath;
                                                                                 break;
-                                                                            case EditImageTypes.EditWaterMarkImage:
+                                                                            case EditImageTypes.WaterMark:
                                                                                 editImage.ImagePath = waterMarkPath;
                                                                                 break;
                                                                         }

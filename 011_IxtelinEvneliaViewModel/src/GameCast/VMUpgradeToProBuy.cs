@@ -18,7 +18,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
         bool isActiving = false;
         string key1, key2, key3, key4;
-        ActivationErrors activeError = ActivationErrors.Unknow;
+        ActivationErrors activeError = ActivationErrors.None;
 
         #endregion
 
@@ -102,7 +102,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
         public bool HasHttpError
         {
-            get { return ActiveError == ActivationErrors.HttpError; }
+            get { return ActiveError == ActivationErrors.Http; }
         }
 
         public bool HasWrongKeyError
@@ -112,7 +112,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
         public bool HasSystemError
         {
-            get { return ActiveError == ActivationErrors.TrialExpired; }
+            get { return ActiveError == ActivationErrors.System; }
         }
 
         public bool HasUsedKeyError
@@ -162,7 +162,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
             {
                 return _activeCommand ?? (_activeCommand = new RelayCommand( async () =>
                     {
-                        ActiveError = ActivationErrors.Unknow;
+                        ActiveError = ActivationErrors.None;
 
                         IsActiving = true;
 

@@ -43,12 +43,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             try
             {
-                _parent.ErrorKey = GameStoreController.GetErrorMessageKey(GameStoreResponseStatuses.InternalError);
+                _parent.ErrorKey = GameStoreController.GetErrorMessageKey(GameStoreResponseStatuses.Exception);
 
                 var client = new GameStoreClientEx(ServiceLocator.AccountService);
 
                 var response = await client.GetAllPromotionsAsync(_filter);
-                if (response.Status != GameStoreResponseStatuses.OK)
+                if (response.Status != GameStoreResponseStatuses.Success)
                 {
                     _parent.ErrorKey = GameStoreController.GetErrorMessageKey(response.Status);
                     throw new Exception(string.Format("[AllPromotionSource] [GetAllPromotionsAsync] failed, status: [{0}]", response.Status));
@@ -57,7 +57,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 if (_parent.CurrentServerTime == DateTime.MinValue)
                 {
                     var updateServerTimeResponse = await client.UpdateServerTimeAsync(false);
-                    if (updateServerTimeResponse.Status != GameStoreResponseStatuses.OK)
+                    if (updateServerTimeResponse.Status != GameStoreResponseStatuses.Success)
                     {
                         _parent.ErrorKey = GameStoreController.GetErrorMessageKey(updateServerTimeResponse.Status);
                         throw new Exception(string.Format("[AllPromotionSource] [UpdateServerTimeAsync] failed, status: [{0}]", updateServerTimeResponse.Status));

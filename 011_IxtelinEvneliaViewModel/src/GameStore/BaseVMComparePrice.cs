@@ -257,7 +257,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 response.Description = ex.ToString();
-                response.Status = GameStoreResponseStatuses.InternalError;
+                response.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [BaseVMComparePrice] AddWishAsync failed.\r\n{0}", ex));
             }
 
@@ -329,7 +329,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 response.Description = ex.ToString();
-                response.Status = GameStoreResponseStatuses.InternalError;
+                response.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [BaseVMComparePrice] RemoveWishAsync failed.\r\n{0}", ex));
             }
             if (GameStoreController.HandleResponse(response, "RemoveWish失败", true))
@@ -616,7 +616,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                     catch (Exception ex)
                     {
                         response.Description = ex.ToString();
-                        response.Status = GameStoreResponseStatuses.InternalError;
+                        response.Status = GameStoreResponseStatuses.Exception;
                         UtilityHelper.PrintLog(string.Format("[BaseVMComparePrice] [GetCoupon] GetCouponAsync failed.\r\n{0}", ex));
                     }
 

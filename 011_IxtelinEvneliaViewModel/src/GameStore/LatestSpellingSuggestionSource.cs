@@ -1,3 +1,4 @@
+using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.GameStore;
@@ -37,7 +38,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[Deals] [Update Game spelling suggestion] failed: {0}", ex), addTime: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [Update Game spelling suggestion] failed: {0}", ex));
                 throw ex;
             }
         }

@@ -1,3 +1,4 @@
+using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.GameStore;
@@ -45,7 +46,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[Latest] load more [{0}] failed: {1}", category.Title, ex), addTime: false);
+                UtilityHelper.PrintLog(string.Format("[Latest] load more [{0}] failed: {1}", category.Title, ex));
                 throw;
             }
 

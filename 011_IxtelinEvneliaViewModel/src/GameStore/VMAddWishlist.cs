@@ -102,7 +102,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 response.Description = ex.ToString();
-                response.Status = GameStoreResponseStatuses.InternalError;
+                response.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [AddWishlist] AddWishAsync failed.\r\n{0}", ex), null, true);
             }
             if (response.Description != "OK" && GameStoreController.HandleResponse(response, "AddWish失败", true))

@@ -639,7 +639,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                     }
                     catch (Exception ex)
                     {
-                        UtilityHelper.PrintLog(String.Format("[VMAllGames] ExecuteGoToComparePriceCommand collect bigdata failed.\r\n{0}", ex), printConsole: true);
+                        UtilityHelper.PrintLog(String.Format("[VMAllGames] ExecuteGoToComparePriceCommand collect bigdata failed.\r\n{0}", ex), console: true);
                     }
                 }
             }
@@ -768,11 +768,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 response.Description = ex.ToString();
-                response.Status = GameStoreResponseStatuses.InternalError;
-                UtilityHelper.PrintLog(String.Format("[AllGames] [ExecuteUpdateSearchTipsCommand] GetSearchTipsAsync failed.\r\n{0}", ex), printConsole: true);
+                response.Status = GameStoreResponseStatuses.Exception;
+                UtilityHelper.PrintLog(String.Format("[AllGames] [ExecuteUpdateSearchTipsCommand] GetSearchTipsAsync failed.\r\n{0}", ex), console: true);
             }
 
-            if (response.Status == GameStoreResponseStatuses.Ok)
+            if (response.Status == GameStoreResponseStatuses.Success)
             {
                 searchTips = response.Data.ToList();
             }
@@ -843,7 +843,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(String.Format("[VMAllGames] IsHideOwnedChange failed.\r\n{0}", ex), printConsole: true);
+                UtilityHelper.PrintLog(String.Format("[VMAllGames] IsHideOwnedChange failed.\r\n{0}", ex), console: true);
             }
             finally
             {
@@ -892,7 +892,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
         protected bool IsNeedShowEmptyMessage(IGameStoreResponse<IEnumerable<Game>> receivedModel)
         {
-            if (receivedModel.Status == GameStoreResponseStatuses.Ok)
+            if (receivedModel.Status == GameStoreResponseStatuses.Success)
             {
                 if (Games == null || Games.Count == 0)
                 {
@@ -926,12 +926,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             if (CurrentPage <= 0)
             {
-                SetLoading(loading: true, collapsedWhenPressedTimeSpanMs: 200);
+                SetLoading(loading: true, waitMilliseconds: 200);
             }
             else
             {
                 const int defaultCollapsedWhenPressedTimeSpanMs = 3000;
-                SetLoadingNext(loading: true, collapsedWhenPressedTimeSpanMs: defaultCollapsedWhenPressedTimeSpanMs);
+                SetLoadingNext(loading: true, waitMilliseconds: defaultCollapsedWhenPressedTimeSpanMs);
             }
 
             SearchCommand.RaiseCanExecuteChanged();
@@ -948,7 +948,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(String.Format("[Deals] [AllGames] [LoadGames] UpdateServerTimeAsync failed.\r\n{0}", ex), printConsole: true);
+                UtilityHelper.PrintLog(String.Format("[Deals] [AllGames] [LoadGames] UpdateServerTimeAsync failed.\r\n{0}", ex), console: true);
             }
 
             #endregion
@@ -987,8 +987,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 result.Description = ex.ToString();
-                result.Status = GameStoreResponseStatuses.InternalError;
-                UtilityHelper.PrintLog(String.Format("[Deals] [AllGames] [LoadGames] GetGamesAsync failed.\r\n{0}", ex), printConsole: true);
+                result.Status = GameStoreResponseStatuses.Exception;
+                UtilityHelper.PrintLog(String.Format("[Deals] [AllGames] [LoadGames] GetGamesAsync failed.\r\n{0}", ex), console: true);
             }
 
             await SetLoading(false, true, 500);
@@ -1071,7 +1071,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(String.Format("[Deals] [AllGames] [UpdateServerTime] failed.\r\n{0}", ex), printConsole: true);
+                UtilityHelper.PrintLog(String.Format("[Deals] [AllGames] [UpdateServerTime] failed.\r\n{0}", ex), console: true);
             }
 
         }

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Ninject;
 using Ixtelin.Evnelia.Services;
+using Ixtelin.Evnelia.ViewModel.VR;
 
 
 namespace Ixtelin.Evnelia.ViewModel.GameStore
@@ -471,7 +472,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                     catch (Exception ex)
                     {
                         response.Description = ex.ToString();
-                        response.Status = GameStoreResponseStatuses.FaultException;
+                        response.Status = GameStoreResponseStatuses.Exception;
                         Services.UtilityHelper.PrintLog(string.Format("[AllPromotions] [GetCodeInner] GetCouponAsync failed.\r\n{0}", ex), null, true);
                     }
 

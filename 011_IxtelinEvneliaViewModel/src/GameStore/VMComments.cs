@@ -80,7 +80,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             try
             {
                 var serverTimeResponse = await _loadReviewClient.UpdateServerTimeAsync(true);
-                if (serverTimeResponse.Status != GameStoreResponseStatuses.Ok)
+                if (serverTimeResponse.Status != GameStoreResponseStatuses.Success)
                 {
                     LoadStatus = VMCommentLoadStatuses.Failed;
                     ProcessMessageManager.SendFailed(processMsgToken);
@@ -102,7 +102,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             try
             {
                 ratingsResponse = await _loadReviewClient.GetRatingsAsync(newValue.ID);
-                if (ratingsResponse.Status != GameStoreResponseStatuses.Ok)
+                if (ratingsResponse.Status != GameStoreResponseStatuses.Success)
                 {
                     PrintLog($"[GameStore] get ratings failed. status: {ratingsResponse.Status}, description: {ratingsResponse.Description}");
                 }
@@ -110,11 +110,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception e)
             {
                 ratingsResponse.Description = e.ToString();
-                ratingsResponse.Status = GameStoreResponseStatuses.UnknownError;
+                ratingsResponse.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog($"[Deals] [Comments] [GetRatingsAsync] failed.\r\n{e}");
             }
 
-            if (ratingsResponse.Status == GameStoreResponseStatuses.Ok && ratingsResponse.Data != null && ratingsResponse.Data.Any())
+            if (ratingsResponse.Status == GameStoreResponseStatuses.Success && ratingsResponse.Data != null && ratingsResponse.Data.Any())
             {
                 Ratings = new ObservableCollection<Rating>(ratingsResponse.Data.OrderByDescending(p => p.Score));
             }
@@ -134,7 +134,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             try
             {
                 reviewResponse = await _submitReviewClient.GetReviewAsync(newValue.ID);
-                if (reviewResponse.Status != GameStoreResponseStatuses.Ok)
+                if (reviewResponse.Status != GameStoreResponseStatuses.Success)
                 {
                     PrintLog($"[GameStore] get review failed. status: {reviewResponse.Status}, description: {reviewResponse.Description}");
                 }
@@ -142,11 +142,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception e)
             {
                 reviewResponse.Description = e.ToString();
-                reviewResponse.Status = GameStoreResponseStatuses.UnknownError;
+                reviewResponse.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog($"[Deals] [Comments] [GetReviewAsync] failed.\r\n{e}");
             }
 
-            if (reviewResponse.Status == GameStoreResponseStatuses.Ok && reviewResponse.Data != null)
+            if (reviewResponse.Status == GameStoreResponseStatuses.Success && reviewResponse.Data != null)
             {
                 Review.ID = reviewResponse.Data.ID;
                 _reviewBackup.ID = Review.ID;
@@ -423,11 +423,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception e)
             {
                 reviewsResponse.Description = e.ToString();
-                reviewsResponse.Status = GameStoreResponseStatuses.UnknownError;
+                reviewsResponse.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog($"[Deals] [Comments] [GetCommentsAsync] failed.\r\n{e}");
             }
 
-            if(reviewsResponse.Status != GameStoreResponseStatuses.Ok)
+            if(reviewsResponse.Status != GameStoreResponseStatuses.Success)
             {
                 if (Reviews == null || Reviews.Count <= 0)
                 {
@@ -592,11 +592,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 catch (Exception e)
                 {
                     response.Description = e.ToString();
-                    response.Status = GameStoreResponseStatuses.UnknownError;
+                    response.Status = GameStoreResponseStatuses.Exception;
                     UtilityHelper.PrintLog($"[Deals] [Comments] [GetReviewAsync] failed.\r\n{e}");
                 }
 
-                if(response.Status != GameStoreResponseStatuses.Ok)
+                if(response.Status != GameStoreResponseStatuses.Success)
                 {
                     PrintLog($"[GameStore] update review failed. status: {response.Status}, discription: {response.Description}");
                     return;
@@ -614,11 +614,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 catch (Exception e)
                 {
                     response.Description = e.ToString();
-                    response.Status = GameStoreResponseStatuses.UnknownError;
+                    response.Status = GameStoreResponseStatuses.Exception;
                     UtilityHelper.PrintLog($"[Deals] [Comments] [GetCommentAsync] failed.\r\n{e}");
                 }
 
-                if(response.Status != GameStoreResponseStatuses.Ok)
+                if(response.Status != GameStoreResponseStatuses.Success)
                 {
                     PrintLog($"[GameStore] update review failed. status: {response.Status}, discription: {response.Description}");
                     return;

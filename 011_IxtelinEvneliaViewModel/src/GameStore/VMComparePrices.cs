@@ -210,7 +210,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             if (GameStoreController.CheckIsOffline(false))
             {
-                ErrorKey = GameStoreController.GetErrorMessageKey(GameStoreResponseStatuses.FAILURE);
+                ErrorKey = GameStoreController.GetErrorMessageKey(GameStoreResponseStatuses.Failed);
                 IsGameLoadFailed = true;
                 return;
             }
@@ -225,9 +225,9 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                ErrorKey = GameStoreController.GetErrorMessageKey(GameStoreResponseStatuses.FAILURE);
+                ErrorKey = GameStoreController.GetErrorMessageKey(GameStoreResponseStatuses.Failed);
                 IsGameLoadFailed = true;
-                UtilityHelper.PrintLog(string.Format("[VMComparePrice] [Initlize] client.GetGame failed.\r\n{0}", ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[VMComparePrice] [Initlize] client.GetGame failed.\r\n{0}", ex), exceptionLog: true);
                 return;
             }
             finally
@@ -235,11 +235,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 IsGameLoading = false;
             }
 
-            if (response.Status != GameStoreResponseStatuses.SUCCESS || response.Data == null)
+            if (response.Status != GameStoreResponseStatuses.Success || response.Data == null)
             {
                 ErrorKey = GameStoreController.GetErrorMessageKey(response.Status);
                 IsGameLoadFailed = true;
-                UtilityHelper.PrintLog(string.Format("[VMComparePrice] [Initlize] client.GetGame failed, status:{0}", response.Status), isError: true);
+                UtilityHelper.PrintLog(string.Format("[VMComparePrice] [Initlize] client.GetGame failed, status:{0}", response.Status), exceptionLog: true);
                 return;
             }
 
@@ -292,10 +292,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 couponsResponse.Description = ex.ToString();
-                couponsResponse.Status = GameStoreResponseStatuses.FAILURE;
-                UtilityHelper.PrintLog(string.Format("[Deals] [GameDetail] [GetGameCoupons] failed.\r\n{0}", ex), isError: true);
+                couponsResponse.Status = GameStoreResponseStatuses.Failed;
+                UtilityHelper.PrintLog(string.Format("[Deals] [GameDetail] [GetGameCoupons] failed.\r\n{0}", ex), exceptionLog: true);
             }
-            if (couponsResponse.Status == GameStoreResponseStatuses.SUCCESS && couponsResponse.Data != null)
+            if (couponsResponse.Status == GameStoreResponseStatuses.Success && couponsResponse.Data != null)
             {
                 _coupons.Clear();
                 foreach (var coupon in couponsResponse.Data)
@@ -315,7 +315,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[Deals] [ComparePrice] [UpdateServerTimeAsync] failed.\r\n{0}", ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [ComparePrice] [UpdateServerTimeAsync] failed.\r\n{0}", ex), exceptionLog: true);
             }
             #endregion
 
@@ -329,8 +329,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 inWish.Description = ex.ToString();
-                inWish.Status = GameStoreResponseStatuses.FAILURE;
-                UtilityHelper.PrintLog(string.Format("[Deals] [ComparePrice] [IsWishAsync] failed.\r\n{0}", ex), isError: true);
+                inWish.Status = GameStoreResponseStatuses.Failed;
+                UtilityHelper.PrintLog(string.Format("[Deals] [ComparePrice] [IsWishAsync] failed.\r\n{0}", ex), exceptionLog: true);
             }
             if (!GameStoreController.HandleResponse(inWish, "IsWish失败", false))
             {
@@ -356,11 +356,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 catch (Exception ex)
                 {
                     metacritic.Description = ex.ToString();
-                    metacritic.Status = GameStoreResponseStatuses.FAILURE;
-                    UtilityHelper.PrintLog(string.Format("[Deals] [ComparePrice] [InitMetacritic] GetMetascritic.\r\n{0}", ex), isError: true);
+                    metacritic.Status = GameStoreResponseStatuses.Failed;
+                    UtilityHelper.PrintLog(string.Format("[Deals] [ComparePrice] [InitMetacritic] GetMetascritic.\r\n{0}", ex), exceptionLog: true);
                 }
 
-                if (metacritic.Data != null && metacritic.Status == GameStoreResponseStatuses.SUCCESS)
+                if (metacritic.Data != null && metacritic.Status == GameStoreResponseStatuses.Success)
                 {
                     Game.SourceGame.Metacritic = metacritic.Data;
                 }
@@ -441,7 +441,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[Deals] [CouponViewDetail] failed, url:{0}\r\n{1}", e.SourceUrl, ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [CouponViewDetail] failed, url:{0}\r\n{1}", e.SourceUrl, ex), exceptionLog: true);
             }
         }
 
@@ -517,7 +517,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMComparePrices] OpenOwnedGame failed.\r\n{0}", ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[VMComparePrices] OpenOwnedGame failed.\r\n{0}", ex), exceptionLog: true);
             }
             finally
             {
@@ -570,7 +570,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMComparePrices] GoOwnedPage failed.\r\n{0}", ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[VMComparePrices] GoOwnedPage failed.\r\n{0}", ex), exceptionLog: true);
             }
             finally
             {
@@ -637,7 +637,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMComparePrices] SetGameMark failed.\r\n{0}", ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[VMComparePrices] SetGameMark failed.\r\n{0}", ex), exceptionLog: true);
             }
             finally
             {
@@ -694,7 +694,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMAllPromotions] ViewGiveawaayDashboard failed.\r\n{0}", ex), isError: true);
+                UtilityHelper.PrintLog(string.Format("[VMAllPromotions] ViewGiveawaayDashboard failed.\r\n{0}", ex), exceptionLog: true);
             }
             finally
             {

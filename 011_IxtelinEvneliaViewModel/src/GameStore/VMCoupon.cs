@@ -103,7 +103,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
         public static string CreateAuthentication()
         {
-            IxtelinUser currentUser = Singleton<MainStorage>.Instance.CurrentUser;
+            IxtelinUser currentUser = Ixtelin.Emily.Common.Singleton<MainStorage>.Instance.CurrentUser;
             string userInfoJson = string.Format("{{\"uuid\":\"{0}\", \"token\":\"{1}\"}}", currentUser.ServerID, currentUser.ServerToken);
             byte[] dataBytes = Encoding.UTF8.GetBytes(userInfoJson);
             byte[] privateKeyBytes = Encoding.UTF8.GetBytes("KEY_PLACEHOLDER_0123456789ABCDEF");
@@ -146,7 +146,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
                     if (e.FailedUrl == _url)
                     {
-                        view.Status = CouponViewStatuses.Failed;
+                        view.Status = CouponViewStatuses.LoadFail;
                         LoadFailedMessageKey = "GameStore_CouponPageLoadFailed";
                         return;
                     }

@@ -1,3 +1,4 @@
+using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Services;
@@ -292,7 +293,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 }
                 catch (Exception ex)
                 {
-                    UtilityHelper.PrintLog(string.Format("[VMDealsAlert] ExecuteSubmitCommand collect bigdata failed.\r\n{0}", ex), isErrorTip: true);
+                    UtilityHelper.PrintLog(string.Format("[VMDealsAlert] ExecuteSubmitCommand collect bigdata failed.\r\n{0}", ex), exceptionLog: true);
                 }
             }
             GameStoreController.ShowTipDialog("FeedbackubmitSucceed", true, null);
@@ -313,8 +314,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 result.Description = ex.ToString();
-                result.Status = GameStoreResponseStatuses.LocalException;
-                UtilityHelper.PrintLog(string.Format("[DealsAlert] [SubmitCoverFeddback] AddGameCoverFeedbackAsync failed.\r\n{0}", ex), isErrorTip: true);
+                result.Status = GameStoreResponseStatuses.Exception;
+                UtilityHelper.PrintLog(string.Format("[DealsAlert] [SubmitCoverFeddback] AddGameCoverFeedbackAsync failed.\r\n{0}", ex), exceptionLog: true);
             }
             bool isSucceed = GameStoreController.HandleResponse(result, "UPdateDeal失败", true);
             if (isSucceed)
@@ -350,8 +351,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 result.Description = ex.ToString();
-                result.Status = GameStoreResponseStatuses.LocalException;
-                UtilityHelper.PrintLog(string.Format("[Deals] [DealsAlert] [UpdateDealAsync] failed.\r\n{0}", ex), isErrorTip: true);
+                result.Status = GameStoreResponseStatuses.Exception;
+                UtilityHelper.PrintLog(string.Format("[Deals] [DealsAlert] [UpdateDealAsync] failed.\r\n{0}", ex), exceptionLog: true);
             }
             bool isSucceed = GameStoreController.HandleResponse(result, "UPdateDeal失败", true);
             if (isSucceed)

@@ -239,7 +239,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                         ActiveVM = latestVM;
                         return latestVM;
                     }
-                case GameStoreNavigationType.AllPromotions:
+                case GameStoreNavigationType.Promotions:
                     {
                         var allPromotionVM = ViewModelLocator.GameStoreAllPromotionsVM;
                         ActiveVM = allPromotionVM;
@@ -256,7 +256,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                         ActiveVM = recommendedVM;
                         return recommendedVM;
                     }
-                case GameStoreNavigationType.Wishlist:
+                case GameStoreNavigationType.WishList:
                     {
                         var wishListVM = ViewModelLocator.GameStoreWishListVM;
                         ActiveVM = wishListVM;
@@ -361,14 +361,14 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 return true;
 
             var autologinResult = await ServiceLocator.AccountService.TryAutoLoginAsync();
-            if (autologinResult != SSOStatus.Success)
+            if (autologinResult != SSOStatus.Succeed)
             {
                 return false;
             }
 
-            if (Singleton<MainStorage>.Instance.CurrentUser.OfflineMode)
+            if (Ixtelin.Emily.Common.Singleton<MainStorage>.Instance.CurrentUser.OfflineMode)
             {
-                var switchResult = await Task.Run(() => Singleton<MainStorage>.Instance.SwitchToOnlineMode());
+                var switchResult = await Task.Run(() => Ixtelin.Emily.Common.Singleton<MainStorage>.Instance.SwitchToOnlineMode());
                 if (switchResult != LoginStatus.Successful)
                 {
                     return false;
@@ -665,7 +665,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             {
                 case ThirdpartWishlistPlatforms.Gog:
                     return "";
-                case ThirdpartWishlistPlatforms.Origin:
+                case ThirdpartWishlistPlatforms.Gamersgate:
                     return "";
                 case ThirdpartWishlistPlatforms.Steam:
                     return "https://steamcommunity.com/openid/login?openid.ns=http%3A%2F%2Fspecs.openid.net%2Fauth%2F2.0&openid.mode=checkid_setup&openid.return_to=http%3A%2F%2Fdeals.store.example&openid.realm=http%3A%2F%2Fdeals.store.example&openid.ns.sreg=http%3A%2F%2Fopenid.net%2Fextensions%2Fsreg%2F1.1&openid.claimed_id=http%3A%2F%2Fspecs.openid.net%2Fauth%2F2.0%2Fidentifier_select&openid.identity=http%3A%2F%2Fspecs.openid.net%2Fauth%2F2.0%2Fidentifier_select";

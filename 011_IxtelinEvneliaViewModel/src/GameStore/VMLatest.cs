@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using Ixtelin.Emily.Common;
+using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.System;
@@ -185,7 +186,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             vmNew.RefreshStatus();
             
             //Center game may be created.
-            if (Games.Status == IncrementalLoadingStatuses.Loaded)
+            if (Games.Status == IncrementalLoadingStatuses.Idle)
             {
                 if (vmNew.UpdateCenterGame())
                 {
@@ -404,7 +405,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 }
                 else
                 {
-                    UtilityHelper.PrintLog("[GameStore] Latest: FeatureGame.Type is Game, but the FeatureGame.Game property is null", addTime: false);
+                    UtilityHelper.PrintLog("[GameStore] Latest: FeatureGame.Type is Game, but the FeatureGame.Game property is null");
                 }
 
                 return;
@@ -498,7 +499,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             if (ad.PromotionType == PromotionTypes.Url)
             {
-                IxtelinUser user = Singleton<MainStorage>.Instance.CurrentUser;
+                IxtelinUser user = Ixtelin.Emily.Common.Singleton<MainStorage>.Instance.CurrentUser;
                 if (user != null && !string.IsNullOrEmpty(user.EMailAddress))
                 {
                     string account = System.Convert.ToBase64String(Encoding.UTF8.GetBytes(user.EMailAddress));
@@ -545,7 +546,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[LoadFeatureGames] failed: {0}", ex), addTime: false);
+                UtilityHelper.PrintLog(string.Format("[LoadFeatureGames] failed: {0}", ex));
                 return;
             }            
             finally
@@ -582,7 +583,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[LoadAds] failed: {0}", ex), addTime: false);
+                UtilityHelper.PrintLog(string.Format("[LoadAds] failed: {0}", ex));
                 return;
             }
             finally
@@ -617,7 +618,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch(Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[GameStore] open IE failed, message: {0}", ex), addTime: false);
+                UtilityHelper.PrintLog(string.Format("[GameStore] open IE failed, message: {0}", ex));
             }
         }
     }

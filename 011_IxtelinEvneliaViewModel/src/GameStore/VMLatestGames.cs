@@ -110,13 +110,13 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             IGameStoreResponse<DateTime> tempServerTime = new GameStoreResponse<DateTime>();
             try
             {
-                tempServerTime = await this.server.UpdateServerTimeAsync();
+                tempServerTime = await this.server.UpdateServerTimeAsync(true);
             }
             catch (Exception e)
             {
                 tempServerTime.Description = e.ToString();
                 tempServerTime.Status = GameStoreResponseStatuses.Exception;
-                UtilityHelper.PrintLog(string.Format("[Deals] [LatestGames] [UpdateServerTimeAsync] failed.\r\n{0}", e), forceDebug: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [LatestGames] [UpdateServerTimeAsync] failed.\r\n{0}", e), isDebug: true);
             }
 
             if (!GameStoreController.HandleResponse(tempServerTime, "UpdateServerTime失败"))
@@ -133,7 +133,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             {
                 tempGames.Description = e.ToString();
                 tempGames.Status = GameStoreResponseStatuses.Exception;
-                UtilityHelper.PrintLog(string.Format("[Deals] [LatestGames] [GetCategoryGamesAsync] failed.\r\n{0}", e), forceDebug: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [LatestGames] [GetCategoryGamesAsync] failed.\r\n{0}", e), isDebug: true);
             }
 
             if (GameStoreController.HandleResponse(tempGames, "GetLatestGames失败"))
@@ -179,7 +179,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception e)
             {
-                UtilityHelper.PrintLog("Open Browser Failed " + e, forceDebug: true);
+                UtilityHelper.PrintLog("Open Browser Failed " + e, isDebug: true);
             }
         }
 
@@ -214,7 +214,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception e)
             {
-                UtilityHelper.PrintLog("Open Browser Failed " + e, forceDebug: true);
+                UtilityHelper.PrintLog("Open Browser Failed " + e, isDebug: true);
             }
         }
 
@@ -244,7 +244,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception e)
             {
-                UtilityHelper.PrintLog("Clipboard.SetText Failed " + e, forceDebug: true);
+                UtilityHelper.PrintLog("Clipboard.SetText Failed " + e, isDebug: true);
             }
         }
 

@@ -62,7 +62,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMNewsletterSubscription] ShowPrivacyPolicy failed.{0}{1}", Environment.NewLine, ex), showInDevMode: true);
+                UtilityHelper.PrintLog(string.Format("[VMNewsletterSubscription] ShowPrivacyPolicy failed.{0}{1}", Environment.NewLine, ex), isOnlyDebug: true);
             }
             finally
             {
@@ -144,7 +144,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMNewsletterSubscription] Subscribe failed.{0}{1}", Environment.NewLine, ex), showInDevMode: true);
+                UtilityHelper.PrintLog(string.Format("[VMNewsletterSubscription] Subscribe failed.{0}{1}", Environment.NewLine, ex), isOnlyDebug: true);
                 GameStoreController.ShowTipDialog("GameStore_SubscribeNewsletterFailed");
                 return;
             }
@@ -228,7 +228,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VMNewsletterSubscription] Close failed.{0}{1}", Environment.NewLine, ex), showInDevMode: true);
+                UtilityHelper.PrintLog(string.Format("[VMNewsletterSubscription] Close failed.{0}{1}", Environment.NewLine, ex), isOnlyDebug: true);
             }
             finally
             {

@@ -82,7 +82,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             {
                 tempServerTime.Description = ex.ToString();
                 tempServerTime.Status = GameStoreResponseStatuses.Failed;
-                UtilityHelper.PrintLog(string.Format("[Deals] [NotInterested] [UpdateServerTimeAsync] failed.{0}{1}", Environment.NewLine, ex), showInDevMode: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [NotInterested] [UpdateServerTimeAsync] failed.{0}{1}", Environment.NewLine, ex), isOnlyDebug: true);
             }
             if (!GameStoreController.HandleResponse(tempServerTime, "UpdateServerTime失败", false))
             {
@@ -124,7 +124,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             {
                 tempResponse.Description = ex.ToString();
                 tempResponse.Status = GameStoreResponseStatuses.Failed;
-                UtilityHelper.PrintLog(string.Format("[Deals] [NotInterested] [GetRecommendedGamesAsync] failed.{0}{1}", Environment.NewLine, ex), showInDevMode: true);
+                UtilityHelper.PrintLog(string.Format("[Deals] [NotInterested] [GetRecommendedGamesAsync] failed.{0}{1}", Environment.NewLine, ex), isOnlyDebug: true);
             }
             return tempResponse;
         }

@@ -246,7 +246,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 result.Description = ex.ToString();
-                result.Status = GameStoreResponseStatuses.InternalError;
+                result.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [Wishlist] RemoveWishAsync failed.\r\n{0}", ex));
             }
             if (GameStoreController.HandleResponse(result, string.Format("RemoveWish异常，id:{0}", game.SourceGame.ID)))
@@ -464,7 +464,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 response.Description = ex.ToString();
-                response.Status = GameStoreResponseStatuses.InternalError;
+                response.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Wishlist] [ExecuteUpdateSearchTipsCommand] GetWishlistSearchTipsAsync failed.\r\n{0}", ex));
             }
 
@@ -514,7 +514,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 tempServerTime.Description = ex.ToString();
-                tempServerTime.Status = GameStoreResponseStatuses.InternalError;
+                tempServerTime.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [Wishlist] [UpdateServerTimeAsync] failed.\r\n{0}", ex));
             }
 
@@ -566,7 +566,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 tempServerTime.Description = ex.ToString();
-                tempServerTime.Status = GameStoreResponseStatuses.InternalError;
+                tempServerTime.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [Wishlist] [UpdateServerTimeAsync] failed.\r\n{0}", ex));
             }
 
@@ -602,7 +602,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 tempWishlist.Description = ex.ToString();
-                tempWishlist.Status = GameStoreResponseStatuses.InternalError;
+                tempWishlist.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [Wishlist] [GetWishesAsync] failed.\r\n{0}", ex));
             }
             return tempWishlist;
@@ -618,7 +618,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 tempWishlist.Description = ex.ToString();
-                tempWishlist.Status = GameStoreResponseStatuses.InternalError;
+                tempWishlist.Status = GameStoreResponseStatuses.Exception;
                 UtilityHelper.PrintLog(string.Format("[Deals] [Wishlist] [GetWishlistRaw] failed.\r\n{0}", ex));
             }
 

@@ -1,3 +1,4 @@
+using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.Core;
 using Ixtelin.Evnelia.Model.Games;
 using Ixtelin.Evnelia.Services;
@@ -69,7 +70,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 				return;
 			}
 			Tuple<OperateResult, InstalledGame> result = await IxtelinGameScanner.Instance.GetFileBasicInfoAsync(dialogResult.FileName);
-			if (result.Item1 == OperateResult.Succeed && result.Item2 != null && !this.ScannedGames.Any((InstalledGame f) => f.FullPath == result.Item2.FullPath))
+			if (result.Item1 == OperateResult.Success && result.Item2 != null && !this.ScannedGames.Any((InstalledGame f) => f.FullPath == result.Item2.FullPath))
 			{
 				this.ScannedGames.Insert(0, result.Item2);
 				UtilityHelper.PrintLog("Browse game: " + dialogResult.FileName, null, false);
@@ -103,7 +104,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 			this._isAddingGame = true;
 			VMGameBox vmgb = DataRepository.Default["GameBoxVM"] as VMGameBox;
 			Game[] existedUserGames = (from g in vmgb.ShowGameCollection
-			where g.Group == GameGroupType.User
+			where g.Group != GameGroupType.Deleted
 			select g).ToArray<Game>();
 			Game newGame = await IxtelinGameScanner.Instance.AddUserGameAsync(addedGame, existedUserGames);
 			if (newGame == null)
@@ -115,7 +116,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 			{
 				this.ScannedGames.Remove(addedGame);
 				this._isAddedGame = true;
-				base.MessengerInstance.Send<AddBrowsedGamesNotifyMessage>(new AddBrowsedGamesNotifyMessage(newGame));
+				base.MessengerInstance.Send<AddBrowsedGamesNotifyMessage>(new AddBrowsedGamesNotifyMessage(new[] { newGame }));
 				this._isAddingGame = false;
 				this.CollectManuallyAddGame(newGame);
 			}
@@ -152,7 +153,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 			VMGameBox vmgb = DataRepository.Default["GameBoxVM"] as VMGameBox;
 			List<Game> shownGames = vmgb.ShowGameCollection.ToList<Game>();
 			IEnumerable<Game> existedUserGames = from g in shownGames
-			where g.Group == GameGroupType.User
+			where g.Group != GameGroupType.Deleted
 			select g;
 			foreach (Game game in existedUserGames)
 			{

@@ -206,11 +206,11 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                 return;
             }
 
-            if (CoverType == GameCoverType.Original)
+            if (CoverType == GameCoverType.DefaultCover)
             {
                 await DeleteCustomCoverFileAsync();
             }
-            else if (CoverType == GameCoverType.Upload)
+            else if (CoverType == GameCoverType.CustomCover)
             {
                 if (string.IsNullOrEmpty(_customGameCoverPath))
                 {
@@ -224,7 +224,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     });
                 }
             }
-            else if (CoverType == GameCoverType.Picked)
+            else if (CoverType == GameCoverType.Icon)
             {
                 await DeleteCustomCoverFileAsync();
 
@@ -258,22 +258,22 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                 return false;
             }
 
-            if (CoverType == GameCoverType.Upload && IsCustomCoverChanged)
+            if (CoverType == GameCoverType.CustomCover && IsCustomCoverChanged)
             {
                 return true;
             }
-            else if (CoverType == GameCoverType.Picked)
+            else if (CoverType == GameCoverType.Icon)
             {
                 if (CoverBackground != null && _originalCoverBackground != ((SolidColorBrush)CoverBackground).Color)
                 {
                     return true;
                 }
-                if(game.CoverType != GameCoverType.Picked)
+                if(game.CoverType != GameCoverType.Icon)
                 {
                     return true;
                 }
             }
-            else if(CoverType == GameCoverType.Original && game.CoverType != GameCoverType.Original)
+            else if(CoverType == GameCoverType.DefaultCover && game.CoverType != GameCoverType.DefaultCover)
             {
                 return true;
             }
@@ -313,7 +313,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
             }
             if (isDefaultCoverExist)
             {
-                this.CoverType = GameCoverType.Original;
+                this.CoverType = GameCoverType.DefaultCover;
 
                 BitmapSource originCover = await Task.Run(() =>
                 {
@@ -358,7 +358,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     UtilityHelper.PrintLog(string.Format("ResetToDefault GetGameIcon failed: {0}", e), null, true);
                 }
 
-                this.CoverType = GameCoverType.Picked;
+                this.CoverType = GameCoverType.Icon;
                 this.CoverSource = icon;
 
                 if (this.CoverSource != null)
@@ -388,11 +388,11 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                 return false;
             }
 
-            if (CoverType == GameCoverType.Upload)
+            if (CoverType == GameCoverType.CustomCover)
             {
                 return true;
             }
-            else if (CoverType == GameCoverType.Picked && IsCustomCoverBackground)
+            else if (CoverType == GameCoverType.Icon && IsCustomCoverBackground)
             {
                 return true;
             }
@@ -490,7 +490,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     }
                 }
 
-                if (CoverType == GameCoverType.Original && await Task<bool>.Run(() =>
+                if (CoverType == GameCoverType.DefaultCover && await Task<bool>.Run(() =>
                 {
                     return File.Exists(_defaultGameCoverPath);
                 }))
@@ -501,7 +501,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     });                  
                     this.CoverSource = bitmap;
                 }
-                else if (CoverType == GameCoverType.Upload && await Task<bool>.Run(() =>
+                else if (CoverType == GameCoverType.CustomCover && await Task<bool>.Run(() =>
                 {
                     return File.Exists(_customGameCoverPath);
                 }))
@@ -517,7 +517,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     this.CoverSource = game.IconSource;
                 }
 
-                if (CoverType == GameCoverType.Picked && game.IconSource!=null)
+                if (CoverType == GameCoverType.Icon && game.IconSource!=null)
                 {            
                     this.PaletteColors = CreatePaletteColors(game.IconSource);
                 }
@@ -568,7 +568,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 
         private void ChangeCustomCover(BitmapSource customCover)
         {
-            CoverType = GameCoverType.Upload;
+            CoverType = GameCoverType.CustomCover;
             CoverSource = customCover;
             IsCustomCoverChanged = true;
         }

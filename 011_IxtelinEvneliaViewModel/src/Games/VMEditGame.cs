@@ -228,7 +228,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     this.StartIn = _editGame.WorkPath;
                     this.Param = _editGame.LaunchParams;
                     this._gameCoverState = _editGame.CoverType;
-                    if (_editGame.CoverType != GameCoverType.NotSet)
+                    if (_editGame.CoverType != GameCoverType.Icon)
                     {
                         this.GameIcon = _editGame.IconSource;
                     }
@@ -285,7 +285,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                 VMSaveGames saveGames = DataRepository.Default["SaveGamesVM"] as VMSaveGames;
                 if (saveGames == null)
                 {
-                    return GameSaveCloudKind.None;
+                    return GameSaveCloudKind.NotInit;
                 }
 
                 return saveGames.GameSaveCloudType;
@@ -358,7 +358,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     {
                         ViewModelLocator.MainWindowVM.ClearModalWindow();
                         VMMainNavigation mainNavigation = ViewModelLocator.MainWindowVM.ActiveVM as VMMainNavigation;
-                        mainNavigation.UtilitiesNavigationVM.CurrentPage = UtilitiesNavigationType.SaveMyGames;
+                        mainNavigation.UtilitiesNavigationVM.CurrentPage = UtilitiesNavigationType.SaveGames;
                         mainNavigation.NavigateTo(MainNavigationType.Utilities);
                     }));
             }
@@ -427,7 +427,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 
             if (_gameCoverChanged)
             {
-                if (_gameCoverState == GameCoverType.Default)
+                if (_gameCoverState == GameCoverType.DefaultCover)
                 {
                     try
                     {
@@ -437,13 +437,13 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                         }
                     }
                     catch { }
-                    EditGame.CoverType = GameCoverType.Default;
+                    EditGame.CoverType = GameCoverType.DefaultCover;
                     EditGame.IconSource = GameIcon;
                 }
-                else if (_gameCoverState == GameCoverType.Custom)
+                else if (_gameCoverState == GameCoverType.CustomCover)
                 {
                     SystemFileHelper.SavePngImage(_customGameCoverPath, GameIcon);
-                    EditGame.CoverType = GameCoverType.Custom;
+                    EditGame.CoverType = GameCoverType.CustomCover;
                     EditGame.IconSource = GameIcon;
                 }
                 else
@@ -456,7 +456,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                         }
                     }
                     catch { }
-                    EditGame.CoverType = GameCoverType.NotSet;
+                    EditGame.CoverType = GameCoverType.Icon;
                     EditGame.IconSource = IxtelinGameScanner.Instance.GenerateGameIcon(EditGame);
                 }
                 _gameCoverChanged = false;
@@ -569,7 +569,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     //Delete game covers for non-VR games!
                     try
                     {
-                        if (EditGame.CoverType != GameCoverType.NotSet)
+                        if (EditGame.CoverType != GameCoverType.Icon)
                         {
                             if (File.Exists(_defaultGameCoverPath))
                             {
@@ -581,7 +581,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                                 File.Delete(_customGameCoverPath);
                             }
 
-                            EditGame.CoverType = GameCoverType.NotSet;
+                            EditGame.CoverType = GameCoverType.Icon;
                             EditGame.IconSource = SystemFileHelper.GetGameIcon(EditGame.LaunchExe);
                         }
                     }
@@ -633,7 +633,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 
                     GameIcon = e.CropedImageSource;
                     _gameCoverChanged = true;
-                    _gameCoverState = GameCoverType.Custom;
+                    _gameCoverState = GameCoverType.CustomCover;
 
                     //Trigger game info ready to update
                     UpdateIsEnableUpdateGameInfo();
@@ -683,14 +683,14 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 
         private bool CanResetToDefaultCover()
         {
-            return this._gameCoverState == GameCoverType.Custom;
+            return this._gameCoverState == GameCoverType.CustomCover;
         }
 
         private void ResetToDefaultCover()
         {
             if (File.Exists(_defaultGameCoverPath))
             {
-                this._gameCoverState = GameCoverType.Default;
+                this._gameCoverState = GameCoverType.DefaultCover;
                 this.GameIcon = ImageHelper.CreateBitmapSource(_defaultGameCoverPath, BitmapCacheOption.OnLoad);
             }
             else
@@ -698,7 +698,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                 //If no default game cover found, then we use the exe icon. 
                 if (File.Exists(_customGameCoverPath) || this._gameCoverChanged == true)
                 {
-                    this._gameCoverState = GameCoverType.NotSet;
+                    this._gameCoverState = GameCoverType.Icon;
                     this.GameIcon = null;
                 }
             }

@@ -56,7 +56,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             switch (param)
             {
-                case GamesNavigationType.GamesSaveGames:
+                case GamesNavigationType.SyncSaveGames:
                     {
                         VMSaveGames saveGamesVM = DataRepository.Default["SaveGamesVM"] as VMSaveGames;
                         if (saveGamesVM != null)
@@ -69,7 +69,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                         }
                     }
                     break;
-                case GamesNavigationType.GamesLocalStreaming:
+                case GamesNavigationType.LocalStreaming:
                     {
                         ActiveVM = ViewModelLocator.LocalStreamingVM;
                     }

@@ -114,11 +114,11 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 
                 if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
                 {
-                    await gameBoxVM.StartBoostAsync(hasWindowOpened: false, openNotificationWindow: false, force: false);
+                    await gameBoxVM.StartBoostAsync(isShowMainWindow: false, isActivateMainWindow: false, isViaSystrayWindow: false);
                 }
                 else
                 {
-                    await gameBoxVM.StartBoostAsync(hasWindowOpened: true, openNotificationWindow: true, force: false);
+                    await gameBoxVM.StartBoostAsync(isShowMainWindow: true, isActivateMainWindow: true, isViaSystrayWindow: false);
                 }
             }
             finally
@@ -163,11 +163,11 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 
                 if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
                 {
-                    await gameBoxVM.StartRestoreAsync(hasWindowOpened: false, openNotificationWindow: false, force: false);
+                    await gameBoxVM.StartRestoreAsync(isShowMainWindow: false, isActivateMainWindow: false, isViaSystrayWindow: false);
                 }
                 else
                 {
-                    await gameBoxVM.StartRestoreAsync(hasWindowOpened: true, openNotificationWindow: true, force: false);
+                    await gameBoxVM.StartRestoreAsync(isShowMainWindow: true, isActivateMainWindow: true, isViaSystrayWindow: false);
                 }
             }
             finally

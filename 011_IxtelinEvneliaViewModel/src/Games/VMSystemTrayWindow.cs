@@ -141,7 +141,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     if (boostDetect != null)
                     {
                         //bigdata update
-                        boostDetect.Restore(null, RestoreTypes.BoostedByUserFromTray);
+                        boostDetect.Restore(null, RestoreTypes.ManuallyViaSystray);
                     }
                 }
                 catch(Exception ex)
@@ -217,7 +217,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     if (boostDetect != null)
                     {
                         //bigdata update
-                        boostDetect.BeginBoost(null, BoostTypes.BoostByUserFromTray);
+                        boostDetect.BeginBoost(null, BoostTypes.ManuallyViaSystray);
                     }
                 }
                 catch (Exception ex)
@@ -417,7 +417,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 			//realtime
 		    try
 		    {
-		        DataTrackingClient client = DataTrackingService.Default.GetClient();
+		        DataTrackingClient client = DataTrackingService.Default.GetClient(false);
 
 		        WindowShowData data = new WindowShowData();
 				data.TriggerSource = @"systray_min_window";

@@ -69,7 +69,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
             {
                 Name = "World of Warcraft",
                 IconSource = imageSrc,
-                CoverType = GameCoverType.Boxart,
+                CoverType = GameCoverType.DefaultCover,
             };
 		    _isVRGame = false;
 		}

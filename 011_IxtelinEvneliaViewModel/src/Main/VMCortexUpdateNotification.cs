@@ -136,7 +136,7 @@ namespace Ixtelin.Evnelia.ViewModel.Main
                 // Close is async void, so an exception that escaped here would not reach any
                 // caller; it is logged instead.
                 var errMsg = string.Format("[VMCortexUpdateNotification] Close failed.\r\n{0}", ex);
-                UtilityHelper.PrintLog(errMsg, isAsync: true);
+                UtilityHelper.PrintLog(errMsg, writable: true);
             }
             finally
             {
@@ -205,7 +205,7 @@ namespace Ixtelin.Evnelia.ViewModel.Main
                 OnClosed();
 
                 // Brings up the main window first, so the update list has a window to appear in.
-                Kel.Model.System.AppCommands.Show.Execute(null, Application.Current.MainWindow);
+                Ixtelin.Evnelia.Model.System.AppCommands.Show.Execute(null, Application.Current.MainWindow);
 
                 var newUpdateTip = ViewModelLocator.NewUpdateTipVM;
                 var updateList = IxtelinUpdateService.Instance.UpdateList;
@@ -219,7 +219,7 @@ namespace Ixtelin.Evnelia.ViewModel.Main
             catch (Exception ex)
             {
                 var errMsg = string.Format("[VMCortexUpdateNotification] Update failed.\r\n{0}", ex);
-                UtilityHelper.PrintLog(errMsg, isAsync: true);
+                UtilityHelper.PrintLog(errMsg, writable: true);
             }
             finally
             {

@@ -115,7 +115,7 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
 
         public const string ValidateMessagePropertyName = "ValidateMessage";
 
-        private SSOStatus _validateMessage =  SSOStatus.DEFAULT_OK ;
+        private SSOStatus _validateMessage =  SSOStatus.Undefined ;
 
         public SSOStatus ValidateMessage
         {
@@ -193,7 +193,7 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
 
             this.ValidateMessage = status;
 
-            if (status == SSOStatus.SUCCESS)
+            if (status == SSOStatus.Succeed)
             {
                 var loginVM = ViewModelLocator.LoginVM;
                 loginVM.Account = this.Account;
@@ -237,7 +237,7 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
             bool status = CheckValidAccount();
             if (!status)
             {
-                this.ValidateMessage = SSOStatus.WRONG_EMAIL_OR_PHONE_NUMBER;
+                this.ValidateMessage = SSOStatus.InvalidEmail;
             }
             return status;
         }
@@ -246,7 +246,7 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
         {
             if (Account.IsValidEmailAddress())
             {
-                this.ValidateMessage = SSOStatus.DEFAULT_OK;
+                this.ValidateMessage = SSOStatus.Undefined;
                 return true;
             }
             return false;
@@ -260,10 +260,10 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
                 || ConfirmPassword.Length < 8
                 )
             {
-                this.ValidateMessage = SSOStatus.PASSWORD_MUST_MORE_8_CHARACTER;
+                this.ValidateMessage = SSOStatus.PasswordLengthError;
                 return false;
             }
-            this.ValidateMessage = SSOStatus.DEFAULT_OK;
+            this.ValidateMessage = SSOStatus.Undefined;
             return true;
         }
 
@@ -271,10 +271,10 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
         {
             if (ConfirmPassword.Equals(Password))
             {
-                this.ValidateMessage = SSOStatus.DEFAULT_OK;
+                this.ValidateMessage = SSOStatus.Undefined;
                 return true;
             }
-            ValidateMessage = SSOStatus.PASSWORD_AND_CONFRIM_PASSWORD_NOT_MATCH;
+            ValidateMessage = SSOStatus.PasswordNotMath;
             return false;
         }
 
@@ -287,7 +287,7 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
                 && this.Password == this.ConfirmPassword
                 )
             {
-                this.ValidateMessage = SSOStatus.DEFAULT_OK;
+                this.ValidateMessage = SSOStatus.Undefined;
                 return true;
             }
             return false;

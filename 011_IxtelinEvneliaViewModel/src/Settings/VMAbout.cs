@@ -143,7 +143,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             this.MessengerInstance.Register<NotificationMessage<NetworkChangedNotifyMessage>>(this, ReceivedCanEditProfileMessage);
 
             var appBarVM = DataRepository.Default["AppBarVM"] as VMApplicationBar;
-            NetworkIsAvailable = appBarVM.NetworkStatus != NetworkStatus.NotAvailable;
+            NetworkIsAvailable = appBarVM.NetworkStatus != NetworkStatus.Offline;
 
             var userConfig = DataRepository.Default["UserConfig"] as UserConfig;
             _languageType = (int) userConfig.Language;
@@ -342,7 +342,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             try
             {
                 LanguageKind type = ((IApp)System.Windows.Application.Current).CurrentLanguageType;
-                string platformLang = type == LanguageKind.IxtelinChineseTraditional ? "zh_CHT" : type.ToString();
+                string platformLang = type == LanguageKind.zh_TW ? "zh_CHT" : type.ToString();
 
                 GameStoreClientEx gmClient = new GameStoreClientEx(ServiceLocator.AccountService);
                 await gmClient.SetUserLastLanguage(platformLang);
@@ -355,32 +355,32 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 
         private void ReceivedCanEditProfileMessage(NotificationMessage<NetworkChangedNotifyMessage> msg)
         {
-            NetworkIsAvailable = msg.Content.Status != NetworkStatus.NotAvailable;
+            NetworkIsAvailable = msg.Content.Status != NetworkStatus.Offline;
         }
 
         private string GetUserGuideUriOfCurrentCulture(LanguageKind lt)
         {
             switch (lt)
             {
-                case LanguageKind.German:
+                case LanguageKind.de:
                     return FormatUserGuideUri("GER");
-                case LanguageKind.English:
+                case LanguageKind.en:
                     return FormatUserGuideUri("ENG");
-                case LanguageKind.Spanish:
+                case LanguageKind.es:
                     return FormatUserGuideUri("SPN");
-                case LanguageKind.France:
+                case LanguageKind.fr:
                     return FormatUserGuideUri("FRN");
-                case LanguageKind.Japanese:
+                case LanguageKind.ja:
                     return FormatUserGuideUri("JPN");
-                case LanguageKind.Korean:
+                case LanguageKind.ko:
                     return FormatUserGuideUri("KOR");
-                case LanguageKind.Portuguese:
+                case LanguageKind.pt_BR:
                     return FormatUserGuideUri("POB");
-                case LanguageKind.Russian:
+                case LanguageKind.ru:
                     return FormatUserGuideUri("RUS");
-                case LanguageKind.ChineseSimplified:
+                case LanguageKind.zh_CN:
                     return FormatUserGuideUri("CHS");
-                case LanguageKind.IxtelinChineseTraditional:
+                case LanguageKind.zh_TW:
                     return FormatUserGuideUri("CHT");
                 default:
                     return FormatUserGuideUri("ENG");

@@ -164,7 +164,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 SNSClient.ClearFacebookSession();
                 VMShareIndicatorGroup shareVM = DataRepository.Default["ShareIndicatorGroupVM"] as VMShareIndicatorGroup;
                 if (shareVM != null)
-                    shareVM.CancelBackgroundSharingAction(Model.Community.CancelBackgrounShareType.Facebook);
+                    shareVM.CancelBackgroundSharingAction(Model.Community.CancelBackgrounShareType.Cancel_Facebook);
             }
             else
             {
@@ -311,7 +311,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 
                 VMShareIndicatorGroup shareVM = DataRepository.Default["ShareIndicatorGroupVM"] as VMShareIndicatorGroup;
                 if (shareVM != null)
-                    shareVM.CancelBackgroundSharingAction(Model.Community.CancelBackgrounShareType.Twitter);
+                    shareVM.CancelBackgroundSharingAction(Model.Community.CancelBackgrounShareType.Cancel_Youtube);
             }
             else
             {
@@ -352,7 +352,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 {
                     return false;
                 }
-                if (vmSaveGames.GameSaveCloudType == GameSaveCloudKind.None)
+                if (vmSaveGames.GameSaveCloudType == GameSaveCloudKind.NotInit)
                 {
                     return false;
                 }
@@ -371,7 +371,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 VMSaveGames vmSaveGames = GetSaveGamesViewModel();
                 if (vmSaveGames == null)
                 {
-                    return GameSaveCloudKind.None;
+                    return GameSaveCloudKind.NotInit;
                 }
                 return vmSaveGames.GameSaveCloudType;
             }
@@ -400,8 +400,8 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             if (_isGameSaveLoginSwitching)
                 return false;
 
-            if (!(isLogin && cloudType != GameSaveCloudKind.None && cloudType != GameSaveCloudKind.Dropbox)
-                && !(!isLogin && cloudType != GameSaveCloudKind.None && cloudType != GameSaveCloudKind.Dropbox))
+            if (!(isLogin && cloudType != GameSaveCloudKind.NotInit && cloudType != GameSaveCloudKind.Dropbox)
+                && !(!isLogin && cloudType != GameSaveCloudKind.NotInit && cloudType != GameSaveCloudKind.Dropbox))
             {
                 if (vmSaveGames != null && !vmSaveGames.IsBusy)
                 {
@@ -440,8 +440,8 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             if (_isGameSaveLoginSwitching)
                 return false;
 
-            if (!(isLogin && cloudType != GameSaveCloudKind.None && cloudType != GameSaveCloudKind.GoogleDrive)
-                && !(!isLogin && cloudType != GameSaveCloudKind.None && cloudType != GameSaveCloudKind.GoogleDrive))
+            if (!(isLogin && cloudType != GameSaveCloudKind.NotInit && cloudType != GameSaveCloudKind.GoogleDrive)
+                && !(!isLogin && cloudType != GameSaveCloudKind.NotInit && cloudType != GameSaveCloudKind.GoogleDrive))
             {
                 if (vmSaveGames != null && !vmSaveGames.IsBusy)
                 {
@@ -479,8 +479,8 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             if (_isGameSaveLoginSwitching)
                 return false;
 
-            if (!(isLogin && cloudType != GameSaveCloudKind.None && cloudType != GameSaveCloudKind.OneDrive)
-                && !(!isLogin && cloudType != GameSaveCloudKind.None && cloudType != GameSaveCloudKind.OneDrive))
+            if (!(isLogin && cloudType != GameSaveCloudKind.NotInit && cloudType != GameSaveCloudKind.OneDrive)
+                && !(!isLogin && cloudType != GameSaveCloudKind.NotInit && cloudType != GameSaveCloudKind.OneDrive))
             {
                 if (vmSaveGames != null && !vmSaveGames.IsBusy)
                 {
@@ -501,7 +501,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             {
                 if (GameSaveCloudType != cloudType)
                 {
-                    if (GameSaveCloudType == GameSaveCloudKind.None)
+                    if (GameSaveCloudType == GameSaveCloudKind.NotInit)
                     {
                         _isGameSaveLoginSwitching = true;
                         RaiseSaveGameLoginCommandCanExecuteChanged();

@@ -41,7 +41,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
         /// </summary>
         public const string ValidateMessagePropertyName = "ValidateMessage";
 
-        private SSOStatus _validateMessage = SSOStatus.NoError;
+        private SSOStatus _validateMessage = SSOStatus.Undefined;
 
         /// <summary>
         /// The <see cref="EnableCancelButton" /> property's name.
@@ -231,7 +231,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             VMApplicationBar vmAppBar = DataRepository.Default["AppBarVM"] as VMApplicationBar;
             if (vmAppBar.NetworkStatus == NetworkStatus.Offline)
             {
-                ValidateMessage = SSOStatus.UnknownError;
+                ValidateMessage = SSOStatus.Offline;
                 EnableCancelButton = true;
                 EnableUpdateButton = true;
                 return;
@@ -239,12 +239,12 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 
             ValidateMessage = await _accountSerivce.ChangePasswordAsync(OldPassword, NewPassword);
             AppConfig appConfig = DataRepository.Default["AppConfig"] as AppConfig;
-            if (appConfig.AutoSignIn)
+            if (ValidateMessage == SSOStatus.Succeed && appConfig.AutoSignIn)
             {
                 await _accountSerivce.LoginAsync(appConfig.UserAccount, NewPassword, true);
             }
 
-            if (ValidateMessage == SSOStatus.Success)
+            if (ValidateMessage == SSOStatus.Succeed)
             {
                 ViewModelLocator.MainWindowVM.CloseModalWindow(this);
             }
@@ -260,7 +260,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 ValidateMessage = SSOStatus.InvalidPassword;
                 return false;
             }
-            ValidateMessage = SSOStatus.NoError;
+            ValidateMessage = SSOStatus.Undefined;
             return true;
         }
 
@@ -268,10 +268,10 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
         {
             if (ConfirmPassword.Equals(NewPassword))
             {
-                ValidateMessage = SSOStatus.NoError;
+                ValidateMessage = SSOStatus.Undefined;
                 return true;
             }
-            ValidateMessage = SSOStatus.PasswordConfirNotMatch;
+            ValidateMessage = SSOStatus.PasswordNotMath;
             return false;
         }
 

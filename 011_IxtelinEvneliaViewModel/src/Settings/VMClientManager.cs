@@ -66,14 +66,14 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             // ignore self change event
             if (e.ChangeCode == this.GetHashCode()) { return; }
 
-            if (e.ChangeType == ClientChangeTypes.ClientAdded)
+            if (e.ChangeType == ClientChangeTypes.Added)
             { _clients.Add(e.ClientClone); }
-            else if (e.ChangeType == ClientChangeTypes.ClientRemoved)
+            else if (e.ChangeType == ClientChangeTypes.Removed)
             {
                 var client = _clients.FirstOrDefault(p => p.ClientType == e.ClientClone.ClientType);
                 if (client != null) { _clients.Remove(client); }
             }
-            else if (e.ChangeType == ClientChangeTypes.ClientUpdated)
+            else if (e.ChangeType == ClientChangeTypes.Updated)
             {
                 var client = _clients.FirstOrDefault(p => p.ClientType == e.ClientClone.ClientType);
                 if (client != null)
@@ -136,8 +136,8 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
         public bool CanInstall(Client client)
         {
             return client != null &&
-                (client.InstallationState == ClientInstallationStates.NotExist ||
-                client.InstallationState == ClientInstallationStates.UpdateNeeded);
+                (client.InstallationState == ClientInstallationStates.NotInstalled ||
+                client.InstallationState == ClientInstallationStates.Downloaded);
         }
 
         public async void Install(Client client)
@@ -157,7 +157,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 }
                 catch (Exception ex)
                 {
-                    UtilityHelper.PrintLog(string.Format("[VMClientManager] Install collect bigdata failed.\r\n{0}", ex), isSpotLight: true);
+                    UtilityHelper.PrintLog(string.Format("[VMClientManager] Install collect bigdata failed.\r\n{0}", ex), writable: true);
                 }
 
                 // download
@@ -171,7 +171,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 {
                     if (downloadCancellationTokenSource.IsCancellationRequested) { return; }
 
-                    UtilityHelper.PrintLog(string.Format("Download client failed: {0}", ex), isSpotLight: true);
+                    UtilityHelper.PrintLog(string.Format("Download client failed: {0}", ex), writable: true);
                     var model = ViewModelLocator.DialogWindowVM;
                     model.Content = UtilityHelper.GetStringResources("ClientManager_DownloadClientFailed");
                     model.Show();
@@ -201,7 +201,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
             {
                 installSuccess = false;
 
-                UtilityHelper.PrintLog(string.Format("start client setup failed, exception: {0}", ex), isSpotLight: true);
+                UtilityHelper.PrintLog(string.Format("start client setup failed, exception: {0}", ex), writable: true);
                 var model = ViewModelLocator.DialogWindowVM;
                 model.Content = UtilityHelper.GetStringResources("ClientManager_ExecuteClientFailed");
                 model.Show();
@@ -260,7 +260,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 }
                 catch (Exception ex)
                 {
-                    UtilityHelper.PrintLog(string.Format("[VMClientManager] CancelInstall collect bigdata failed.\r\n{0}", ex), isSpotLight: true);
+                    UtilityHelper.PrintLog(string.Format("[VMClientManager] CancelInstall collect bigdata failed.\r\n{0}", ex), writable: true);
                 }
 
                 tokenSource.Cancel();
@@ -292,7 +292,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
         public bool CanSetup(Client client)
         {
             return client != null &&
-                client.InstallationState == ClientInstallationStates.NotSetup &&
+                client.InstallationState == ClientInstallationStates.Installed &&
                 !client.HasAccountAndPassword;
         }
 
@@ -332,7 +332,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
         public bool CanEdit(Client client)
         {
             return client != null &&
-                client.InstallationState == ClientInstallationStates.NotSetup &&
+                client.InstallationState == ClientInstallationStates.Installed &&
                 client.HasAccountAndPassword;
         }
 

@@ -350,7 +350,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 			catch (Exception ex)
 			{
 				gameStoreResponse.Description = ex.ToString();
-				gameStoreResponse.Status = GameStoreResponseStatuses.InternalError;
+				gameStoreResponse.Status = GameStoreResponseStatuses.Exception;
 				UtilityHelper.PrintLog(string.Format("[Setting] [Genreal] GetUserSettingsAsync failed.\r\n{0}", ex), null, true);
 			}
 			if (gameStoreResponse.Status == GameStoreResponseStatuses.Success)
@@ -383,7 +383,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 			catch (Exception ex)
 			{
 				gameStoreResponse.Description = ex.ToString();
-				gameStoreResponse.Status = GameStoreResponseStatuses.InternalError;
+				gameStoreResponse.Status = GameStoreResponseStatuses.Exception;
 				UtilityHelper.PrintLog(string.Format("[ThirdpartWihlistSync] GetUserSettingsAsync failed.\r\n{0}", ex), null, true);
 			}
 			if (gameStoreResponse.Status == GameStoreResponseStatuses.Success)

@@ -11,6 +11,7 @@
 using Ixtelin.CloudDrive;
 using Ixtelin.CloudDrive.InterfaceDefine;
 using Ixtelin.WPF.Library.Helper;
+using Ixtelin.WPF.Library.MVVM.Messaging;
 
 
 using System;
@@ -137,8 +138,8 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 return;
             }
 
-            // Marked Prepare even when the call is only queued, so the game shows as waiting.
-            gameSave.game.SyncState = GameSaveSyncState.Prepare;
+            // Marked Detecting even when the call is only queued, so the game shows as waiting.
+            gameSave.game.SyncState = GameSaveSyncState.Detecting;
 
             if (State == GsSyncManagerStates.Cancelling)
             {
@@ -164,7 +165,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 // Info gathering failed, including when a cancel stopped the xml retries, so the
                 // run ends without any transfer.
                 Result = GsSyncManagerResults.Error;
-                gameSave.game.SyncState = GameSaveSyncState.Stop;
+                gameSave.game.SyncState = GameSaveSyncState.EndSync;
             }
 
             if (isWaitSync)
@@ -198,12 +199,12 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         /// </summary>
         public async Task Cancel()
         {
-            gameSave.game.SyncState = GameSaveSyncState.UnRun;
+            gameSave.game.SyncState = GameSaveSyncState.EndSync;
             gameSave.game.SyncedSavesTime = null;
 
-            if (gameSave.game.PriorityLevel > AnsyPriorityLevel.None)
+            if (gameSave.game.PriorityLevel > AnsyPriorityLevel.AnsyLevel_Low)
             {
-                gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
+                gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
             }
 
             // Drops any queued Sync, so cancelling also cancels a pending restart.
@@ -220,7 +221,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
         /// <summary>
         /// Works out the sync type without transferring anything. A selected game in conflict has
-        /// its stored preference reset to UserSetting, so the next Sync asks the user again. A
+        /// its stored preference reset to Cancel, so the next Sync asks the user again. A
         /// selected game with nothing to do and a known size is marked as synced now and returns
         /// true at once, skipping the reset at the end. Returns false only when info gathering
         /// fails.
@@ -232,14 +233,14 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             {
                 if (gameSave.game.IsSelected)
                 {
-                    if (gameSave.syncType == ManageGameAnsyType.SyncDirNumQueal)
+                    if (gameSave.syncType == ManageGameAnsyType.ManageGame_Conflict)
                     {
-                        gameSave.game.SyncDirectionWhenConfic = SyncGameSaveDirection.UserSetting;
+                        gameSave.game.SyncDirectionWhenConfic = SyncGameSaveDirection.Cancel;
                     }
-                    else if (gameSave.syncType == ManageGameAnsyType.Noqueal && gameSave.game.TotalBytes > 0)
+                    else if (gameSave.syncType == ManageGameAnsyType.ManageGame_None && gameSave.game.TotalBytes > 0)
                     {
                         gameSave.game.IsSyncedRecent = true;
-                        gameSave.game.SyncState = GameSaveSyncState.UnRun;
+                        gameSave.game.SyncState = GameSaveSyncState.EndSync;
                         gameSave.game.UploadedBytes = gameSave.game.TotalBytes;
                         gameSave.game.SyncedSavesTime = DateTime.Now;
                         Result = GsSyncManagerResults.None;
@@ -253,7 +254,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             }
 
             // Every other path leaves the game shown as not run and not synced.
-            gameSave.game.SyncState = GameSaveSyncState.UnRun;
+            gameSave.game.SyncState = GameSaveSyncState.EndSync;
             gameSave.game.SyncedSavesTime = null;
             return result;
         }
@@ -586,11 +587,11 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     if (gameSave.timeDetail.cloudTimeUTC != null)
                     {
                         // but it's not sync before                       
-                        gameSave.syncType = ManageGameAnsyType.Download;
+                        gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                     }
                     else
                     {
-                        gameSave.syncType = ManageGameAnsyType.Noqueal;
+                        gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                     }
 
                     return true;
@@ -599,7 +600,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 {
                     if (gameSave.timeDetail.cloudTimeUTC == null)
                     {
-                        gameSave.syncType = ManageGameAnsyType.Upload;
+                        gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                         return true;
                     }
                     else
@@ -608,7 +609,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         // GetItemSyncLocalInfo; an empty local string never matches.
                         if (!string.IsNullOrEmpty(gameSave.timeDetail.modifyTimeLocalStr) && gameSave.timeDetail.modifyTimeLocalStr == gameSave.timeDetail.cloudTimeLocalStr)
                         {
-                            gameSave.syncType = ManageGameAnsyType.Noqueal;
+                            gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                             return true;
                         }
 
@@ -621,17 +622,17 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                             // pairing DealConflict sets.
                             if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.LocalToCloud)
                             {
-                                 gameSave.syncType = ManageGameAnsyType.Download;
+                                 gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                             }
                             else  if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.CloudToLocal)
                             {
-                                gameSave.syncType = ManageGameAnsyType.Upload;
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                             }
                             else
                             {
                                 // No preference is stored, so SyncCore will open the conflict
                                 // dialog.
-                                gameSave.syncType = ManageGameAnsyType.SyncDirNumQueal;
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_Conflict;
                             }
 
                             return true;
@@ -642,17 +643,17 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         {
                             if (UtilityHelper.DateTimeCompare(gameSave.timeDetail.modifyTimeUTC, gameSave.timeDetail.cloudTimeUTC) > 0)
                             {
-                                gameSave.syncType = ManageGameAnsyType.Upload;
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                                 return true;
                             }
                             else if (UtilityHelper.DateTimeCompare(gameSave.timeDetail.modifyTimeUTC, gameSave.timeDetail.cloudTimeUTC) < 0)
                             {
-                                gameSave.syncType = ManageGameAnsyType.Download;                                
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_Download;                                
                                 return true;
                             }
                             else
                             {
-                                gameSave.syncType = ManageGameAnsyType.Noqueal;
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                                 return true;
                             }
                         }
@@ -664,22 +665,22 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                             {                            
                                 if (UtilityHelper.DateTimeCompare(gameSave.timeDetail.modifyTimeUTC, gameSave.timeDetail.cloudTimeUTC) == 0)
                                 {
-                                    gameSave.syncType = ManageGameAnsyType.Noqueal;
+                                    gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                                     return true;
                                 }
                                 else
                                 {
                                     if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.LocalToCloud)
                                     {
-                                         gameSave.syncType = ManageGameAnsyType.Download;
+                                         gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                                     }
                                     else  if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.CloudToLocal)
                                     {
-                                        gameSave.syncType = ManageGameAnsyType.Upload;
+                                        gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                                     }
                                     else
                                      {
-                                        gameSave.syncType = ManageGameAnsyType.SyncDirNumQueal;//状态混乱
+                                        gameSave.syncType = ManageGameAnsyType.ManageGame_Conflict;//状态混乱
                                      }
                                      return true;
                                 }                           
@@ -689,15 +690,15 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                             // both sides may have changed.
                             if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.LocalToCloud)
                             {
-                                 gameSave.syncType = ManageGameAnsyType.Download;
+                                 gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                             }
                             else  if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.CloudToLocal)
                             {
-                                gameSave.syncType = ManageGameAnsyType.Upload;
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                             }
                             else
                             {
-                                gameSave.syncType = ManageGameAnsyType.SyncDirNumQueal;//状态混乱
+                                gameSave.syncType = ManageGameAnsyType.ManageGame_Conflict;//状态混乱
                             }
 
                             return true;
@@ -710,7 +711,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 // Any exception falls back to Noqueal, so SyncCore transfers nothing;
                 // GetSyncDirection does not read the false return.
                 Log("GetGameAnsyType exception ... " + ex.Message);
-                gameSave.syncType = ManageGameAnsyType.Noqueal;
+                gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                 return false;
             }
         }
@@ -731,32 +732,32 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             {
                 if (string.IsNullOrEmpty(gameSave.timeDetail.cloudFileMD5))
                 {
-                    gameSave.syncType = ManageGameAnsyType.Noqueal;
+                    gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                 }
                 else
                 {
-                    gameSave.syncType = ManageGameAnsyType.Download;
+                    gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                 }
             }
             else
             {
                 if (string.IsNullOrEmpty(gameSave.timeDetail.cloudFileMD5))
                 {
-                    gameSave.syncType = ManageGameAnsyType.Upload;
+                    gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                 }
                 else
                 {
                     if (gameSave.timeDetail.localFileMD5 == gameSave.timeDetail.cloudFileMD5)
                     {
-                        gameSave.syncType = ManageGameAnsyType.Noqueal;
+                        gameSave.syncType = ManageGameAnsyType.ManageGame_None;
                     }
                     else if (gameSave.timeDetail.localFileMD5 == gameSave.timeDetail.kelBindMD5)
                     {
-                        gameSave.syncType = ManageGameAnsyType.Download;
+                        gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                     }
                     else if (gameSave.timeDetail.cloudFileMD5 == gameSave.timeDetail.kelBindMD5)
                     {
-                        gameSave.syncType = ManageGameAnsyType.Upload;
+                        gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                     }
                     else
                     {
@@ -764,15 +765,15 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         // preference, SyncCore asks the user.
                         if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.LocalToCloud)
                         {
-                             gameSave.syncType = ManageGameAnsyType.Download;
+                             gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                         }
                         else if (gameSave.game.SyncDirectionWhenConfic == SyncGameSaveDirection.CloudToLocal)
                         {
-                            gameSave.syncType = ManageGameAnsyType.Upload;
+                            gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                         }
                         else
                         {
-                            gameSave.syncType = ManageGameAnsyType.SyncDirNumQueal;//状态混乱
+                            gameSave.syncType = ManageGameAnsyType.ManageGame_Conflict;//状态混乱
                         }
 
                        
@@ -792,51 +793,51 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         private async Task<bool> SyncCore()
         {
             // conflict
-            if (gameSave.syncType == ManageGameAnsyType.SyncDirNumQueal)
+            if (gameSave.syncType == ManageGameAnsyType.ManageGame_Conflict)
             {
                 if (!await this.DealConflict())
                 {
                     Result = GsSyncManagerResults.None;
                     gameSave.game.SyncedSavesTime = null;
-                    gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
-                    gameSave.game.SyncState = GameSaveSyncState.UnRun;
+                    gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
+                    gameSave.game.SyncState = GameSaveSyncState.EndSync;
 
                     return false;
                 }
             }
 
             // upload
-            if (gameSave.syncType == ManageGameAnsyType.Upload)
+            if (gameSave.syncType == ManageGameAnsyType.ManageGame_Upload)
             {
                 return await UploadCore();
             }
 
             // download
-            if (gameSave.syncType == ManageGameAnsyType.Download)
+            if (gameSave.syncType == ManageGameAnsyType.ManageGame_Download)
             {
                 return await DownloadCore();
                 
             }
 
             //no conficlt
-            if (gameSave.syncType == ManageGameAnsyType.Noqueal)
+            if (gameSave.syncType == ManageGameAnsyType.ManageGame_None)
             {
                 // With a known size the game is shown as fully synced now; with size 0 it is shown
                 // as not synced.
                 if (gameSave.game.TotalBytes > 0)
                 {
                     gameSave.game.IsSyncedRecent = true;
-                    gameSave.game.SyncState = GameSaveSyncState.UnRun;
+                    gameSave.game.SyncState = GameSaveSyncState.EndSync;
                     gameSave.game.UploadedBytes = gameSave.game.TotalBytes;
-                    gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
+                    gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
 
                     gameSave.game.SyncedSavesTime = DateTime.Now;
                     Result = GsSyncManagerResults.None;
                 }
                 else
                 {
-                    gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
-                    gameSave.game.SyncState = GameSaveSyncState.UnRun;
+                    gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
+                    gameSave.game.SyncState = GameSaveSyncState.EndSync;
                     gameSave.game.SyncedSavesTime = null;
                     
                 }
@@ -845,8 +846,8 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 return true;
             }
 
-            gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
-            gameSave.game.SyncState = GameSaveSyncState.UnRun;
+            gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
+            gameSave.game.SyncState = GameSaveSyncState.EndSync;
             gameSave.game.SyncedSavesTime = null;
             Result = GsSyncManagerResults.Error;
             return false;
@@ -889,9 +890,9 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 {
                     if (e.IsCancelSync)
                     {
-                        // UserSetting makes the next decision ask the user again instead of
+                        // Cancel makes the next decision ask the user again instead of
                         // reusing a direction.
-                        gameSave.game.SyncDirectionWhenConfic = SyncGameSaveDirection.UserSetting;
+                        gameSave.game.SyncDirectionWhenConfic = SyncGameSaveDirection.Cancel;
 
                         // keep the conflict time
                         gameSave.game.ConflicLocalTime = syncConflictTipVm.LocalGameSaveTimestamp;
@@ -901,13 +902,13 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
                         // A game that was syncing at top priority is shown with its progress at
                         // the total.
-                        if (gameSave.game.PriorityLevel == AnsyPriorityLevel.Syncing)
+                        if (gameSave.game.PriorityLevel == AnsyPriorityLevel.AnsyLevel_GameRunning)
                         {
                             gameSave.game.UploadedBytes = gameSave.game.TotalBytes;
                         }
 
                         // we will just stop one thread no matter how
-                        gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
+                        gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
                         dealResult = false;                      
                     }
                     else
@@ -916,13 +917,13 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         {
                             gameSave.game.SyncDirectionWhenConfic = SyncGameSaveDirection.LocalToCloud;
                             //download to override local use cloud version,so that we can get the right md5 compared with cloud
-                            gameSave.syncType = ManageGameAnsyType.Download;
+                            gameSave.syncType = ManageGameAnsyType.ManageGame_Download;
                         }
                         else
                         {
                             gameSave.game.SyncDirectionWhenConfic = SyncGameSaveDirection.CloudToLocal;
                             //upload  to override cloud use local version,so that we can get the right md5 compared with cloud
-                            gameSave.syncType = ManageGameAnsyType.Upload;
+                            gameSave.syncType = ManageGameAnsyType.ManageGame_Upload;
                         }
                         
                         // reset the conflict time
@@ -930,9 +931,9 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         gameSave.game.ConflicCloudTime = DateTime.MinValue;
 
                         // Switch priority to top
-                        if (gameSave.game.PriorityLevel < AnsyPriorityLevel.High)
+                        if (gameSave.game.PriorityLevel < AnsyPriorityLevel.AnsyLevel_High)
                         {
-                            gameSave.game.PriorityLevel = AnsyPriorityLevel.High;
+                            gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_High;
                         }
 
                         ViewModelLocator.MainWindowVM.CloseModalWindow(syncConflictTipVm);
@@ -975,7 +976,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 gameSave.tempDirectory = await GameSaveDirectoryService.CreateUploadDirectoryAsync(gameSave);
                 if (string.IsNullOrEmpty(this.gameSave.tempDirectory))
                 {
-                    this.gameSave.syncType = ManageGameAnsyType.CreateDirError;
+                    this.gameSave.syncType = ManageGameAnsyType.ManageGame_CreateDirError;
                     this.Log("Create upload directory error!");
                     uploadResult = false;
                 }
@@ -993,7 +994,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     // Progress restarts at 0 and OnSyncProgressChanged fills it in during the
                     // transfer.
                     gameSave.game.UploadedBytes = 0;
-                    gameSave.game.SyncState = GameSaveSyncState.Running;
+                    gameSave.game.SyncState = GameSaveSyncState.Syncing;
                     gameSave.game.SyncedSavesTime = null;
 
                     if (await DoProcess(InnerUpload))
@@ -1019,9 +1020,9 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
             if (State != GsSyncManagerStates.Cancelling)
             {
-                gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
+                gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
             }
-            gameSave.game.SyncState = GameSaveSyncState.UnRun;
+            gameSave.game.SyncState = GameSaveSyncState.EndSync;
 
             if (!uploadResult)
             {
@@ -1085,7 +1086,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             gameSave.tempDirectory = await GameSaveDirectoryService.CreateUploadDirectoryAsync(gameSave);
             if (string.IsNullOrEmpty(gameSave.tempDirectory))
             {
-                this.gameSave.syncType = ManageGameAnsyType.CreateDirError;
+                this.gameSave.syncType = ManageGameAnsyType.ManageGame_CreateDirError;
                 this.Log("Create upload directory error!");
                 downloadResult = false;
             }
@@ -1104,7 +1105,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     gameSave.game.TotalBytes = gameSave.timeDetail.totalBytes;
                 }
                 gameSave.game.UploadedBytes = 0;
-                gameSave.game.SyncState = GameSaveSyncState.Running;
+                gameSave.game.SyncState = GameSaveSyncState.Syncing;
 
                 await GameSaveDirectoryService.DeleteDirectoryAsync(gameSave.tempDirectory);
 
@@ -1128,11 +1129,11 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 gameSave.game.SyncedSavesTime = null;
             }
 
-            gameSave.game.SyncState = GameSaveSyncState.UnRun;
+            gameSave.game.SyncState = GameSaveSyncState.EndSync;
 
             if (State != GsSyncManagerStates.Cancelling)
             {
-                gameSave.game.PriorityLevel = AnsyPriorityLevel.None;
+                gameSave.game.PriorityLevel = AnsyPriorityLevel.AnsyLevel_Low;
             }
      
             return downloadResult;
@@ -1158,7 +1159,9 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             this.syncThirdPartyCloudService.RemoveHttpSendProgress(this.OnSyncProgressChanged);
             if (result.CustomErrorCode == CustomErrorCodeEnum.SUCCESS)
             {
+                Messenger.Default.Send(new NotificationMessage<CoverGameSavesNotifyMesssage>(new CoverGameSavesNotifyMesssage(CoverGameSavesNotifyMesssage.CoverState.Beginning)));
                 bool success = await GameSaveDirectoryService.CoverGameSavesDirectoryAsync(gameSave.game, gameSave.tempDirectory);
+                Messenger.Default.Send(new NotificationMessage<CoverGameSavesNotifyMesssage>(new CoverGameSavesNotifyMesssage(CoverGameSavesNotifyMesssage.CoverState.Ended)));
                 if (success)
                 {
                     gameSave.game.SyncDirectionWhenConfic = null;

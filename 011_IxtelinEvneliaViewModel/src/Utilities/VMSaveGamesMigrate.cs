@@ -552,15 +552,15 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         if (TotalGamesCount == 0)
                         {
 
-                            MigrateStep = SaveGamesMigrateStep.MigrateFinished;
+                            MigrateStep = SaveGamesMigrateStep.Finish;
                         }
                         else if (TargetCloudTotalSpace - TargetCloudUsedSpace < TotalSavesSize)
                         {
-                            MigrateStep = SaveGamesMigrateStep.CheckTargetCloudSpace;
+                            MigrateStep = SaveGamesMigrateStep.SpaceNotEnough;
                         }
                         else
                         {
-                            MigrateStep = SaveGamesMigrateStep.CheckFinish;
+                            MigrateStep = SaveGamesMigrateStep.SpaceEnough;
                         }
                         //标记源云平台初始化完成
                         IsSourceCloudInitFinish = false;                        
@@ -572,7 +572,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     IsTargetCloudInitFailed = true;
                     //标记原云平台未初始化完成
                     IsSourceCloudInitFinish = false;                    
-                    MigrateStep = SaveGamesMigrateStep.LoginTargetCloud;
+                    MigrateStep = SaveGamesMigrateStep.GetTargetAcountInfoFailed;
                 }
             }
             else
@@ -600,7 +600,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         }
         public async Task BeginMigrateAsync()
         {
-            MigrateStep = SaveGamesMigrateStep.Migrating;
+            MigrateStep = SaveGamesMigrateStep.Migrate;
             GameSaveSyncState state = GameSaveSyncState.StopCheckTargetCloudSpace;
             MessengerInstance.Send<NotificationMessage<GameSaveSyncState>>(new NotificationMessage<GameSaveSyncState>(state));
             if (_MigrateGame.Count == 0)
@@ -729,7 +729,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             await CurrentThirdPartyCloudService.DeleteFileAsync(CurrentThirdPartyCloudService.GetCloudAppDirectory());
             await GameSaveDirectoryService.DeleteDirectoryAsync(ConstantResource.GameSaveMigrateDirectory);
             //设置迁移状态
-            MigrateStep = SaveGamesMigrateStep.MigrateFinished;
+            MigrateStep = SaveGamesMigrateStep.Finish;
             state = GameSaveSyncState.CanCheckTargetCloudSpace;
             MessengerInstance.Send<NotificationMessage<GameSaveSyncState>>(new NotificationMessage<GameSaveSyncState>(state));
             //迁移完成时，如果是隐藏状态则弹出提示窗口
@@ -740,7 +740,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             }
         }
 
-        private void OnSyncProgressChanged(object sender, HttpSendProgressEventArgs e)
+        private void OnSyncProgressChanged(object sender, Ixtelin.CloudDrive.InterfaceDefine.HttpSendProgressEventArgs e)
         {
             var val =  e.TransferredBytes + _asyncGameSize;
             if (MigrateProgressValue < val / 2)
@@ -817,11 +817,11 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 //检查云平台同步空间是否足够
                 if (TargetCloudTotalSpace - TargetCloudUsedSpace < TotalSavesSize)
                 {
-                    MigrateStep = SaveGamesMigrateStep.CheckTargetCloudSpace;
+                    MigrateStep = SaveGamesMigrateStep.SpaceNotEnough;
                 }
                 else
                 {
-                    MigrateStep = SaveGamesMigrateStep.CheckFinish;
+                    MigrateStep = SaveGamesMigrateStep.SpaceEnough;
                 }
 
             }
@@ -844,7 +844,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         }
         public async void HideMigrateAsync()
         {
-            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.Hide));
+            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.hide));
             ViewModelLocator.MainWindowVM.CloseModalWindow(this);
             UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "Gamesave migrate:  HideMigrateAsync finish ");
         }
@@ -866,7 +866,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         }
         public async void FinishMigrateAsync()
         {
-            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.Finish));
+            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.success));
             ViewModelLocator.MainWindowVM.CloseModalWindow(this);
             UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "Gamesave migrate:  FinishMigrateAsync finish ");
         }
@@ -902,7 +902,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 await TargetThirdPartyCloudService.DeleteFileAsync(TargetThirdPartyCloudService.GetCloudAppDirectory());
             }
             await GameSaveDirectoryService.DeleteDirectoryAsync(ConstantResource.GameSaveMigrateDirectory);
-            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.Cancel));
+            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.cancel));
             ViewModelLocator.MainWindowVM.CloseModalWindow(this);
             UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "Gamesave migrate:  CancelMigrateAsync finish ");
             IsCancelMigrateFinish = true;
@@ -936,7 +936,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
             await GameSaveDirectoryService.DeleteDirectoryAsync(ConstantResource.GameSaveMigrateDirectory);
            
-            if (MigrateStep == SaveGamesMigrateStep.InitCurrentCloudSpace || MigrateStep == SaveGamesMigrateStep.CheckFinish)
+            if (MigrateStep == SaveGamesMigrateStep.Login || MigrateStep == SaveGamesMigrateStep.SpaceEnough)
             {
                 //取消逻辑
                 if (CurrentThirdPartyCloudService != null)
@@ -949,7 +949,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     TargetThirdPartyCloudService.CancelAsync();
                 }
             }
-            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.Cancel));
+            OnClosed(new GameSaveMigrateNotifyMessage(MigrateNotifyState.cancel));
             ViewModelLocator.MainWindowVM.CloseModalWindow(this);
             UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "Gamesave migrate:  CloseMigrateAsync finish ");
 
@@ -961,7 +961,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         //原云平台初始化
         public async void InitSourceCloudAsync()
         {
-            if (MigrateStep == SaveGamesMigrateStep.InitCurrentCloudSpace)
+            if (MigrateStep == SaveGamesMigrateStep.Login)
             {
                 IsSourceCloudInitFinish = true;
                 try
@@ -999,15 +999,15 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                                 if (TotalGamesCount == 0)
                                 {
 
-                                    MigrateStep = SaveGamesMigrateStep.MigrateFinished;
+                                    MigrateStep = SaveGamesMigrateStep.Finish;
                                 }
                                 else if (TargetCloudTotalSpace - TargetCloudUsedSpace < TotalSavesSize)
                                 {
-                                    MigrateStep = SaveGamesMigrateStep.CheckTargetCloudSpace;
+                                    MigrateStep = SaveGamesMigrateStep.SpaceNotEnough;
                                 }
                                 else
                                 {
-                                    MigrateStep = SaveGamesMigrateStep.CheckFinish;
+                                    MigrateStep = SaveGamesMigrateStep.SpaceEnough;
                                 }
                                 IsSourceCloudInitFinish = false;
                             }

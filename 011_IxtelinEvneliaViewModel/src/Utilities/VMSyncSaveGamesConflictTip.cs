@@ -128,11 +128,11 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 {
                     if (this._isSyncToCloud)
                     {
-                        OnProcessSyncConflict(new SyncGameSaveConflictEventArgs(ConflictGameName, false, SyncGameSaveDirection.ToCloud));
+                        OnProcessSyncConflict(new SyncGameSaveConflictEventArgs(ConflictGameName, false, SyncGameSaveDirection.CloudToLocal));
                     }
                     else
                     {
-                        OnProcessSyncConflict(new SyncGameSaveConflictEventArgs(ConflictGameName, false, SyncGameSaveDirection.ToLocal));
+                        OnProcessSyncConflict(new SyncGameSaveConflictEventArgs(ConflictGameName, false, SyncGameSaveDirection.LocalToCloud));
                     }
                 }));
             }
@@ -145,7 +145,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             {
                 return _cancelSyncGameSaveCommand ?? (_cancelSyncGameSaveCommand = new RelayCommand(() =>
                 {
-                    OnProcessSyncConflict(new SyncGameSaveConflictEventArgs(ConflictGameName, true));
+                    OnProcessSyncConflict(new SyncGameSaveConflictEventArgs(ConflictGameName, true, null));
                 }));
             }
         }

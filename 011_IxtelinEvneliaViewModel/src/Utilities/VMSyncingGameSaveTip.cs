@@ -87,7 +87,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         {
             MessengerInstance.Register<NotificationMessage<CoverGameSavesNotifyMesssage>>(this, (msg) =>
             {
-                if(msg.Content.State == CoverGameSavesNotifyMesssage.CoverState.Disabled)
+                if(msg.Content.State == CoverGameSavesNotifyMesssage.CoverState.Beginning)
                 {
                     IsEnableSkipSync = false;
                 }
@@ -114,7 +114,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
         void RunGameImmediate()
         {
-            OnClose(new SyncingGameSaveTipVMCloseEventArgs(SyncingGameSaveProcessMode.CancelAndRunGameImmediate));
+            OnClose(new SyncingGameSaveTipVMCloseEventArgs(SyncingGameSaveProcessMode.RunGameImmediate));
             ViewModelLocator.MainWindowVM.CloseModalWindow(this);
         }
 
@@ -129,7 +129,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
         void WaitForSyncCompleted()
         {
-            OnClose(new SyncingGameSaveTipVMCloseEventArgs(SyncingGameSaveProcessMode.WaitingForSyncCompleted));
+            OnClose(new SyncingGameSaveTipVMCloseEventArgs(SyncingGameSaveProcessMode.WaitForCompleted));
 			ViewModelLocator.MainWindowVM.CloseModalWindow(this);
         }        
 

@@ -162,7 +162,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             }                          
          
             await Task.Delay(1000);
-            if (operateResult == OperateResult.Successed)
+            if (operateResult == OperateResult.Success)
             {
                 await this.InitResources();
                 content = UtilityHelper.GetStringResources("Tweaks_OptimizeSucceed");
@@ -228,7 +228,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 UtilityHelper.PrintLog(string.Format("[VMTweak] ImportTweakCore failed.\r\n{0}", ex));        
             }                          
 
-            if (operateResult == OperateResult.Successed)
+            if (operateResult == OperateResult.Success)
             {
                
                 await this.InitResources();
@@ -328,7 +328,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             var operateResult = _tweakService.RestoreToIxtelinDefault();           
             await Task.Delay(2000);
             string caption = UtilityHelper.GetStringResources("InformationTitle");
-            if (operateResult == OperateResult.Successed)
+            if (operateResult == OperateResult.Success)
             {
                 string content = UtilityHelper.GetStringResources("Tweaks_UndoIxtelinRestoreFailedSucceed");
                 this.ShowTipDialog(caption, content);
@@ -364,7 +364,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             var operateResult = _tweakService.RestoreToWindowsDefault();
             await Task.Delay(2000);
             string caption = UtilityHelper.GetStringResources("InformationTitle");
-            if (operateResult == OperateResult.Successed)
+            if (operateResult == OperateResult.Success)
             {
                 string content = UtilityHelper.GetStringResources("Tweaks_RestoreToWindowsDefaultSucceed");
                 this.ShowTipDialog(caption, content);
@@ -418,7 +418,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             this._tweaksItemCollection.Clear();
             await Task.Delay(200);
             var result = await _tweakService.GetTweakItemsAsync();
-            if (result.Item1 != OperateResult.Successed)
+            if (result.Item1 != OperateResult.Success)
             {
                 return;
             }

@@ -88,20 +88,20 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     ActiveVM = ViewModelLocator.DiagnoseVM;
                     break;
 
-                case UtilitiesNavigationType.Tweaks:
+                case UtilitiesNavigationType.Tweak:
                     ActiveVM = ViewModelLocator.TweakVM;
                     break;
 
                 case UtilitiesNavigationType.Defrag:
                     ActiveVM = ViewModelLocator.DefragVM;
-                    ViewModelLocator.BoostVM.ParentVM = this;
+                    ActiveVM.ParentVM = this;
                     break;
 
                 case UtilitiesNavigationType.Drivers:
                     ActiveVM = ViewModelLocator.DriversVM;
                     break;
 
-                case UtilitiesNavigationType.FPSCounter:
+                case UtilitiesNavigationType.FPS:
                     ActiveVM = ViewModelLocator.FpsVM;
                     break;
                 case UtilitiesNavigationType.SaveGames:

@@ -142,9 +142,14 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 			}
 
 			Dictionary<int, IEnumerable<int>> devicesDict = new Dictionary<int, IEnumerable<int>>();
-			if (_devices != null)
+			IEnumerable<Device> devices = _devices;
+			if (_deviceFilter == DeviceFilters.MyDevices)
 			{
-				foreach (var g in _devices.GroupBy(p => p.TypeID))
+				devices = service.UserDevices.Where(p => _devices == null || _devices.Count == 0 || _devices.Any(d => d.ID == p.ID));
+			}
+			if (devices != null)
+			{
+				foreach (var g in devices.GroupBy(p => p.TypeID))
 				{
 					devicesDict.Add(g.Key, g.Select(p => p.ID));
 				}

@@ -7,7 +7,6 @@ using Ixtelin.Evnelia.ViewModel.Commons;
 using Ixtelin.VR.Commons;
 using Ixtelin.WPF.Library.MVVM.Messaging;
 using Ixtelin.Evnelia.Model.System;
-using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.WPF.Library.MVVM.Threading;
 

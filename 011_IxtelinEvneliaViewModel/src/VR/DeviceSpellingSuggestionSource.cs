@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.Evnelia.Toolkit.Controls;
 
 namespace Ixtelin.Evnelia.ViewModel.VR
@@ -21,14 +20,14 @@ namespace Ixtelin.Evnelia.ViewModel.VR
         {
             try
             {
-                using (var client = Kel.Services.VR.VRService.Default.GetClient())
+                using (var client = VRService.Default.GetClient())
                 {
                     return await client.GetDeviceSpellingSuggestionAsync(VRService.SupportedDeviceTypes, 10, key);
                 }
             }
             catch (Exception ex)
             {
-                Kel.Services.UtilityHelper.PrintLog($"[User Devices] [Update devices spelling suggestion] failed: {ex}");
+                UtilityHelper.PrintLog($"[User Devices] [Update devices spelling suggestion] failed: {ex}");
                 throw ex;
             }
         }

@@ -55,7 +55,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
         {
             get
             {
-                return !(_agent.SpaceStatus == VRLibrarySpaceStatuses.Caculated);
+                return !(_agent.SpaceStatus == VRLibrarySpaceStatuses.Normal);
             }
         }
 

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Ixtelin.WPF.Library;
-using Ixtelin.Evnelia.Services.Timer;
 
 namespace Ixtelin.Evnelia.ViewModel.VR
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.VR;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.MVVM;

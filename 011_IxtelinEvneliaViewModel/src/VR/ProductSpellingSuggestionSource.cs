@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Ixtelin.WPF.Library;
 using System.Threading;
-using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.Evnelia.Toolkit.Controls;
 
 namespace Ixtelin.Evnelia.ViewModel.VR
@@ -24,14 +23,14 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 
             try
             {
-                using (var client = Kel.Services.VR.VRService.Default.GetClient())
+                using (var client = VRService.Default.GetClient())
                 {
                     return await client.GetProductSpellingSuggestionAsync(10, key);
                 }
             }
             catch (Exception ex)
             {
-                Kel.Services.UtilityHelper.PrintLog($"[VR] [Update Product spelling suggestion] failed: {ex}");
+                UtilityHelper.PrintLog($"[VR] [Update Product spelling suggestion] failed: {ex}");
                 throw ex;
             }
         }

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
-using Ixtelin.Evnelia.Services.Timer;
 
 namespace Ixtelin.Evnelia.ViewModel.VR
 {

@@ -108,7 +108,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             }
             catch (Exception ex)
             {
-                UtilityHelper.PrintLog(string.Format("[VR] [MyDevices] Remove device failed: {0}", ex));
+                UtilityHelper.PrintLog(string.Format("[VR] [AllDevices] Add device failed: {0}", ex));
             }
             finally
             {

@@ -194,7 +194,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 				_selectedDeviceFilter = value;
 				RaisePropertyChanged(SelectedDeviceFilterPropertyName);
 
-				VRService.Default.DeviceFilter = _selectedDeviceFilter == null ? Ixtelin.Evnelia.Services.VR.DeviceFilters.All : (DeviceFilters)_selectedDeviceFilter.Value;
+				VRService.Default.DeviceFilter = _selectedDeviceFilter == null ? Ixtelin.Evnelia.Services.VR.DeviceFilters.AllDevices : (DeviceFilters)_selectedDeviceFilter.Value;
 			}
 		}
 		public const string DeviceFiltersPropertyName = "DeviceFilters";

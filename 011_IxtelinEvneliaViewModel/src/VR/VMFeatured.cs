@@ -170,24 +170,24 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             {
                 if (!_editorPicks.HasItems && !_newAndNoteworthy.HasItems && !_popular.HasItems && !_upcoming.HasItems)
                 {
-                    if (_editorPicks.Status != IncrementalLoadingStatuses.Complete ||
-                        _newAndNoteworthy.Status != IncrementalLoadingStatuses.Complete ||
-                        _popular.Status != IncrementalLoadingStatuses.Complete ||
-                        _upcoming.Status != IncrementalLoadingStatuses.Complete)
-                        return LoadingItemsStatuses.Loading;
+                    if (_editorPicks.Status != IncrementalLoadingStatuses.Idle ||
+                        _newAndNoteworthy.Status != IncrementalLoadingStatuses.Idle ||
+                        _popular.Status != IncrementalLoadingStatuses.Idle ||
+                        _upcoming.Status != IncrementalLoadingStatuses.Idle)
+                        return LoadingItemsStatuses.LoadingFromStart;
                     if (!_editorPicks.IsLoadSuccess && !_newAndNoteworthy.IsLoadSuccess && !_popular.IsLoadSuccess &&
                         !_upcoming.IsLoadSuccess)
-                        return LoadingItemsStatuses.Error;
-                    return LoadingItemsStatuses.Empty;
+                        return LoadingItemsStatuses.FailedFromStart;
+                    return LoadingItemsStatuses.NoItems;
                 }
                 else
                 {
-                    if (_editorPicks.Status != IncrementalLoadingStatuses.Complete ||
-                        _newAndNoteworthy.Status != IncrementalLoadingStatuses.Complete ||
-                        _popular.Status != IncrementalLoadingStatuses.Complete ||
-                        _upcoming.Status != IncrementalLoadingStatuses.Complete)
-                        return LoadingItemsStatuses.SilentLoading;
-                    return LoadingItemsStatuses.Normal;
+                    if (_editorPicks.Status != IncrementalLoadingStatuses.Idle ||
+                        _newAndNoteworthy.Status != IncrementalLoadingStatuses.Idle ||
+                        _popular.Status != IncrementalLoadingStatuses.Idle ||
+                        _upcoming.Status != IncrementalLoadingStatuses.Idle)
+                        return LoadingItemsStatuses.LoadingMore;
+                    return LoadingItemsStatuses.Idle;
                 }
             }
         }
@@ -298,7 +298,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             if (VRViewModelHelper.ShowOfflineMessage())
                 return;
 
-            var navigationArgs = new VMFFrameNavigationArgs(VRNavigationType.Searching, _searchKey);
+            var navigationArgs = new VMFFrameNavigationArgs(VRNavigationType.AllVR, _searchKey);
             if(_view != null)
                 NavigationCommands.GoToPage.Execute(navigationArgs, _view);
 
@@ -349,7 +349,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
                 return;
 
             if (_view != null)
-                NavigationCommands.GoToPage.Execute(VRNavigationType.PlayerDevices, _view);
+                NavigationCommands.GoToPage.Execute(VRNavigationType.MyDevices, _view);
         }
         #endregion // GoToMyDevicesPageCommand
         

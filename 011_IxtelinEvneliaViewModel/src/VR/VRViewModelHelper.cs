@@ -1,6 +1,6 @@
 using Ixtelin.Emily.Common;
+using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.System;
-using Ixtelin.Evnelia.Services.Timer;
 using Ixtelin.Evnelia.Services.VR;
 using Ixtelin.Evnelia.ViewModel.Commons;
 using Ixtelin.VR;
@@ -21,7 +21,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
         public static bool CheckIsOffline()
         {
             var theAppBarVM = DataRepository.Default["AppBarVM"] as VMApplicationBar;
-            if (theAppBarVM != null && theAppBarVM.NetworkStatus == Kel.Model.System.NetworkStatus.NoNetworkConnect)
+            if (theAppBarVM != null && theAppBarVM.NetworkStatus == Ixtelin.Evnelia.Model.System.NetworkStatus.Offline)
             {
                 return true;
             }

@@ -4,7 +4,7 @@
 //   GET  time | products/<id> | products?offset&count&key&group&categories&devices&order&platforms&genres
 //   GET  products/suggestions?count&key | regions | rates | devicetypes | devices?types&offset&count&key
 //   GET  devices/suggestions?types&count&key | user/devices | reviews/<id>/comments?offset&count
-//   POST user/devices {ID} | devices/feedback {Name,Type,Comment} | reviews/<id>/report {Report} | reviews/<id>/approval {Approval}
+//   POST user/devices {ID} | DELETE user/devices?id | devices/feedback {Name,Type,Comment} | reviews/<id>/comments {Content} | reviews/<id>/report {Report} | reviews/<id>/approval {Approval}
 //   GET  /vr/packages/<name>  (Range: bytes=a-b / bytes=a-)
 // The user calls need the bearer token of a user the sign-in stand-in (SignInArea) knows.
 using System;
@@ -223,6 +223,13 @@ namespace Ixtelin.Stubs.Servers
                 Json(context, new JObject { ["ID"] = id });
                 return;
             }
+            if (method == "DELETE")
+            {
+                int id = Int(context.Request.QueryString["id"], 0);
+                owned.Remove(id);
+                Json(context, new JObject { ["ID"] = id });
+                return;
+            }
             Json(context, DevicePage(devices.Where(d => owned.Contains((int)d["ID"])).ToList(), context.Request.QueryString));
         }
 
@@ -265,12 +272,25 @@ namespace Ixtelin.Stubs.Servers
                 Set((JObject)review["Reports"], user, (string)body["Report"], "None");
             else if (action == "approval" && method == "POST")
                 Set((JObject)review["Approvals"], user, (string)body["Approval"], "None");
+            else if (action == "comments" && method == "POST" && !string.IsNullOrWhiteSpace((string)body["Content"]))
+                AddComment(review, user, context.Request.Headers["X-Account"], (string)body["Content"]);
             else
             {
                 Error(context, 404, "NotFound");
                 return;
             }
             Json(context, new JObject { ["ID"] = review["ID"] });
+        }
+
+        private void AddComment(JObject review, string user, string account, string content)
+        {
+            var list = comments[(int)review["ID"]];
+            list.Add(new JObject
+            {
+                ["ID"] = (int)review["ID"] * 1000 + list.Count + 1, ["Content"] = content,
+                ["User"] = new JObject { ["Account"] = account ?? user }
+            });
+            review["CommentsCount"] = list.Count;
         }
 
         private static void Set(JObject states, string user, string value, string none)

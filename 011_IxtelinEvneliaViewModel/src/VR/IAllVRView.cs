@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.ViewModel.VR
+{
+    public interface IAllVRView
+    {
+        void OnRefresh();
+    }
+}

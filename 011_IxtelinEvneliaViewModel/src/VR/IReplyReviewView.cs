@@ -1,0 +1,7 @@
+namespace Ixtelin.Evnelia.ViewModel.VR
+{
+    public interface IReplyReviewView
+    {
+        void ShowError(string textKey);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ixtelin.Evnelia.ViewModel.VR
+{
+    public enum VMDeviceFeedbackStatuses
+    {
+        Normal,
+        Submiting
+    }
+}
