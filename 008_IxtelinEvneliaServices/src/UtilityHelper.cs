@@ -66,6 +66,16 @@ namespace Ixtelin.Evnelia.Services
             return (gameName ?? string.Empty).Replace(':', ' ');
         }
 
+        private static readonly Regex EmailAddressRegex = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s\.]+$");
+
+        /// <summary>
+        /// 是否为有效的邮箱地址（name@domain.tld）
+        /// </summary>
+        public static bool IsValidEmailAddress(this string address)
+        {
+            return !string.IsNullOrEmpty(address) && EmailAddressRegex.IsMatch(address);
+        }
+
         /// <summary>
         /// 根据父级元素获取所有拥有此父级的子元素的集合
         /// </summary>

@@ -1,15 +1,22 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using Ixtelin.Evnelia.Model.VR;
+using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.VR;
 using Ixtelin.Storage;
 using Ixtelin.Stubs.Servers;
 using Ixtelin.VR;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using ServiceSettings = Ixtelin.Evnelia.Services.Properties.Settings;
 
 namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
 {
@@ -92,8 +99,33 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             return service;
         }
 
-        // RemoteInitAsync reads the user's country through kernel32's GetUserGeoID (SystemGeography), which Mono
-        // lacks: regions, rates and the user's devices are followed through the code; the offline refusal runs here.
+        /// <summary>
+        /// Runs as a user whose locale is the one given: GetUserGeoID (the native stand-in libWinGeo) reads the country
+        /// from LC_ALL, and Mono reads the user's culture from it once, forgotten here so that it is read again.
+        /// </summary>
+        private sealed class UserLocale : IDisposable
+        {
+            private static readonly FieldInfo MonoUserCulture =
+                typeof(CultureInfo).GetField("default_current_culture", BindingFlags.Static | BindingFlags.NonPublic);
+            private readonly string old = Environment.GetEnvironmentVariable("LC_ALL");
+
+            public UserLocale(string locale)
+            {
+                Set(locale);
+            }
+
+            private static void Set(string locale)
+            {
+                Environment.SetEnvironmentVariable("LC_ALL", locale);
+                MonoUserCulture.SetValue(null, null);
+            }
+
+            public void Dispose()
+            {
+                Set(old);
+            }
+        }
+
         [Fact]
         public async Task LocalInitialisationMakesTheMainLibraryAndRemoteNeedsTheUserOnline()
         {
@@ -179,6 +211,87 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             var added = service.Libraries.Single(l => l != main);
             await service.DeleteLibrary(added.Model.ID);
             Assert.Single(service.Libraries);
+        }
+
+        [Fact]
+        public async Task RemoteInitialisationTakesTheRegionOfTheUsersCountryWithDevicesAndRates()
+        {
+            using (new UserLocale("en_CA.UTF-8"))
+            {
+                var service = new VRService();
+                await service.RemoteInitAsync();
+
+                Assert.Equal(VRServiceStatuses.Initialized, service.RemoteStatus);
+                Assert.Equal("CA", SystemGeography.GetCurrentRegion().TwoLetterISORegionName);
+                // Canada is one of the US region's countries; the disabled CN region is left out
+                Assert.Equal("US", service.CurrentRegion.Name);
+                Assert.Equal(new[] { "DE", "US" }, service.Regions.Select(r => r.Name).OrderBy(n => n));
+                Assert.Throws<InvalidOperationException>(() => service.SetCurrentRegion("CN"));
+                Assert.Equal(new[] { 1, 2 }, service.DeviceTypes.Select(t => t.ID));
+                Assert.Equal(new[] { 1, 2, 3 }, service.AllDevices.Select(d => d.ID).OrderBy(i => i));
+
+                // the store prices in no Canadian dollars: prices stay in the region's dollars until the user picks a rate
+                Assert.Equal("USD", service.CurrentCurrencyName);
+                Assert.Equal(1.0, service.CurrentServerToLocalExchangeRate);
+                service.SetCurrentCurrency("EUR");
+                Assert.Equal(0.9, service.CurrentServerToLocalExchangeRate, 6);
+                Assert.Throws<InvalidOperationException>(() => service.SetCurrentCurrency("JPY"));
+                await Assert.ThrowsAsync<InvalidOperationException>(() => service.RemoteInitAsync());
+            }
+        }
+
+        [Fact]
+        public async Task AUsersDevicesAreAddedAndListedAndFeedbackIsSent()
+        {
+            using (new UserLocale("en_US.UTF-8"))
+            {
+                var area = fixture.Server.Area<VRArea>();
+                var service = new VRService();
+                await service.RemoteInitAsync();
+                var device = service.AllDevices.First(d => service.UserDevices.All(u => u.ID != d.ID));
+
+                using (var client = service.GetClient())
+                {
+                    await client.PostUserDeviceAsync(device.ID);
+                    service.AddUserDevice(device);
+                    await client.PostDeviceFeedbackAsync("Headset Three", string.Empty, "Not listed yet");
+                }
+                Assert.Contains(service.UserDevices, d => d.ID == device.ID);
+                var again = new VRService();
+                await again.RemoteInitAsync();
+                Assert.Contains(again.UserDevices, d => d.ID == device.ID);
+                var feedback = area.Feedback.Last();
+                Assert.Equal("Headset Three", (string)feedback["Name"]);
+                Assert.Equal(service.UserID, (string)feedback["User"]);
+            }
+        }
+
+        [Fact]
+        public async Task RemoteInitialisationFailsWhileTheStoreIsDownAndIsTriedAgain()
+        {
+            using (new UserLocale("en_US.UTF-8"))
+            {
+                var settings = ServiceSettings.Default;
+                var closed = new TcpListener(IPAddress.Loopback, 0);
+                closed.Start();
+                int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+                closed.Stop();
+                var service = new VRService();
+                settings["VRServerApiAddress"] = "http://127.0.0.1:" + port + "/";
+                try
+                {
+                    await Assert.ThrowsAsync<HttpRequestException>(() => service.RemoteInitAsync());
+                    Assert.Equal(VRServiceStatuses.NotInitialized, service.RemoteStatus);
+                    Assert.Empty(service.AllDevices);
+                }
+                finally
+                {
+                    settings["VRServerApiAddress"] = fixture.Server.BaseAddress;
+                }
+                await service.RemoteInitAsync();
+                Assert.Equal(VRServiceStatuses.Initialized, service.RemoteStatus);
+                Assert.NotEmpty(service.AllDevices);
+            }
         }
     }
 }
