@@ -6,6 +6,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Web;
 using System.Windows;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services.System;
@@ -560,7 +561,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
         private void ExecuteGrabCouponCommand(DealEx deal)
         {
 
-            if (!deal.HasGrabbedCoupon && deal.SourceDeal.CouponType == OldCouponTypes.WithPassword)
+            if (!deal.HasGrabbedCoupon && deal.SourceDeal.CouponType == OldCouponTypes.NeedShareEmail)
             {
                 VMCouponSecurity m = new VMCouponSecurity();
                 m.Deal = deal;

@@ -58,7 +58,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
         public static string GetErrorMessage(GameStoreResponseStatuses status)
         {
             string key = GetErrorMessageKey(status);
-            return UtilityHelper.GetStringResources(key) ?? key;
+            string text = UtilityHelper.GetStringResources(key);
+            return string.IsNullOrEmpty(text) ? key : text;
         }
 
         /// <summary>True when there is no network; when whenOffNoticeUser, the user is told so.</summary>
@@ -97,11 +98,11 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
         /// <summary>A filter item for an enum member: the member's name as key, its text from the resources.</summary>
         public static EnumItem GenreEnumItem(string key, Type type)
         {
-            string resourceKey = string.Format("{0}.{1}", type.FullName, key);
+            string text = UtilityHelper.GetStringResources(string.Format("{0}.{1}", type.FullName, key));
             return new EnumItem
             {
                 Key = key,
-                Value = UtilityHelper.GetStringResources(resourceKey) ?? key,
+                Value = string.IsNullOrEmpty(text) ? key : text,
                 SourceObject = Enum.Parse(type, key)
             };
         }

@@ -37,7 +37,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             IEnumerable<Game> games;
             try
             {
-                IGameStoreResponse<IEnumerable<Game>> response = await _client.GetRecommendedGamesAsync(null, null, null, null, GameSorts.AverageRating,null, Ixtelin.GameStore.Models.ExpireTimeTypes.LongTerm, true, true, 0, gcPage, count);
+                IGameStoreResponse<IEnumerable<Game>> response = await _client.GetRecommendedGamesAsync(null, null, null, null, GameSorts.Rating,null, Ixtelin.GameStore.Models.ExpireTimeTypes.All, true, true, 0, gcPage, count);
 
                 if (response.Status != GameStoreResponseStatuses.Success)
                     throw new Exception(string.Format("[GetRecommendedGamesAsync] failed, status: [{0}]", response.Status));

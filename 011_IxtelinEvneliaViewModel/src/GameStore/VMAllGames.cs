@@ -134,7 +134,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
                 if (value != null)
                 {
-                    if (value.Key == GameSorts.PriceLatest.ToString())
+                    if (value.Key == GameSorts.Price.ToString())
                     {
                         isShowPercent = false;
                     }
@@ -368,12 +368,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             Messenger.Default.Register<object>(this, "GameStoreClientExExchangeRateChanged", (sender) =>
             {
-                var priceLatest = Sorts.FirstOrDefault(m => m.Key == GameSorts.PriceLatest.ToString());
+                var priceLatest = Sorts.FirstOrDefault(m => m.Key == GameSorts.Price.ToString());
                 if (priceLatest != null)
                 {
                     RegionInfo regionInfo = GameStoreClientEx.GetCurrentCurrencyInfo();
                     Type geneTy = typeof(GameSorts);
-                    EnumItem eiGeneItem = GameStoreController.GenreEnumItem(GameSorts.PriceLatest.ToString(), geneTy);
+                    EnumItem eiGeneItem = GameStoreController.GenreEnumItem(GameSorts.Price.ToString(), geneTy);
                     string symbol = UtilityHelper.GetGameStoreCurrencySymbol(regionInfo);
                     priceLatest.Value = eiGeneItem.Value.Replace("$", symbol);
                 }
@@ -428,13 +428,13 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             Type geneTy = typeof(GameSorts);
             sorts.Add(GameStoreController.GenreEnumItem(GameSorts.Popularity.ToString(), geneTy));
-            sorts.Add(GameStoreController.GenreEnumItem(GameSorts.Discount.ToString(), geneTy));
+            sorts.Add(GameStoreController.GenreEnumItem(GameSorts.SavePercentage.ToString(), geneTy));
             sorts.Add(GameStoreController.GenreEnumItem(GameSorts.Rating.ToString(), geneTy));
-            EnumItem eiGeneItem = GameStoreController.GenreEnumItem(GameSorts.PriceLatest.ToString(), geneTy);
+            EnumItem eiGeneItem = GameStoreController.GenreEnumItem(GameSorts.Price.ToString(), geneTy);
             RegionInfo regionInfo = GameStoreClientEx.GetCurrentCurrencyInfo();
             eiGeneItem.Value = eiGeneItem.Value.Replace("$", regionInfo.CurrencySymbol);
             sorts.Add(eiGeneItem);
-            sorts.Add(GameStoreController.GenreEnumItem(GameSorts.MostRecent.ToString(), geneTy));
+            sorts.Add(GameStoreController.GenreEnumItem(GameSorts.AddTimeInverse.ToString(), geneTy));
             sorts.Add(GameStoreController.GenreEnumItem(GameSorts.MostReviews.ToString(), geneTy));
 
             return sorts;
@@ -446,10 +446,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             Type viewTy = typeof(ExpireTimeTypes);
 
-            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.OnNow.ToString(), viewTy));
-            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.Next24Hours.ToString(), viewTy));
-            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.RestOfWeek.ToString(), viewTy));
-            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.RestOfMonth.ToString(), viewTy));
+            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.All.ToString(), viewTy));
+            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.ExpiresToday.ToString(), viewTy));
+            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.ExpiresWithinAWeek.ToString(), viewTy));
+            views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.ExpiresWithinAMonth.ToString(), viewTy));
             views.Add(GameStoreController.GenreEnumItem(ExpireTimeTypes.RestOfYear.ToString(), viewTy));
 
             return views;

@@ -319,10 +319,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             switch (gameEx.SourceGame.PromotionType)
             {
-                case PromotionTypes.NewCoupon:
+                case PromotionTypes.Coupon:
                     GoToNewCouponDetail(gameEx);
                     break;
-                case PromotionTypes.BundlePromotions:
+                case PromotionTypes.Game:
                     GoToComparePrice(gameEx);
                     break;
             }
@@ -338,13 +338,13 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             {
                 if (GameStoreController.CheckIsOffline(true)) return;
 
-                if (gameEx.SourceGame.Type == GameTypes.Humble)
+                if (gameEx.SourceGame.Type == GameTypes.Bundle)
                 {
                     VMBundlePrices bundlePrices = KernelLoader.Kernel.Get<VMBundlePrices>();
                     bundlePrices.Initlize(gameEx);
                     GameStoreController.NavigateToView(bundlePrices);
                 }
-                else if (gameEx.SourceGame.Type == GameTypes.SingleGame)
+                else if (gameEx.SourceGame.Type == GameTypes.Game)
                 {
                     VMComparePrices compare = KernelLoader.Kernel.Get<VMComparePrices>();
                     compare.Initlize(gameEx, true, true);
@@ -420,7 +420,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             DealEx deal = gameEx.BestDeal;
             GameEx game = gameEx;
-            if (!deal.HasGrabbedCoupon && game.SourceGame.PromotionOldCouponType == OldCouponTypes.Dynamic)
+            if (!deal.HasGrabbedCoupon && game.SourceGame.PromotionOldCouponType == OldCouponTypes.NeedShareEmail)
             {
                 VMCouponSecurity security = new VMCouponSecurity();
                 security.Deal = deal;

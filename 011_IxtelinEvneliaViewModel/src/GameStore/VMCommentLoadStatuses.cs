@@ -7,6 +7,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
     {
         Loading,
         Successed,
-        Failed
+        Failed,
+        None
     }
 }

@@ -307,8 +307,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             try
             {
                 result = await server.AddGameCoverFeedbackAsync(game.ID, isLikeCover.Value
-                        ? GameCoverQualities.High
-                        : GameCoverQualities.Low,
+                        ? GameCoverQualities.Good
+                        : GameCoverQualities.Bad,
                         coverFeedbackMessage);
             }
             catch (Exception ex)

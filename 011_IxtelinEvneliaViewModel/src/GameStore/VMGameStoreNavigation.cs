@@ -314,13 +314,13 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             if ((DataRepository.Default["UserConfig"] as UserConfig).ManualOfflineMode)
             {
-                ViewStateToErrorByCode(GameStoreResponseStatuses.GameStoreResponseStatusServerConerrnedLoginFail);
+                ViewStateToErrorByCode(GameStoreResponseStatuses.Failed);
                 return;
             }
 
             if (await TryEnsureUserLogin() == false)
             {
-                ViewStateToErrorByCode(GameStoreResponseStatuses.GameStoreResponseStatusServerConerrnedLoginFail);
+                ViewStateToErrorByCode(GameStoreResponseStatuses.Failed);
                 return;
             }
 
@@ -333,16 +333,16 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             catch (Exception ex)
             {
                 initExchangeResponse.Description = ex.ToString();
-                initExchangeResponse.Status = GameStoreResponseStatuses.GameStoreResponseStatusServerError;
+                initExchangeResponse.Status = GameStoreResponseStatuses.HttpError;
 
                 UtilityHelper.PrintLog(string.Format("[GameStoreNavigation] [Init] Init failed.\r\n{0}", ex));
             }
-            if (initExchangeResponse.Status != GameStoreResponseStatuses.GameStoreResponseStatusSuccess)
+            if (initExchangeResponse.Status != GameStoreResponseStatuses.Success)
             {
                 var initStatus = initExchangeResponse.Status;
-                if (initStatus == GameStoreResponseStatuses.GameStoreResponseStatusTokenError)
+                if (initStatus == GameStoreResponseStatuses.Failed)
                 {
-                    initStatus = GameStoreResponseStatuses.GameStoreResponseStatusServerError;
+                    initStatus = GameStoreResponseStatuses.HttpError;
                 }
                 ViewStateToErrorByCode(initStatus);
                 return;
@@ -440,7 +440,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 var regionWhiteList = new string[] { "US", "GB", "CA", "FR", "DE", "BR" };
                 foreach (var region in ArrayRegionInfo)
                 {
-                    if (regionWhiteList.Any(p => p == region.TwoLetterISORegionName) && client.GetRegionServerState(region.TwoLetterISORegionName) != ServerStates.Offline)
+                    if (regionWhiteList.Any(p => p == region.TwoLetterISORegionName) && client.GetRegionServerState(region.TwoLetterISORegionName) != ServerStates.Close)
                     {
                         RegionItem item = new RegionItem()
                         {

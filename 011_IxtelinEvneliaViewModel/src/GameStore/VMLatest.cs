@@ -107,7 +107,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 return;
             }
 
-            if (item.Type == GameTypes.KEY)
+            if (item.Type == GameTypes.Game)
             {
                 VMComparePrices vm = ViewModelLocator.GameStoreComparePricesVM;
                 vm.Initlize(GameStoreController.Transform(item), true, true);
@@ -122,7 +122,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                     UtilityHelper.PrintLog(string.Format("[VMLatestNew] [GoToDealsInner] collect bigdata failed.\r\n{0}", ex));
                 }
             }
-            else if (item.Type == GameTypes.BUNDLE)
+            else if (item.Type == GameTypes.Bundle)
             {
                 VMBundlePrices vm = ViewModelLocator.GameStoreBundlePricesVM;
                 vm.Initlize(GameStoreController.Transform(item));
@@ -497,7 +497,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 return;
             }
 
-            if (ad.PromotionType == PromotionTypes.Url)
+            if (ad.PromotionType == PromotionTypes.AdNeedAccount)
             {
                 IxtelinUser user = Ixtelin.Emily.Common.Singleton<MainStorage>.Instance.CurrentUser;
                 if (user != null && !string.IsNullOrEmpty(user.EMailAddress))

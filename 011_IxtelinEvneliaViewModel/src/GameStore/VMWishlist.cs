@@ -175,7 +175,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
         {
             if (GameStoreController.CheckIsOffline(true)) { return; }
 
-            if(game.SourceGame.Status == GameStatuses.Closed)
+            if(game.SourceGame.Status == GameStatuses.Trash)
             {
                 GameStoreController.ShowTipDialog("GameStore_DealRemoved");
                 return;
@@ -718,14 +718,14 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             Type type = typeof(GameSorts);
             sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.Popularity.ToString(), type));
             sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.Rating.ToString(), type));
-            sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.Added.ToString(), type));
+            sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.AddTime.ToString(), type));
             sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.Expires.ToString(), type));
-            sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.DateAdded.ToString(), type));
+            sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.AddTimeInverse.ToString(), type));
             EnumItem price = GameStoreController.GenreEnumItem(GameSorts.Price.ToString(), type);
             RegionInfo currentCurrrencyInfo = GameStoreClientEx.GetCurrentCurrencyInfo();
             price.Value = price.Value.Replace("$", currentCurrrencyInfo.CurrencySymbol);
             sortItems.Add(price);
-            sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.DiscountPercent.ToString(), type));
+            sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.SavePercentage.ToString(), type));
             sortItems.Add(GameStoreController.GenreEnumItem(GameSorts.Title.ToString(), type));
             return sortItems;
         }

@@ -30,6 +30,8 @@ namespace Ixtelin.GameStore.Models
         Game = 1,
         OldBundle = 2, 
         Bundle = 3,
+        HumbleBundle = 4,
+        Outbound = 5,
     }
 
     public enum GameStatuses
@@ -57,6 +59,10 @@ namespace Ixtelin.GameStore.Models
         AddTimeInverse = 6,
         AddTime = 7,
         Relevance = 8,
+        Popularity = 9,
+        Rating = 10,
+        MostReviews = 11,
+        Expires = 12,
     }
 
     public enum WishSorts
@@ -108,7 +114,8 @@ namespace Ixtelin.GameStore.Models
         ExpiresToday,
         ExpiresTomorrow,
         ExpiresWithinAWeek,
-        ExpiresWithinAMonth
+        ExpiresWithinAMonth,
+        RestOfYear
     }
 
     public enum GameTypeSearchOptions
@@ -116,7 +123,9 @@ namespace Ixtelin.GameStore.Models
         FullGame = 1,
         DLC = 2,
         Bundle = 3,
-        Misc = 5
+        Misc = 5,
+        Normal = 6,
+        Preorder = 7
     }
 
     public enum GameContentTypes

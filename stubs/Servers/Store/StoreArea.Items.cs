@@ -100,6 +100,11 @@ namespace Ixtelin.Stubs.Servers.Store
             return item.Deals.OrderBy(d => d.BestPrice).First();
         }
 
+        private IEnumerable<StoreComment> Reviews(StoreItem item)
+        {
+            return comments.Where(c => c.ItemId == item.ItemId && c.Type == "Review");
+        }
+
         private IEnumerable<JObject> Ratings(int itemId)
         {
             return comments.Where(c => c.ItemId == itemId && c.Type == "Review").GroupBy(c => c.Rating).OrderBy(g => g.Key)
@@ -183,35 +188,38 @@ namespace Ixtelin.Stubs.Servers.Store
                     && (genres.Count == 0 || i.ItemGenre.Any(genres.Contains))
                     && (distributors.Count == 0 || i.Deals.Any(d => distributors.Contains(d.Platform)))
                     && (string.IsNullOrEmpty(key) || i.ItemTitle.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0)
-                    && (types.Count == 0 || types.Contains(ContentType(i)))
-                    && (expire <= 1 || (end.HasValue && end > DateTime.UtcNow && end < ExpiryLimit(expire, endOfToday)))
+                    && (types.Count == 0 || types.Contains(ContentType(i)) || types.Contains(i.Unreleased == 1 ? 7 : 6))
+                    && (expire <= 1 || (end.HasValue && end > DateTime.UtcNow && end < ExpiryLimit(expire, endOfToday, localNow)))
                     && (q["containsFree"] == null || q.Bool("containsFree") || best.BestPrice > 0)
                     && !(q.Bool("hideOwned") && user != null && user.Owned.Contains(i.ItemId));
             });
         }
 
-        /// <summary>GameTypeSearchOptions: 1 full game, 2 DLC, 3 bundle, 5 anything else.</summary>
+        /// <summary>GameTypeSearchOptions: 1 full game, 2 DLC, 3 bundle (GameTypes 2 to 4), 5 anything else
+        /// (and, beside these, 6 released, 7 pre-order).</summary>
         private static int ContentType(StoreItem item)
         {
-            if (item.ItemType == 2 || item.ItemType == 3)
+            if (item.ItemType >= 2 && item.ItemType <= 4)
                 return 3;
             return item.ItemContentType == 1 ? 2 : item.ItemContentType == 0 ? 1 : 5;
         }
 
-        /// <summary>ExpireTimeTypes: 2 today, 3 tomorrow, 4 within a week, 5 within a month.</summary>
-        private static DateTime ExpiryLimit(int expire, DateTime endOfToday)
+        /// <summary>ExpireTimeTypes: 2 today, 3 tomorrow, 4 within a week, 5 within a month, 6 this year.</summary>
+        private static DateTime ExpiryLimit(int expire, DateTime endOfToday, DateTime localNow)
         {
             switch (expire)
             {
                 case 2: return endOfToday;
                 case 3: return endOfToday.AddDays(1);
                 case 4: return DateTime.UtcNow.AddDays(7);
+                case 6: return endOfToday.AddDays((new DateTime(localNow.Year + 1, 1, 1) - localNow.Date).Days - 1);
                 default: return DateTime.UtcNow.AddDays(30);
             }
         }
 
         /// <summary>GameSorts: 0 price, 1 saving percentage, 2 title, 3 title reversed, 4 saving, 5 price reversed,
-        /// 6 newest first, 7 oldest first, 8 relevance to the key.</summary>
+        /// 6 newest first, 7 oldest first, 8 relevance to the key, 9 most wished first, 10 best average rating first,
+        /// 11 most reviews first, 12 ending soonest first.</summary>
         private IEnumerable<StoreItem> Sort(IEnumerable<StoreItem> items, Query q, Func<StoreItem, DateTime> added)
         {
             added = added ?? (i => started.AddDays(-i.AddedDaysAgo));
@@ -228,6 +236,11 @@ namespace Ixtelin.Stubs.Servers.Store
                 case 8:
                     return items.OrderBy(i => i.ItemTitle.StartsWith(key, StringComparison.OrdinalIgnoreCase) ? 0 : 1)
                         .ThenBy(i => i.ItemTitle.IndexOf(key, StringComparison.OrdinalIgnoreCase)).ThenBy(i => i.ItemTitle);
+                case 9: return items.OrderByDescending(i => users.Values.Count(u => u.Wishlist.ContainsKey(i.ItemId))).ThenBy(i => i.ItemTitle);
+                case 10: return items.OrderByDescending(i => Reviews(i).Select(c => (double)c.Rating).DefaultIfEmpty().Average())
+                        .ThenByDescending(i => Reviews(i).Count()).ThenBy(i => i.ItemTitle);
+                case 11: return items.OrderByDescending(i => Reviews(i).Count()).ThenBy(i => i.ItemTitle);
+                case 12: return items.OrderBy(i => BestDeal(i).EndsInHours ?? double.MaxValue).ThenBy(i => i.ItemTitle);
                 default: return items.OrderByDescending(added);
             }
         }
