@@ -29,7 +29,7 @@ namespace Ixtelin.Evnelia.View.Commons
             Canvas.SetTop(this.resizer, (this.gridHost.ActualHeight - this.resizer.ActualHeight) / 2);
             _vm = this.DataContext as Ixtelin.Evnelia.ViewModel.Commons.VMCropImage;
             SetLimitBound();
-            Ixtelin.Evnelia.Services.System.PlaySoundService.PlaySoundAsync(Ixtelin.Evnelia.Model.System.SoundType.Click);
+            Ixtelin.Evnelia.Services.System.PlaySoundService.PlaySoundAsync(Ixtelin.Evnelia.Model.System.SoundType.OKClick);
         }
 
         private void EditGameCoverView_SizeChanged(object sender, SizeChangedEventArgs e)

@@ -17,7 +17,7 @@ namespace Ixtelin.Evnelia.View.Commons
 
 		private void DialogWindow_Loaded(object sender, RoutedEventArgs e)
 		{
-			PlaySoundService.PlaySoundAsync(Kel.Model.System.SoundType.TMan_Open_320k_100vol);
+			PlaySoundService.PlaySoundAsync(Ixtelin.Evnelia.Model.System.SoundType.ItemChange);
 			this.Width = this.ActualWidth;
 		}
 

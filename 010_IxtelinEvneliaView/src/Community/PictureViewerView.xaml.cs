@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Ixtelin.Evnelia.Model.Community;
-using Ixtelin.Evnelia.Model.Debug;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Toolkit.Controls;
 using Ixtelin.Evnelia.Toolkit.Windows;

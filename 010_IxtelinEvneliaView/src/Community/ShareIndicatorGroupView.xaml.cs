@@ -33,7 +33,7 @@ namespace Ixtelin.Evnelia.View.Community {
 			            ctrl.Command.Execute(ctrl.CommandParameter);
 			            e.Handled = true;
 			            break;
-                    case GamepadButton.Back:
+                    case GamepadButton.BACK:
 					    e.Handled = true;
                         break;
 			    }

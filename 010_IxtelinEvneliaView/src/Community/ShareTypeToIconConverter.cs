@@ -15,12 +15,12 @@ namespace Ixtelin.Evnelia.View.Community
                 return null;
             switch ((ShareCommandType) value)
             {
-                case ShareCommandType.Twitter:
+                case ShareCommandType.SharePictureToTwitter:
                     return Application.Current.Resources["Twitter.Path"];
-                case ShareCommandType.YouTube:
+                case ShareCommandType.ShareVideoToYouTube:
                     return Application.Current.Resources["YouTube.Path"];
-                case ShareCommandType.Picture:
-                case ShareCommandType.Video:
+                case ShareCommandType.ShareScreenshotToFacebook:
+                case ShareCommandType.ShareVideoToFacebook:
                     return Application.Current.Resources["Facebook.Path"];
             }
             return null;

@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 namespace Ixtelin.Evnelia.View.Community {
-    using Ixtelin.Evnelia.View.Controls;
     using System;
     using System.Diagnostics;
     using System.Windows;

@@ -33,7 +33,7 @@ namespace Ixtelin.Evnelia.View.Community
 
         private void VideoCaptureView_Loaded(object sender, RoutedEventArgs e)
         {
-            _scrollViewer = Videos_ListBox.FindFirstVisualChild<ScrollViewer>();
+            _scrollViewer = UtilityHelper.FindFirstVisualChild<ScrollViewer>(Videos_ListBox);
 
             _gameBoxVM = DataRepository.Default["GameBoxVM"] as VMGameBox;
 

@@ -12,6 +12,7 @@ using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.ViewModel.Community;
 using Ixtelin.Evnelia.Toolkit.Windows;
 using Ixtelin.Evnelia.Toolkit.Controls;
+using Ixtelin.GameStore.Helpers;
 
 using Visual = System.Windows.Media.Visual;
 

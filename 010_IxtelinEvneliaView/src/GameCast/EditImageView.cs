@@ -43,7 +43,7 @@ namespace Ixtelin.Evnelia.View.GameCast
             VMEditImage vm = DataContext as VMEditImage;
             if (vm != null)
             {
-                if (vm.EditImageType == EditImageTypes.WATERMARK)
+                if (vm.EditImageType == EditImageTypes.WaterMark)
                 {
                     this.img.MaxHeight = 145.0;
                     bd.Visibility = Visibility.Visible;
@@ -62,7 +62,7 @@ namespace Ixtelin.Evnelia.View.GameCast
                 folderDialog.IsFolderPicker = false;
 
                 VMEditImage vm = DataContext as VMEditImage;
-                if (vm != null && vm.EditImageType == EditImageTypes.BRB_IMAGE)
+                if (vm != null && vm.EditImageType == EditImageTypes.BRB)
                 {
                     folderDialog.Filters.Add(new CommonFileDialogFilter("Image Files", ".bmp,.jpg,.png,.ico,.jpeg"));
                 }
@@ -147,9 +147,9 @@ namespace Ixtelin.Evnelia.View.GameCast
             {
                 switch ((EditImageTypes)value)
                 {
-                    case EditImageTypes.BRB_IMAGE:
+                    case EditImageTypes.BRB:
                         return UtilityHelper.GetStringResources("GameCast_Ingame_ChangeBRB_upper");
-                    case EditImageTypes.WATERMARK:
+                    case EditImageTypes.WaterMark:
                         return UtilityHelper.GetStringResources("GameCast_Ingame_ChangeWaterMark_upper");
                     default:
                         return value;

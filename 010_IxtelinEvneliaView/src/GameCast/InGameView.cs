@@ -1,16 +1,12 @@
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Ixtelin.Evnelia.Model;
-using Ixtelin.Evnelia.Model.BigData.Events;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.FPS;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Services.Window;
 using Ixtelin.Evnelia.Toolkit;
 using Ixtelin.Evnelia.Toolkit.Controls;
-using Ixtelin.Evnelia.Toolkit.Util;
 using Ixtelin.Evnelia.ViewModel;
 using Ixtelin.Evnelia.ViewModel.GameCast;
-using Ixtelin.Evnelia.ViewModel.GameCast.Model;
 using Ixtelin.WPF.Library;
 using Ixtelin.WPF.Library.MVVM;
 using System;
@@ -21,7 +17,6 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Threading.Tasks;
-using Ixtelin.Evnelia.ViewModel.BigData;
 
 namespace Ixtelin.Evnelia.View.GameCast
 {

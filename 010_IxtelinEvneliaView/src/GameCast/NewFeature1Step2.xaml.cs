@@ -57,9 +57,9 @@ namespace Ixtelin.Evnelia.View.GameCast
             {
                 this.Stop.Invoke();
                 if (this.NextButton.Visibility == Visibility.Visible)
-                    DataTracking_Feature(OnboardingFeatureActionTypes.Close);
+                    DataTracking_Feature(OnboardingFeatureActionTypes.Skip);
                 else
-                    DataTracking_Feature(OnboardingFeatureActionTypes.Complete);
+                    DataTracking_Feature(OnboardingFeatureActionTypes.GoThrough);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Ixtelin.Evnelia.View.GameCast
             if (this.Stop != null)
             {
                 this.Stop.Invoke();
-                DataTracking_Feature(OnboardingFeatureActionTypes.Complete);
+                DataTracking_Feature(OnboardingFeatureActionTypes.GoThrough);
             }
         }
 
@@ -87,9 +87,9 @@ namespace Ixtelin.Evnelia.View.GameCast
                 IOnboardingDetectModule onboardingDModule = DCSService.GetDetectModule<IOnboardingDetectModule>();
                 if (onboardingDModule == null)
                     throw new Exception("Get IOnboardingDetectModule failed");
-                if (actionType == OnboardingFeatureActionTypes.Complete)
+                if (actionType == OnboardingFeatureActionTypes.GoThrough)
                     onboardingDModule.FeatureBeenGoThrough("GameCastFeature");
-                else if (actionType == OnboardingFeatureActionTypes.Close)
+                else if (actionType == OnboardingFeatureActionTypes.Skip)
                     onboardingDModule.FeatureSkipped("GameCastFeature");
                 else if (actionType == OnboardingFeatureActionTypes.Open)
                     onboardingDModule.FeatureOpened("GameCastFeature");

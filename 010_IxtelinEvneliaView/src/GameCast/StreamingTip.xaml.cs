@@ -9,10 +9,8 @@ using System.Windows.Media.Animation;
 using Ixtelin.Evnelia.Model.FPS;
 using Ixtelin.Evnelia.Services.BigData;
 using Ixtelin.Evnelia.Services;
-using Ixtelin.Evnelia.Toolkit.BigData;
 using Ixtelin.Evnelia.ViewModel;
 using Ixtelin.WPF.Library.MVVM;
-using Ixtelin.Evnelia.Model.BigData.Events;
 
 
 namespace Ixtelin.Evnelia.View.GameCast
@@ -52,19 +50,19 @@ namespace Ixtelin.Evnelia.View.GameCast
 
             switch ((StreamingStatus)value)
             {
-                case StreamingStatus.STREAMING:
+                case StreamingStatus.Live:
                     return Application.Current.Resources["GameCast_NowStreaming_normal"];
-                case StreamingStatus.CONNECTING:
+                case StreamingStatus.Connecting:
                     return Application.Current.Resources["GameCast_Connecting_normal"];
-                case StreamingStatus.CONNECTED:
+                case StreamingStatus.Connected:
                     return Application.Current.Resources["GameCast_Connecting_normal"];
-                case StreamingStatus.GOING_ONLINE:
+                case StreamingStatus.LiveStarting:
                     return Application.Current.Resources["GameCast_LiveStarting_normal"];
-                case StreamingStatus.PUBLISHING:
+                case StreamingStatus.Publishing:
                     return Application.Current.Resources["GameCast_Publishing_normal"];
-                case StreamingStatus.PUBLISHED:
+                case StreamingStatus.Ready:
                     return Application.Current.Resources["GameCast_Ready_normal"];
-                case StreamingStatus.TEST_BANDWIDTH:
+                case StreamingStatus.TestingBandwidth:
                     return Application.Current.Resources["GameCast_TestingBandwidth_normal"];
                 default:
                     return string.Empty;

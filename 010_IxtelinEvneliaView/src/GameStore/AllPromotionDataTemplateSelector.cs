@@ -15,9 +15,9 @@ namespace Ixtelin.Evnelia.View.GameStore
 				GameEx gameEx = item as GameEx;
 				switch (gameEx.SourceGame.PromotionType)
 				{
-				case PromotionTypes.OwnershipRequired:
+				case PromotionTypes.Coupon:
 					return element.FindResource("NewCoupon") as DataTemplate;
-				case PromotionTypes.PaymentRequired:
+				case PromotionTypes.OldCoupon:
 					return element.FindResource("OldCoupon") as DataTemplate;
 				default:
 					return null;

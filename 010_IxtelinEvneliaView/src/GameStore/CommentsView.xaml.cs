@@ -120,14 +120,14 @@ namespace Ixtelin.Evnelia.View.GameStore
 			//rating is required
 			if (comment.Rating <= 0)
 			{
-				ShowMessage(VMCommentMessageTypes.SubmitReviewNeedRating);
+				ShowMessage(VMCommentMessageTypes.ReviewNeedRating);
 				return;
 			}			
 				
 			if (null != comment.Content && 
 				comment.Content.Length > 512)
 			{
-				ShowMessage(VMCommentMessageTypes.ReviewContentCanNotBiggerThan512);
+				ShowMessage(VMCommentMessageTypes.CharacterCountError);
 				return;
 			}
 
@@ -161,7 +161,7 @@ namespace Ixtelin.Evnelia.View.GameStore
 				return;
 			}
 
-			if (vm.DefaultStatus == VMCommentStatus.WriteReview)
+			if (vm.DefaultStatus == VMCommentStatus.WritingReview)
 			{
 				GoWriteReviewStatus();
 			}
@@ -183,7 +183,7 @@ namespace Ixtelin.Evnelia.View.GameStore
 
 			if (e.PropertyName == "LoadStatus")
 			{
-				Visibility visibility = vm.LoadStatus == VMCommentLoadStatuses.Started ? Visibility.Visible : Visibility.Collapsed;
+				Visibility visibility = vm.LoadStatus == VMCommentLoadStatuses.Loading ? Visibility.Visible : Visibility.Collapsed;
 				// Any non-null Reviews collection takes this branch, so its loading state appears
 				// at the bottom. A null collection uses the main loading indicator.
 				if (null != vm.Reviews && vm.Reviews.Count >= 0)
@@ -260,7 +260,7 @@ namespace Ixtelin.Evnelia.View.GameStore
 
 			switch (message)
 			{
-				case VMCommentMessageTypes.WriteReviewFailed:
+				case VMCommentMessageTypes.SubmitReviewFailed:
 					{
 						displayMessage = UtilityHelper.GetStringResources("GameStore_SubmitReviewFailed");
 					}
@@ -275,27 +275,27 @@ namespace Ixtelin.Evnelia.View.GameStore
 						displayMessage = UtilityHelper.GetStringResources("GameStore_MarkInappropriateFailed");
 					}
 					break;
-				case VMCommentMessageTypes.LoadReviewFailed:
+				case VMCommentMessageTypes.LoadCommentFailed:
 					{
 						displayMessage = UtilityHelper.GetStringResources("GameStore_LoadCommentFailed");
 					}
 					break;
-				case VMCommentMessageTypes.SubmitReviewNeedRating:
+				case VMCommentMessageTypes.ReviewNeedRating:
 					{
 						displayMessage = UtilityHelper.GetStringResources("GameStore_ReviewNeedRating");						
 					}
 					break;
-				case VMCommentMessageTypes.SubmitReviewNeedContent:
+				case VMCommentMessageTypes.ReviewNeedContent:
 					{
 						displayMessage = UtilityHelper.GetStringResources("GameStore_ReviewNeedContent");						
 					}
 					break;
-				case VMCommentMessageTypes.OperationTooOften:
+				case VMCommentMessageTypes.TooOften:
 					{
 						displayMessage = UtilityHelper.GetStringResources("GameStore_OperationTooOften");
 					}
 					break;
-				case VMCommentMessageTypes.ReviewContentCanNotBiggerThan512:
+				case VMCommentMessageTypes.CharacterCountError:
 					{
 						displayMessage = UtilityHelper.GetStringResources("GameStore_CharacterCountCanNotBiggerThan512");
 					}

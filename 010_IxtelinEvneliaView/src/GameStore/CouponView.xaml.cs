@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Ixtelin.Evnelia.ViewModel.GameStore;
 using Ixtelin.Evnelia.View.Commons;
-using Ixtelin.Evnelia.View.Controls;
 using Ixtelin.Evnelia.Toolkit.Controls;
 
 namespace Ixtelin.Evnelia.View.GameStore

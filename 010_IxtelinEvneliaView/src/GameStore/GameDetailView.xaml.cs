@@ -160,7 +160,7 @@ namespace Ixtelin.Evnelia.View.GameStore
 		private void DescriptionAndCommentsScrollChanged(object sender, ScrollChangedEventArgs e)
 		{
 			VMGameDetail vm = this.DataContext as VMGameDetail;
-			if (vm == null || vm.CommentsViewModel == null || vm.CommentsViewModel.LoadStatus == VMCommentLoadStatuses.DataLoading)
+			if (vm == null || vm.CommentsViewModel == null || vm.CommentsViewModel.LoadStatus == VMCommentLoadStatuses.Loading)
 				return;
 
 			ScrollViewer scrollViewer = sender as ScrollViewer;

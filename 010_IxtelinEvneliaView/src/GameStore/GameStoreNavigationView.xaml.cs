@@ -144,7 +144,7 @@ namespace Ixtelin.Evnelia.View.GameStore
                 {
                     switch (target)
                     {
-                        case GameStoreNavigationType.Wishlist:
+                        case GameStoreNavigationType.WishList:
                             targetVMType = typeof(VMWishlist);
                             break;
                         case GameStoreNavigationType.Latest:
@@ -259,7 +259,7 @@ namespace Ixtelin.Evnelia.View.GameStore
                 }
                 else if(controlContent.Content.GetType() == typeof(VMWishlist))
                 {
-                    button = this.GetHeaderButton(GameStoreNavigationType.Wishlist);
+                    button = this.GetHeaderButton(GameStoreNavigationType.WishList);
                 }
 
                 if(button!=null)

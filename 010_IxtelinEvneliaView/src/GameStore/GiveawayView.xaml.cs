@@ -133,7 +133,7 @@ namespace Ixtelin.Evnelia.View.GameStore
                 if (view == null || !view.IsLoaded)
                     return;
 
-                ViewModel.GameStore.GameStoreController.NavigateToView(new Kel.ViewModel.GameStore.VMAllPromotions(), true);
+                ViewModel.GameStore.GameStoreController.NavigateToView(new Ixtelin.Evnelia.ViewModel.GameStore.VMAllPromotions(), true);
             }
             catch (Exception ex)
             {

@@ -5,7 +5,6 @@ using Ixtelin.Evnelia.ViewModel.GameStore;
 using Ixtelin.Evnelia.ViewModel;
 using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Toolkit;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace Ixtelin.Evnelia.View.GameStore
 {

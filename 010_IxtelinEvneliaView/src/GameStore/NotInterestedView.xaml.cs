@@ -23,7 +23,7 @@ namespace Ixtelin.Evnelia.View.GameStore
 
             Messenger.Default.Register<NotificationMessage<LanguageType>>(this, (lang) =>
              {
-                 this.DataContext = Kel.ViewModel.ViewModelLocator.GameStoreNotInterestedVM;
+                 this.DataContext = Ixtelin.Evnelia.ViewModel.ViewModelLocator.GameStoreNotInterestedVM;
              });
         }
 
@@ -77,7 +77,7 @@ namespace Ixtelin.Evnelia.View.GameStore
 
         private void ListBoxEx_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            var viewer = VisualTreeHelperEx.FindChildren<VirtualizingPanel>((sender as Kel.Toolkit.Controls.ListBoxEx));
+            var viewer = VisualTreeHelperEx.FindChildren<VirtualizingPanel>((sender as Ixtelin.Evnelia.Toolkit.Controls.ListBoxEx));
             if (viewer == null)
             {
                 return;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Ixtelin.GameStore.Service;
 using System.ServiceModel;
 using Ixtelin.GameStore;
 

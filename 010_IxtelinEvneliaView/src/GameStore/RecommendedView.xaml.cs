@@ -19,19 +19,19 @@ namespace Ixtelin.Evnelia.View.GameStore
 {/// <summary>
 /// RecommendedView.xaml 的交互逻辑
 /// </summary>
-    public partial class RecommendedView : Kel.View.GameStore.GameStoreView
+    public partial class RecommendedView : Ixtelin.Evnelia.View.GameStore.GameStoreView
     {
         public RecommendedView()
         {
             this.InitializeComponent();
             Messenger.Default.Register<NotificationMessage<LanguageType>>(this, (lang) =>
             {
-                this.DataContext = Kel.ViewModel.ViewModelLocator.GameStoreRecommendedVM;
+                this.DataContext = Ixtelin.Evnelia.ViewModel.ViewModelLocator.GameStoreRecommendedVM;
             });
         }
         private void ListBoxEx_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            var viewer = VisualTreeHelperEx.FindChildren<VirtualizingPanel>((sender as Kel.Toolkit.Controls.ListBoxEx));
+            var viewer = VisualTreeHelperEx.FindChildren<VirtualizingPanel>((sender as Ixtelin.Evnelia.Toolkit.Controls.ListBoxEx));
             if (viewer == null)
             {
                 return;

@@ -1,6 +1,5 @@
 using Ixtelin.Evnelia.Model.Settings;
 using Ixtelin.Evnelia.Toolkit.Controls;
-using Ixtelin.Evnelia.Toolkit.HttpHandle;
 using Ixtelin.Evnelia.ViewModel.GameStore;
 using System;
 using System.Linq;
@@ -56,15 +55,15 @@ namespace Ixtelin.Evnelia.View.GameStore
         {
             switch (_vm.Platform)
             {
-                case ThirdpartWishlistPlatforms.GGLogin:
-                case ThirdpartWishlistPlatforms.GOGLogin:
+                case ThirdpartWishlistPlatforms.Gamersgate:
+                case ThirdpartWishlistPlatforms.Gog:
                     spInput.Visibility    = System.Windows.Visibility.Visible;
                     dpInputBtn.Visibility = System.Windows.Visibility.Visible;
                     web.Visibility        = System.Windows.Visibility.Collapsed;
                     this.Height           = 280;
                     this.Width            = 580;
                     break;
-                case ThirdpartWishlistPlatforms.SteamLogin:
+                case ThirdpartWishlistPlatforms.Steam:
                     spInput.Visibility    = System.Windows.Visibility.Collapsed;
                     dpInputBtn.Visibility = System.Windows.Visibility.Collapsed;
                     web.Visibility        = System.Windows.Visibility.Visible;
@@ -79,13 +78,13 @@ namespace Ixtelin.Evnelia.View.GameStore
         {
             switch (_vm.Platform)
             {
-                case ThirdpartWishlistPlatforms.GGLogin:
+                case ThirdpartWishlistPlatforms.Gamersgate:
                     GamersGateLogin();
                     break;
-                case ThirdpartWishlistPlatforms.GOGLogin:
+                case ThirdpartWishlistPlatforms.Gog:
                     GogLogin();
                     break;
-                case ThirdpartWishlistPlatforms.SteamLogin:
+                case ThirdpartWishlistPlatforms.Steam:
                     SteamLogin();
                     break;
                 default: break;

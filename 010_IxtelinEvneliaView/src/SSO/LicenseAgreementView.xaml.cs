@@ -21,7 +21,7 @@ namespace Ixtelin.Evnelia.View.SSO
 
         private void LicenseAgreementView_Loaded(object sender, RoutedEventArgs e)
         {
-            Services.System.PlaySoundService.PlaySoundAsync(SoundType.Critical);
+            Services.System.PlaySoundService.PlaySoundAsync(SoundType.FalseClick);
             try
             {
                 using (FileStream fs = new FileStream(@"Licenses\EULA.rtf", FileMode.Open, FileAccess.Read))

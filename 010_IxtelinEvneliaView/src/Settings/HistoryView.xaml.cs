@@ -5,7 +5,6 @@ namespace Ixtelin.Evnelia.View.Settings
     using System.Windows;
     using System.Windows.Data;
     using Ixtelin.Evnelia.Model;
-    using Ixtelin.Evnelia.Model.Model.Data;
     using Ixtelin.Evnelia.ViewModel;
     
     public class MonthToStringConverter : IValueConverter

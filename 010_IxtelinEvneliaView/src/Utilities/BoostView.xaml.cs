@@ -1,7 +1,7 @@
 namespace Ixtelin.Evnelia.View.Utilities
 {
     using System.Windows;
-    using Kel.ViewModel.Utilities;
+    using Ixtelin.Evnelia.ViewModel.Utilities;
 
     /// <summary>
     /// BoostView.xaml 的交互逻辑

@@ -40,19 +40,19 @@ namespace Ixtelin.Evnelia.View.Utilities
 		{
 			switch (step)
 			{
-				case SaveGamesMigrateStep.Processing:
+				case SaveGamesMigrateStep.SpaceEnough:
 					GoToProceeding();
 					break;
-				case SaveGamesMigrateStep.InsufficientSpace:
+				case SaveGamesMigrateStep.SpaceNotEnough:
 					GoToInsufficientSpace();
 					break;
-				case SaveGamesMigrateStep.Migrating:
+				case SaveGamesMigrateStep.Migrate:
 					GoToMigrating();
 					break;
-				case SaveGamesMigrateStep.MigratingCompleted:
+				case SaveGamesMigrateStep.Finish:
 					GoToMigratingCompleted();
 					break;
-				case SaveGamesMigrateStep.GetAccountInfoFaild:
+				case SaveGamesMigrateStep.GetTargetAcountInfoFailed:
 					GotoGetAccountInfoFaildPart();
 					break;
 				default:
@@ -171,7 +171,7 @@ namespace Ixtelin.Evnelia.View.Utilities
 
 			vm.PropertyChanged += vm_PropertyChanged;
 
-			if (vm.MigrateStep == SaveGamesMigrateStep.ChoiceCloud)
+			if (vm.MigrateStep == SaveGamesMigrateStep.Login)
 			{
 				SetTargetCloudSelections(vm.SourceCloudKind);
 			}
@@ -214,7 +214,7 @@ namespace Ixtelin.Evnelia.View.Utilities
 
 			//不能选同样的云，也不能选“无”
 			CloudSelectionListBox.ItemsSource = cloudKinds
-				.Where(p => p != sourceCloud && p != GameSaveCloudKind.None);
+				.Where(p => p != sourceCloud && p != GameSaveCloudKind.NotInit);
 		}
 	}
 }

@@ -63,12 +63,12 @@ namespace Ixtelin.Evnelia.View.Utilities
             if (_vmSaveGames == null)
                 return;
             var unlinkTipVM = ViewModelLocator.UnlinkCloundAccountTipVM;
-            unlinkTipVM.CurrentCloudType = _vmSaveGames.SyncThirdPartyCloudService != null ? _vmSaveGames.SyncThirdPartyCloudService.CloudKind : GameSaveCloudKind.None;
+            unlinkTipVM.CurrentCloudType = _vmSaveGames.SyncThirdPartyCloudService != null ? _vmSaveGames.SyncThirdPartyCloudService.CloudKind : GameSaveCloudKind.NotInit;
             unlinkTipVM.ShowCancelButton = true;
             unlinkTipVM.Closed += (object s, DialogWindowClosedEventArgs args) =>
             {
                 MessageBoxResult result = MessageBoxResult.Cancel;
-                if (args.Result == Kel.Model.System.DialogResult.OK)
+                if (args.Result == Ixtelin.Evnelia.Model.System.DialogResult.Confirm)
                     result = MessageBoxResult.OK;
                 msg.Callback(result);
             };
@@ -84,7 +84,7 @@ namespace Ixtelin.Evnelia.View.Utilities
             VMChangeCloudAccountTip.Closed += (object s, DialogWindowClosedEventArgs args) =>
             {
                 MessageBoxResult result = MessageBoxResult.Cancel;
-                if (args.Result == Kel.Model.System.DialogResult.OK)
+                if (args.Result == Ixtelin.Evnelia.Model.System.DialogResult.Confirm)
                     result = MessageBoxResult.OK;
                 msg.Callback(result);
             };
@@ -157,7 +157,7 @@ namespace Ixtelin.Evnelia.View.Utilities
                 var tip = ViewModel.ViewModelLocator.GameSaveDeleteTipVM;
                 tip.Closed += (s, ev) =>
                 {
-                    if (ev.Result == Kel.Model.System.DialogResult.OK)
+                    if (ev.Result == Ixtelin.Evnelia.Model.System.DialogResult.Confirm)
                         _vmSaveGames.SelectOrUnselectSingleGame.Execute(game);
                 };
                 tip.Show();
@@ -190,7 +190,7 @@ namespace Ixtelin.Evnelia.View.Utilities
                 var tip = ViewModel.ViewModelLocator.GameSaveDeleteTipVM;
                 tip.Closed += (s, ev) =>
                 {
-                    if (ev.Result == Kel.Model.System.DialogResult.OK)
+                    if (ev.Result == Ixtelin.Evnelia.Model.System.DialogResult.Confirm)
                         _vmSaveGames.SelectOrUnselectAllGamesCommand.Execute(null);
                 };
                 tip.Show();
@@ -218,7 +218,7 @@ namespace Ixtelin.Evnelia.View.Utilities
             var gameSave = btn.DataContext as GameSave;
             if (gameSave == null)
                 return;
-            if (gameSave.SyncStateDisplay == GameSaveSyncStateDislpay.Conflict)
+            if (gameSave.SyncStateDisplay == GameSaveSyncStateDislpay.SyncConflic)
             {
                 _vmSaveGames.ShowSyncConflictTip(gameSave, DateTime.MinValue, DateTime.MinValue);
                 return;
@@ -308,7 +308,7 @@ namespace Ixtelin.Evnelia.View.Utilities
         {
             switch (cloudKind)
             {
-                case GameSaveCloudKind.None:
+                case GameSaveCloudKind.NotInit:
                     UnlinkAndToDropbox.Visibility = Visibility.Collapsed;
                     UnlinkAndToGoogleDrive.Visibility = Visibility.Collapsed;
                     UnlinkAndToOneDrive.Visibility = Visibility.Collapsed;
@@ -318,7 +318,7 @@ namespace Ixtelin.Evnelia.View.Utilities
                     UnlinkAndToGoogleDrive.Visibility = Visibility.Visible;
                     UnlinkAndToOneDrive.Visibility = Visibility.Visible;
                     break;
-                case GameSaveCloudKind.DropBox:
+                case GameSaveCloudKind.Dropbox:
                     UnlinkAndToDropbox.Visibility = Visibility.Visible;
                     UnlinkAndToGoogleDrive.Visibility = Visibility.Collapsed;
                     UnlinkAndToOneDrive.Visibility = Visibility.Visible;
@@ -336,7 +336,7 @@ namespace Ixtelin.Evnelia.View.Utilities
 
         private void SetFirstUseSaveGamesTipState(GameSaveCloudKind cloudKind)
         {
-            if (cloudKind == GameSaveCloudKind.None)
+            if (cloudKind == GameSaveCloudKind.NotInit)
             {
                 FirstUseSaveGamesTip1.Visibility = Visibility.Visible;
                 FirstUseSaveGamesTip2.Visibility = Visibility.Visible;

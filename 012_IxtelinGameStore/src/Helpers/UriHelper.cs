@@ -2,7 +2,7 @@ using System;
 
 namespace Ixtelin.GameStore.Helpers
 {
-    internal static class UriHelper
+    public static class UriHelper
     {
         public static Uri CreateUri(string url)
         {

@@ -6,8 +6,6 @@ namespace Ixtelin.Evnelia.View.GameStore.Controls
     using System.Windows.Input;
     using Ixtelin.Evnelia.Model;
     using Ixtelin.Evnelia.Services;
-    using Ixtelin.Evnelia.Toolkit.Global;
-    using Ixtelin.Evnelia.Toolkit.Helpers;
 
     /// <summary>
     /// Interaction logic for CouponControl.xaml

@@ -84,11 +84,11 @@ namespace Ixtelin.Evnelia.View.GameStore.Controls
         public static readonly DependencyProperty SourceDiscountPriceProperty = DependencyProperty.Register(SourceDiscountPricePropertyName, typeof(double), typeof(GameCoverControl), new PropertyMetadata(0.0));
 
         /// <summary>
-        /// Both enum properties default to their Default members and have no callback, so they play
+        /// Both enum properties default to FullGame and Game and have no callback, so they play
         /// no part in the free-price decision.
         /// </summary>
-        public static readonly DependencyProperty GameContentTypeProperty = DependencyProperty.Register(GameContentTypePropertyName, typeof(GameContentTypes), typeof(GameCoverControl), new PropertyMetadata(GameContentTypes.Default));
-        public static readonly DependencyProperty GameTypeProperty = DependencyProperty.Register(GameTypePropertyName, typeof(GameTypes), typeof(GameCoverControl), new PropertyMetadata(GameTypes.Default));
+        public static readonly DependencyProperty GameContentTypeProperty = DependencyProperty.Register(GameContentTypePropertyName, typeof(GameContentTypes), typeof(GameCoverControl), new PropertyMetadata(GameContentTypes.FullGame));
+        public static readonly DependencyProperty GameTypeProperty = DependencyProperty.Register(GameTypePropertyName, typeof(GameTypes), typeof(GameCoverControl), new PropertyMetadata(GameTypes.Game));
 
         /// <summary>
         /// Defaults to false, which on its own keeps IsFreePrice false; a title can show as free

@@ -253,7 +253,7 @@ namespace Ixtelin.Evnelia.View.GameStore.Controls
             {
                 Source = result.Bitmap;
             }
-            else if (result.Status == AsyncBitmapStatuses.Exception)
+            else if (result.Status == AsyncBitmapStatuses.Error)
             {
                 PrintLog($@"GameStoreImage load image failed: {result.Request.UriSource}, {result.Description}, {result.Exception}");
             }
@@ -278,7 +278,7 @@ namespace Ixtelin.Evnelia.View.GameStore.Controls
             {
                 Source = result.Bitmap;
             }
-            else if (result.Status == AsyncBitmapStatuses.Exception)
+            else if (result.Status == AsyncBitmapStatuses.Error)
             {
                 PrintLog($@"GameStoreImage load image failed: {result.Request.UriSource}, {result.Description}, {result.Exception}");
             }

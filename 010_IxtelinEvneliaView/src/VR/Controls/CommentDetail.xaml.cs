@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
-using Ixtelin.Evnelia.ViewModel.VR.Controls;
 
 namespace Ixtelin.Evnelia.View.VR.Controls
 {

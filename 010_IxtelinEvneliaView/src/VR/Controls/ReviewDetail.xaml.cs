@@ -5,8 +5,8 @@ namespace Ixtelin.Evnelia.View.VR.Controls
     using System.Windows.Controls;
     using System.Windows.Media.Animation;
     using ElementSprite;
-    using Kel.Toolkit.Controls;
-    using Kel.ViewModel.VR;
+    using Ixtelin.Evnelia.Toolkit.Controls;
+    using Ixtelin.Evnelia.ViewModel.VR;
     using Model.VR;
     using Ixtelin.VR;
 
