@@ -18,14 +18,10 @@ namespace Ixtelin.Evnelia.View.GameCast
 	using System.Windows.Controls.Primitives;
 	using System.Windows.Markup;
 
-	public class GameCastNavigationView : UserControl, IComponentConnector
+	public partial class GameCastNavigationView : UserControl
 	{
 		private VMGameCastNavigation _vm;
 
-		internal VMFFrame Frame;
-
-		private bool _contentLoaded;
-		
 		public GameCastNavigationView()
 		{
 			InitializeComponent();
@@ -95,38 +91,6 @@ namespace Ixtelin.Evnelia.View.GameCast
 			}
 			catch
 			{
-			}
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/Ixtelin.GameBooster.View;component/gamecast/gamecastnavigationview.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((GameCastNavigationView)target).Loaded += this.OnUserControlLoaded;
-				return;
-			case 2:
-				this.Frame = (VMFFrame)target;
-				return;
-			case 3:
-				((Button)target).Click += new RoutedEventHandler(this.Button_Click);
-				return;
-			default:
-				this._contentLoaded = true;
-				return;
 			}
 		}
 	}

@@ -13,25 +13,11 @@ namespace Ixtelin.Evnelia.View.GameCast
 	using System.Windows.Navigation;
 	using Ixtelin.Evnelia.ViewModel.GameCast;
 
-	public class UpgradeToProBuyView : UserControl, IComponentConnector
+	public partial class UpgradeToProBuyView : UserControl
 	{
 	    private bool isPaste;
 
 	    private bool isPaste1 = false;
-
-		internal Image imgProFeature;
-
-		internal TextBox tbKey1;
-
-		internal TextBox tbKey2;
-
-		internal TextBox tbKey3;
-
-		internal TextBox tbKey4;
-
-		internal Button btnConfirm;
-
-		private bool _contentLoaded;
 
 		public UpgradeToProBuyView()
 		{
@@ -247,91 +233,6 @@ namespace Ixtelin.Evnelia.View.GameCast
 				{
 					this.imgProFeature.Source = source;
 				}
-			}
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/Ixtelin.GameBooster.View;component/gamecast/ad/upgradetoprobuyview.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal Delegate _CreateDelegate(Type delegateType, string handler)
-		{
-			return Delegate.CreateDelegate(delegateType, this, handler);
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((RadioButton)target).MouseEnter += new MouseEventHandler(this.RadioButton_MouseEnter);
-				((RadioButton)target).Checked += new RoutedEventHandler(this.RadioButton_Checked);
-				return;
-			case 2:
-				((RadioButton)target).MouseEnter += new MouseEventHandler(this.RadioButton_MouseEnter);
-				((RadioButton)target).Checked += new RoutedEventHandler(this.RadioButton_Checked);
-				return;
-			case 3:
-				((RadioButton)target).MouseEnter += new MouseEventHandler(this.RadioButton_MouseEnter);
-				((RadioButton)target).Checked += new RoutedEventHandler(this.RadioButton_Checked);
-				return;
-			case 4:
-				((RadioButton)target).MouseEnter += new MouseEventHandler(this.RadioButton_MouseEnter);
-				((RadioButton)target).Checked += new RoutedEventHandler(this.RadioButton_Checked);
-				return;
-			case 5:
-				((RadioButton)target).MouseEnter += new MouseEventHandler(this.RadioButton_MouseEnter);
-				((RadioButton)target).Checked += new RoutedEventHandler(this.RadioButton_Checked);
-				return;
-			case 6:
-				this.imgProFeature = (Image)target;
-				return;
-			case 7:
-				((Button)target).Click += new RoutedEventHandler(this.Button_Click);
-				return;
-			case 8:
-				this.tbKey1 = (TextBox)target;
-				this.tbKey1.TextChanged += new TextChangedEventHandler(this.tbKey_TextChanged);
-				this.tbKey1.TextInput += new TextCompositionEventHandler(this.tbKey_TextInput);
-				this.tbKey1.PreviewKeyDown += new KeyEventHandler(this.tbKey_KeyDown);
-				return;
-			case 9:
-				this.tbKey2 = (TextBox)target;
-				this.tbKey2.TextChanged += new TextChangedEventHandler(this.tbKey_TextChanged);
-				this.tbKey2.TextInput += new TextCompositionEventHandler(this.tbKey_TextInput);
-				this.tbKey2.PreviewKeyDown += new KeyEventHandler(this.tbKey_KeyDown);
-				return;
-			case 10:
-				this.tbKey3 = (TextBox)target;
-				this.tbKey3.TextChanged += new TextChangedEventHandler(this.tbKey_TextChanged);
-				this.tbKey3.TextInput += new TextCompositionEventHandler(this.tbKey_TextInput);
-				this.tbKey3.PreviewKeyDown += new KeyEventHandler(this.tbKey_KeyDown);
-				return;
-			case 11:
-				this.tbKey4 = (TextBox)target;
-				this.tbKey4.TextChanged += new TextChangedEventHandler(this.tbKey_TextChanged);
-				this.tbKey4.TextInput += new TextCompositionEventHandler(this.tbKey_TextInput);
-				this.tbKey4.PreviewKeyDown += new KeyEventHandler(this.tbKey_KeyDown);
-				return;
-			case 12:
-				this.btnConfirm = (Button)target;
-				return;
-			case 13:
-				((Hyperlink)target).RequestNavigate += new RequestNavigateEventHandler(this.Hyperlink_RequestNavigate);
-				return;
-			default:
-				this._contentLoaded = true;
-				return;
 			}
 		}
 	}
