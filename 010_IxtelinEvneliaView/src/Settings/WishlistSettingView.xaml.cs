@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Ixtelin.Evnelia.ViewModel.GameStore;
+using Ixtelin.GameStore.Models;
 
 namespace Ixtelin.Evnelia.View.Settings
 {
@@ -22,7 +23,22 @@ namespace Ixtelin.Evnelia.View.Settings
             this.Loaded -= WishlistSettingView_Loaded;
             var vm = this.DataContext as VMThirdpartWishlistSync;
             if (vm != null)
+            {
                 await vm.LoadGameStoreSettings();
+                PublicWishlistCheckBox.IsChecked = await vm.GetWishlistPrivacy();
+                await vm.CheckThirdPartConnectStatus();
+                await vm.GetSyncResult();
+            }
+        }
+
+        private async void PublicWishlistCheckBox_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = this.DataContext as VMThirdpartWishlistSync;
+            if (vm == null)
+                return;
+            bool isPublic = PublicWishlistCheckBox.IsChecked == true;
+            if (!await vm.SaveWishlistPrivacy(isPublic ? WishlistPrivacy.Public : WishlistPrivacy.Private))
+                PublicWishlistCheckBox.IsChecked = !isPublic;
         }
 
         private void Label_MouseDown(object sender, MouseButtonEventArgs e)

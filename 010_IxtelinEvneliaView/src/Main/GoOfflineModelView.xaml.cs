@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.View.Main
+{
+    using System.Windows.Controls;
+
+    public partial class GoOfflineModelView : UserControl
+    {
+        public GoOfflineModelView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.View.SSO
+{
+    using System.Windows.Controls;
+
+    public partial class CreateAccountSucceedTipView : UserControl
+    {
+        public CreateAccountSucceedTipView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.View.Utilities
+{
+    using System.Windows.Controls;
+
+    public partial class SyncingGameSaveTipView : UserControl
+    {
+        public SyncingGameSaveTipView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixtelin.Evnelia.View.Utilities
+{
+    using System.Windows.Controls;
+
+    public partial class UnlinkAndSwitchCloudTipView : UserControl
+    {
+        public UnlinkAndSwitchCloudTipView()
+        {
+            InitializeComponent();
+        }
+    }
+}
