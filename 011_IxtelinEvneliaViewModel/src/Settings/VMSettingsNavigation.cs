@@ -23,6 +23,12 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 
         public IBaseViewModel GetNewPage(SettingNavigationType param)
         {
+            // The page asked for again (Edit Profile while Profile is shown) is not left: it stays, uncleaned.
+            if (param == CurrentPageID && ActiveVM != null)
+            {
+                return ActiveVM;
+            }
+
             // The page left behind keeps its changes in Cleanup (VMProfile uploads the edited profile there).
             var oldPage = ActiveVM as BaseViewModel;
             if (oldPage != null)
