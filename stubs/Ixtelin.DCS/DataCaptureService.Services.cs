@@ -35,6 +35,7 @@ namespace Ixtelin.DCS
         public const string UidMetaKey = "ixtelin.uid";
 
         private static readonly object writeLock = new object();
+        private static Task lastWrite = Task.CompletedTask;
         private readonly AppConfig config;
         private readonly string uid;
         private readonly string token;
@@ -46,39 +47,43 @@ namespace Ixtelin.DCS
             this.token = token;
         }
 
-        /// <summary>Writes the records (specific or generic, all of one schema) to an Avro file at the path, replacing it.</summary>
+        /// <summary>Writes the records (specific or generic, all of one schema) to an Avro file at the path, replacing it;
+        /// the records are taken when called and files are written in call order, so the latest call's records stay.</summary>
         public Task SerializeAvroDataToFileAync<T>(IEnumerable<T> data, Dictionary<string, string> metas, string path)
         {
-            return Task.Run(() =>
+            List<T> records = data == null ? new List<T>() : data.ToList();
+            lock (writeLock)
+                return lastWrite = lastWrite.ContinueWith(previous => WriteAvroFile(records, metas, path), TaskScheduler.Default);
+        }
+
+        private void WriteAvroFile<T>(List<T> records, Dictionary<string, string> metas, string path)
+        {
+            if (records.Count == 0)
+                return;
+            Schema schema = SchemaOf(records[0]);
+            DatumWriter<T> datumWriter = records[0] is ISpecificRecord
+                ? (DatumWriter<T>)new SpecificDatumWriter<T>(schema)
+                : new GenericDatumWriter<T>(schema);
+            string folder = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(folder))
+                Directory.CreateDirectory(folder);
+            lock (writeLock)
             {
-                List<T> records = data == null ? new List<T>() : data.ToList();
-                if (records.Count == 0)
-                    return;
-                Schema schema = SchemaOf(records[0]);
-                DatumWriter<T> datumWriter = records[0] is ISpecificRecord
-                    ? (DatumWriter<T>)new SpecificDatumWriter<T>(schema)
-                    : new GenericDatumWriter<T>(schema);
-                string folder = Path.GetDirectoryName(path);
-                if (!string.IsNullOrEmpty(folder))
-                    Directory.CreateDirectory(folder);
-                lock (writeLock)
+                string temp = path + ".tmp";
+                using (IFileWriter<T> writer = DataFileWriter<T>.OpenWriter(datumWriter, temp))
                 {
-                    string temp = path + ".tmp";
-                    using (IFileWriter<T> writer = DataFileWriter<T>.OpenWriter(datumWriter, temp))
-                    {
-                        if (metas != null)
-                            foreach (var meta in metas.Where(m => !m.Key.StartsWith("avro.", StringComparison.Ordinal)))
-                                writer.SetMeta(meta.Key, meta.Value ?? string.Empty);
-                        if (metas == null || !metas.ContainsKey(UidMetaKey))
-                            writer.SetMeta(UidMetaKey, uid ?? string.Empty);
-                        foreach (T record in records)
-                            writer.Append(record);
-                    }
-                    if (File.Exists(path))
-                        File.Delete(path);
-                    File.Move(temp, path);
+                    if (metas != null)
+                        foreach (var meta in metas.Where(m => !m.Key.StartsWith("avro.", StringComparison.Ordinal)))
+                            writer.SetMeta(meta.Key, meta.Value ?? string.Empty);
+                    if (metas == null || !metas.ContainsKey(UidMetaKey))
+                        writer.SetMeta(UidMetaKey, uid ?? string.Empty);
+                    foreach (T record in records)
+                        writer.Append(record);
                 }
-            });
+                if (File.Exists(path))
+                    File.Delete(path);
+                File.Move(temp, path);
+            }
         }
 
         /// <summary>The records of an Avro file, read with the schema written in it; null when the file can't be read.</summary>
