@@ -67,23 +67,20 @@ namespace Ixtelin.DCS
             string folder = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
-            lock (writeLock)
+            string temp = path + ".tmp";
+            using (IFileWriter<T> writer = DataFileWriter<T>.OpenWriter(datumWriter, temp))
             {
-                string temp = path + ".tmp";
-                using (IFileWriter<T> writer = DataFileWriter<T>.OpenWriter(datumWriter, temp))
-                {
-                    if (metas != null)
-                        foreach (var meta in metas.Where(m => !m.Key.StartsWith("avro.", StringComparison.Ordinal)))
-                            writer.SetMeta(meta.Key, meta.Value ?? string.Empty);
-                    if (metas == null || !metas.ContainsKey(UidMetaKey))
-                        writer.SetMeta(UidMetaKey, uid ?? string.Empty);
-                    foreach (T record in records)
-                        writer.Append(record);
-                }
-                if (File.Exists(path))
-                    File.Delete(path);
-                File.Move(temp, path);
+                if (metas != null)
+                    foreach (var meta in metas.Where(m => !m.Key.StartsWith("avro.", StringComparison.Ordinal)))
+                        writer.SetMeta(meta.Key, meta.Value ?? string.Empty);
+                if (metas == null || !metas.ContainsKey(UidMetaKey))
+                    writer.SetMeta(UidMetaKey, uid ?? string.Empty);
+                foreach (T record in records)
+                    writer.Append(record);
             }
+            if (File.Exists(path))
+                File.Delete(path);
+            File.Move(temp, path);
         }
 
         /// <summary>The records of an Avro file, read with the schema written in it; null when the file can't be read.</summary>
