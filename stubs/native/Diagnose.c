@@ -1,9 +1,10 @@
 /*
  * Stand-in for Diagnose.dll (the component diagnoser imported by DiagnoseController): not the
- * real module. StartDiagnose reports, on its own thread, the machine's operating system, CPU,
+ * real module. StartDiagnose reports, on the caller's thread, the machine's operating system, CPU,
  * memory, disks and displays as an ID/ParentID tree (groups have ParentID "0"), read from
  * /etc/os-release, uname, /proc/cpuinfo, /proc/meminfo, /proc/mounts with statvfs and
- * /sys/class/drm, with progress through the callback. Also exports GetRegistersInfo (WinApi's
+ * /sys/class/drm, with progress through the callback, and returns when it is done (StopDiagnose,
+ * from another thread, cuts it short and waits for it). Also exports GetRegistersInfo (WinApi's
  * register dump for the crash report).
  */
 #include "standin.h"
@@ -18,7 +19,7 @@ typedef void (*report_cb_t)(const char16_t *id, const char16_t *langCode, const 
 static pthread_mutex_t mu = PTHREAD_MUTEX_INITIALIZER;
 static int inited, running;
 static volatile int stop_diag;
-static pthread_t worker;
+static pthread_cond_t done = PTHREAD_COND_INITIALIZER;
 static crash_cb_t crash_cb;
 static progress_cb_t progress_cb;
 static report_cb_t report_cb;
@@ -191,11 +192,8 @@ EXPORT int StopDiagnose(void)
 {
     if (!inited) return RC_NOT_INIT;
     pthread_mutex_lock(&mu);
-    if (running) {
-        stop_diag = 1;
-        pthread_join(worker, NULL);
-        running = 0;
-    }
+    stop_diag = running;
+    while (running) pthread_cond_wait(&done, &mu);
     pthread_mutex_unlock(&mu);
     return RC_OK;
 }
@@ -211,13 +209,17 @@ EXPORT int StartDiagnose(report_cb_t callback)
 {
     if (!inited) return RC_NOT_INIT;
     pthread_mutex_lock(&mu);
-    if (running) { pthread_join(worker, NULL); running = 0; }
+    while (running) pthread_cond_wait(&done, &mu);
     report_cb = callback;
     stop_diag = 0;
-    int r = pthread_create(&worker, NULL, run, NULL) == 0 ? RC_OK : RC_EXCEPTION;
-    running = r == RC_OK;
+    running = 1;
     pthread_mutex_unlock(&mu);
-    return r;
+    run(NULL);
+    pthread_mutex_lock(&mu);
+    running = 0;
+    pthread_cond_broadcast(&done);
+    pthread_mutex_unlock(&mu);
+    return RC_OK;
 }
 
 /* The general registers at the call, low 32 bits (x86-64: rax..rbp). */
