@@ -60,6 +60,11 @@ namespace Ixtelin.Evnelia.ViewModel
             Bind<VMSaveGames>().ToSelf().InSingletonScope();
             Bind<VMShareIndicatorGroup>().ToSelf().InSingletonScope();
 
+            // Utilities pages that listen to the shared system-tool services: one each, so a page shown again adds no handler
+            Bind<VMDefrag>().ToSelf().InSingletonScope();
+            Bind<VMDiagnose>().ToSelf().InSingletonScope();
+            Bind<VMDrivers>().ToSelf().InSingletonScope();
+
             // One state that several view models and views share: the balloon tip that VMGameBox fills and its views show,
             // the wishlist settings that the settings page, the wishlist and the subscriptions change
             Bind<VMRestoreProgressBalloonTip>().ToSelf().InSingletonScope();
