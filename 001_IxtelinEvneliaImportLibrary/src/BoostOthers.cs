@@ -9,5 +9,15 @@ namespace Ixtelin.Evnelia.ImportLibrary
         /// Gets or Sets the object id.
         /// </summary>
         public int ID { get; set; }
+
+        /// <summary>
+        /// Gets or Sets the object name.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Gets or Sets the object description.
+        /// </summary>
+        public string Description { get; set; }
     }
 }

@@ -3,8 +3,9 @@
  * Processes come from /proc; boost stops the chosen ones (by file name, never the caller, a
  * blacklisted one or a game pid) and the processes of the chosen services with SIGSTOP, restore
  * resumes them with SIGCONT, and progress goes through the callback. The choices are kept in
- * <configDir>/BoostSettings.txt. "Others": 1 = the power plan (CPU governor "performance"),
- * 2 = drop the page cache; each acts only where the system lets it.
+ * <configDir>/BoostSettings.txt. "Others": 1 = the power plan (CPU governor "performance"), named
+ * and described by InitModule's powerName and powerDescription, 2 = drop the page cache; each acts
+ * only where the system lets it.
  */
 #include "standin.h"
 #include <dirent.h>
@@ -21,7 +22,7 @@ typedef struct { char kind; char name[256]; int a, b; } setting_t; /* P: a=black
 static pthread_mutex_t mu = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP; /* the callbacks may call back in */
 static int inited, boosted, auto_mode, nsettings, nstopped, ngame, governor_set;
 static volatile int stop_boost, stop_get;
-static char cfg_dir[4096], power_name[256], old_governor[64];
+static char cfg_dir[4096], power_name[256], power_desc[512], old_governor[64];
 static boost_cb_t progress_cb;
 static crash_cb_t crash_cb;
 static setting_t settings[4096];
@@ -192,11 +193,11 @@ static service_t *list_services(int *n)
 EXPORT int __InitModule(const char16_t *configDir, const char16_t *powerName, const char16_t *powerDescription,
                         boost_cb_t progressCallback, crash_cb_t crashCallBack)
 {
-    char *dir = u8path(configDir), *pn = u8(powerName);
-    (void)powerDescription; /* the plan is the "performance" governor here; it has no text of its own */
+    char *dir = u8path(configDir), *pn = u8(powerName), *pd = u8(powerDescription);
     pthread_mutex_lock(&mu);
     snprintf(cfg_dir, sizeof cfg_dir, "%s", dir);
     snprintf(power_name, sizeof power_name, "%s", pn);
+    snprintf(power_desc, sizeof power_desc, "%s", pd);
     mkdirs(cfg_dir);
     progress_cb = progressCallback;
     crash_cb = crashCallBack;
@@ -205,6 +206,7 @@ EXPORT int __InitModule(const char16_t *configDir, const char16_t *powerName, co
     pthread_mutex_unlock(&mu);
     free(dir);
     free(pn);
+    free(pd);
     return RC_OK;
 }
 
@@ -429,7 +431,10 @@ EXPORT int __GetOthersDetail(char16_t *buf, int32_t *size)
         char key[16];
         snprintf(key, sizeof key, "%d", id);
         setting_t *s = find_setting('O', key, 0);
-        sb_add(&x, "<BoostOthers><NeedBoost>%s</NeedBoost><ID>%d</ID></BoostOthers>", s && s->b ? "true" : "false", id);
+        sb_add(&x, "<BoostOthers><NeedBoost>%s</NeedBoost><ID>%d</ID>", s && s->b ? "true" : "false", id);
+        sb_tag(&x, "Name", id == 1 ? power_name : "Free the file cache");
+        sb_tag(&x, "Description", id == 1 ? power_desc : "Drop the system's page cache before the game starts");
+        sb_add(&x, "</BoostOthers>");
     }
     pthread_mutex_unlock(&mu);
     sb_add(&x, "</BoostOthersCollection>");

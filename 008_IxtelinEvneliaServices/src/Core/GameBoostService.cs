@@ -116,7 +116,7 @@ namespace Ixtelin.Evnelia.Services.Core
             var others = new List<BoostOther>();
             if (result.Item2 != null)
             {
-                others.AddRange(result.Item2.Select(o => new BoostOther { ID = o.ID, NeedBoost = o.NeedBoost }));
+                others.AddRange(result.Item2.Select(o => new BoostOther { ID = o.ID, Name = o.Name, Description = o.Description, NeedBoost = o.NeedBoost }));
             }
             return new Tuple<Model.Core.OperateResult, IEnumerable<BoostOther>>(GetOperateState(result.Item1), others);
         }
