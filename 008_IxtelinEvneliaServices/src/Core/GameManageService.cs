@@ -189,6 +189,7 @@ namespace Ixtelin.Evnelia.Services.Core
                     Name = result.Item2[0].Name,
                     WorkPath = result.Item2[0].WorkPath,
                     FullPath = result.Item2[0].FilePath,
+                    Param = result.Item2[0].Param,
                     OriginalPath = result.Item2[0].Original,
                     IconSource = SystemFileHelper.GetFileIcon(result.Item2[0].Icon),
                 };
