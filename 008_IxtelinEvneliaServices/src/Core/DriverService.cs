@@ -15,6 +15,7 @@ namespace Ixtelin.Evnelia.Services.Core
 
         public DriverService()
         {
+            ConstantResource.CopyShippedConfigFile("DriverData.db");
             string dbPath = ConstantResource.ConfigDirectory + @"\DriverData.db";
             _driverController = new DriverController();
             var state = _driverController.InitModule(dbPath, _nativeDllCrashedCallback);

@@ -22,6 +22,11 @@ namespace Ixtelin.Evnelia.Services.Core
     {
         private readonly object _tweakLock = new object();
 
+        public TweakService()
+        {
+            ConstantResource.CopyShippedConfigFile("Tweaks.xml");
+        }
+
         public OperateResult StartTweak(IEnumerable<TweakItem> items, bool expertMode)
         {
             try

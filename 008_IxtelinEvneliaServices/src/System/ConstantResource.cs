@@ -16,6 +16,21 @@ namespace Ixtelin.Evnelia.Services.System
         }
 
         /// <summary>
+        ///     Puts the copy of a config file that the program ships (its Config folder) in the configuration
+        ///     directory, when that has none yet.
+        /// </summary>
+        public static void CopyShippedConfigFile(string fileName)
+        {
+            string filePath = string.Format("{0}\\{1}", ConfigDirectory, fileName);
+            string shippedPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", fileName);
+            if (!File.Exists(filePath) && File.Exists(shippedPath))
+            {
+                Directory.CreateDirectory(ConfigDirectory);
+                File.Copy(shippedPath, filePath);
+            }
+        }
+
+        /// <summary>
         /// Gets the VR downloads directory.
         /// </summary>
         public static string VRDownloadsDirectory
