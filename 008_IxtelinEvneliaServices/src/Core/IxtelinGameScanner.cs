@@ -107,6 +107,14 @@ namespace Ixtelin.Evnelia.Services.Core
             return games;
         }
 
+        /// <summary>
+        /// 用户为游戏保存的设置（别名、启动参数、工作目录），读取失败返回 null
+        /// </summary>
+        public GameSettings GetGameSettings(GameSignature signature)
+        {
+            return Client.RzGSC_SETTINGS_GetGameSettings(ToGameInfo(signature));
+        }
+
         public bool IsGameExist(string name)
         {
             return GetAllGames().Any(g => string.Equals(g.DisplayName, name, StringComparison.InvariantCultureIgnoreCase));

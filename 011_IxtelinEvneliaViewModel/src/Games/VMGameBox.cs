@@ -126,13 +126,15 @@ namespace Ixtelin.Evnelia.ViewModel.Games
             try
             {
                 var signatures = await IxtelinGameScanner.Instance.ScanGamesAsync();
+                var settings = await Task.Run(() => signatures.Select(IxtelinGameScanner.Instance.GetGameSettings).ToList());
                 await DispatcherHelper.InvokeAsync(() =>
                 {
-                    foreach (var signature in signatures)
+                    for (int i = 0; i < signatures.Count; i++)
                     {
+                        var signature = signatures[i];
                         if (!ShowGameCollection.Any(g => g.GUID == signature.EntryGUID))
                         {
-                            ShowGameCollection.Add(ToGame(signature));
+                            ShowGameCollection.Add(ToGame(signature, settings[i]));
                         }
                     }
                 });
@@ -148,19 +150,23 @@ namespace Ixtelin.Evnelia.ViewModel.Games
             }
         }
 
-        private static Game ToGame(GameSignature signature)
+        /// <summary>
+        /// 由游戏签名和用户保存的设置（别名、启动参数、工作目录，可为 null）生成游戏
+        /// </summary>
+        private static Game ToGame(GameSignature signature, GameSettings settings)
         {
+            settings = settings ?? new GameSettings();
             var game = new Game
             {
                 GUID = signature.EntryGUID,
                 ID = signature.GameID,
-                Name = signature.DisplayName,
+                Name = string.IsNullOrEmpty(settings.ATT_DisplayAlias) ? signature.DisplayName : settings.ATT_DisplayAlias,
                 OriginName = signature.DisplayName,
                 LaunchExe = signature.LaunchExe,
-                LaunchParams = signature.LaunchParams ?? string.Empty,
+                LaunchParams = settings.ATT_UserLaunchParams ?? signature.LaunchParams ?? string.Empty,
                 LaunchUrl = signature.LaunchUrl ?? string.Empty,
                 LauncherHelper = string.IsNullOrEmpty(signature.LaunchHelper) ? new List<string>() : new List<string> { signature.LaunchHelper },
-                WorkPath = signature.DefaultFolder,
+                WorkPath = string.IsNullOrEmpty(settings.ATT_WorkingDirectory) ? signature.DefaultFolder : settings.ATT_WorkingDirectory,
                 DisplayIconPath = signature.DisplayIconPath,
                 CoverName = IxtelinGameScanner.GenerateGameCoverName(signature.DisplayName)
             };
