@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using Ixtelin.Evnelia.ImportLibrary;
 using Ixtelin.Evnelia.Model.BigData.Interfaces;
 using Ixtelin.Evnelia.Model.SSO;
 using Ixtelin.Evnelia.Model.System;
@@ -246,6 +247,14 @@ namespace Ixtelin.Evnelia.GUI
             {
                 await ClientManagerService.Default.InitAsync(user.EMailAddress);
                 await ClientManagerService.Default.StartListenAsync();
+            });
+            RunService("FPS counter", () =>
+            {
+                // The game hook, then the user's saved FPS settings (VMFps applies them again when they change).
+                FPSController.SetHook(1);
+                FPSController.HookInit();
+                ViewModelLocator.FpsVM.ApplySettings();
+                return Task.FromResult<object>(null);
             });
             RunService("Update check", async () =>
             {

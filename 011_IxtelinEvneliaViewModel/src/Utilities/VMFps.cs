@@ -82,7 +82,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             }
         }
 
-        private void ApplySettings()
+        /// <summary>
+        /// 把用户配置中的 FPS 设置交给 K_FPS 模块（程序在用户登录后也调用一次）
+        /// </summary>
+        public void ApplySettings()
         {
             try
             {
