@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using Ixtelin.Evnelia.Services.WindowsSystem;
 
 namespace Ixtelin.Evnelia.GUI
 {
@@ -13,6 +14,10 @@ namespace Ixtelin.Evnelia.GUI
         public MainWindow()
         {
             InitializeComponent();
+
+            // The gamepad drives the focused element of this window (GamepadDevice starts it once the window is loaded).
+            Gamepad.PrimaryDevice = new GamepadDevice(this);
+            Gamepad.Initialize();
         }
 
         protected override void OnClosing(CancelEventArgs e)

@@ -110,7 +110,7 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
         public static GamepadDevice PrimaryDevice
         {
             get;
-            private set;
+            set;
         }
 
         public static void Initialize()
