@@ -95,6 +95,24 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
         }
 
         [Fact]
+        public void An_edited_game_is_read_back_with_its_settings_when_the_list_is_built_again()
+        {
+            string exe = Script("edited.sh", "exit 0");
+            var added = IxtelinGameScanner.Instance.AddUserGame("Edited Game", exe, "-a", fixture.Root, null);
+            var info = new GameInfo { INFO_DisplayName = added.DisplayName, INFO_EntryGUID = added.EntryGUID, INFO_GameID = added.GameID, INFO_LaunchExe = exe };
+            IxtelinGameScanner.Instance.SetAliasName(info, "Renamed");
+            IxtelinGameScanner.Instance.SetLaunchParams(info, "-windowed");
+            IxtelinGameScanner.Instance.SetWorkPath(info, "/tmp");
+
+            var listed = IxtelinGameScanner.Instance.GetAllGames().Single(g => g.EntryGUID == added.EntryGUID);
+            Assert.Equal("Edited Game", listed.DisplayName);
+            var settings = IxtelinGameScanner.Instance.GetGameSettings(listed);
+            Assert.Equal("Renamed", settings.ATT_DisplayAlias);
+            Assert.Equal("-windowed", settings.ATT_UserLaunchParams);
+            Assert.Equal("/tmp", settings.ATT_WorkingDirectory);
+        }
+
+        [Fact]
         public void Launching_a_game_starts_its_process_with_the_users_parameters()
         {
             string marker = Path.Combine(fixture.Root, "launched.txt");

@@ -97,19 +97,56 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
         }
 
         [Fact]
-        public void Diagnose_reports_items_as_a_tree()
+        public void Diagnose_returns_when_done_with_its_items_as_a_tree()
         {
             var service = new DiagnoseService();
             var items = new List<DiagnoseItem>();
+            int progress = 0;
             service.ReportDiagnosedItem += (s, e) => { lock (items) items.Add(e.Item); };
+            service.DiagnoseProgressChanged += (s, e) => progress = e.Progress;
             Assert.Equal(OperateResult.Success, service.StartDiagnoseAsync().Result);
-            SpinWait.SpinUntil(() => { lock (items) return items.Count > 3; }, 5000);
-            service.StopDiagnose();
+            // VMDiagnose ends the run when the call returns: every item is in by then.
+            Assert.Equal(100, progress);
             lock (items)
             {
-                Assert.NotEmpty(items);
-                Assert.Contains(items, i => !items.Any(p => p.ID == i.ParentID));
+                Assert.Equal(5, items.Count(i => i.ParentID == "0"));
                 Assert.Contains(items, i => items.Any(p => p.ID == i.ParentID));
+            }
+            Assert.Equal(OperateResult.Success, service.StopDiagnose());
+        }
+
+        [Fact]
+        public void Boost_others_rows_carry_their_names()
+        {
+            var others = new GameBoostService().GetOthers();
+            Assert.Equal(OperateResult.Success, others.Item1);
+            var powerPlan = others.Item2.Single(o => o.ID == 1);
+            Assert.Equal("Ixtelin Cortex Power Plan", powerPlan.Name);
+            Assert.All(others.Item2, o => Assert.False(string.IsNullOrEmpty(o.Name) || string.IsNullOrEmpty(o.Description)));
+        }
+
+        [Fact]
+        public void Tweak_and_driver_lists_come_from_the_shipped_files_on_a_clean_config_folder()
+        {
+            string tweaksPath = Unix(ConstantResource.TweakDBFilePath);
+            string driversPath = Unix(ConstantResource.ConfigDirectory + @"\DriverData.db");
+            File.Delete(tweaksPath);
+            File.Delete(driversPath);
+            try
+            {
+                var tweaks = new TweakService().GetTweakItemsAsync().Result;
+                Assert.Equal(OperateResult.Success, tweaks.Item1);
+                Assert.NotEmpty(tweaks.Item2);
+
+                var service = new DriverService();
+                Assert.Equal(OperateResult.Success, service.ScanDrivers().Item1);
+                Assert.True(File.Exists(driversPath));
+                service.FreeModule();
+            }
+            finally
+            {
+                File.Delete(tweaksPath);
+                File.Delete(driversPath);
             }
         }
 
