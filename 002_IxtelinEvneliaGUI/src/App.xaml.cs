@@ -251,8 +251,8 @@ namespace Ixtelin.Evnelia.GUI
             RunService("FPS counter", () =>
             {
                 // The game hook, then the user's saved FPS settings (VMFps applies them again when they change).
-                FPSController.SetHook(1);
                 FPSController.HookInit();
+                FPSController.SetHook(1);
                 ViewModelLocator.FpsVM.ApplySettings();
                 return Task.FromResult<object>(null);
             });
