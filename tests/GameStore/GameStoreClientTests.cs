@@ -343,6 +343,20 @@ namespace Ixtelin.Evnelia.Tests.GameStore
             Assert.Equal(OldCouponTypes.Normal, owned.Single().PromotionOldCouponType);
         }
 
+        // G15
+        [Fact]
+        public async Task GiveawayComesWithItsDashboard()
+        {
+            const string account = "g15@test.example";
+            GameStoreClient client = await fixture.LoggedInAsync(account);
+
+            Game giveaway = (await client.GetCategoryGamesAsync(2, "NewAndNoteworthy", account, 1, 10)).Data.Single(g => g.IsGiveaway);
+
+            Assert.Equal("Free Orbit", giveaway.Name);
+            Assert.Equal("https://www.store.example/giveaways/701", giveaway.GiveawayUrl);
+            Assert.True(giveaway.BestDeal.IsGiveaway);
+        }
+
         // G16
         [Fact]
         public async Task DealReportsAreStoredAndThrottled()

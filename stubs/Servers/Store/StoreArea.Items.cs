@@ -74,6 +74,11 @@ namespace Ixtelin.Stubs.Servers.Store
                 ["SourceOriginalPrice"] = deal.OriginalPrice,
                 ["SourceCurrentPrice"] = deal.BestPrice
             };
+            if (deal.GiveawayDashboardUrl != null)
+            {
+                o["IsGiveawayCoupon"] = 2;
+                o["GiveawayDashboardUrl"] = deal.GiveawayDashboardUrl;
+            }
             StoreCoupon coupon = catalogue.Coupons.FirstOrDefault(c => c.CouponId == deal.CouponId && deal.CouponId != 0);
             if (coupon != null)
             {

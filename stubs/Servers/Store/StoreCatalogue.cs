@@ -86,6 +86,8 @@ namespace Ixtelin.Stubs.Servers.Store
         public double? EndsInHours { get; set; }
         public int CouponId { get; set; }
         public int DRM { get; set; } = -1;
+        /// <summary>Set on a giveaway: the deal is sent as a giveaway coupon with this dashboard.</summary>
+        public string GiveawayDashboardUrl { get; set; }
     }
 
     public class StoreCoupon
