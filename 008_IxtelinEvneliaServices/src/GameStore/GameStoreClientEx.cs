@@ -1223,7 +1223,9 @@ namespace Ixtelin.Evnelia.Services.GameStore
 				httpString = "https://";
 			}
 			string uriString = gameStoreServerBaseAddress.Replace(httpString, string.Empty);
-			if (regionInfo.TwoLetterISORegionName != MainRegionInfo.TwoLetterISORegionName)
+			Uri baseUri;
+			bool isIPHost = Uri.TryCreate(gameStoreServerBaseAddress, UriKind.Absolute, out baseUri) && (baseUri.HostNameType == UriHostNameType.IPv4 || baseUri.HostNameType == UriHostNameType.IPv6);
+			if (regionInfo.TwoLetterISORegionName != MainRegionInfo.TwoLetterISORegionName && !isIPHost)
 			{
 				uriString = string.Format("{0}.{1}", regionInfo.TwoLetterISORegionName.ToLowerInvariant(), uriString);
 			}

@@ -40,6 +40,28 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
             Assert.NotEmpty(games.Data);
         }
 
+        // G1: the region's server is the stand-in too (a host given as an IP address takes no region prefix)
+        [Fact]
+        public async Task ANonUSRegionIsAnsweredByTheStandInStore()
+        {
+            var accounts = new AccountService();
+            string account = ShellFixture.NewAccount();
+            await accounts.CreateNewAccountAsync(account, "password-1");
+            await accounts.LoginAsync(account, "password-1", false);
+            try
+            {
+                GameStoreClientEx.SetCurrentRegionInfo("GB");
+                IGameStoreResponse<IEnumerable<FeatureGame>> games = await new GameStoreClientEx(accounts).GetFeatureGamesAsync();
+
+                Assert.True(games.Status == GameStoreResponseStatuses.Success, games.Status + ": " + games.Description);
+                Assert.NotEmpty(games.Data);
+            }
+            finally
+            {
+                GameStoreClientEx.SetCurrentRegionInfo("US");
+            }
+        }
+
         [Fact]
         public async Task WithoutASignedInUserTheStoreLoginAndListsFail()
         {
