@@ -30,17 +30,18 @@ namespace Ixtelin.Evnelia.View.GameStore
                 });
         }
 
-        private void WishListView_Loaded(object sender, RoutedEventArgs e)
+        private async void WishListView_Loaded(object sender, RoutedEventArgs e)
         {
+            genreComboBox.PopupClosedEvent += genreComboBox_PopupClosedEvent;
+            this.Unloaded += WishListView_Unloaded;
             VMWishlist wishlistVM = this.DataContext as VMWishlist;
             if (wishlistVM != null)
             {
                 wishlistVM.UpdateServerTime();
-                wishlistVM.CheckWishlistSyncStatus();
+                // Both go through the wishlist sync's one client, which answers Busy to a second call at once.
+                await wishlistVM.CheckWishlistSyncStatus();
                 wishlistVM.UpdatePrivacySetting();
             }
-            genreComboBox.PopupClosedEvent += genreComboBox_PopupClosedEvent;
-            this.Unloaded += WishListView_Unloaded;
         }
         private void WishListView_Unloaded(object sender, RoutedEventArgs e)
         {

@@ -524,7 +524,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             }
         }
 
-        public async void CheckWishlistSyncStatus()
+        public async Task CheckWishlistSyncStatus()
         {
             if (GameStoreController.CheckIsOffline()){ return; }
             await _wishlistSync.CheckThirdPartConnectStatus();
