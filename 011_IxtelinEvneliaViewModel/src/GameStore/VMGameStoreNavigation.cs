@@ -228,6 +228,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
         {
             CurrentPage = navType;
 
+            // Until the store has said this client is new enough, the version check stands before the page it opens.
+            if (VMCheckVersion.IsVersionCompatiable != true)
+            {
+                return new VMCheckVersion(ViewModelLocator.GameStoreClientEx, () => GetNewPage(navType));
+            }
+
             //Record Navigation Info For BigData
             RecordNavigationBigData();
 
