@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Services;
@@ -34,8 +35,20 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
         {
             Game = bundle;
             Games = null;
+            Deals.Clear();
             if (bundle == null || bundle.SourceGame == null)
                 return;
+
+            // The bundle's own deals, as the compare-prices page shows a game's.
+            if (bundle.SourceGame.Deals != null)
+            {
+                foreach (Deal deal in bundle.SourceGame.Deals.ToList())
+                {
+                    DealEx dealEx = GameStoreController.Transform(deal);
+                    dealEx.IsCheapest = deal.DiscountPrice == bundle.SourceGame.Deals.Min(m => m.DiscountPrice);
+                    Deals.Add(dealEx);
+                }
+            }
 
             await SetLoading(true);
             try

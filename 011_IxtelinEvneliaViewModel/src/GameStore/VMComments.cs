@@ -148,9 +148,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             if (reviewResponse.Status == GameStoreResponseStatuses.Success && reviewResponse.Data != null)
             {
-                Review.ID = reviewResponse.Data.ID;
-                _reviewBackup.ID = Review.ID;
-                _reviewBackup.Rating = reviewResponse.Data.Rating;
+                Review = reviewResponse.Data;
+                _reviewBackup = Review.Clone();
             }
 
             _nextReviewPageIndex = 1;

@@ -81,10 +81,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                     return;
                 }
 
-                ViewModelLocator.MainWindowVM.CloseModalWindow(this);
                 EventHandler<Comment> handler = Submitted;
                 if (handler != null)
                     handler(this, response.Data ?? reply);
+                ViewModelLocator.MainWindowVM.CloseModalWindow(this);
             }
             catch (Exception ex)
             {

@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Ixtelin.Evnelia.Services.GameStore;
+using Ixtelin.Evnelia.Services.SSO;
+using Ixtelin.Evnelia.Tests.Services.Shell;
+using Ixtelin.Evnelia.ViewModel;
+using Ixtelin.Evnelia.ViewModel.GameStore;
+using Ixtelin.GameStore;
+using Ixtelin.GameStore.Models;
+using Ixtelin.Storage;
+using Xunit;
+
+namespace Ixtelin.Evnelia.Tests.ViewModel
+{
+    /// <summary>
+    /// The store's view models over GameStoreClientEx against the stand-in store, as a signed-in user.
+    /// </summary>
+    [Collection("Shell")]
+    public class GameStoreTests : IClassFixture<ShellFixture>
+    {
+        public GameStoreTests(ShellFixture fixture)
+        {
+            MainStorage.Instance.Logout();
+        }
+
+        private static async Task<AccountService> SignInAsync()
+        {
+            var accounts = new AccountService();
+            string account = ShellFixture.NewAccount();
+            await accounts.CreateNewAccountAsync(account, "password-1");
+            await accounts.LoginAsync(account, "password-1", false);
+            return accounts;
+        }
+
+        private static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                await Task.Delay(50);
+            Assert.True(condition());
+        }
+
+        // G6
+        [Fact]
+        public async Task BundlePageListsTheBundlesDealsAndGames()
+        {
+            var store = new GameStoreClientEx(await SignInAsync());
+            Game bundle = (await store.GetGame(10)).Data;
+            var vm = new VMBundlePrices(new GameStoreClientEx(ServiceLocator.AccountService));
+
+            vm.Initlize(GameStoreController.Transform(bundle));
+            await Until(() => vm.Games != null);
+
+            DealEx deal = Assert.Single(vm.Deals);
+            Assert.Equal(GameDistributors.HumbleBundleStore, deal.SourceDeal.Distributor);
+            Assert.True(deal.IsCheapest);
+            Assert.Equal(new[] { "Starfall Tactics", "Kingdom Ledger" }, vm.Games.Select(g => g.SourceGame.Name).OrderByDescending(n => n));
+        }
+
+        // G12
+        [Fact]
+        public async Task SubmittedReplyShowsUnderItsReview()
+        {
+            var store = new GameStoreClientEx(await SignInAsync());
+            Game game = (await store.GetGame(3)).Data;
+            Comment review = (await store.AddCommentAsync(new Comment { Game = game, Type = CommentTypes.Review, Rating = 4, Content = "Dark and fine." })).Data;
+            var item = new VMCommentsReviewItem(store) { Game = game, Review = review };
+
+            item.ReplyCommand.Execute(null);
+            var reply = (VMReplyComment)ViewModelLocator.MainWindowVM.ModalWindowVM;
+            reply.Content = "Agreed.";
+            reply.SubmitCommand.Execute(null);
+            await Until(() => item.Comments.Count > 0);
+
+            Assert.Equal("Agreed.", item.Comments[0].Content);
+            Assert.DoesNotContain(reply, ViewModelLocator.MainWindowVM.ModalWindows);
+        }
+
+        // G12
+        [Fact]
+        public async Task ReopenedReviewPageEditsTheSavedReview()
+        {
+            var store = new GameStoreClientEx(await SignInAsync());
+            Game game = (await store.GetGame(5)).Data;
+            await store.AddCommentAsync(new Comment { Game = game, Type = CommentTypes.Review, Rating = 3, Title = "Ledger", Content = "Slow start." });
+            var vm = new VMComments(new GameStoreClientEx(ServiceLocator.AccountService), new GameStoreClientEx(ServiceLocator.AccountService));
+
+            vm.Game = game;
+            await Until(() => vm.IsInitCompleted);
+
+            Assert.Equal(3, vm.Review.Rating);
+            Assert.Equal("Slow start.", vm.Review.Content);
+            vm.Review.Rating = 5;
+            vm.RestoreReview();
+            Assert.Equal(3, vm.Review.Rating);
+            Assert.Equal("Slow start.", vm.Review.Content);
+        }
+    }
+}
