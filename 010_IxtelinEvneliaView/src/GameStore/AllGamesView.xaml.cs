@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Ixtelin.Evnelia.ViewModel.GameStore;
 
 namespace Ixtelin.Evnelia.View.GameStore
 {
@@ -7,6 +8,13 @@ namespace Ixtelin.Evnelia.View.GameStore
         public AllGamesView()
         {
             InitializeComponent();
+        }
+
+        private void OnSearchTextChanged(object sender, TextChangedEventArgs e)
+        {
+            VMAllGames vm = DataContext as VMAllGames;
+            if (vm != null && vm.UpdateSearchTipsCommand.CanExecute(null))
+                vm.UpdateSearchTipsCommand.Execute(null);
         }
     }
 }
