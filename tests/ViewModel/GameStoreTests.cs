@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Evnelia.Services.GameStore;
 using Ixtelin.Evnelia.Services.SSO;
 using Ixtelin.Evnelia.Tests.Services.Shell;
@@ -19,8 +20,11 @@ namespace Ixtelin.Evnelia.Tests.ViewModel
     [Collection("Shell")]
     public class GameStoreTests : IClassFixture<ShellFixture>
     {
+        private readonly ShellFixture fixture;
+
         public GameStoreTests(ShellFixture fixture)
         {
+            this.fixture = fixture;
             MainStorage.Instance.Logout();
         }
 
@@ -40,12 +44,27 @@ namespace Ixtelin.Evnelia.Tests.ViewModel
             Assert.True(condition());
         }
 
+        // G17: the store page is entered through the version check; a client the store serves passes it
+        [Fact]
+        public async Task StorePageOpensBehindTheVersionCheck()
+        {
+            await SignInAsync();
+            var navigation = new VMGameStoreNavigation();
+
+            var check = Assert.IsType<VMCheckVersion>(navigation.GetNewPage(GameStoreNavigationType.Latest));
+            await check.InitAsync();
+
+            Assert.Equal(VMCheckVersionStatuses.Success, check.Status);
+            Assert.IsType<VMLatest>(check.GetNavigationTarget());
+        }
+
         // G6
         [Fact]
         public async Task BundlePageListsTheBundlesDealsAndGames()
         {
-            var store = new GameStoreClientEx(await SignInAsync());
-            Game bundle = (await store.GetGame(10)).Data;
+            await SignInAsync();
+            // the bundle as a store list hands it on, with its deals
+            Game bundle = (await new GameStoreClient(fixture.Server.BaseAddress, "5_2", "5.2.0.100", "", "", "").GetGame(10)).Data;
             var vm = new VMBundlePrices(new GameStoreClientEx(ServiceLocator.AccountService));
 
             vm.Initlize(GameStoreController.Transform(bundle));
@@ -62,7 +81,7 @@ namespace Ixtelin.Evnelia.Tests.ViewModel
         public async Task SubmittedReplyShowsUnderItsReview()
         {
             var store = new GameStoreClientEx(await SignInAsync());
-            Game game = (await store.GetGame(3)).Data;
+            var game = new Game { ID = 3, Name = "Cavern of Echoes" };
             Comment review = (await store.AddCommentAsync(new Comment { Game = game, Type = CommentTypes.Review, Rating = 4, Content = "Dark and fine." })).Data;
             var item = new VMCommentsReviewItem(store) { Game = game, Review = review };
 
@@ -81,7 +100,7 @@ namespace Ixtelin.Evnelia.Tests.ViewModel
         public async Task ReopenedReviewPageEditsTheSavedReview()
         {
             var store = new GameStoreClientEx(await SignInAsync());
-            Game game = (await store.GetGame(5)).Data;
+            var game = new Game { ID = 5, Name = "Kingdom Ledger" };
             await store.AddCommentAsync(new Comment { Game = game, Type = CommentTypes.Review, Rating = 3, Title = "Ledger", Content = "Slow start." });
             var vm = new VMComments(new GameStoreClientEx(ServiceLocator.AccountService), new GameStoreClientEx(ServiceLocator.AccountService));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Threading.Tasks;
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
@@ -19,8 +18,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
     }
 
     /// <summary>
-    /// Before the store opens, asks the store for the newest client version: when this client is older, the store
-    /// page is not shown and the user is told to update. The answer is kept for the rest of the run.
+    /// Before the store opens, asks the store for the newest client version: when the store no longer serves this
+    /// client, the store page is not shown and the user is told to update. The answer is kept for the rest of the run.
     /// </summary>
     public class VMCheckVersion : BaseViewModel
     {
@@ -58,17 +57,22 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             Status = VMCheckVersionStatuses.Checking;
             try
             {
+                // The store answers a client it no longer serves with ClientVersionIncompatible; a newer release alone
+                // doesn't keep a served client out of the store.
                 IGameStoreResponse<NewestVersionInfo> response = await _client.GetNewestVersionInfoAsync();
-                if (response.Status != GameStoreResponseStatuses.Success || response.Data == null)
+                if (response.Status == GameStoreResponseStatuses.ClientVersionIncompatible)
+                {
+                    IsVersionCompatiable = false;
+                    Status = VMCheckVersionStatuses.PackageOutdated;
+                }
+                else if (response.Status != GameStoreResponseStatuses.Success || response.Data == null)
                 {
                     Status = VMCheckVersionStatuses.ConnectionError;
                 }
                 else
                 {
-                    Version current = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
-                    Version newest = response.Data.Version;
-                    IsVersionCompatiable = newest == null || current >= newest;
-                    Status = IsVersionCompatiable.Value ? VMCheckVersionStatuses.Success : VMCheckVersionStatuses.PackageOutdated;
+                    IsVersionCompatiable = true;
+                    Status = VMCheckVersionStatuses.Success;
                 }
             }
             catch (Exception ex)
