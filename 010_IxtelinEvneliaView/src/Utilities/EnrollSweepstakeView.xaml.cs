@@ -179,7 +179,7 @@ namespace Ixtelin.Evnelia.View.Utilities
             
             var sysVM = ViewModelLocator.MainWindowVM.ActiveVM as VMMainNavigation;
             sysVM.UtilitiesNavigationVM.CurrentPage = Model.System.UtilitiesNavigationType.SaveGames;
-            sysVM.NavigateTo(Model.System.MainNavigationType.Games);
+            sysVM.NavigateTo(Model.System.MainNavigationType.Utilities);
         }
 
         #endregion

@@ -313,12 +313,12 @@ namespace Ixtelin.Evnelia.View.Utilities
                     UnlinkAndToGoogleDrive.Visibility = Visibility.Collapsed;
                     UnlinkAndToOneDrive.Visibility = Visibility.Collapsed;
                     break;
-                case GameSaveCloudKind.GoogleDrive:
+                case GameSaveCloudKind.Dropbox:
                     UnlinkAndToDropbox.Visibility = Visibility.Collapsed;
                     UnlinkAndToGoogleDrive.Visibility = Visibility.Visible;
                     UnlinkAndToOneDrive.Visibility = Visibility.Visible;
                     break;
-                case GameSaveCloudKind.Dropbox:
+                case GameSaveCloudKind.GoogleDrive:
                     UnlinkAndToDropbox.Visibility = Visibility.Visible;
                     UnlinkAndToGoogleDrive.Visibility = Visibility.Collapsed;
                     UnlinkAndToOneDrive.Visibility = Visibility.Visible;

@@ -420,12 +420,11 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         }
 
         /// <summary>
-        /// 自动加速：游戏盒中的游戏启动时加速，退出时还原
+        /// 游戏盒中的游戏启动或退出时通知存档同步；自动加速：启动时加速，退出时还原
         /// </summary>
         private async void OnProcessStateChanged(object sender, ProcessStateChangedEventArgs e)
         {
-            var userConfig = DataRepository.Default["UserConfig"] as UserConfig;
-            if (userConfig == null || !userConfig.AutoBoost || e.Process == null || string.IsNullOrEmpty(e.Process.Path))
+            if (e.Process == null || string.IsNullOrEmpty(e.Process.Path))
             {
                 return;
             }
@@ -437,6 +436,14 @@ namespace Ixtelin.Evnelia.ViewModel.Games
             }
 
             game.IsRunning = e.Process.Startup != 0;
+            MessengerInstance.Send(new NotificationMessage<SyncSaveGamesNotifyMessage>(new SyncSaveGamesNotifyMessage(game.OriginName,
+                game.IsRunning ? GameRunState.Running : GameRunState.Exit, false, game.Name)));
+            var userConfig = DataRepository.Default["UserConfig"] as UserConfig;
+            if (userConfig == null || !userConfig.AutoBoost)
+            {
+                return;
+            }
+
             if (game.IsRunning)
             {
                 await StartBoostAsync(false, false, false);

@@ -75,6 +75,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 return;
             }
 
+            await SweepstakeService.Default.SaveSweepstakeProcedureTask(IsDropboxLinked(), IsSyncAtLeastOneGame());
             var uri = await SweepstakeService.Default.GetSweepstakeEnrollUriTask();
             Messenger.Default.Send(new GenericMessage<Uri>(this, uri), WebNavigationMessageToken);
         }

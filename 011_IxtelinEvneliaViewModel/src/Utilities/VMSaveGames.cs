@@ -383,7 +383,8 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         private async void ReceivedSyncSaveGamesNotifyMessage(NotificationMessage<SyncSaveGamesNotifyMessage> msg)
         {
             var gameSave = this.GameDetailCollection.FirstOrDefault(g => g.Game != null && g.Game.OriginName == msg.Content.GameName);
-            if (gameSave != null)
+            var config = gameSave == null ? null : GameSaveIxtelinCloudService.GetIxtelinCloudConfig(gameSave.ConverterName);
+            if (gameSave != null && (msg.Content.SyncImmediate || config != null && config.IsSyncWhenGameRun))
             {
                 await this.SyncAsync(gameSave);
             }
@@ -424,7 +425,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 var service = new GameSaveThirdPartyCloudService(cloudKind);
                 if (await service.LoginAsync(true))
                 {
-                    await GameSaveIxtelinCloudService.SetThirdPartCloudKind(cloudKind);
+                    await service.SetClient();
                     this.SyncThirdPartyCloudService = service;
                     this.GameSaveCloudType = cloudKind;
                     this.IsGameSaveCloudLinked = true;
@@ -541,6 +542,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         private void StartMigrate(GameSaveCloudKind targetKind)
         {
             var vm = ViewModelLocator.SaveGamesMigrateVM;
+            vm.Clearn();
             vm.SaveGameVM = this;
             vm.CurrentThirdPartyCloudService = this.SyncThirdPartyCloudService;
             vm.SourceCloudKind = this.GameSaveCloudType;
@@ -557,7 +559,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 if (msg.State == MigrateNotifyState.success && vm.TargetThirdPartyCloudService != null && vm.TargetThirdPartyCloudService.IsLogin())
                 {
                     await this.CancelAllSyncAsync();
-                    await GameSaveIxtelinCloudService.SetThirdPartCloudKind(vm.TargetCloudKind);
+                    await vm.TargetThirdPartyCloudService.SetClient();
                     this.SyncThirdPartyCloudService = vm.TargetThirdPartyCloudService;
                     this.GameSaveCloudType = vm.TargetCloudKind;
                     this.IsGameSaveCloudLinked = true;

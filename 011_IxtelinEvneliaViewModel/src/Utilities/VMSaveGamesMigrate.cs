@@ -1146,8 +1146,8 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
 
         private void RaiseMigrateCanExecuteChange()
         {
-            _loginSaveCloudCommand.RaiseCanExecuteChanged();
-            _beginMigrateCommand.RaiseCanExecuteChanged();
+            _loginSaveCloudCommand?.RaiseCanExecuteChanged();
+            _beginMigrateCommand?.RaiseCanExecuteChanged();
         }
         #endregion
 
