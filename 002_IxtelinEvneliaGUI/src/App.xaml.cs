@@ -100,6 +100,7 @@ namespace Ixtelin.Evnelia.GUI
             TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
 
             AppCoreService.Default.Init();
+            GameSaveSyncService.InstallDatabases();
             Chromium.InitCef();
             LoadAvatar();
 

@@ -266,7 +266,7 @@ namespace Ixtelin.SNS
 
             string head = FormPart(boundary, "access_token", token);
             if (!string.IsNullOrEmpty(message))
-                head += FormPart(boundary, type == PostDataType.Video ? "description" : "message", message);
+                head += FormPart(boundary, type == PostDataType.Video ? "description" : "message", Uri.UnescapeDataString(message)); // callers escape '#' as %23
             if (!string.IsNullOrEmpty(title))
                 head += FormPart(boundary, "title", title);
             return head + string.Format("--{0}\r\nContent-Disposition: form-data; name=\"source\"; filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n",

@@ -805,7 +805,8 @@ namespace Ixtelin.SNS
                 builder.AppendLine(s);
                 builder.AppendLine("Content-Disposition: form-data; name=\"status\"");
                 builder.AppendLine();
-                builder.AppendLine(description);
+                // Callers send the text URL-escaped ('#' as %23); the form part carries it as typed.
+                builder.AppendLine(Uri.UnescapeDataString(description));
             }
 
             string fileNmae = "vedio";

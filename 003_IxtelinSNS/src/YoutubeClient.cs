@@ -307,7 +307,7 @@ namespace Ixtelin.SNS
             XNamespace media = "http://search.yahoo.com/mrss/";
             var group = new XElement(media + "group",
                 new XElement(media + "title", new XAttribute("type", "plain"), title ?? string.Empty),
-                new XElement(media + "description", new XAttribute("type", "plain"), description ?? string.Empty));
+                new XElement(media + "description", new XAttribute("type", "plain"), Uri.UnescapeDataString(description ?? string.Empty))); // callers escape '#' as %23
             if (!string.IsNullOrEmpty(category))
                 group.Add(new XElement(media + "category", new XAttribute("scheme", "http://gdata.youtube.com/schemas/2007/categories.cat"), category));
             if (!string.IsNullOrEmpty(keywords))

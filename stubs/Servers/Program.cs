@@ -11,6 +11,10 @@ namespace Ixtelin.Stubs.Servers
             int port = args.Length > 0 ? int.Parse(args[0]) : 18080;
             using (var server = new StubServer(port).Start())
             {
+                // The program's own app keys (ConstantResource's Twitter, Facebook and Google values).
+                server.Area<Sns.TwitterArea>().RegisterApp("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
+                server.Area<Sns.FacebookArea>().RegisterApp("YOUR_FACEBOOK_APP_ID");
+                server.Area<Sns.YoutubeArea>().RegisterClient("YOUR_GOOGLE_CLIENT_ID", "YOUR_GOOGLE_CLIENT_SECRET");
                 Console.WriteLine("Stand-in servers at " + server.BaseAddress + " (data in " + server.DataDirectory + ")");
                 Thread.Sleep(Timeout.Infinite);
             }

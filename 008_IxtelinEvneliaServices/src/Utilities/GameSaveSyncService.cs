@@ -14,6 +14,18 @@ namespace Ixtelin.Evnelia.Services.Utilities
 {
     public static class GameSaveSyncService
     {
+        /// <summary>
+        /// Puts the save databases that ship beside the program (its GameSaves folder) in the config folder, where they are read.
+        /// </summary>
+        public static void InstallDatabases()
+        {
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameSaves");
+            Directory.CreateDirectory(ConstantResource.ConfigDirectory);
+            File.Copy(Path.Combine(shipped, "GameSavesDatabase.xml"), ConstantResource.GameSavesDatabasePath, true);
+            File.Copy(Path.Combine(shipped, "GameSaveMappingDataBase.xml"), ConstantResource.GameSaveMappingDatabasePath, true);
+            File.Copy(Path.Combine(shipped, "GameSavesFilterFiles.xml"), ConstantResource.GameSaveFilterFilePath, true);
+        }
+
         // Convert path format into FullPath
         public static List<GameSavePathInfo> ConvertGameSavesPath(List<GameSavePathInfo> lstPath)
         {

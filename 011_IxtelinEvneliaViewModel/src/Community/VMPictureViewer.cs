@@ -43,6 +43,13 @@ namespace Ixtelin.Evnelia.ViewModel.Community
             get { return _closeCommand ?? (_closeCommand = new RelayCommand(Close)); }
         }
 
+        private RelayCommand<ShareCommandType> _shareCommand;
+
+        public ICommand ShareCommand
+        {
+            get { return _shareCommand ?? (_shareCommand = new RelayCommand<ShareCommandType>(type => VMPublish.Show(SelectedImage, type))); }
+        }
+
         public bool CanDeleteImage(MediaFileInfo image)
         {
             return image != null && File.Exists(image.FullPath) && !SystemFileHelper.CheckFileIsInUse(image.FullPath);

@@ -16,8 +16,10 @@ namespace Ixtelin.Evnelia.ViewModel.Community
 
         public void SharePictureToTwitter()
         {
-            Share(new TwitterClient(ConstantResource.CurrentUserAccount, ConstantResource.TwitterCustomKey, ConstantResource.TwitterCustomSecret),
-                c => c.PostPictrueAsync(ShareFileInfo.FullPath, ShareFileInfo.Description));
+            var client = new TwitterClient(ConstantResource.CurrentUserAccount, ConstantResource.TwitterCustomKey, ConstantResource.TwitterCustomSecret);
+            // IsLogin loads the user's saved tokens into the client.
+            client.IsLogin(ConstantResource.CurrentUserAccount);
+            Share(client, c => c.PostPictrueAsync(ShareFileInfo.FullPath, ShareFileInfo.Description));
         }
 
         protected override void CancelPost(SNSClient client)

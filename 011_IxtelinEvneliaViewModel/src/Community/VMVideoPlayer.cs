@@ -131,6 +131,20 @@ namespace Ixtelin.Evnelia.ViewModel.Community
             get { return _closeCommand ?? (_closeCommand = new RelayCommand(Close)); }
         }
 
+        private RelayCommand<ShareCommandType> _shareCommand;
+
+        public ICommand ShareCommand
+        {
+            get
+            {
+                return _shareCommand ?? (_shareCommand = new RelayCommand<ShareCommandType>(type =>
+                {
+                    PausePlayVideo();
+                    VMPublish.Show(VideoFile, type);
+                }));
+            }
+        }
+
         public void PlayVideo()
         {
             if (MediaPlayer == null || VideoFile == null)
