@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Ixtelin.CloudDrive.InterfaceDefine;
 using Ixtelin.Evnelia.Model.Utilities;
 using Ixtelin.Evnelia.Services.Utilities;
+using Ixtelin.Evnelia.ViewModel.Utilities;
 using Ixtelin.WPF.Library.Helper;
 using Xunit;
 using DriveSettings = Ixtelin.CloudDrive.Properties.Settings;
@@ -81,6 +82,36 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             Assert.Equal(CustomErrorCodeEnum.NotFound, (await dropbox.GetGameCloudInformationAsync("NoSuchGame")).Item1.CustomErrorCode);
             dropbox.ClearSession();
             Assert.False(new GameSaveThirdPartyCloudService(GameSaveCloudKind.Dropbox).IsLogin());
+        }
+
+        [Fact]
+        public async Task TheMigrationStepsFromLogInToDone()
+        {
+            string game = "Game" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
+            await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, new byte[1000]));
+            await new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive).SaveToken("onedrive-token", null);
+
+            // Set up as VMSaveGames starts it; the view, once shown, reads the source drive.
+            var vm = new VMSaveGamesMigrate();
+            vm.Clearn();
+            vm.CurrentThirdPartyCloudService = dropbox;
+            vm.SourceCloudKind = GameSaveCloudKind.Dropbox;
+            vm.TargetCloudKind = GameSaveCloudKind.OneDrive;
+            // The browser log-in to the second drive (which needs WPF) has left its service signed in.
+            vm.TargetThirdPartyCloudService = new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive);
+            vm.InitSourceCloudAsync();
+            for (int i = 0; i < 300 && !vm.LoginSaveCloudCommand.CanExecute(null); i++)
+                await Task.Delay(100);
+            Assert.Equal(SaveGamesMigrateStep.Login, vm.MigrateStep);
+
+            await vm.LoginSaveCloudAsync();
+            Assert.Equal(SaveGamesMigrateStep.SpaceEnough, vm.MigrateStep);
+            await vm.BeginMigrateAsync();
+
+            Assert.Equal(SaveGamesMigrateStep.Finish, vm.MigrateStep);
+            Assert.Equal(vm.TotalGamesCount, vm.MigratedGamesCount);
+            Assert.Equal("md5-" + game, (await vm.TargetThirdPartyCloudService.GetGameCloudInformationAsync(game)).Item2.FileMD5);
         }
     }
 }

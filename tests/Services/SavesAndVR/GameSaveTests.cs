@@ -6,6 +6,7 @@ using Ixtelin.Evnelia.Model.Utilities;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.Utilities;
 using Ixtelin.Storage;
+using Ixtelin.WPF.Library.Helper;
 using Xunit;
 
 namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
@@ -50,6 +51,17 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             var registry = Assert.Single(GameSaveSyncService.GetGameRegistryInfo("Test Game (Steam)"));
             Assert.Equal("HKEY_CURRENT_USER\\Software\\TestGame", registry.ToString());
             Assert.Empty(GameSaveSyncService.GetGameLocalSavesPath("Unknown Game"));
+        }
+
+        [Fact]
+        public void TheShippedDatabasesGiveTheSavesOfKnownGames()
+        {
+            GameSaveSyncService.InstallDatabases();
+
+            var path = Assert.Single(GameSaveSyncService.GetGameLocalSavesPath("Skyrim"));
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "My Games\\Skyrim\\Saves"), path.FullPath);
+            Assert.Equal("*.plr|*.wld", Assert.Single(GameSaveSyncService.GetGameLocalSavesPath("Terraria")).DefinedFiles);
+            Assert.NotEmpty(XmlHelper.DeserializeFromFile<GameSaveFilterFiles>(ConstantResource.GameSaveFilterFilePath));
         }
 
         [Fact]
