@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Ixtelin.CloudDrive.InterfaceDefine;
 using Ixtelin.Evnelia.Model.Utilities;
@@ -84,6 +85,17 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             Assert.False(new GameSaveThirdPartyCloudService(GameSaveCloudKind.Dropbox).IsLogin());
         }
 
+        /// <summary>Keeps what an async void method, started under it, throws (the program's crash window).</summary>
+        private class FaultRecordingContext : SynchronizationContext
+        {
+            public Exception Fault;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                base.Post(_ => { try { d(state); } catch (Exception e) { Fault = e; } }, null);
+            }
+        }
+
         [Fact]
         public async Task TheMigrationStepsFromLogInToDone()
         {
@@ -100,10 +112,16 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             vm.TargetCloudKind = GameSaveCloudKind.OneDrive;
             // The browser log-in to the second drive (which needs WPF) has left its service signed in.
             vm.TargetThirdPartyCloudService = new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive);
+            var context = new FaultRecordingContext();
+            SynchronizationContext.SetSynchronizationContext(context);
             vm.InitSourceCloudAsync();
-            for (int i = 0; i < 300 && !vm.LoginSaveCloudCommand.CanExecute(null); i++)
+            SynchronizationContext.SetSynchronizationContext(null);
+            for (int i = 0; i < 300 && vm.TotalSavesSize == -1; i++)
                 await Task.Delay(100);
+            await Task.Delay(200);
+            Assert.Null(context.Fault);
             Assert.Equal(SaveGamesMigrateStep.Login, vm.MigrateStep);
+            Assert.True(vm.LoginSaveCloudCommand.CanExecute(null));
 
             await vm.LoginSaveCloudAsync();
             Assert.Equal(SaveGamesMigrateStep.SpaceEnough, vm.MigrateStep);
