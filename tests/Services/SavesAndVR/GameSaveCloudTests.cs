@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Ixtelin.CloudDrive.InterfaceDefine;
 using Ixtelin.Evnelia.Model.Utilities;
 using Ixtelin.Evnelia.Services.Utilities;
+using Ixtelin.Evnelia.ViewModel.Utilities;
 using Ixtelin.WPF.Library.Helper;
 using Xunit;
 using DriveSettings = Ixtelin.CloudDrive.Properties.Settings;
@@ -81,6 +83,53 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             Assert.Equal(CustomErrorCodeEnum.NotFound, (await dropbox.GetGameCloudInformationAsync("NoSuchGame")).Item1.CustomErrorCode);
             dropbox.ClearSession();
             Assert.False(new GameSaveThirdPartyCloudService(GameSaveCloudKind.Dropbox).IsLogin());
+        }
+
+        /// <summary>Keeps what an async void method, started under it, throws (the program's crash window).</summary>
+        private class FaultRecordingContext : SynchronizationContext
+        {
+            public Exception Fault;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                base.Post(_ => { try { d(state); } catch (Exception e) { Fault = e; } }, null);
+            }
+        }
+
+        [Fact]
+        public async Task TheMigrationStepsFromLogInToDone()
+        {
+            string game = "Game" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
+            await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, new byte[1000]));
+            await new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive).SaveToken("onedrive-token", null);
+
+            // Set up as VMSaveGames starts it; the view, once shown, reads the source drive.
+            var vm = new VMSaveGamesMigrate();
+            vm.Clearn();
+            vm.CurrentThirdPartyCloudService = dropbox;
+            vm.SourceCloudKind = GameSaveCloudKind.Dropbox;
+            vm.TargetCloudKind = GameSaveCloudKind.OneDrive;
+            // The browser log-in to the second drive (which needs WPF) has left its service signed in.
+            vm.TargetThirdPartyCloudService = new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive);
+            var context = new FaultRecordingContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            vm.InitSourceCloudAsync();
+            SynchronizationContext.SetSynchronizationContext(null);
+            for (int i = 0; i < 300 && vm.TotalSavesSize == -1; i++)
+                await Task.Delay(100);
+            await Task.Delay(200);
+            Assert.Null(context.Fault);
+            Assert.Equal(SaveGamesMigrateStep.Login, vm.MigrateStep);
+            Assert.True(vm.LoginSaveCloudCommand.CanExecute(null));
+
+            await vm.LoginSaveCloudAsync();
+            Assert.Equal(SaveGamesMigrateStep.SpaceEnough, vm.MigrateStep);
+            await vm.BeginMigrateAsync();
+
+            Assert.Equal(SaveGamesMigrateStep.Finish, vm.MigrateStep);
+            Assert.Equal(vm.TotalGamesCount, vm.MigratedGamesCount);
+            Assert.Equal("md5-" + game, (await vm.TargetThirdPartyCloudService.GetGameCloudInformationAsync(game)).Item2.FileMD5);
         }
     }
 }
