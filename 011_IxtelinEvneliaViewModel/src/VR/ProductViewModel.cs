@@ -132,7 +132,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             var ratings = game.Ratings ?? new List<ProductRating>();
             _ratingsCount = ratings.Sum(p => p.Count);
             RaisePropertyChanged(RatingsCountPropertyName);
-            var r = ratings.Sum(p => p.Count * p.Score) / (Math.Max(1, _ratingsCount));
+            var r = (double)ratings.Sum(p => p.Count * p.Score) / (Math.Max(1, _ratingsCount));
             _rating = double.Parse(r.ToString("f1"));
             RaisePropertyChanged(RatingPropertyName);
 

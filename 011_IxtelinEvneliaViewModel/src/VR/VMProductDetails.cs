@@ -41,6 +41,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 
             Messenger.Default.Register<GenericMessage<VRProductWrapper>>(this, VRServiceMessageTokens.ProductInstalledMessageToken, OnProductChanged);
             Messenger.Default.Register<GenericMessage<VRProductWrapper>>(this, VRServiceMessageTokens.ProductUpdatedMessageToken, OnProductChanged);
+            Messenger.Default.Register<GenericMessage<VRProductWrapper>>(this, VRServiceMessageTokens.ProductDeleteMessageToken, OnProductChanged);
         }
 
         public const string ProductPropertyName = "Product";
