@@ -8,8 +8,10 @@ namespace Ixtelin.VR
         Exe
     }
 
+    /// <summary>All (0) asks for every category.</summary>
     public enum ProductCategories
     {
+        All,
         Games,
         Applications,
         Game,

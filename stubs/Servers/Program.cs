@@ -11,6 +11,7 @@ namespace Ixtelin.Stubs.Servers
             int port = args.Length > 0 ? int.Parse(args[0]) : 18080;
             using (var server = new StubServer(port).Start())
             {
+                server.Area<VRArea>().Seed(server);
                 Console.WriteLine("Stand-in servers at " + server.BaseAddress + " (data in " + server.DataDirectory + ")");
                 Thread.Sleep(Timeout.Infinite);
             }

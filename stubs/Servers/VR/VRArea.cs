@@ -1,6 +1,8 @@
 // Stand-in: the maker's VR store that Ixtelin.VR's VRClient calls, under /vr/<version>/. It keeps a catalogue of
 // products, devices and device types, regions and exchange rates, each user's devices, device feedback, reviews and
 // their comments, and serves product packages and covers with byte ranges (206 + Content-Range; 416 past the end).
+// Products are filtered by key, group, category, device, genre and platform and sorted by the order asked for.
+// Run on its own, it is seeded from Data/vr/catalogue.json (Seed); tests add what they need.
 //   GET  time | products/<id> | products?offset&count&key&group&categories&devices&order&platforms&genres
 //   GET  products/suggestions?count&key | regions | rates | devicetypes | devices?types&offset&count&key
 //   GET  devices/suggestions?types&count&key | user/devices | reviews/<id>/comments?offset&count
@@ -9,6 +11,8 @@
 // The user calls need the bearer token of a user the sign-in stand-in (SignInArea) knows.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json;
@@ -49,14 +53,47 @@ namespace Ixtelin.Stubs.Servers
             regions.Add(new JObject { ["Name"] = "US", ["Status"] = "Normal", ["SupportedCountries"] = new JArray("US", "CA") });
             regions.Add(new JObject { ["Name"] = "DE", ["Status"] = "Normal", ["SupportedCountries"] = new JArray("DE", "AT", "CH") });
             regions.Add(new JObject { ["Name"] = "CN", ["Status"] = "Disable", ["SupportedCountries"] = new JArray("CN") });
-            rates.Add(new JObject
+            // each currency is a base, with what one unit of it is worth in the others
+            var perDollar = new Dictionary<string, double> { ["USD"] = 1.0, ["EUR"] = 0.9, ["GBP"] = 0.8 };
+            foreach (var from in perDollar)
+                rates.Add(new JObject
+                {
+                    ["Currency"] = from.Key,
+                    ["Exchanges"] = new JArray(perDollar.Select(to => new JObject { ["Currency"] = to.Key, ["Rate"] = Math.Round(to.Value / from.Value, 4) }))
+                });
+        }
+
+        /// <summary>
+        /// Fills the catalogue, packages and reviews from Data/vr/catalogue.json (as the program meets the server run on
+        /// its own): package names given by "vr/packages/..." become this server's URLs; a package given as an object is
+        /// zipped from its file texts (a name ending in / is a folder, listed before its files), one given as a string is base64.
+        /// </summary>
+        public void Seed(StubServer server)
+        {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "vr", "catalogue.json");
+            JObject data = JObject.Parse(File.ReadAllText(path).Replace("\"vr/packages/", "\"" + server.BaseAddress + "vr/packages/"));
+            foreach (var package in (JObject)data["Packages"])
+                SetPackage(package.Key, package.Value.Type == JTokenType.String ? Convert.FromBase64String((string)package.Value) : Zip((JObject)package.Value));
+            foreach (JObject product in data["Products"])
+                SetProduct(product);
+            foreach (JObject review in data["Reviews"])
+                AddReview((int)review["ID"], review["Comments"].Count(), review["Comments"].Values<string>().ToArray());
+        }
+
+        private static byte[] Zip(JObject files)
+        {
+            using (var memory = new MemoryStream())
             {
-                ["Currency"] = "USD",
-                ["Exchanges"] = new JArray(
-                    new JObject { ["Currency"] = "USD", ["Rate"] = 1.0 },
-                    new JObject { ["Currency"] = "EUR", ["Rate"] = 0.9 },
-                    new JObject { ["Currency"] = "GBP", ["Rate"] = 0.8 })
-            });
+                using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
+                    foreach (var file in files)
+                    {
+                        var entry = zip.CreateEntry(file.Key);
+                        if (!file.Key.EndsWith("/"))
+                            using (var writer = new StreamWriter(entry.Open()))
+                                writer.Write((string)file.Value);
+                    }
+                return memory.ToArray();
+            }
         }
 
         public void AddDevice(int id, int typeId, string name, string infoUrl)
@@ -146,9 +183,10 @@ namespace Ixtelin.Stubs.Servers
             string group = query["group"];
             if (!string.IsNullOrEmpty(group) && group != "None")
                 found = found.Where(p => p["Groups"] != null && p["Groups"].Values<string>().Contains(group));
-            var categories = Split(query["categories"]);
-            if (categories.Count > 0)
-                found = found.Where(p => p["Categories"] == null || p["Categories"].Any(c => categories.Contains(CategoryName(c))));
+            // categories "All" and genres "None" ask for every one; a product that lists none of a kind is shown for all of it
+            found = Filter(found, "Categories", Split(query["categories"]).Where(c => c != "All").ToList());
+            found = Filter(found, "Genres", Split(query["genres"]).Where(g => g != "None").ToList());
+            found = Filter(found, "Platforms", Split(query["platforms"]));
             // devices: "type:id,id;type:id" - a product must support one of the chosen devices of each type
             foreach (string typeGroup in Split(query["devices"], ';'))
             {
@@ -156,8 +194,34 @@ namespace Ixtelin.Stubs.Servers
                 if (ids.Count > 0)
                     found = found.Where(p => p["Devices"] == null || p["Devices"].Values<int>().Any(ids.Contains));
             }
-            var list = found.ToList();
+            var list = Sort(found, query["order"]).ToList();
             return Page("Products", list, query);
+        }
+
+        private static IEnumerable<JObject> Filter(IEnumerable<JObject> found, string field, List<string> chosen)
+        {
+            if (chosen.Count == 0)
+                return found;
+            return found.Where(p => p[field] == null || p[field].Any(c => chosen.Contains(CategoryName(c))));
+        }
+
+        /// <summary>SalesWeek: most sold in the week first; ReleaseDate: newest first; Name: A to Z; Rating: best average first.</summary>
+        private static IEnumerable<JObject> Sort(IEnumerable<JObject> found, string order)
+        {
+            switch (order)
+            {
+                case "ReleaseDate": return found.OrderByDescending(p => (DateTime?)p["ReleaseDate"] ?? DateTime.MinValue);
+                case "Name": return found.OrderBy(p => (string)p["Name"], StringComparer.OrdinalIgnoreCase);
+                case "Rating": return found.OrderByDescending(Rating);
+                default: return found.OrderByDescending(p => (int?)p["Sales"] ?? 0);
+            }
+        }
+
+        private static double Rating(JObject product)
+        {
+            var ratings = (product["Ratings"] ?? new JArray()).ToList();
+            int count = ratings.Sum(r => (int)r["Count"]);
+            return count == 0 ? 0 : (double)ratings.Sum(r => (int)r["Count"] * (int)r["Score"]) / count;
         }
 
         private static string CategoryName(JToken category)

@@ -241,6 +241,77 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
         }
 
         [Fact]
+        public async Task AGermanUsersVRStartsInTheDERegionAtTheStandInAddressInEuros()
+        {
+            using (new UserLocale("de_DE.UTF-8"))
+            {
+                var service = new VRService();
+                await service.RemoteInitAsync();
+
+                Assert.Equal(VRServiceStatuses.Initialized, service.RemoteStatus);
+                Assert.Equal("DE", service.CurrentRegion.Name);
+                Assert.NotEmpty(service.AllDevices);
+                using (var client = service.GetClient())
+                    Assert.NotNull(await client.GetDeviceTypesAsync());
+                // EUR is a base currency: the user stays in euros, and can see the region's prices in dollars
+                Assert.Equal("EUR", service.CurrentCurrencyName);
+                Assert.Equal(1.0, service.CurrentServerToLocalExchangeRate);
+                service.SetCurrentCurrency("USD");
+                Assert.Equal(1.1111, service.CurrentServerToLocalExchangeRate, 4);
+            }
+        }
+
+        private void PublishListed(int id, string name, string category, string genre, int sales, params int[] scoreCounts)
+        {
+            var ratings = new JArray();
+            for (int i = 0; i + 1 < scoreCounts.Length; i += 2)
+                ratings.Add(new JObject { ["Score"] = scoreCounts[i], ["Count"] = scoreCounts[i + 1] });
+            fixture.Server.Area<VRArea>().SetProduct(new JObject
+            {
+                ["ID"] = id, ["Name"] = name, ["Categories"] = new JArray(category), ["Genres"] = new JArray(genre),
+                ["Platforms"] = new JArray("PC", "Windows"), ["Sales"] = sales, ["Ratings"] = ratings
+            });
+        }
+
+        /// <summary>
+        /// The All VR page's query as AllVRProductViewModels sends it (its ProductViewModels need a weak-event method
+        /// Mono lacks): every genre and category is the enums' default value unless some are chosen.
+        /// </summary>
+        private static async Task<int[]> AllVRIds(string key, ProductOrders order,
+            ProductCategories category = default(ProductCategories), ProductGenres genre = default(ProductGenres))
+        {
+            using (var client = VRService.Default.GetClient())
+            {
+                var page = await client.GetProductsAsync(0, 20, key, ProductGroups.None, new[] { category },
+                    new System.Collections.Generic.Dictionary<int, System.Collections.Generic.IEnumerable<int>>(), order, new[] { ProductPlatforms.PC }, new[] { genre });
+                return page.Products.Select(p => p.ID).ToArray();
+            }
+        }
+
+        [Fact]
+        public async Task TheDefaultVRListShowsEveryCategoryAndOneCategoryCanBeChosen()
+        {
+            PublishListed(611, "Allcat Game", "Games", "Action", 1);
+            PublishListed(612, "Allcat Tool", "Applications", "Action", 2);
+
+            Assert.Equal(new[] { 611, 612 }, await AllVRIds("Allcat", ProductOrders.Name));
+            Assert.Equal(new[] { 611 }, await AllVRIds("Allcat", ProductOrders.Name, ProductCategories.Games));
+        }
+
+        [Fact]
+        public async Task VRProductsAreSortedAndFilteredByGenre()
+        {
+            PublishListed(621, "Sortgen A", "Games", "Action", 10, 5, 2, 3, 1);
+            PublishListed(622, "Sortgen B", "Games", "Action", 50, 4, 1);
+            PublishListed(623, "Sortgen C", "Games", "Sports", 99, 5, 1);
+
+            Assert.Equal(new[] { 622, 621 }, await AllVRIds("Sortgen", ProductOrders.SalesWeek, genre: ProductGenres.Action));
+            // 13 points over 3 ratings come before 4 over 1
+            Assert.Equal(new[] { 621, 622 }, await AllVRIds("Sortgen", ProductOrders.Rating, genre: ProductGenres.Action));
+            Assert.Equal(new[] { 623, 622, 621 }, await AllVRIds("Sortgen", ProductOrders.SalesWeek));
+        }
+
+        [Fact]
         public async Task AUsersDevicesAreAddedAndListedAndFeedbackIsSent()
         {
             using (new UserLocale("en_US.UTF-8"))
