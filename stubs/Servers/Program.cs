@@ -15,6 +15,7 @@ namespace Ixtelin.Stubs.Servers
                 server.Area<Sns.TwitterArea>().RegisterApp("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
                 server.Area<Sns.FacebookArea>().RegisterApp("YOUR_FACEBOOK_APP_ID");
                 server.Area<Sns.YoutubeArea>().RegisterClient("YOUR_GOOGLE_CLIENT_ID", "YOUR_GOOGLE_CLIENT_SECRET");
+                server.Area<VRArea>().Seed(server);
                 Console.WriteLine("Stand-in servers at " + server.BaseAddress + " (data in " + server.DataDirectory + ")");
                 Thread.Sleep(Timeout.Infinite);
             }
