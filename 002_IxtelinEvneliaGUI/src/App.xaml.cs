@@ -26,6 +26,9 @@ using Ixtelin.Evnelia.ViewModel.Main;
 using Ixtelin.Storage;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Messaging;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Layout;
 using Forms = System.Windows.Forms;
 
 namespace Ixtelin.Evnelia.GUI
@@ -94,6 +97,7 @@ namespace Ixtelin.Evnelia.GUI
         protected override async void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            ConfigureLogging();
 
             DispatcherUnhandledException += App_DispatcherUnhandledException;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
@@ -131,6 +135,25 @@ namespace Ixtelin.Evnelia.GUI
                 // A successful log-in sends UserLoginStateChangeMessage, which goes on below.
                 await ServiceLocator.AccountService.TryAutoLoginAsync();
             }
+        }
+
+        /// <summary>
+        /// The program's log (Log4netLogger, PrintLog) goes to ConstantResource.LoggingFilePath, which the crash and
+        /// feedback reports attach and "view log" opens; the file is locked only while written so they can read it.
+        /// </summary>
+        private static void ConfigureLogging()
+        {
+            var layout = new PatternLayout("%date [%thread] %-5level %message%newline");
+            layout.ActivateOptions();
+            var appender = new FileAppender
+            {
+                File = ConstantResource.LoggingFilePath,
+                AppendToFile = true,
+                LockingModel = new FileAppender.MinimalLock(),
+                Layout = layout
+            };
+            appender.ActivateOptions();
+            BasicConfigurator.Configure(appender);
         }
 
         private void LoadAvatar()
@@ -207,6 +230,10 @@ namespace Ixtelin.Evnelia.GUI
             DataRepository.Default["ShareIndicatorGroupVM"] = ViewModelLocator.ShareIndicatorGroupVM;
 
             ViewModelLocator.MainWindowVM.ActiveVM = ViewModelLocator.MainNavigationVM;
+            if (userConfig.IsOpenSuspensionWindow)
+            {
+                ViewModelLocator.MainWindowVM.ShowSuspensionWindow();
+            }
 
             SweepstakeService.Default.Init(user.ServerID, Dispatcher);
             StartServices(user);

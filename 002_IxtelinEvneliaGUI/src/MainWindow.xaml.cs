@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using Ixtelin.Evnelia.ViewModel;
 
 namespace Ixtelin.Evnelia.GUI
 {
@@ -10,9 +11,37 @@ namespace Ixtelin.Evnelia.GUI
     /// </summary>
     public partial class MainWindow : Window
     {
+        private SuspensionWindow _suspensionWindow;
+
         public MainWindow()
         {
             InitializeComponent();
+            ((VMMainWindow)DataContext).PropertyChanged += MainWindowVM_PropertyChanged;
+        }
+
+        /// <summary>
+        /// Opens and closes the suspension window as VMMainWindow.IsShowSuspensionWindow says, over its SuspensionVM.
+        /// </summary>
+        private void MainWindowVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != VMMainWindow.IsShowSuspensionWindowPropertyName)
+            {
+                return;
+            }
+            Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                var vm = (VMMainWindow)DataContext;
+                if (vm.IsShowSuspensionWindow && _suspensionWindow == null)
+                {
+                    _suspensionWindow = new SuspensionWindow { DataContext = vm.SuspensionVM };
+                    _suspensionWindow.Show();
+                }
+                else if (!vm.IsShowSuspensionWindow && _suspensionWindow != null)
+                {
+                    _suspensionWindow.Close();
+                    _suspensionWindow = null;
+                }
+            }));
         }
 
         protected override void OnClosing(CancelEventArgs e)

@@ -773,7 +773,7 @@ namespace Ixtelin.Evnelia.Services
 
                     if (started)
                     {
-                        string keyValue = string.Format("{0} -autorun", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CortexLauncher.exe"));
+                        string keyValue = string.Format("{0} -autorun", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ixtelin.GameBooster.exe"));
                         key1.SetValue(keyName, keyValue);
                     }
                     else
@@ -803,7 +803,7 @@ namespace Ixtelin.Evnelia.Services
                         return false;
                     }
                     string keyName = "IxtelinCortex";
-                    string keyValue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CortexLauncher.exe");
+                    string keyValue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ixtelin.GameBooster.exe");
 
                     return (key.GetValue(keyName) as string).StartsWith(keyValue, StringComparison.InvariantCultureIgnoreCase);
                 }

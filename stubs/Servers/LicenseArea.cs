@@ -1,5 +1,6 @@
 // Stand-in: the licence server (Ixtelin.License's IxtelinLicenseClient talks to it). It ALWAYS refuses:
-// every verify or activate request gets 403 with an error body; no key is ever accepted.
+// every verify or activate request gets the refusal the server sends for a refused key (HTTP 200, a result code and
+// no licence data); no key is ever accepted.
 using System.Collections.Generic;
 using System.Net;
 using Newtonsoft.Json;
@@ -32,7 +33,7 @@ namespace Ixtelin.Stubs.Servers
                 errorCode = "LICENSE_REFUSED",
                 message = "The licence server stand-in refuses every request."
             });
-            StubServer.Write(context, 403, "application/json", body);
+            StubServer.Write(context, 200, "application/json", body);
             return true;
         }
     }

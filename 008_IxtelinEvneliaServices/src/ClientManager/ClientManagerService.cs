@@ -119,6 +119,9 @@ namespace Ixtelin.Evnelia.Services.ClientManager
         public async Task InitAsync(string userAccount)
         {
             this.IsInitializing = true;
+            await this.InitConfigAsync();
+            await this.SetUserAccountAsync(userAccount);
+            await this.RefreshConfigAsync();
             await this.InitClientsAsync();
             this.IsInitializing = false;
             await this.LoadAllClientIconAsync();
@@ -549,6 +552,7 @@ namespace Ixtelin.Evnelia.Services.ClientManager
                     foreach (Client item in config.LocalClients)
                     {
                         await this.CheckInstallationState(item);
+                        await this.FillClientConfigAsync(item);
                         this.AddClient(item);
                     }
                 }
@@ -565,6 +569,7 @@ namespace Ixtelin.Evnelia.Services.ClientManager
                     if (isSucceed && !(client.AdaptiveVersion > appVersion))
                     {
                         await this.CheckInstallationState(client);
+                        await this.FillClientConfigAsync(client);
                         this.AddClient(client);
                     }
                 }

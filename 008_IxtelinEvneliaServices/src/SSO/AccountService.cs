@@ -36,8 +36,10 @@ namespace Ixtelin.Evnelia.Services.SSO
 
         public async Task<SSOStatus> LoginAsync(string account, string password, bool rememberMe)
         {
+            // Logging the signed-in user in again (to remember a changed password) changes no log-in state.
+            IxtelinUser before = MainStorage.Instance.CurrentUser;
             LoginStatus status = await Task.Run(() => MainStorage.Instance.Login(account, password, rememberMe));
-            if (status == LoginStatus.Successful)
+            if (status == LoginStatus.Successful && (before == null || !string.Equals(before.EMailAddress, account, StringComparison.OrdinalIgnoreCase)))
             {
                 SendLoginStateChanged(true);
             }

@@ -266,6 +266,7 @@ namespace Ixtelin.Evnelia.Services.System
 		{
 			try
 			{
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
 				await XmlHelper.SerializeAsync(path, configFile);
 				return true;
 			}
@@ -285,6 +286,7 @@ namespace Ixtelin.Evnelia.Services.System
 		{
 			try
 			{
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
                 XmlHelper.Serialize(path, configFile);
 				return true;
 			}

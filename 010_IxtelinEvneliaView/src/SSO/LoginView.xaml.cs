@@ -1,9 +1,11 @@
 namespace Ixtelin.Evnelia.View.SSO
 {
     using System.Diagnostics;
+    using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Navigation;
     using Ixtelin.Evnelia.Services.WindowsSystem;
+    using Ixtelin.Evnelia.ViewModel.SSO;
 
     public partial class LoginView : UserControl
     {
@@ -16,6 +18,16 @@ namespace Ixtelin.Evnelia.View.SSO
             {
                 NavigationProxy.Navigate(this.AccountTextBox, true);
             };
+        }
+
+        // A PasswordBox can't be bound: hand its text to the view model as it changes.
+        private void loginPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var vm = this.DataContext as VMLogin;
+            if (vm != null)
+            {
+                vm.Password = this.loginPassword.Password;
+            }
         }
 
         private void On_loginPassword__GamepadButtonPressed(object sender, GamepadButtonRoutedEventArgs args)

@@ -31,7 +31,7 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
 
             Assert.False(await activation.Active("ABCDE-FGHIJ-KLMNO-PQRST"));
             Assert.False(activation.GetActivationInfo().IsPro);
-            Assert.NotEqual(ActivationErrors.None, activation.GetActivationInfo().Error);
+            Assert.Equal(ActivationErrors.WrongKey, activation.GetActivationInfo().Error);
             Assert.Contains(fixture.Server.Area<LicenseArea>().Requests, r => r.Contains("register"));
         }
     }
