@@ -75,6 +75,29 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
         }
 
         [Fact]
+        public async Task ChangingThePasswordAndLoggingInWithItTellsTheShellOfOneLogIn()
+        {
+            string account = ShellFixture.NewAccount();
+            await service.CreateNewAccountAsync(account, "password-1");
+            int logIns = 0;
+            var receiver = new object();
+            Messenger.Default.Register<UserLoginStateChangeMessage>(receiver, AccountService.UserLoginStateChangeMessageToken, m => logIns += m.IsLogin ? 1 : 0);
+            try
+            {
+                await service.LoginAsync(account, "password-1", true);
+                // What VMChangePassword does for a user who signs in automatically.
+                Assert.Equal(SSOStatus.Succeed, await service.ChangePasswordAsync("password-1", "password-2"));
+                Assert.Equal(SSOStatus.Succeed, await service.LoginAsync(account, "password-2", true));
+
+                Assert.Equal(1, logIns);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(receiver);
+            }
+        }
+
+        [Fact]
         public async Task EditedUserInfoIsReadBackIntoTheProfile()
         {
             string account = ShellFixture.NewAccount();

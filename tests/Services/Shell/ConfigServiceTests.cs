@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Ixtelin.Evnelia.Model.SSO;
 using Ixtelin.Evnelia.Model.System;
+using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.System;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Ixtelin.Evnelia.Tests.Services.Shell
@@ -34,6 +37,47 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
             AppConfig broken = await ConfigService.ReadAppConfigAsync();
             Assert.Equal(0, broken.AppRunTimes);
             Assert.Null(broken.UserAccount);
+        }
+
+        [Fact]
+        public void StartWithTheSystemRegistersTheBuiltProgramWithAutorun()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ixtelin.GameBooster.exe");
+            try
+            {
+                Assert.True(UtilityHelper.StartWithWindows(true));
+
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+                {
+                    Assert.Equal(exe + " -autorun", key.GetValue("IxtelinCortex"));
+                }
+                Assert.True(UtilityHelper.IsStartWithWindow());
+            }
+            finally
+            {
+                UtilityHelper.StartWithWindows(false);
+            }
+            Assert.False(UtilityHelper.IsStartWithWindow());
+        }
+
+        [Fact]
+        public async Task ANewUsersProfileIsSavedIntoTheFolderItCreates()
+        {
+            string account = ConstantResource.CurrentUserAccount;
+            ConstantResource.CurrentUserAccount = "new-" + Guid.NewGuid().ToString("N") + "@mail.test";
+            try
+            {
+                Assert.False(Directory.Exists(ConstantResource.CurrentUserConfigDirectory));
+
+                await ConfigService.SaveUserProfileAsync(new UserProfile { Nickname = "first start" });
+
+                Assert.Equal("first start", (await ConfigService.ReadUserProfileAsync()).Nickname);
+                Directory.Delete(ConstantResource.CurrentUserConfigDirectory, true);
+            }
+            finally
+            {
+                ConstantResource.CurrentUserAccount = account;
+            }
         }
     }
 }
