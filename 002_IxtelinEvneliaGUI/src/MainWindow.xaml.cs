@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using Ixtelin.Evnelia.Services.WindowsSystem;
+using Ixtelin.Evnelia.ViewModel;
 
 namespace Ixtelin.Evnelia.GUI
 {
@@ -11,6 +12,8 @@ namespace Ixtelin.Evnelia.GUI
     /// </summary>
     public partial class MainWindow : Window
     {
+        private SuspensionWindow _suspensionWindow;
+
         public MainWindow()
         {
             InitializeComponent();
@@ -18,6 +21,32 @@ namespace Ixtelin.Evnelia.GUI
             // The gamepad drives the focused element of this window (GamepadDevice starts it once the window is loaded).
             Gamepad.PrimaryDevice = new GamepadDevice(this);
             Gamepad.Initialize();
+            ((VMMainWindow)DataContext).PropertyChanged += MainWindowVM_PropertyChanged;
+        }
+
+        /// <summary>
+        /// Opens and closes the suspension window as VMMainWindow.IsShowSuspensionWindow says, over its SuspensionVM.
+        /// </summary>
+        private void MainWindowVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != VMMainWindow.IsShowSuspensionWindowPropertyName)
+            {
+                return;
+            }
+            Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                var vm = (VMMainWindow)DataContext;
+                if (vm.IsShowSuspensionWindow && _suspensionWindow == null)
+                {
+                    _suspensionWindow = new SuspensionWindow { DataContext = vm.SuspensionVM };
+                    _suspensionWindow.Show();
+                }
+                else if (!vm.IsShowSuspensionWindow && _suspensionWindow != null)
+                {
+                    _suspensionWindow.Close();
+                    _suspensionWindow = null;
+                }
+            }));
         }
 
         protected override void OnClosing(CancelEventArgs e)
