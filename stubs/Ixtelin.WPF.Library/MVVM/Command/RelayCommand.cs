@@ -63,7 +63,7 @@ namespace Ixtelin.WPF.Library.MVVM.Command
     }
 
     /// <summary>
-    /// CommandManager.RequerySuggested (PresentationCore), touched only in methods of their own so that a runtime without
+    /// CommandManager.RequerySuggested (PresentationCore), touched only in a method of its own so that a runtime without
     /// WPF fails there once, and is then left alone.
     /// </summary>
     internal static class RequerySuggested
@@ -72,29 +72,23 @@ namespace Ixtelin.WPF.Library.MVVM.Command
 
         public static void Add(EventHandler handler)
         {
-            if (_isUnavailable || handler == null)
-            {
-                return;
-            }
-            try
-            {
-                AddToCommandManager(handler);
-            }
-            catch (Exception)
-            {
-                _isUnavailable = true;
-            }
+            Change(handler, true);
         }
 
         public static void Remove(EventHandler handler)
         {
+            Change(handler, false);
+        }
+
+        private static void Change(EventHandler handler, bool add)
+        {
             if (_isUnavailable || handler == null)
             {
                 return;
             }
             try
             {
-                RemoveFromCommandManager(handler);
+                ChangeCommandManager(handler, add);
             }
             catch (Exception)
             {
@@ -103,15 +97,16 @@ namespace Ixtelin.WPF.Library.MVVM.Command
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void AddToCommandManager(EventHandler handler)
+        private static void ChangeCommandManager(EventHandler handler, bool add)
         {
-            CommandManager.RequerySuggested += handler;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void RemoveFromCommandManager(EventHandler handler)
-        {
-            CommandManager.RequerySuggested -= handler;
+            if (add)
+            {
+                CommandManager.RequerySuggested += handler;
+            }
+            else
+            {
+                CommandManager.RequerySuggested -= handler;
+            }
         }
     }
 }
