@@ -462,6 +462,16 @@ namespace Ixtelin.Evnelia.Services
         }
 
         /// <summary>
+        /// 服务器地址的主机是否写成 IP 地址（指向本机的地址下没有地区子域名）
+        /// </summary>
+        public static bool IsIPAddressHost(string address)
+        {
+            Uri uri;
+            return Uri.TryCreate(address, UriKind.Absolute, out uri)
+                && (uri.HostNameType == UriHostNameType.IPv4 || uri.HostNameType == UriHostNameType.IPv6);
+        }
+
+        /// <summary>
         /// 获取资源
         /// </summary>
         /// <param name="keyName"></param>

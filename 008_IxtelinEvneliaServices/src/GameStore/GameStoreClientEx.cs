@@ -1223,9 +1223,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 				httpString = "https://";
 			}
 			string uriString = gameStoreServerBaseAddress.Replace(httpString, string.Empty);
-			Uri baseUri;
-			bool isIPHost = Uri.TryCreate(gameStoreServerBaseAddress, UriKind.Absolute, out baseUri) && (baseUri.HostNameType == UriHostNameType.IPv4 || baseUri.HostNameType == UriHostNameType.IPv6);
-			if (regionInfo.TwoLetterISORegionName != MainRegionInfo.TwoLetterISORegionName && !isIPHost)
+			if (regionInfo.TwoLetterISORegionName != MainRegionInfo.TwoLetterISORegionName && !UtilityHelper.IsIPAddressHost(gameStoreServerBaseAddress))
 			{
 				uriString = string.Format("{0}.{1}", regionInfo.TwoLetterISORegionName.ToLowerInvariant(), uriString);
 			}

@@ -1386,10 +1386,7 @@ namespace Ixtelin.Evnelia.Services.VR
             }
             string realServerAddress = defaultAddress.Replace(protocol, string.Empty);
             // a host written as an IP address (the address pointed at this machine) has no region names under it
-            Uri address;
-            bool isIPHost = Uri.TryCreate(defaultAddress, UriKind.Absolute, out address)
-                && (address.HostNameType == UriHostNameType.IPv4 || address.HostNameType == UriHostNameType.IPv6);
-            if (!isIPHost && !string.Equals(_currentRegionName, DefaultRegion, StringComparison.InvariantCultureIgnoreCase))
+            if (!UtilityHelper.IsIPAddressHost(defaultAddress) && !string.Equals(_currentRegionName, DefaultRegion, StringComparison.InvariantCultureIgnoreCase))
             {
                 realServerAddress = string.Format("{0}.{1}", _currentRegionName.ToLowerInvariant(), realServerAddress);
             }
