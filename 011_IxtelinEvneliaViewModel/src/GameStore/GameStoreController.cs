@@ -139,6 +139,21 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             return gameEx;
         }
 
+        /// <summary>
+        /// A game's deals as its price list shows them, the cheapest marked.
+        /// </summary>
+        public static List<DealEx> TransformDeals(IEnumerable<Deal> deals)
+        {
+            List<Deal> list = deals.ToList();
+            double cheapest = list.Select(m => m.DiscountPrice).DefaultIfEmpty().Min();
+            return list.Select(deal =>
+            {
+                DealEx dealEx = Transform(deal);
+                dealEx.IsCheapest = deal.DiscountPrice == cheapest;
+                return dealEx;
+            }).ToList();
+        }
+
         public static DealEx Transform(Deal deal)
         {
             if (deal == null)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using Ixtelin.GameStore;
 using Ixtelin.GameStore.Models;
 using Ixtelin.Evnelia.Services;
@@ -42,10 +41,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             // The bundle's own deals, as the compare-prices page shows a game's.
             if (bundle.SourceGame.Deals != null)
             {
-                foreach (Deal deal in bundle.SourceGame.Deals.ToList())
+                foreach (DealEx dealEx in GameStoreController.TransformDeals(bundle.SourceGame.Deals))
                 {
-                    DealEx dealEx = GameStoreController.Transform(deal);
-                    dealEx.IsCheapest = deal.DiscountPrice == bundle.SourceGame.Deals.Min(m => m.DiscountPrice);
                     Deals.Add(dealEx);
                 }
             }

@@ -272,13 +272,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
             await Task.Delay(200);
             if (Game.SourceGame.Deals != null)
             {
-                foreach (var item in Game.SourceGame.Deals.ToList())
+                foreach (var dealEx in GameStoreController.TransformDeals(Game.SourceGame.Deals))
                 {
-                    var dealEx = GameStoreController.Transform(item);
-
-                    dealEx.IsCheapest = dealEx.SourceDeal.DiscountPrice == Game.SourceGame.Deals.Min(m => m.DiscountPrice);
-                    dealEx.HasPromotionTime = item.PromotionTime.HasValue;
-
                     Deals.Add(dealEx);
                 }
             }
