@@ -16,17 +16,17 @@ namespace Ixtelin.Evnelia.Services.System
         }
 
         /// <summary>
-        ///     Puts the copy of a config file that the program ships (its Config folder) in the configuration
-        ///     directory, when that has none yet.
+        ///     Puts the copy of a config file that the program ships (its Config folder, or the one given) in the
+        ///     configuration directory, when that has none yet, or always when asked to replace it.
         /// </summary>
-        public static void CopyShippedConfigFile(string fileName)
+        public static void CopyShippedConfigFile(string fileName, string shippedFolder = "Config", bool replace = false)
         {
             string filePath = string.Format("{0}\\{1}", ConfigDirectory, fileName);
-            string shippedPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", fileName);
-            if (!File.Exists(filePath) && File.Exists(shippedPath))
+            string shippedPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, shippedFolder, fileName);
+            if (replace || !File.Exists(filePath) && File.Exists(shippedPath))
             {
                 Directory.CreateDirectory(ConfigDirectory);
-                File.Copy(shippedPath, filePath);
+                File.Copy(shippedPath, filePath, replace);
             }
         }
 

@@ -19,11 +19,10 @@ namespace Ixtelin.Evnelia.Services.Utilities
         /// </summary>
         public static void InstallDatabases()
         {
-            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameSaves");
-            Directory.CreateDirectory(ConstantResource.ConfigDirectory);
-            File.Copy(Path.Combine(shipped, "GameSavesDatabase.xml"), ConstantResource.GameSavesDatabasePath, true);
-            File.Copy(Path.Combine(shipped, "GameSaveMappingDataBase.xml"), ConstantResource.GameSaveMappingDatabasePath, true);
-            File.Copy(Path.Combine(shipped, "GameSavesFilterFiles.xml"), ConstantResource.GameSaveFilterFilePath, true);
+            foreach (string fileName in new[] { "GameSavesDatabase.xml", "GameSaveMappingDataBase.xml", "GameSavesFilterFiles.xml" })
+            {
+                ConstantResource.CopyShippedConfigFile(fileName, "GameSaves", true);
+            }
         }
 
         // Convert path format into FullPath
