@@ -17,6 +17,7 @@ namespace Ixtelin.Storage.Feedback
 
     public enum FeedbackCategory
     {
+        General,
         Crash
     }
 }

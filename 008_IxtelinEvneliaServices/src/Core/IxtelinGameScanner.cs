@@ -241,15 +241,23 @@ namespace Ixtelin.Evnelia.Services.Core
         }
 
         /// <summary>
-        /// 游戏的默认封面，没有时取游戏图标
+        /// 游戏的自定义封面，没有时取默认封面，再没有时取游戏图标，并设置游戏的封面类型
         /// </summary>
         public BitmapSource GenerateGameIcon(Game game)
         {
+            var customCoverPath = string.Format(@"{0}\{1}.png", ConstantResource.CustomGameCoverDirectory, game.CoverName);
+            if (File.Exists(customCoverPath))
+            {
+                game.CoverType = GameCoverType.CustomCover;
+                return ImageHelper.CreateBitmapSource(customCoverPath, BitmapCacheOption.OnLoad, BitmapCreateOptions.DelayCreation);
+            }
             var defaultCoverPath = string.Format(@"{0}\{1}.png", ConstantResource.DefaultGameCoverDirectory, game.CoverName);
             if (File.Exists(defaultCoverPath))
             {
+                game.CoverType = GameCoverType.DefaultCover;
                 return ImageHelper.CreateBitmapSource(defaultCoverPath, BitmapCacheOption.OnLoad, BitmapCreateOptions.DelayCreation);
             }
+            game.CoverType = GameCoverType.Icon;
             return SystemFileHelper.GetGameIcon(string.IsNullOrEmpty(game.DisplayIconPath) ? game.LaunchExe : game.DisplayIconPath);
         }
 

@@ -100,6 +100,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             if (service.LocalStatus == VRServiceStatuses.Initialized && service.RemoteStatus == VRServiceStatuses.Initialized)
             {
                 view.StateToInitialized();
+                view.GoHome();
                 return;
             }
 

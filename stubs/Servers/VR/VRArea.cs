@@ -183,9 +183,11 @@ namespace Ixtelin.Stubs.Servers
             string group = query["group"];
             if (!string.IsNullOrEmpty(group) && group != "None")
                 found = found.Where(p => p["Groups"] != null && p["Groups"].Values<string>().Contains(group));
-            // categories "All" and genres "None" ask for every one; a product that lists none of a kind is shown for all of it
+            // categories "All" and genres "None" ask for every one; a product that lists no category or platform is shown
+            // for all of them, while a genre filter shows only the products that list one of the chosen genres
             found = Filter(found, "Categories", Split(query["categories"]).Where(c => c != "All").ToList());
-            found = Filter(found, "Genres", Split(query["genres"]).Where(g => g != "None").ToList());
+            var genres = Split(query["genres"]).Where(g => g != "None").ToList();
+            found = Filter(found.Where(p => genres.Count == 0 || p["Genres"] != null), "Genres", genres);
             found = Filter(found, "Platforms", Split(query["platforms"]));
             // devices: "type:id,id;type:id" - a product must support one of the chosen devices of each type
             foreach (string typeGroup in Split(query["devices"], ';'))

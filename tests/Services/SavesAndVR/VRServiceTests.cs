@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Ixtelin.Evnelia.Model.VR;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.VR;
+using Ixtelin.Evnelia.ViewModel.VR;
 using Ixtelin.Storage;
 using Ixtelin.Stubs.Servers;
 using Ixtelin.VR;
@@ -362,6 +363,41 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
                 await service.RemoteInitAsync();
                 Assert.Equal(VRServiceStatuses.Initialized, service.RemoteStatus);
                 Assert.NotEmpty(service.AllDevices);
+            }
+        }
+
+        /// <summary>The VR tab's frame: records whether it was sent to its home page.</summary>
+        private sealed class NavigationView : IVRNavigationView
+        {
+            public volatile bool WentHome;
+            public void StateToInitializing() { }
+            public void StateToInitialized() { }
+            public void StateToInitializingFailed(string textKey) { }
+            public void StateRegionFailed(string textKey) { }
+            public void Refresh() { }
+            public void GoHome() { WentHome = true; }
+        }
+
+        private static async Task<bool> GoesHome(VMVRNavigation navigation)
+        {
+            var view = new NavigationView();
+            navigation.ViewLoad(view);
+            for (int i = 0; i < 600 && !view.WentHome; i++)
+                await Task.Delay(50);
+            navigation.ViewUnload();
+            return view.WentHome;
+        }
+
+        [Fact]
+        public async Task TheVRTabShownAgainGoesHomeWithTheServiceInitialised()
+        {
+            using (new UserLocale("en_US.UTF-8"))
+            {
+                var navigation = new VMVRNavigation();
+                Assert.True(await GoesHome(navigation));
+                Assert.Equal(VRServiceStatuses.Initialized, VRService.Default.RemoteStatus);
+                Assert.True(await GoesHome(navigation));
+                navigation.Cleanup();
             }
         }
     }
