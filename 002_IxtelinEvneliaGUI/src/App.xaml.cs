@@ -49,6 +49,7 @@ namespace Ixtelin.Evnelia.GUI
 
         private readonly Dictionary<string, object> _settings = new Dictionary<string, object>();
         private Forms.NotifyIcon _notifyIcon;
+        private SystemTrayWindow _systemTrayWindow;
         private bool _isShowingException;
 
         public static new App Current
@@ -179,6 +180,15 @@ namespace Ixtelin.Evnelia.GUI
                 if (e.Button == Forms.MouseButtons.Left)
                 {
                     AppCommands.Show.Execute(null, MainWindow);
+                }
+                else if (e.Button == Forms.MouseButtons.Right)
+                {
+                    if (_systemTrayWindow == null)
+                    {
+                        _systemTrayWindow = new SystemTrayWindow();
+                    }
+                    _systemTrayWindow.Show();
+                    _systemTrayWindow.Activate();
                 }
             };
         }
