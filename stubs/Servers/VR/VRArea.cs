@@ -186,8 +186,7 @@ namespace Ixtelin.Stubs.Servers
             // categories "All" and genres "None" ask for every one; a product that lists no category or platform is shown
             // for all of them, while a genre filter shows only the products that list one of the chosen genres
             found = Filter(found, "Categories", Split(query["categories"]).Where(c => c != "All").ToList());
-            var genres = Split(query["genres"]).Where(g => g != "None").ToList();
-            found = Filter(found.Where(p => genres.Count == 0 || p["Genres"] != null), "Genres", genres);
+            found = Filter(found, "Genres", Split(query["genres"]).Where(g => g != "None").ToList(), false);
             found = Filter(found, "Platforms", Split(query["platforms"]));
             // devices: "type:id,id;type:id" - a product must support one of the chosen devices of each type
             foreach (string typeGroup in Split(query["devices"], ';'))
@@ -200,11 +199,11 @@ namespace Ixtelin.Stubs.Servers
             return Page("Products", list, query);
         }
 
-        private static IEnumerable<JObject> Filter(IEnumerable<JObject> found, string field, List<string> chosen)
+        private static IEnumerable<JObject> Filter(IEnumerable<JObject> found, string field, List<string> chosen, bool unlistedMatches = true)
         {
             if (chosen.Count == 0)
                 return found;
-            return found.Where(p => p[field] == null || p[field].Any(c => chosen.Contains(CategoryName(c))));
+            return found.Where(p => p[field] == null ? unlistedMatches : p[field].Any(c => chosen.Contains(CategoryName(c))));
         }
 
         /// <summary>SalesWeek: most sold in the week first; ReleaseDate: newest first; Name: A to Z; Rating: best average first.</summary>
