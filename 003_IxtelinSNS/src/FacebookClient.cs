@@ -117,7 +117,7 @@ namespace Ixtelin.SNS
                 return false;
 
             IDictionary<string, string> pairs = UtilityHelper.GenerateQueryDictionary(fragment);
-            _accessToken = Uri.UnescapeDataString(pairs["access_token"]);
+            _accessToken = pairs["access_token"];
             SNSFacebookProperty.Save(_account, _accessToken);
             return true;
         }

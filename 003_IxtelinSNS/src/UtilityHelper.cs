@@ -14,7 +14,7 @@ namespace Ixtelin.SNS
         /// </summary>
         internal static string ToFormUrlEncodedQuery(this IDictionary<string, string> paramerters)
         {
-            return string.Join("&", paramerters.Select(item => string.Format("{0}={1}", Uri.EscapeUriString(item.Key), Uri.EscapeUriString(item.Value))).ToArray<string>());
+            return string.Join("&", paramerters.Select(item => string.Format("{0}={1}", Uri.EscapeDataString(item.Key), Uri.EscapeDataString(item.Value))).ToArray<string>());
         }
 
         /// <summary>
@@ -46,8 +46,8 @@ namespace Ixtelin.SNS
             var dictionary = new Dictionary<string, string>();
             foreach (var item in queryCollection)
             {
-                var pair = item.Split('=');
-                dictionary.Add(pair[0], pair[1]);
+                var pair = item.Split(new[] { '=' }, 2);
+                dictionary.Add(Uri.UnescapeDataString(pair[0]), pair.Length > 1 ? Uri.UnescapeDataString(pair[1]) : string.Empty);
             }
 
             return dictionary;
