@@ -41,7 +41,7 @@ namespace Ixtelin.SNS
             }
             catch
             {
-
+                throw;
             }
         }
 
