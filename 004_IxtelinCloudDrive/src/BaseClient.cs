@@ -91,12 +91,15 @@ namespace Ixtelin.CloudDrive
 
         private bool EnterTask()
         {
-            if(_asyncEvent.IsSet == true)
+            lock (_asyncLock)
             {
-                _asyncEvent.Reset();
-                return true;
+                if(_asyncEvent.IsSet == true)
+                {
+                    _asyncEvent.Reset();
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
 
         private void LeaveTask()
@@ -309,10 +312,16 @@ namespace Ixtelin.CloudDrive
             Log("enter Login");
             if (EnterTask() == true)
             {
-                var result = InnerLogin();
-                LeaveTask();
-                Log("leave Login success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
-                return result;
+                try
+                {
+                    var result = InnerLogin();
+                    Log("leave Login success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
+                    return result;
+                }
+                finally
+                {
+                    LeaveTask();
+                }
             }
             else
             {
@@ -326,10 +335,16 @@ namespace Ixtelin.CloudDrive
             Log("enter LoginAsync");
             if (EnterTask() == true)
             {
-                var result = await InnerLoginAsync();
-                LeaveTask();
-                Log("leave LoginAsync success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
-                return result;
+                try
+                {
+                    var result = await InnerLoginAsync();
+                    Log("leave LoginAsync success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
+                    return result;
+                }
+                finally
+                {
+                    LeaveTask();
+                }
             }
             else
             {
@@ -404,6 +419,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelGetAccountInfoTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -425,7 +441,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelGetAccountInfoTokenSource.Cancel();
+                        var tokenSource = TaskCancelGetAccountInfoTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
