@@ -344,6 +344,7 @@ namespace Ixtelin.CloudDrive.Dropbox
             }
             else
             {
+                Delete(cloudPath);
                 response = Move(tmpCloudPath, cloudPath);
                 Log("In MoveDirectory {0} {1} {2}", response.ResponseStatus.ToString(), response.StatusCode.ToString(), response.ErrorMessage);
             }
@@ -389,8 +390,9 @@ namespace Ixtelin.CloudDrive.Dropbox
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                return ErrorResponse(ex);
             }
 
             //上传子目录
@@ -408,8 +410,9 @@ namespace Ixtelin.CloudDrive.Dropbox
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                return ErrorResponse(ex);
             }
 
             return response;
@@ -565,7 +568,8 @@ namespace Ixtelin.CloudDrive.Dropbox
                 return RestSharpHelper.ToResult<SyncFilesResult>(response);
             }
 
-            if (!Directory.Exists(localPath))
+            bool created = !Directory.Exists(localPath);
+            if (created)
             {
                 Directory.CreateDirectory(localPath);
             }
@@ -589,9 +593,9 @@ namespace Ixtelin.CloudDrive.Dropbox
                 }
             }
 
-            if (result.CustomErrorCode != CustomErrorCodeEnum.Success)
+            if (result.CustomErrorCode != CustomErrorCodeEnum.Success && created)
             {
-                Directory.Delete(localPath);
+                Directory.Delete(localPath, true);
             }
 
             return result;
@@ -611,7 +615,8 @@ namespace Ixtelin.CloudDrive.Dropbox
                 return RestSharpHelper.ToResult<SyncFilesResult>(response);
             }
 
-            if (!Directory.Exists(localPath))
+            bool created = !Directory.Exists(localPath);
+            if (created)
             {
                 Directory.CreateDirectory(localPath);
             }
@@ -635,9 +640,9 @@ namespace Ixtelin.CloudDrive.Dropbox
                 }
             }
 
-            if (result.CustomErrorCode != CustomErrorCodeEnum.Success)
+            if (result.CustomErrorCode != CustomErrorCodeEnum.Success && created)
             {
-                Directory.Delete(localPath);
+                Directory.Delete(localPath, true);
             }
 
             return result;
@@ -703,10 +708,13 @@ namespace Ixtelin.CloudDrive.Dropbox
                     ProcessResponseStream(fs, stream);
                 };
                 var response = Execute(request, ApiContentBaseUrl);
+                int maxRetry = 5;
+                int currentRetry = 0;
                 while (!RestSharpHelper.IsSuccess(response)
                     && (response.ResponseStatus != ResponseStatus.Aborted)
                     && (response.ResponseStatus != ResponseStatus.Completed)
-                    && totalLength > 0)
+                    && totalLength > 0
+                    && currentRetry++ < maxRetry)
                 {
                     Task.Delay(3 * 1000).Wait();
                     response = GetFile(path, fs, fs.Position, totalLength, rev);
@@ -737,6 +745,11 @@ namespace Ixtelin.CloudDrive.Dropbox
             var request = _requestHelper.CreateMoveFileRequest(fromPath, toPath, Root);
 
             return Execute<MetaData>(request, ApiBaseUrl);
+        }
+
+        private static IRestResponse<MetaData> ErrorResponse(Exception ex)
+        {
+            return new RestResponse<MetaData> { ResponseStatus = ResponseStatus.Error, ErrorException = ex, ErrorMessage = ex.Message };
         }
 
         private IRestResponse<MetaData> Delete(string path)
@@ -802,6 +815,8 @@ namespace Ixtelin.CloudDrive.Dropbox
             var startPosition = readStream.Position;
             var totalLength = length;
             long sendLength = Math.Min(StartChunkSize, totalLength);
+            int maxRetry = 5;
+            int currentRetry = 0;
 
             var startResponse = StartChunkedUpload(readStream, sendLength);
             if (!RestSharpHelper.IsSuccess(startResponse))
@@ -819,6 +834,7 @@ namespace Ixtelin.CloudDrive.Dropbox
                 {
                     state = appendResponse.Data;
                     sendLength = Math.Min(ChunkSize, totalLength - state.Offset);
+                    currentRetry = 0;
                 }
                 else
                 {
@@ -833,6 +849,11 @@ namespace Ixtelin.CloudDrive.Dropbox
                     else
                     {
                         readStream.Seek(startPosition + state.Offset, SeekOrigin.Begin);
+                        if (currentRetry >= maxRetry)
+                        {
+                            return RestSharpHelper.Generic<MetaData>(appendResponse);
+                        }
+                        currentRetry++;
                         Task.Delay(3 * 1000).Wait();
                     }
                 }
