@@ -41,6 +41,14 @@ namespace Ixtelin.CloudDrive.OneDrive.Models
         /// </summary>
         public string srouce { get; set; }
         /// <summary>
+        /// 取得图片的任何URL
+        /// </summary>
+        public string source
+        {
+            get { return srouce; }
+            set { srouce = value; }
+        }
+        /// <summary>
         /// 图片大小型态分类
         /// </summary>
         public string type { get; set; }
