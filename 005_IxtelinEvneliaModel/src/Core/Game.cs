@@ -436,7 +436,7 @@ namespace Ixtelin.Evnelia.Model.Core
         public bool Equals(Game other)
         {
             if (other == null) return false;
-            return this.GUID == other.GUID;
+            return this.Equals((object)other);
         }
 
         public override bool Equals(object other)
@@ -485,7 +485,7 @@ namespace Ixtelin.Evnelia.Model.Core
         {
             // Hashes the key that equality uses: the GUID when it is set, otherwise LaunchExe,
             // with null treated as an empty string.
-            return this.GUID == Guid.Empty ? (this._launchExe ?? string.Empty).GetHashCode() : this.GUID.GetHashCode();
+            return this.GUID == Guid.Empty ? StringComparer.InvariantCultureIgnoreCase.GetHashCode(this._launchExe ?? string.Empty) : this.GUID.GetHashCode();
         }
 
         private void RefreshBluredIconSource()
