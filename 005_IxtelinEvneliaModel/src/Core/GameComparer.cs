@@ -27,13 +27,11 @@ namespace Ixtelin.Evnelia.Model.Core
             //Check whether the object is null
             if (Object.ReferenceEquals(game, null)) return 0;
 
-            //Get hash code for the GUID field if the Name is not null.
-            int hashName = game.Name == null ? 0 : game.GUID.GetHashCode();
             //Get hash code for the GUID field.
             int hashID = game.GUID.GetHashCode();
 
             //Calculate the hash code for the game.
-            return hashName ^ hashID;
+            return hashID;
         }
 
     }
