@@ -3,8 +3,8 @@
  * changes, its default, new and recommended values, and whether it has already been applied. Only
  * Code, ValueNew and RecommendValue are written by the XML serializer; the rest are XmlIgnore and
  * are filled in at runtime. Setting HasBeenTweaked also sets IsSelectedForTweak to the opposite
- * value, so an applied tweak is deselected and a reverted one is reselected. Clone gives a shallow
- * copy, which here duplicates every field because all of them are strings, ints or bools.
+ * value, so an applied tweak is deselected and a reverted one is reselected. Clone gives a new
+ * item with every field copied, which suffices because all of them are strings, ints or bools.
  */
 using System;
 using System.Xml.Serialization;
@@ -176,8 +176,19 @@ namespace Ixtelin.Evnelia.Model.Core
         public TweakItem Clone()
         {
             // Because every field is a string, int or bool, the copy can be edited without
-            // touching the original's values.
-            return MemberwiseClone() as TweakItem;
+            // touching the original's values. A new instance starts with no listeners.
+            return new TweakItem
+            {
+                _code = _code,
+                _describe = _describe,
+                _valueType = _valueType,
+                _valueName = _valueName,
+                _valueDefault = _valueDefault,
+                _valueNew = _valueNew,
+                _hasBeenTweaked = _hasBeenTweaked,
+                _isSelectedForTweak = _isSelectedForTweak,
+                _recommendValue = _recommendValue
+            };
         }
     }
 }
