@@ -270,8 +270,8 @@ namespace Ixtelin.Evnelia.Model.Utilities
             if (_startSyncTime.HasValue && TotalBytes > 0 && UploadedBytes > 0
                 && TotalBytes >= UploadedBytes)
             {
-                long remainTicks = (DateTime.Now - _startSyncTime.Value).Ticks /
-                                   UploadedBytes * (TotalBytes - UploadedBytes);
+                long remainTicks = (long)((double)(DateTime.Now - _startSyncTime.Value).Ticks /
+                                   UploadedBytes * (TotalBytes - UploadedBytes));
                 remainTime = new TimeSpan(remainTicks);
             }
             SyncStillNeedTime = remainTime;
@@ -434,9 +434,15 @@ namespace Ixtelin.Evnelia.Model.Utilities
                 RecentlyPlayedTime = this.RecentlyPlayedTime,
                 SyncDirectionWhenConfic = this.SyncDirectionWhenConfic,
                 SyncedSavesTime = this.SyncedSavesTime,
-                SyncStillNeedTime = this.SyncStillNeedTime,
+                DisplayGameName = this.DisplayGameName,
+                IsNotEnoughSpace = this.IsNotEnoughSpace,
+                ConflicLocalTime = this.ConflicLocalTime,
+                ConflicCloudTime = this.ConflicCloudTime,
+                SyncState = this.SyncState,
+                _startSyncTime = this._startSyncTime,
                 TotalBytes = this.TotalBytes,
-                UploadedBytes = this.UploadedBytes
+                UploadedBytes = this.UploadedBytes,
+                SyncStillNeedTime = this.SyncStillNeedTime
             };
             return gameSave;
         }
