@@ -98,6 +98,8 @@ namespace Ixtelin.Evnelia.Model.Utilities
             this.Path = (string)element.Element("Path");
             this.FullPath = (string)element.Element("FullPath");
             this.AbsoluteSpecialPath = (string)element.Element("AbsoluteSpecialPath");
+            this.DefinedFiles = (string)element.Element("DefinedFiles");
+            this.ExcludedFiles = (string)element.Element("ExcludedFiles");
         }
 
         /// <summary>
@@ -109,7 +111,9 @@ namespace Ixtelin.Evnelia.Model.Utilities
             XElement element = new XElement("GameSavePathInfo", new XElement("SpecialPath", this.SpecialPath),
                                                  new XElement("Path", this.Path),
                                                  new XElement("FullPath", this.FullPath),
-                                                 new XElement("AbsoluteSpecialPath", this.AbsoluteSpecialPath));
+                                                 new XElement("AbsoluteSpecialPath", this.AbsoluteSpecialPath),
+                                                 this.DefinedFiles == null ? null : new XElement("DefinedFiles", this.DefinedFiles),
+                                                 this.ExcludedFiles == null ? null : new XElement("ExcludedFiles", this.ExcludedFiles));
             return element.ToString();
         }
 
