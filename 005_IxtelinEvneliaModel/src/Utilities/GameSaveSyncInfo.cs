@@ -83,8 +83,8 @@ namespace Ixtelin.Evnelia.Model.Utilities
 
             this.UID = (string)element.Element("UID");
             this.GameName = (string)element.Element("GameName");
-            this.FileLastModifyTimeUTC = (DateTime?)element.Element("FileLastModifyTimeUTC");
-            this.SyncedSavesTime = (DateTime?)element.Element("SyncedSavesTime");
+            this.FileLastModifyTimeUTC = string.IsNullOrEmpty((string)element.Element("FileLastModifyTimeUTC")) ? (DateTime?)null : (DateTime?)element.Element("FileLastModifyTimeUTC");
+            this.SyncedSavesTime = string.IsNullOrEmpty((string)element.Element("SyncedSavesTime")) ? (DateTime?)null : (DateTime?)element.Element("SyncedSavesTime");
             this.TimeZoneID = (string)element.Element("TimeZoneID");
             this.GameSavesSize = (long)element.Element("GameSavesSize");
             this.FileLastModifyTimeLocalStr = (string)element.Element("FileLastModifyTimeLocalStr");
