@@ -397,6 +397,8 @@ namespace Ixtelin.Evnelia.Model.VR
 
         public void Save2(String dbPath)
         {
+            lock (_configLock)
+            {
             if (!File.Exists(dbPath))
             {
                 CreateEmptyDBFile(dbPath);
@@ -436,6 +438,7 @@ namespace Ixtelin.Evnelia.Model.VR
             }
             docEle.Add(element);
             SaveDBFile(doc, dbPath);
+            }
         }
 
         public override void Delete()
