@@ -673,6 +673,7 @@ namespace Ixtelin.Evnelia.Model.VR
 
             if (ds == null)
             {
+                _requiredDependencies = null;
                 return;
             }
 
@@ -709,6 +710,7 @@ namespace Ixtelin.Evnelia.Model.VR
 
             if (ds == null)
             {
+                _requiredDependencies = null;
                 return;
             }
 
