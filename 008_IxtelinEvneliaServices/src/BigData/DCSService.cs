@@ -251,11 +251,11 @@ namespace Ixtelin.Evnelia.Services.BigData
         {
             return Task.Run(() =>
             {
-                UploadOtherFile(excludeGuid);
+                return UploadOtherFile(excludeGuid);
             });
         }
 
-        private static async void UploadOtherFile(Guid excludeGuid)
+        private static async Task UploadOtherFile(Guid excludeGuid)
         {
             var loginDirectories = Directory.GetDirectories(ConstantResource.DCSCacheDirectory);
             if (loginDirectories == null)
@@ -454,13 +454,14 @@ namespace Ixtelin.Evnelia.Services.BigData
                     List<Avro.Generic.GenericRecord> newData = new List<Avro.Generic.GenericRecord>();
                     var oldInfo = filePathes[filePathes.Length - 1];
                     var meta = await dcs.GetMetas(oldInfo.FullName);
+                    var mergedFiles = new List<FileInfo>();
                     foreach (var fileItem in filePathes)
                     {
                         var avroData = await dcs.DeserializeAvroDataFromFile(fileItem.FullName);
                         if (avroData != null)
                         {
                             newData.AddRange(avroData);
-                            fileItem.Delete();
+                            mergedFiles.Add(fileItem);
                         }
                     }
                     var savePath = Path.Combine(filePathes[0].Directory.Parent.FullName, filePathes[0].Name);
@@ -472,6 +473,10 @@ namespace Ixtelin.Evnelia.Services.BigData
                         newData = data;
                     }
                     await dcs.SerializeAvroDataToFileAync(newData, meta, savePath);
+                    foreach (var mergedFile in mergedFiles)
+                    {
+                        mergedFile.Delete();
+                    }
                     DeleteDirectoryIf(classDirectoryItem.FullName);
                 }
             }
