@@ -20,7 +20,7 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 
         private IList<FPSConfig> _fpsConfigs = new List<FPSConfig>();
 
-        private static Regex ShortcutRegex = new Regex(@"^\s*\d+(\s*[+]\s*\d+)\s*$");
+        private static Regex ShortcutRegex = new Regex(@"^\s*\d+(\s*[+]\s*\d+)?\s*$");
 
         public override Task SerializeAvroDataToFileAync()
         {
