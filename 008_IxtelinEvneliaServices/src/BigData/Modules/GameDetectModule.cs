@@ -43,15 +43,15 @@ namespace Ixtelin.Evnelia.Services.BigData.Modules
 				_distributionClientInstallations.CopyTo(array3, 0);
 			}
 			IList<Task> list = new List<Task>();
-			if (_lanchGames.Count > 0)
+			if (array.Length > 0)
 			{
 				list.Add(dcsService.SerializeAvroDataToFileAync(array, DCSService.Metas, path));
 			}
-			if (_gameInfos.Count > 0)
+			if (array2.Length > 0)
 			{
 				list.Add(dcsService.SerializeAvroDataToFileAync(array2, DCSService.Metas, path2));
 			}
-			if (_distributionClientInstallations.Count > 0)
+			if (array3.Length > 0)
 			{
 				list.Add(dcsService.SerializeAvroDataToFileAync(array3, DCSService.Metas, path3));
 			}
