@@ -11,6 +11,9 @@ namespace Ixtelin.Evnelia.Services.Commons
             get { return _default; }
         }
 
+        private readonly object _sendSync = new object();
+        private Task _lastSendTask = Task.FromResult(0);
+
         private AppCoreStatuses _status;
         public AppCoreStatuses Status
         {
@@ -49,16 +52,19 @@ namespace Ixtelin.Evnelia.Services.Commons
 
         private void SendStatusChangedMessage(AppCoreStatuses status)
         {
-            Task.Run(() =>
+            lock (_sendSync)
             {
-                try
+                _lastSendTask = _lastSendTask.ContinueWith(_ =>
                 {
-                    Messenger.Default.Send<NotificationMessage<AppCoreStatuses>>(new NotificationMessage<AppCoreStatuses>(status), @"AppCore_StatusChangedMessage");
-                }
-                catch
-                {
-                }
-            });
+                    try
+                    {
+                        Messenger.Default.Send<NotificationMessage<AppCoreStatuses>>(new NotificationMessage<AppCoreStatuses>(status), @"AppCore_StatusChangedMessage");
+                    }
+                    catch
+                    {
+                    }
+                }, TaskScheduler.Default);
+            }
         }
     }
 }
