@@ -34,7 +34,7 @@ namespace Ixtelin.Evnelia.Services.Community
         public static IEnumerable<VideoFileInfo> GetVideoFiles(string rootPath, params string[] fileExtensions)
         {
             DirectoryInfo rootDir = new DirectoryInfo(rootPath);
-            var files = rootDir.EnumerateFiles("*", SearchOption.AllDirectories).Where(@file => fileExtensions.Contains(@file.Extension));
+            var files = rootDir.EnumerateFiles("*", SearchOption.AllDirectories).Where(@file => fileExtensions.Contains(@file.Extension, StringComparer.OrdinalIgnoreCase));
 
             foreach (var f in files)
             {
@@ -58,8 +58,8 @@ namespace Ixtelin.Evnelia.Services.Community
 
         public static IEnumerable<MediaFileInfo> GetRecordingFiles(string rootPath, string[] imageExtensions, string[] videoExtensions, string gameName = "")
         {
-            DirectoryInfo rootDir = new DirectoryInfo(rootPath.Trim(new[] { '\\' }) + @"\Screenshots\" + gameName);
-            DirectoryInfo videoRootDir = new DirectoryInfo(rootPath.Trim(new[] { '\\' }) + @"\Videos\" + gameName);
+            DirectoryInfo rootDir = new DirectoryInfo(rootPath.TrimEnd(new[] { '\\' }) + @"\Screenshots\" + gameName);
+            DirectoryInfo videoRootDir = new DirectoryInfo(rootPath.TrimEnd(new[] { '\\' }) + @"\Videos\" + gameName);
 
             if (rootDir.Exists)
             {
