@@ -56,7 +56,7 @@ namespace Ixtelin.Evnelia.Services.Exceptions
                                 sysInfo.Append("Windows 95");
                                 break;
                             case 10:
-                                if (osInfo.Version.Revision.ToString() == "2222A")
+                                if (osInfo.Version.Build == 2222)
                                     sysInfo.Append("Windows 98 Second Edition");
                                 else
                                     sysInfo.Append("Windows 98");
