@@ -12,6 +12,11 @@ namespace Ixtelin.Evnelia.Services.ExtendedTool
 
         static UHLSCommunicator()
         {
+            HLSHWnd = WinApi.FindWindow(null, "UHLS");
+        }
+
+        private static void LocateServer()
+        {
             HLSHWnd =  WinApi.FindWindow(null, "UHLS");
 
             if (HLSHWnd == IntPtr.Zero)
@@ -42,6 +47,7 @@ namespace Ixtelin.Evnelia.Services.ExtendedTool
         {
             // [cortex],account,state
             var message = string.Format("Cortex,{0},{1}", userAccount, status);
+            LocateServer();
             SendMessage(HLSHWnd, message);
         }
 
