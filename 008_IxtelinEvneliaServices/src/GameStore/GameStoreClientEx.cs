@@ -861,6 +861,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 				await SetUserRegionAsync(account, _currentRegionInfo.TwoLetterISORegionName);
 				return success;
 			}
+			_currentRegionInfo = null;
 			if (mapping.Any((RegionCountryMappingItem p) => p.TwoLetterISORegionName == systemRegion.TwoLetterISORegionName))
 			{
 				_currentRegionInfo = allRegions.FirstOrDefault((RegionInfo p) => p.TwoLetterISORegionName == systemRegion.TwoLetterISORegionName);
@@ -1310,7 +1311,7 @@ namespace Ixtelin.Evnelia.Services.GameStore
 			SetCurrentExchangeRate(CaculateCurrentExchangeRate());
 			try
 			{
-				CreateClient(_currentRegionInfo).SetUserLastCurrency(isoCurrencySymbol ?? string.Empty);
+				CreateClient(GetCurrentRegionInfo()).SetUserLastCurrency(isoCurrencySymbol ?? string.Empty);
 			}
 			catch
 			{
