@@ -41,7 +41,7 @@ namespace Ixtelin.Evnelia.Services
             if (Singleton<MainStorage>.Instance.CurrentUser != null)
             {
                 string token = await Auth2Service.Instance.GetToken();
-                if (!string.IsNullOrEmpty(token))
+                if (!string.IsNullOrEmpty(token) && !IsInit)
                 {
                     monitor = new ProMonitor();
                     string server = Properties.Settings.Default.ProMessageServer;
