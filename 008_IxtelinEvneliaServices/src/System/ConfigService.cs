@@ -34,17 +34,17 @@ namespace Ixtelin.Evnelia.Services.System
 		/// Saves the user profile.
 		/// </summary>
 		/// <param name="userProfile">The user profile.</param>
-		/// <returns>Task.</returns>
-		public static async Task SaveUserProfileAsync(object userProfile)
+		/// <returns>true if the profile was written; otherwise false.</returns>
+		public static async Task<bool> SaveUserProfileAsync(object userProfile)
 		{
 			await _userProfileHandleSemaphore.WaitAsync();
 
 			try
 			{
-				await GenerateConfigFileAsync(ConstantResource.UserProfleFilePath, userProfile);
+				return await GenerateConfigFileAsync(ConstantResource.UserProfleFilePath, userProfile);
 			}
 			catch
-			{ }
+			{ return false; }
 			finally
 			{
 				_userProfileHandleSemaphore.Release();
@@ -76,14 +76,15 @@ namespace Ixtelin.Evnelia.Services.System
 		/// Saves the user config.
 		/// </summary>
 		/// <param name="userConfig">The user config.</param>
-		/// <returns>Task.</returns>
-		public static async Task SaveUserConfigAsync(object userConfig)
+		/// <returns>true if the config was written; otherwise false.</returns>
+		public static async Task<bool> SaveUserConfigAsync(object userConfig)
 		{
 			await _userConfigHandleSemaphore.WaitAsync();
 
+			bool saved = false;
 			try
 			{
-				await GenerateConfigFileAsync(ConstantResource.UserConfigFilePath, userConfig);
+				saved = await GenerateConfigFileAsync(ConstantResource.UserConfigFilePath, userConfig);
 			}
 			catch
 			{ }
@@ -92,7 +93,9 @@ namespace Ixtelin.Evnelia.Services.System
 				_userConfigHandleSemaphore.Release();
 			}
 
-			RaiseUserConfigChanged();
+			if (saved)
+				RaiseUserConfigChanged();
+			return saved;
 		}
 
 		/// <summary>
