@@ -68,10 +68,12 @@ namespace Ixtelin.Evnelia.Services.System
             {
                 try
                 {
-                    Process core = new Process();
-                    core.StartInfo.FileName = this.IxtelinCoreFullPath;
-                    core.StartInfo.Arguments = "/VKeyApplet";
-                    core.Start();
+                    using (Process core = new Process())
+                    {
+                        core.StartInfo.FileName = this.IxtelinCoreFullPath;
+                        core.StartInfo.Arguments = "/VKeyApplet";
+                        core.Start();
+                    }
                     // Get the identifier for window with title "RzOvlMsgWin"
                     int count = 0;
                     do
@@ -108,7 +110,7 @@ namespace Ixtelin.Evnelia.Services.System
                         if (subKey != null)
                         {
                             var installLocation = subKey.GetValue("InstallLocation").ToString();
-                            this._ixtelinCoreFullPath = string.Format(@"{0}\IxtelinCore.exe", installLocation);
+                            this._ixtelinCoreFullPath = string.Format(@"{0}\IxtelinCore.exe", installLocation.TrimEnd('\\'));
                         }
                         else
                         {
@@ -165,12 +167,22 @@ namespace Ixtelin.Evnelia.Services.System
         private bool CheckIxtelinCoreIsRunning()
         {
             Process[] processes = Process.GetProcessesByName("IxtelinCore");
-            foreach (var p in processes)
+            try
             {
-                if (p.MainModule.FileName == this.IxtelinCoreFullPath)
-                    return true;
+                foreach (var p in processes)
+                {
+                    if (string.Equals(p.MainModule.FileName, this.IxtelinCoreFullPath, StringComparison.OrdinalIgnoreCase))
+                        return true;
+                }
+                return false;
             }
-            return false;
+            finally
+            {
+                foreach (var p in processes)
+                {
+                    p.Dispose();
+                }
+            }
         }
 
     }
