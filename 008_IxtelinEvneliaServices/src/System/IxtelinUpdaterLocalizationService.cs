@@ -31,7 +31,7 @@ namespace Ixtelin.Evnelia.Services.System
             try
             {
                 RegistryKey key = null;
-                using (key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Ixtelin\IxtelinCortex", true))
+                using (key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Ixtelin\IxtelinCortex", true) ?? Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ixtelin\IxtelinCortex", RegistryKeyPermissionCheck.ReadWriteSubTree))
                 {
                     if (key == null)
                     {
