@@ -256,7 +256,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
                     {
                         foreach (DirectoryInfo item2 in directoryInfo.EnumerateDirectories())
                         {
-                            num += GetDirectorySize(item2.FullName, defineFiles, excludeFiles);
+                            num += GetFilesSize(item2, folderpath, defineFiles, excludeFiles);
                         }
                     }
                     catch
@@ -300,7 +300,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
                         IEnumerable<DirectoryInfo> subfolders = folder.EnumerateDirectories();
                         foreach (DirectoryInfo item in subfolders)
                         {
-                            size += await GetDirectorySizeAsync(item.FullName, defineFiles, excludeFiles);
+                            size += GetFilesSize(item, folderpath, defineFiles, excludeFiles);
                         }
                     }
                     catch
@@ -397,11 +397,13 @@ namespace Ixtelin.Evnelia.Services.Utilities
                         {
                             if (Directory.Exists(item.FullPath))
                             {
-                                string text = Path.Combine(path2, DateTime.Now.Ticks.ToString());
-                                if (!Directory.Exists(text))
+                                long ticks = DateTime.Now.Ticks;
+                                string text = Path.Combine(path2, ticks.ToString());
+                                while (Directory.Exists(text))
                                 {
-                                    Directory.CreateDirectory(text);
+                                    text = Path.Combine(path2, (++ticks).ToString());
                                 }
+                                Directory.CreateDirectory(text);
                                 if (!DeepCopy(new DirectoryInfo(item.FullPath), new DirectoryInfo(text), item.DefinedFiles, item.ExcludedFiles))
                                 {
                                     UtilityHelper.PrintLog($"Local copy error: {currentGame.game.GameName}", null, false);
@@ -444,7 +446,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
                 catch (Exception ex)
                 {
                     UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "[GameSaves] create temp upload directory error: " + ex.ToString(), null, true);
-                    return path;
+                    return string.Empty;
                 }
             });
         }
@@ -814,10 +816,13 @@ namespace Ixtelin.Evnelia.Services.Utilities
                         return "-1";
                     }
 
-                    fileStream = new FileStream(filename.Replace("\"", ""), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                    byte[] value = mD5CryptoServiceProvider.ComputeHash(fileStream);
-                    fileStream.Close();
-                    return BitConverter.ToString(value).Replace("-", "");
+                    using (mD5CryptoServiceProvider)
+                    using (fileStream = new FileStream(filename.Replace("\"", ""), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    {
+                        byte[] value = mD5CryptoServiceProvider.ComputeHash(fileStream);
+                        fileStream.Close();
+                        return BitConverter.ToString(value).Replace("-", "");
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -866,6 +871,23 @@ namespace Ixtelin.Evnelia.Services.Utilities
             {
                 ZipFile.ExtractToDirectory(sourcePath, targetPath);
             });
+        }
+
+        private static long GetFilesSize(DirectoryInfo dir, string rootPath, string defineFiles, string excludeFiles)
+        {
+            long num = 0L;
+            foreach (FileInfo item in GetAllFileInfos(dir))
+            {
+                if (item.Exists)
+                {
+                    string text = item.FullName.Substring(rootPath.Length).TrimStart('/', '\\');
+                    if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(text, excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(text, defineFiles)) && !IsFilterFiles(text))
+                    {
+                        num += item.Length;
+                    }
+                }
+            }
+            return num;
         }
 
         private static IEnumerable<FileInfo> GetAllFileInfos(DirectoryInfo dir)
