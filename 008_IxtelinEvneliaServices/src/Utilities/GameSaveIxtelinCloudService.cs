@@ -103,8 +103,12 @@ namespace Ixtelin.Evnelia.Services.Utilities
 
         public static async Task ClearIxtelinCloudConfigAsync()
         {
-            _configCollection.Clear();
-            string strConfigs = XmlHelper.Serialize(_configCollection);
+            string strConfigs;
+            lock (_configCollection)
+            {
+                _configCollection.Clear();
+                strConfigs = XmlHelper.Serialize(_configCollection);
+            }
             await IxtelinCloudService.Default.WriteSettingAsync(GetIxtelinCloudKey(), strConfigs);
         }
 
@@ -148,9 +152,9 @@ namespace Ixtelin.Evnelia.Services.Utilities
 
                     if (!iFind)
                         _configCollection.Add(config);
-                }
 
-                strConfigs = XmlHelper.Serialize(_configCollection);
+                    strConfigs = XmlHelper.Serialize(_configCollection);
+                }
                 await IxtelinCloudService.Default.WriteSettingAsync(GetIxtelinCloudKey(), strConfigs);
 
                 return true;
@@ -219,9 +223,9 @@ namespace Ixtelin.Evnelia.Services.Utilities
                         if (!iFind)
                             _configCollection.Add(config);
                     }
-                }
 
-                strConfigs = XmlHelper.Serialize(_configCollection);
+                    strConfigs = XmlHelper.Serialize(_configCollection);
+                }
                 await IxtelinCloudService.Default.WriteSettingAsync(GetIxtelinCloudKey(), strConfigs);
 
                 return true;
