@@ -173,12 +173,17 @@ namespace Ixtelin.Evnelia.Services.Utilities
             using (XmlReader reader = XmlReader.Create(uri))
             {
                 reader.MoveToContent();
+                reader.Read();
 
-                while (reader.Read())
+                while (!reader.EOF)
                 {
                     if (reader.NodeType == XmlNodeType.Element && reader.Name == elementName)
                     {
                         yield return (XElement)XNode.ReadFrom(reader);
+                    }
+                    else
+                    {
+                        reader.Read();
                     }
                 }
             }
@@ -322,9 +327,10 @@ namespace Ixtelin.Evnelia.Services.Utilities
 
         private static string GetRegistryValue(RegistryKey rk, string regPath, string regKey)
         {
+            RegistryKey rkSteam = null;
             try
             {
-                RegistryKey rkSteam = rk.OpenSubKey(regPath);
+                rkSteam = rk.OpenSubKey(regPath);
                 if (rkSteam == null)
                 {
                     return string.Empty;
@@ -345,6 +351,10 @@ namespace Ixtelin.Evnelia.Services.Utilities
             }
             finally
             {
+                if (rkSteam != null)
+                {
+                    rkSteam.Dispose();
+                }
                 rk.Dispose();
             }
         }
@@ -374,9 +384,10 @@ namespace Ixtelin.Evnelia.Services.Utilities
         private static string GetUplayInstallDirectory()
         {
             RegistryKey regMachine = Registry.LocalMachine;
+            RegistryKey rkSteam = null;
             try
             {
-                RegistryKey rkSteam = regMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Uplay");
+                rkSteam = regMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Uplay");
                 if (rkSteam == null)
                 {
                     return string.Empty;
@@ -391,6 +402,10 @@ namespace Ixtelin.Evnelia.Services.Utilities
             }
             finally
             {
+                if (rkSteam != null)
+                {
+                    rkSteam.Dispose();
+                }
                 regMachine.Dispose();
             }
         }
