@@ -190,6 +190,7 @@ namespace Ixtelin.Evnelia.Services
                     WinApi.CreateProcess(null, path, IntPtr.Zero, IntPtr.Zero, false, CREATE_BREAKAWAY_FROM_JOB, IntPtr.Zero, null, ref sInfo, out pInfo);
                     WinApi.GetLastError();
                     PrintLog(string.Format("Create process path: {0}; CREATE_BREAKAWAY_FROM_JOB: {1}", path, CREATE_BREAKAWAY_FROM_JOB.ToString()), null, true);
+                    ClosePInfoHandles(pInfo);
                 }
                 else
                 {
@@ -223,6 +224,7 @@ namespace Ixtelin.Evnelia.Services
                         var isSucc = WinApi.CreateProcess(null, path, IntPtr.Zero, IntPtr.Zero, false, CREATE_BREAKAWAY_FROM_JOB, IntPtr.Zero, game.WorkPath, ref sInfo, out pInfo);
                         WinApi.GetLastError();
                         PrintLog(string.Format("Create process path: {0}; createresult:{1}; getlasterror:{2}; CREATE_BREAKAWAY_FROM_JOB: {3}", path, isSucc, WinApi.GetLastError(), CREATE_BREAKAWAY_FROM_JOB.ToString()), null, true);
+                        ClosePInfoHandles(pInfo);
                     }
                     
                 }
@@ -236,6 +238,21 @@ namespace Ixtelin.Evnelia.Services
             }
         }
 
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
+        private static void ClosePInfoHandles(WinApi.PROCESS_INFORMATION pInfo)
+        {
+            if (pInfo.hProcess != IntPtr.Zero)
+            {
+                CloseHandle(pInfo.hProcess);
+            }
+            if (pInfo.hThread != IntPtr.Zero)
+            {
+                CloseHandle(pInfo.hThread);
+            }
+        }
 
         /// <summary>
         /// 生成快捷键文字
@@ -354,9 +371,10 @@ namespace Ixtelin.Evnelia.Services
 
                 string uninstallPath = @"Software\Microsoft\Windows\CurrentVersion\Uninstall"; //安装程序对应的注册表路径
                 string parentPath = @"Software\Microsoft\Windows\CurrentVersion\"; //安装程序对应的注册表路径
-                if (CheckRegistryKeyExist(localCurrent.OpenSubKey(parentPath), "Uninstall"))
+                using (RegistryKey parentKey = localCurrent.OpenSubKey(parentPath))
+                if (CheckRegistryKeyExist(parentKey, "Uninstall"))
                 {
-                    RegistryKey currentAllApps = localCurrent.OpenSubKey(uninstallPath);
+                    using (RegistryKey currentAllApps = localCurrent.OpenSubKey(uninstallPath))
                     if (currentAllApps != null)
                     {
                         count += currentAllApps.SubKeyCount; //计算数目
@@ -372,12 +390,22 @@ namespace Ixtelin.Evnelia.Services
                 {
                     uninstallPath = @"Software\Wow6432Node\Microsoft\Windows\CurrentVersion\";
                 }
-                if (CheckRegistryKeyExist(loalMachine.OpenSubKey(uninstallPath), "Uninstall"))
+                using (RegistryKey parentKey = loalMachine.OpenSubKey(uninstallPath))
+                if (CheckRegistryKeyExist(parentKey, "Uninstall"))
                 {
-                    RegistryKey localMachineAllApps = loalMachine.OpenSubKey(uninstallPath + "Uninstall");
+                    using (RegistryKey localMachineAllApps = loalMachine.OpenSubKey(uninstallPath + "Uninstall"))
                     if (localMachineAllApps != null)
                     {
                         count += localMachineAllApps.SubKeyCount; //计算数目
+                    }
+                }
+                if (is64BitOS)
+                {
+                    using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                    using (RegistryKey localMachine64Apps = localMachine64.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall"))
+                    if (localMachine64Apps != null)
+                    {
+                        count += localMachine64Apps.SubKeyCount; //计算数目
                     }
                 }
                 return count;
@@ -564,19 +592,23 @@ namespace Ixtelin.Evnelia.Services
 
         public static object GetValueWithRegView(RegistryHive hive, string keyName, string valueName, RegistryView view)
         {
-            var rootKey = RegistryKey.FromHandle(new Microsoft.Win32.SafeHandles.SafeRegistryHandle(GetHiveHandle(hive), true), view);
-            var installedkey = rootKey.OpenSubKey(keyName);
-            var rootWin32Key = RegistryKey.FromHandle(installedkey.Handle, view);
-            var value = rootWin32Key.GetValue(valueName);
-            return value;
+            using (var rootKey = RegistryKey.FromHandle(new Microsoft.Win32.SafeHandles.SafeRegistryHandle(GetHiveHandle(hive), true), view))
+            using (var installedkey = rootKey.OpenSubKey(keyName))
+            using (var rootWin32Key = RegistryKey.FromHandle(installedkey.Handle, view))
+            {
+                var value = rootWin32Key.GetValue(valueName);
+                return value;
+            }
         }
 
         public static void SetValueWithRegView(RegistryHive hive, string keyName, string valueName, object value, RegistryValueKind kind, RegistryView view)
         {
-            var rootKey = RegistryKey.FromHandle(new Microsoft.Win32.SafeHandles.SafeRegistryHandle(GetHiveHandle(hive), true), view);
-            var installedkey = rootKey.OpenSubKey(keyName, true);
-            var rootWin32Key = RegistryKey.FromHandle(installedkey.Handle, view);
-            rootWin32Key.SetValue(valueName, value, kind);
+            using (var rootKey = RegistryKey.FromHandle(new Microsoft.Win32.SafeHandles.SafeRegistryHandle(GetHiveHandle(hive), true), view))
+            using (var installedkey = rootKey.OpenSubKey(keyName, true))
+            using (var rootWin32Key = RegistryKey.FromHandle(installedkey.Handle, view))
+            {
+                rootWin32Key.SetValue(valueName, value, kind);
+            }
         }
         #endregion
 
@@ -788,7 +820,7 @@ namespace Ixtelin.Evnelia.Services
                     }
                     else
                     {
-                        key1.DeleteValue(keyName);
+                        key1.DeleteValue(keyName, false);
                     }
 
                     return true;
@@ -900,7 +932,7 @@ namespace Ixtelin.Evnelia.Services
                 return 0;
             }
 
-            var totalSeconts = (int)(first.Value - sencod.Value).TotalSeconds;
+            var totalSeconts = (long)(first.Value - sencod.Value).TotalSeconds;
             if (totalSeconts > 60)
             {
                 return 1;
