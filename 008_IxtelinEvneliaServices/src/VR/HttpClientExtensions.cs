@@ -23,7 +23,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct))
                 {
                     response.EnsureSuccessStatusCode();
-                    var totalBytes = response.Content.Headers.ContentRange.Length;
+                    var totalBytes = response.Content.Headers.ContentRange != null ? response.Content.Headers.ContentRange.Length : response.Content.Headers.ContentLength;
                     if (totalBytes.HasValue == false)
                     {
                         throw new Exception("There is no Content-Length header");
@@ -41,6 +41,7 @@ namespace Ixtelin.Evnelia.Services.VR
             var random = new Random();
             do
             {
+                long startBytes = File.Exists(path) ? new FileInfo(path).Length : 0;
                 try
                 {
                     downloadedBytes = 0;
@@ -55,6 +56,7 @@ namespace Ixtelin.Evnelia.Services.VR
                 catch (Exception ex)
                 {
                     Debug.WriteLine("HttpClientExtensions.DownloadAsync:" + ex);
+                    downloadedBytes = (File.Exists(path) ? new FileInfo(path).Length : 0) - startBytes;
 
                     if (ct.IsCancellationRequested)
                     {
@@ -131,7 +133,14 @@ namespace Ixtelin.Evnelia.Services.VR
                     {
                         response.EnsureSuccessStatusCode();
 
-                        var totalBytes = response.Content.Headers.ContentRange.Length.Value;
+                        if (response.StatusCode != global::System.Net.HttpStatusCode.PartialContent)
+                        {
+                            fs.SetLength(0);
+                            fs.Seek(0L, SeekOrigin.Begin);
+                            fileBytes = 0;
+                        }
+
+                        var totalBytes = response.Content.Headers.ContentRange != null ? response.Content.Headers.ContentRange.Length : response.Content.Headers.ContentLength;
 
                         using (httpStream = await response.Content.ReadAsStreamAsync())
                         {
