@@ -139,7 +139,7 @@ namespace Ixtelin.Evnelia.Services
         /// <param name="data">The data.</param>
         private static KeyValuePair<string, string> GetVdfItemProperty(string data)
         {
-            Match m = Regex.Match(data, @"^\s*""\s*(?<key>\w+)\s*""\s*""\s*(?<value>\w+)\s*""\s*$");
+            Match m = Regex.Match(data, @"^\s*""\s*(?<key>\w+)\s*""\s*""\s*(?<value>[^""]*?)\s*""\s*$");
             if (m.Success)
             {
                 return new KeyValuePair<string, string>(m.Groups["key"].Value, m.Groups["value"].Value);
