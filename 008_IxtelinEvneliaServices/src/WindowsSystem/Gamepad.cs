@@ -29,7 +29,8 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
         public static void AddButtonPressedHandler(DependencyObject element, GamepadButtonEventHandler handler)
         {
             var uiElement = element as UIElement;
-            uiElement.AddHandler(ButtonPressedEvent, handler);
+            if (uiElement != null) uiElement.AddHandler(ButtonPressedEvent, handler);
+            else (element as ContentElement).AddHandler(ButtonPressedEvent, handler);
         }
 
         /// <summary>
@@ -40,7 +41,8 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
         public static void RemoveButtonPressedHandler(DependencyObject element, GamepadButtonEventHandler handler)
         {
             var uiElement = element as UIElement;
-            uiElement.RemoveHandler(ButtonPressedEvent, handler);
+            if (uiElement != null) uiElement.RemoveHandler(ButtonPressedEvent, handler);
+            else (element as ContentElement).RemoveHandler(ButtonPressedEvent, handler);
         }
         #endregion 
 
@@ -326,7 +328,8 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
                     case MenuItemRole.TopLevelHeader:
                     case MenuItemRole.SubmenuHeader:
                         focusedMenuItem.IsSubmenuOpen = true;
-                        NavigationProxy.Navigate(focusedMenuItem.ItemContainerGenerator.Items.First(i => (i as MenuItem).IsEnabled) as UIElement, true);
+                        var firstEnabledItem = focusedMenuItem.ItemContainerGenerator.Items.FirstOrDefault(i => i is MenuItem && (i as MenuItem).IsEnabled) as UIElement;
+                        if (firstEnabledItem != null) NavigationProxy.Navigate(firstEnabledItem, true);
                         break;
 
                     default:
@@ -380,8 +383,8 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
                 {
                     switch (directionName)
                     {
-                        case "Up": { Slider.DecreaseLarge.Execute(null, focusedSlider); return true; }
-                        case "Down": { Slider.IncreaseLarge.Execute(null, focusedSlider); return true; }
+                        case "Up": { Slider.IncreaseLarge.Execute(null, focusedSlider); return true; }
+                        case "Down": { Slider.DecreaseLarge.Execute(null, focusedSlider); return true; }
                     }
                 }
             }
