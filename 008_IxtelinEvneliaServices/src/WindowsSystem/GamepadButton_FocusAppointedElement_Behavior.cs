@@ -24,9 +24,11 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 			set;
 		}
 
+		private GamepadButtonEventHandler _LocalHandler;
+
 		protected override void OnAttached()
 		{
-			var _LocalHandler = new GamepadButtonEventHandler((s, e) =>
+			_LocalHandler = new GamepadButtonEventHandler((s, e) =>
 			{
 				if (e.Button == this.Button)
 				{
@@ -42,6 +44,16 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 			// the tree never reaches it.
 			AssociatedObject.AddHandler(Gamepad.ButtonPressedEvent, _LocalHandler);
 			base.OnAttached();
+		}
+
+		protected override void OnDetaching()
+		{
+			if (_LocalHandler != null)
+			{
+				AssociatedObject.RemoveHandler(Gamepad.ButtonPressedEvent, _LocalHandler);
+				_LocalHandler = null;
+			}
+			base.OnDetaching();
 		}
 	}
 }
