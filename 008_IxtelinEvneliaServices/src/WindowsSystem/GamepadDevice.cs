@@ -91,6 +91,9 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
             _attachedWindow.Loaded -= this.OnWindow_Loaded;
             _attachedWindow.Closed -= this.OnWindow_Closed;
 
+            var windowSourceHelper = PresentationSource.FromVisual(_attachedWindow) as HwndSource;
+            windowSourceHelper?.RemoveHook(new HwndSourceHook(WndProc));
+
             this.Stop();
         }
 
@@ -145,6 +148,11 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 
             Action<DispatcherTimer, EventHandler> releaseDispatcherTimerHandler = (timer, tickHandler) =>
             {
+                if (timer == null)
+                {
+                    return;
+                }
+
                 if (timer.IsEnabled)
                 {
                     timer.Stop();
