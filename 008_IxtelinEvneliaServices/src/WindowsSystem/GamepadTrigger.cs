@@ -35,6 +35,12 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 			this.AssociatedObject.AddHandler(Gamepad.ButtonPressedEvent, new GamepadButtonEventHandler(On_GamepadButtonPressed), true);
 		}
 
+		protected override void OnDetaching()
+		{
+			this.AssociatedObject.RemoveHandler(Gamepad.ButtonPressedEvent, new GamepadButtonEventHandler(On_GamepadButtonPressed));
+			base.OnDetaching();
+		}
+
 		private void On_GamepadButtonPressed(object sender, GamepadButtonRoutedEventArgs args)
 		{
 			if ((args.Button == GameButton))
@@ -43,9 +49,9 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 				// IgnoreIsPopup_Behavior, read it to decide whether to cancel.
 				this.Args = args;
 				base.InvokeActions(args);
-				// Handled is assigned outright, so this trigger's setting replaces whatever
-				// earlier handlers left in the event.
-				args.Handled = this.Handled;
+				// Handled is only ever set by this trigger, never cleared, so whatever
+				// earlier handlers left in the event is kept.
+				args.Handled = args.Handled || this.Handled;
 			}
 		}
 	}
