@@ -15,6 +15,12 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 			this.AssociatedObject.IsVisibleChanged += OnIsVisibleChanged;
 		}
 
+		protected override void OnDetaching()
+		{
+			this.AssociatedObject.IsVisibleChanged -= OnIsVisibleChanged;
+			base.OnDetaching();
+		}
+
 		private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
 			if (this.AssociatedObject.IsVisible)
