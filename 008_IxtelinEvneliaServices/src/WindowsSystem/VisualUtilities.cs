@@ -104,9 +104,10 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
                 loadedHandler = (ls, le) =>
                 {
                     (ls as ListBoxItem).Loaded -= loadedHandler;
-                    AlignWithEdge(ls as ListBoxItem);
+                    AlignWithEdge(ls as ListBoxItem, offset);
                 };
                 element.Loaded += loadedHandler;
+                return;
             }
 
             var itemRectBase = new Rect(new Point(), element.RenderSize);
@@ -136,7 +137,7 @@ namespace Ixtelin.Evnelia.Services.WindowsSystem
 
             Panel itemsHost = parentListBox.GetItemHost();
             int rowOrColums = itemsHost.GetRowOrColumnsOfWrapPanel();
-            if (rowOrColums == -1)
+            if (rowOrColums <= 0)
             {
                 return;
             }
