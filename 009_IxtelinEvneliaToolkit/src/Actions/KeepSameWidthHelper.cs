@@ -136,7 +136,7 @@ namespace Ixtelin.Evnelia.Toolkit.Actions
             double width = 0;
             width = textblockOfOn.DesiredSize.Width + textblockOfOn.Margin.Left + textblockOfOn.Margin.Right;
 
-            var offWidth = textblockOfOff.DesiredSize.Width + textblockOfOn.Margin.Left + textblockOfOn.Margin.Right;
+            var offWidth = textblockOfOff.DesiredSize.Width + textblockOfOff.Margin.Left + textblockOfOff.Margin.Right;
             if(width <offWidth)
             {
                 width = offWidth;
