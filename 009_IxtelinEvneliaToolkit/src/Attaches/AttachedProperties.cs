@@ -51,7 +51,12 @@ namespace Ixtelin.Evnelia.Toolkit.Attaches
             }
 
             var that = d as TextBox;
-            var contentHost = that.Template.FindName("PART_ContentHost", that) as FrameworkElement;
+            var contentHost = that.Template == null ? null : that.Template.FindName("PART_ContentHost", that) as FrameworkElement;
+            if (contentHost == null)
+            {
+                SetIsShow(that, isOpen);
+                return true;
+            }
 
             var fullWidth = 500.0;
             var widthAnimation = new DoubleAnimation { From = isOpen ? 0 : fullWidth, To = isOpen ? fullWidth : 0, Duration = new Duration(TimeSpan.FromSeconds(0.2)) };
@@ -286,34 +291,55 @@ namespace Ixtelin.Evnelia.Toolkit.Attaches
             obj.SetValue(IsTileListBoxProperty, value);
         }
 
+        private static readonly ConditionalWeakTable<ListBox, Action> SelectionDetachers = new ConditionalWeakTable<ListBox, Action>();
+
         private static void OnIsTileListBox(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            HandleSelection(d as ListBox);
+            var that = d as ListBox;
+            Action detach;
+            if (SelectionDetachers.TryGetValue(that, out detach))
+            {
+                detach();
+                SelectionDetachers.Remove(that);
+            }
+            if ((bool) e.NewValue)
+            {
+                HandleSelection(that);
+            }
         }
 
         private static void HandleSelection(ListBox that)
         {
             SelectNavigatedContainer(that);
 
-            that.AddHandler(UIElement.PreviewKeyDownEvent, new KeyEventHandler((s, e) =>
+            var keyHandler = new KeyEventHandler((s, e) =>
             {
                 if (e.Key == Key.Return)
                 {
                     SelectNavigatedContainer(that);
                 }
-            }), true);
-            that.AddHandler(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler((s, e) =>
+            });
+            var mouseHandler = new MouseButtonEventHandler((s, e) =>
             {
                 SelectNavigatedContainer(that);
-            }), true);
-            that.AddHandler(Gamepad.ButtonPressedEvent, new GamepadButtonEventHandler((s, e) =>
+            });
+            var gamepadHandler = new GamepadButtonEventHandler((s, e) =>
             {
                 var btn = e.Button;
                 if (btn == GamepadButton.A || btn == GamepadButton.X)
                 {
                     SelectNavigatedContainer(that);
                 }
-            }), true);
+            });
+            that.AddHandler(UIElement.PreviewKeyDownEvent, keyHandler, true);
+            that.AddHandler(UIElement.PreviewMouseLeftButtonDownEvent, mouseHandler, true);
+            that.AddHandler(Gamepad.ButtonPressedEvent, gamepadHandler, true);
+            SelectionDetachers.Add(that, () =>
+            {
+                that.RemoveHandler(UIElement.PreviewKeyDownEvent, keyHandler);
+                that.RemoveHandler(UIElement.PreviewMouseLeftButtonDownEvent, mouseHandler);
+                that.RemoveHandler(Gamepad.ButtonPressedEvent, gamepadHandler);
+            });
         }
 
         private static void SelectNavigatedContainer(ListBox that)
