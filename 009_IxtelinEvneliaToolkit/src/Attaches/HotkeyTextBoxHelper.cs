@@ -128,7 +128,7 @@ namespace Ixtelin.Evnelia.Toolkit.Attaches
             }
             else if (key < Key.F1 || key > Key.F24)
             {
-                if (key <= Key.NumPad0 || key > Key.NumPad9)
+                if (key < Key.NumPad0 || key > Key.NumPad9)
                 {
                     sbHotkey.Append(string.Format("{0}+", 1));
                 }
