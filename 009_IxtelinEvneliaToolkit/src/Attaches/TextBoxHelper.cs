@@ -59,7 +59,19 @@ namespace Ixtelin.Evnelia.Toolkit.Attaches
 
         private static void textBox_Unloaded(object sender, RoutedEventArgs e)
         {
-            UnsubscribeEvents(e.Source as TextBox);
+            TextBox textBox = e.Source as TextBox;
+            UnsubscribeEvents(textBox);
+            textBox.Loaded -= new RoutedEventHandler(textBox_Loaded);
+            textBox.Loaded += new RoutedEventHandler(textBox_Loaded);
+        }
+
+        private static void textBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            TextBox textBox = sender as TextBox;
+            textBox.Loaded -= new RoutedEventHandler(textBox_Loaded);
+            UnsubscribeEvents(textBox);
+            SubscribeEvents(textBox);
+            CheckShowWatermark(textBox);
         }
 
         private static void textBox_TextChanged(object sender, TextChangedEventArgs e)
