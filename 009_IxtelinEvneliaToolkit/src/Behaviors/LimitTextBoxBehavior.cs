@@ -91,6 +91,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
             that.PreviewKeyDown -= OnPreviewKeyDown;
             that.LostKeyboardFocus -= that_LostFocus;
             that.GotKeyboardFocus -= that_GotFocus;
+            that.TextChanged -= On_TextChanged;
         }
 
         /// <summary>
@@ -115,7 +116,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
                 case InputTextLimitCategory.Numeric:
                     // Any key outside these ranges, including Delete, Tab and the arrow keys, is
                     // marked handled, so the TextBox never processes it.
-                    if ((e.Key >= Key.D0 && e.Key <= Key.D9) ||
+                    if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) ||
                         (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) ||
                          e.Key == Key.Back)
                     {
