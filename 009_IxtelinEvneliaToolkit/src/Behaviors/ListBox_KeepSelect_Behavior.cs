@@ -74,7 +74,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
 
                 // When focus left because the whole window was deactivated, the subscriptions stay
                 // in place.
-                if (!(parent as Window).IsActive)
+                if (parent != null && !(parent as Window).IsActive)
                     return;
 
                 AssociatedObject.RemoveHandler(ListBox.GotKeyboardFocusEvent, focusHandler); ;
