@@ -36,6 +36,8 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
 
         protected Image ContentImage { get; set; }
 
+        private System.EventHandler _mouseOverChanged;
+
         public ImageSource MouseOverImage
         {
             get { return (ImageSource)GetValue(MouseOverImageProperty); }
@@ -67,10 +69,22 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
             // The descriptor's value-changed callback runs every time IsMouseOver flips on the
             // attached control, whether the pointer enters or leaves.
             var ddp = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(Image.IsMouseOverProperty, typeof(FrameworkElement));
-            ddp.AddValueChanged(AssociatedObject, (s, e) =>
+            _mouseOverChanged = (s, e) =>
             {
                 ContentImage.Source = AssociatedObject.IsMouseOver ? MouseOverImage : NormalImage;
-            });
+            };
+            ddp.AddValueChanged(AssociatedObject, _mouseOverChanged);
+        }
+
+        protected override void OnDetaching()
+        {
+            if (_mouseOverChanged != null)
+            {
+                var ddp = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(Image.IsMouseOverProperty, typeof(FrameworkElement));
+                ddp.RemoveValueChanged(AssociatedObject, _mouseOverChanged);
+                _mouseOverChanged = null;
+            }
+            base.OnDetaching();
         }
     }
 }
