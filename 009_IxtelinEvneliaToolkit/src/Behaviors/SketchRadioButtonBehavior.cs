@@ -29,17 +29,32 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
             HandleChecked();
         }
 
+        protected override void OnDetaching()
+        {
+            if (_isCheckedChanged != null)
+            {
+                var ddp = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(RadioButton.IsCheckedProperty, typeof(RadioButton));
+                ddp.RemoveValueChanged(AssociatedObject, _isCheckedChanged);
+                _isCheckedChanged = null;
+            }
+            base.OnDetaching();
+        }
+
+        private System.EventHandler _isCheckedChanged;
+
         private void HandleChecked()
         {
             var ddp = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(RadioButton.IsCheckedProperty, typeof(RadioButton));
-            ddp.AddValueChanged(AssociatedObject, (s, e) =>
+            _isCheckedChanged = (s, e) =>
             {
                 // The attached control must be a RadioButton, or rb is null here.
                 var rb = AssociatedObject as RadioButton;
                 // An indeterminate (null) state counts as unchecked.
                 var isChecked = rb.IsChecked ?? false;
                 ContentImage.Source = isChecked ? CheckedImage : NormalImage;
-            });
+            };
+            ddp.AddValueChanged(AssociatedObject, _isCheckedChanged);
+            _isCheckedChanged(AssociatedObject, System.EventArgs.Empty);
         }
     }
 }
