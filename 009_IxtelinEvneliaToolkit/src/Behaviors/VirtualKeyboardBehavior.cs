@@ -20,6 +20,8 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
 {
     public class VirtualKeyboardBehavior : Behavior<FrameworkElement>
     {
+        private static bool focusHandlerRegistered;
+
         static VirtualKeyboardBehavior()
         { }
 
@@ -28,7 +30,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
             base.OnAttached();
 
             // Touch support is checked once, at attach time; without it no handler is registered.
-            if (SystemInfo.IsSupportTouch)
+            if (SystemInfo.IsSupportTouch && !focusHandlerRegistered)
             {
                 var focusHandler = new KeyboardFocusChangedEventHandler((ks, ke) =>
                 {
@@ -74,6 +76,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
                 // A class handler stays registered for the rest of the process, and passing true
                 // lets it see focus events that other handlers already marked handled.
                 EventManager.RegisterClassHandler(typeof(Window), UIElement.GotKeyboardFocusEvent, focusHandler, true);
+                focusHandlerRegistered = true;
             }
         }
 
