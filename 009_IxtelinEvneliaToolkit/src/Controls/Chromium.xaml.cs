@@ -20,8 +20,9 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
     public class Chromium : ContentControl
     {
         /// <summary>
-        /// The one browser this control owns: it is created in the constructor, becomes both
-        /// Content and Browser, and is disposed when the control is unloaded.
+        /// The one browser this control owns: it is created in the constructor and again when the
+        /// control is loaded after an unload, becomes both Content and Browser, and is disposed
+        /// when the control is unloaded.
         /// </summary>
         private ChromiumWebBrowser _browser;
 
@@ -50,6 +51,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
             // Ties the browser's lifetime to the control's presence in the visual tree.
             Unloaded += Chromium_Unloaded;
+            Loaded += Chromium_Loaded;
         }
 
         public ChromiumWebBrowser Browser
@@ -161,6 +163,19 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 {
                     UtilityHelper.PrintLog(string.Format("[Chromium] [Cef.Dispose] failed.\r\n{0}", ex), null, true);
                 }
+
+                _browser = null;
+            }
+        }
+
+        private void Chromium_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_browser == null)
+            {
+                _browser = new ChromiumWebBrowser();
+                _browser.LoadError += ChromiumWebBrowser_LoadError;
+                Content = _browser;
+                Browser = _browser;
             }
         }
     }
