@@ -170,6 +170,11 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 PropertyChangedEventManager.AddHandler((INotifyPropertyChanged)newValue, ItemsSource_PropertyChanged, String.Empty);
             }
 
+            if (LoadingStatus == LoadingItemsStatuses.NoItems || LoadingStatus == LoadingItemsStatuses.FailedFromStart)
+            {
+                LoadingStatus = LoadingItemsStatuses.Idle;
+            }
+
             LoadMoreItems();
         }
 
@@ -198,8 +203,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 else if (_incrementalLoadingSource.Status == IncrementalLoadingStatuses.Initializing)
                 {
                     // A fetch that ended in a reset skips its own cleanup, so the busy flag and
-                    // LoadingStatus are restored here. This is also the only path that moves the
-                    // status away from NoItems or FailedFromStart.
+                    // LoadingStatus are restored here. This path, like a change of ItemsSource,
+                    // also moves the status away from NoItems or FailedFromStart.
                     _loadMoreItemsBusy = false;
                     LoadingStatus = LoadingItemsStatuses.Idle;
                 }
@@ -257,8 +262,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         /// </summary>
         private async void LoadMoreItemsBase()
         {
-            // NoItems and FailedFromStart stop loading until the source reports Reseted, which is
-            // the only place the status returns to Idle.
+            // NoItems and FailedFromStart stop loading until the source reports Reseted or
+            // ItemsSource changes; both return the status to Idle.
             if (_loadMoreItemsBusy || // another reason is loading items
                 !_needMoreItems || // no need to load
                 LoadingStatus == LoadingItemsStatuses.NoItems || // all items has be loaded
