@@ -105,6 +105,11 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             // also suppresses the click.
             if (!IsEnableClick)
             {
+                if (IsMouseCaptured)
+                {
+                    ReleaseMouseCapture();
+                }
+
                 return;
             }
 
