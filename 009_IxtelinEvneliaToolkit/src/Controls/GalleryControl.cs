@@ -1122,6 +1122,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         /// </summary>
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
+            base.OnItemsChanged(e);
+
             SetPART_ItemsHostVisibility();
             SetPART_ButtonVisibility();
 
