@@ -104,7 +104,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             item.Text = sb.ToString();
             // Drops the last two characters so a modifier-only name ends without its dangling "+
             // ".
-            if (item.Text.Trim().EndsWith("+")) item.Text = item.Text.Substring(0, item.Text.Length - 2);
+            if (string.IsNullOrEmpty(splits[1]) && item.Text.Trim().EndsWith("+")) item.Text = item.Text.Substring(0, item.Text.Length - 2);
             item.Select(item.Text.Length, 0);
         }
 
@@ -121,7 +121,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             CheckResetValue();
             // Writes HotkeyValue to its binding source when focus leaves, after CheckResetValue
             // has cleared any lone modifier.
-            GetBindingExpression(HotkeyValueProperty).UpdateSource();
+            GetBindingExpression(HotkeyValueProperty)?.UpdateSource();
             e.Handled = true;
         }
 
