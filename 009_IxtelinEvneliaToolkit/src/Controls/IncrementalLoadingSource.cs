@@ -119,9 +119,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             Status = IncrementalLoadingStatuses.Initializing;
             if (_items.Count > 0)
             {
-                var olditems = new List<T>(_items);
                 _items.Clear();
-                var notifyargs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, olditems, 0);
+                var notifyargs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
                 NotifyOfCollectionChanged(notifyargs);
             }
             NotifyOfPropertyChange(HasItemsPropertyName);
