@@ -246,6 +246,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         public ResizeContent()
         {
             IsManipulationEnabled = true;
+            Loaded += ResizeContent_Loaded;
+            Unloaded += ResizeContent_Unloaded;
             
         }
 
@@ -262,9 +264,10 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             }
 
             #region apply parent canvase manipulation
+            DetachCanvasHandlers();
             _parentCanvas = Parent as Canvas;
-            // The handlers are attached to the canvas rather than to the control, so they run for
-            // any manipulation that reaches the canvas.
+            // The handlers are attached to the canvas rather than to the control; each one acts
+            // only on manipulations raised by its own control.
             _parentCanvas.ManipulationStarting += ResizeContent_ManipulationStarting;
             _parentCanvas.ManipulationDelta += ResizeContent_ManipulationDelta;
             _parentCanvas.ManipulationCompleted += ResizeContent_ManipulationCompleted;
@@ -326,6 +329,39 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             #endregion
         }
 
+        private void AttachCanvasHandlers()
+        {
+            DetachCanvasHandlers();
+            if (_parentCanvas == null)
+                return;
+            _parentCanvas.ManipulationStarting += ResizeContent_ManipulationStarting;
+            _parentCanvas.ManipulationDelta += ResizeContent_ManipulationDelta;
+            _parentCanvas.ManipulationCompleted += ResizeContent_ManipulationCompleted;
+        }
+
+        private void DetachCanvasHandlers()
+        {
+            if (_parentCanvas == null)
+                return;
+            _parentCanvas.ManipulationStarting -= ResizeContent_ManipulationStarting;
+            _parentCanvas.ManipulationDelta -= ResizeContent_ManipulationDelta;
+            _parentCanvas.ManipulationCompleted -= ResizeContent_ManipulationCompleted;
+        }
+
+        private void ResizeContent_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_parentCanvas == null || !(Parent is Canvas))
+                return;
+            DetachCanvasHandlers();
+            _parentCanvas = (Canvas)Parent;
+            AttachCanvasHandlers();
+        }
+
+        private void ResizeContent_Unloaded(object sender, RoutedEventArgs e)
+        {
+            DetachCanvasHandlers();
+        }
+
         private void ResizeContent_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
             
@@ -337,6 +373,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         /// </summary>
         private void ResizeContent_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
+            if (e.Source != this)
+                return;
             Point leftTopPoint = this.TransformToAncestor(_parentCanvas).Transform(new Point(0, 0));
             // A delta with no scale on either axis counts as a plain move and goes through the
             // same clamped path as the drag thumb.
@@ -368,8 +406,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             {
                 if (LimitBound.IsEmpty)
                 {
-                    Canvas.SetLeft(this, leftTopPoint.X - ((Width - desireWidth) / 2));
-                    Canvas.SetTop(this, leftTopPoint.Y - ((Height - desireHeight) / 2));
+                    Canvas.SetLeft(this, leftTopPoint.X - ((desireWidth - ActualWidth) / 2));
+                    Canvas.SetTop(this, leftTopPoint.Y - ((desireHeight - ActualHeight) / 2));
                 }
                 else
                 {
@@ -419,6 +457,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         /// </summary>
         private void ResizeContent_ManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
+            if (e.Source != this)
+                return;
             e.ManipulationContainer = _parentCanvas;
             e.Mode = ManipulationModes.All;
         }
@@ -662,6 +702,8 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             // pointer is now.
             double desireWidth = this._originWidth + changeWidth;
             double desireHeight = this._originHeight + changeHeight;
+            if (AspectRatio != 0)
+                desireHeight = desireWidth / AspectRatio;
 
             CoerceSize(ref desireWidth, ref desireHeight);
 
@@ -810,7 +852,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
                 }
             }
-            else
+            else if (!LimitBound.IsEmpty)
             {
                 double adjustWidth = 0;
                 double adjustHeight = 0;
