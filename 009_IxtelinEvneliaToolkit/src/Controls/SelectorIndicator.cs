@@ -266,6 +266,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 if (orientation == Orientation.Horizontal)
                 {
                     this._part_Indicator.Width = 1;
+                    this._part_Indicator.ClearValue(FrameworkElement.HeightProperty);
                     sprite.ScaleX = rect.Width;
                     sprite.ScaleY = 1;
                     sprite.Location = new Point(rect.Left, 0);
@@ -277,6 +278,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 else
                 {
                     this._part_Indicator.Height = 1;
+                    this._part_Indicator.ClearValue(FrameworkElement.WidthProperty);
                     sprite.ScaleX = 1;
                     sprite.ScaleY = rect.Height;
                     sprite.Location = new Point(0, rect.Top);
