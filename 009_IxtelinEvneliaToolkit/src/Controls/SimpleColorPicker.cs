@@ -90,17 +90,19 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
         void OnMoreButtonClick(object sender, RoutedEventArgs e)
         {
-            var dlg = new WinForms.ColorDialog();
-            dlg.AllowFullOpen = true;
-            dlg.AnyColor = true;
-            dlg.SolidColorOnly = false;
-
-            if (dlg.ShowDialog() == WinForms.DialogResult.OK)
+            using (var dlg = new WinForms.ColorDialog())
             {
-                var drawingColor = dlg.Color;
-                var color = Media.Color.FromArgb(drawingColor.A, drawingColor.R, drawingColor.G, drawingColor.B);
-                this.Color = color;
-                RaiseColorClick(color);
+                dlg.AllowFullOpen = true;
+                dlg.AnyColor = true;
+                dlg.SolidColorOnly = false;
+
+                if (dlg.ShowDialog() == WinForms.DialogResult.OK)
+                {
+                    var drawingColor = dlg.Color;
+                    var color = Media.Color.FromArgb(drawingColor.A, drawingColor.R, drawingColor.G, drawingColor.B);
+                    this.Color = color;
+                    RaiseColorClick(color);
+                }
             }
         }
 
