@@ -181,6 +181,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
+            base.OnItemsChanged(e);
             InvalidatePARTVisibility();
             InvalidateDefaultSelectedIndex();
         }
