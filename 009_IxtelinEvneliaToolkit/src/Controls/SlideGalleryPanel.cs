@@ -84,11 +84,14 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             {
                 StopAnimation();
                 SetOffsetBySelectedIndex(Math.Max(0, _itemsOwner.SelectedIndex), finalSize, true);
+                SetOffset(_preOffset);
+                IsSliding = false;
             }
             return finalSize;
         }
         protected override void OnInitialized(EventArgs e)
         {
+            base.OnInitialized(e);
             // Get selector
             _itemsOwner = ItemsControl.GetItemsOwner(this) as Selector;
             if (_itemsOwner != null)
@@ -188,9 +191,15 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         private void SetOffset(double offset)
         {
             if (Orientation == Orientation.Horizontal)
+            {
                 (this.RenderTransform as TranslateTransform).X = offset;
+                (this.RenderTransform as TranslateTransform).Y = 0d;
+            }
             else
+            {
                 (this.RenderTransform as TranslateTransform).Y = offset;
+                (this.RenderTransform as TranslateTransform).X = 0d;
+            }
         }
         private Storyboard CreateAnimation(double offset)
         {
