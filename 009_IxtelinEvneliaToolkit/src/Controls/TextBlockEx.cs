@@ -43,20 +43,14 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
         private bool IsTextTrimmed()
         {
-            if (typeface == null)
-            {
-                typeface = new Typeface(FontFamily, FontStyle, FontWeight, FontStretch);
-            }
+            typeface = new Typeface(FontFamily, FontStyle, FontWeight, FontStretch);
 
-            if (formmatedText == null)
-            {
-                formmatedText = new FormattedText(Text,
-                    System.Threading.Thread.CurrentThread.CurrentCulture,
-                    FlowDirection,
-                    typeface,
-                    FontSize,
-                    Foreground);
-            }
+            formmatedText = new FormattedText(Text,
+                System.Threading.Thread.CurrentThread.CurrentCulture,
+                FlowDirection,
+                typeface,
+                FontSize,
+                Foreground);
 
             return formmatedText.Width > ActualWidth;
         }        
