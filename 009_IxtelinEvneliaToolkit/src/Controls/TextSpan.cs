@@ -359,6 +359,10 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                             // and behaviour; because it becomes a child of this span, the same
                             // instance cannot be a child of another span at the same time.
                             var r = arg as Inline;
+                            // A placeholder repeated in the format text reuses the text of the
+                            // Inline already added, since one element cannot be added twice.
+                            if (r != null && r.Parent == this)
+                                r = new TextRun() { OrignalText = new TextRange(r.ContentStart, r.ContentEnd).Text };
                             if (r == null)
                                 r = new TextRun() { OrignalText = arg is string ? arg as string : arg.ToString() };
                             this.Inlines.Add(r);
