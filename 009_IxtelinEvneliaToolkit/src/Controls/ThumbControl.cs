@@ -24,7 +24,36 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         private TextBox tbValue;
 
         public static readonly DependencyProperty ValueProperty = 
-        DependencyProperty.Register("Value", typeof(int), typeof(ThumbControl), new PropertyMetadata(0));
+        DependencyProperty.Register("Value", typeof(int), typeof(ThumbControl), new PropertyMetadata(0, OnValueChanged, CoerceValue));
+
+        private static object CoerceValue(DependencyObject d, object baseValue)
+        {
+            var control = (ThumbControl)d;
+            int v = (int)baseValue;
+            if (v < control.MinValue)
+            {
+                return control.MinValue;
+            }
+            if (v > control.MaxValue)
+            {
+                return control.MaxValue;
+            }
+            return v;
+        }
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (ThumbControl)d;
+            if (control.tbValue != null)
+            {
+                control.tbValue.Text = control.Value.ToString();
+            }
+        }
+
+        private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            d.CoerceValue(ValueProperty);
+        }
         public int Value
         {
             get { return (int)GetValue(ValueProperty); }
@@ -46,12 +75,15 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                     SetValue(ValueProperty, MaxValue);
                 }
 
-                tbValue.Text = Value.ToString();
+                if (tbValue != null)
+                {
+                    tbValue.Text = Value.ToString();
+                }
             }
         }
 
         public static readonly DependencyProperty MaxValueProperty =
-        DependencyProperty.Register("MaxValue", typeof(int), typeof(ThumbControl), new PropertyMetadata(999));
+        DependencyProperty.Register("MaxValue", typeof(int), typeof(ThumbControl), new PropertyMetadata(999, OnRangeChanged));
         public int MaxValue
         {
             get { return (int)GetValue(MaxValueProperty); }
@@ -68,7 +100,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
         }
 
         public static readonly DependencyProperty MinValueProperty =
-        DependencyProperty.Register("MinValue", typeof(int), typeof(ThumbControl), new PropertyMetadata(0));
+        DependencyProperty.Register("MinValue", typeof(int), typeof(ThumbControl), new PropertyMetadata(0, OnRangeChanged));
         public int MinValue
         {
             get { return (int)GetValue(MinValueProperty); }
