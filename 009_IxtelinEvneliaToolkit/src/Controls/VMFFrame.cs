@@ -254,6 +254,11 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             // 由于浏览器的导航行为是激活该过程,所以此处重新获取视图
             var view = GetView(target);
 
+            if (IsNeedCacheView(target))
+            {
+                CacheView(target, view);
+            }
+
             if (view == target)
             {
                 return;
@@ -378,7 +383,14 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             {
                 if (!IsSameTarget(_currentTarget, item.Content))
                 {
-                    BackTo(item.Content);
+                    if (IsInHistory(item.Content))
+                    {
+                        BackTo(item.Content);
+                    }
+                    else
+                    {
+                        GoTo(item.Content);
+                    }
                 }
                 else
                 {
@@ -404,6 +416,13 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             if (PART_ContentHost != null)
             {
                 SetTransition(PART_ContentHost);
+
+                if (_currentTarget == null && SelectedItem is VMFFrameItem selectedItem)
+                {
+                    _isNavigationBySelection = true;
+                    GoTo(selectedItem.Content);
+                    _isNavigationBySelection = false;
+                }
             }
         }
 
@@ -422,13 +441,19 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             if (e.RemovedItems.Count > 0)
             {
                 var removeItem = ItemContainerGenerator.ContainerFromItem(e.RemovedItems[0]) as VMFFrameHeaderItem;
-                removeItem.IsSelected = false;
+                if (removeItem != null)
+                {
+                    removeItem.IsSelected = false;
+                }
             }
 
             if (e.AddedItems.Count > 0)
             {
                 var addItem = ItemContainerGenerator.ContainerFromItem(e.AddedItems[0]) as VMFFrameHeaderItem;
-                addItem.IsSelected = true;
+                if (addItem != null)
+                {
+                    addItem.IsSelected = true;
+                }
             }
 
 
