@@ -72,7 +72,7 @@ namespace Ixtelin.Evnelia.Toolkit.Converters
             }
             else
             {
-                sb.Append(string.Format("{0} {1}", (byte)(totalTicks / 1000), UtilityHelper.GetStringResources("SecondTitle")));
+                sb.Append(string.Format("{0} {1}", totalTicks, UtilityHelper.GetStringResources("SecondTitle")));
             }
             return sb.ToString();
         }
