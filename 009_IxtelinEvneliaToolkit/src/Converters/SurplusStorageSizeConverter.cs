@@ -32,7 +32,7 @@ namespace Ixtelin.Evnelia.Toolkit.Converters
             else if (left == -1)
                 return "--";
 
-            return string.Format("{0:0.0} byte", 0);
+            return string.Format("{0:0.0} byte", Math.Max(0L, left));
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
