@@ -19,7 +19,7 @@ namespace System.Windows
             var rs = self.TransformToAncestor(ancestor).TransformBounds(new Rect(0, 0, self.ActualWidth, self.ActualHeight));
             var ret = new Rect(0, 0, ancestor.ActualWidth, ancestor.ActualHeight);
 
-            return ret.Contains(rs.TopLeft) || ret.Contains(rs.TopRight) || ret.Contains(rs.BottomLeft) || ret.Contains(rs.BottomRight);
+            return ret.IntersectsWith(rs);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace System.Windows
             var rs = self.TransformToAncestor(ancestor).TransformBounds(bounds);
             var ret = new Rect(0, 0, ancestor.ActualWidth, ancestor.ActualHeight);
 
-            return ret.Contains(rs.TopLeft) || ret.Contains(rs.TopRight) || ret.Contains(rs.BottomLeft) || ret.Contains(rs.BottomRight);
+            return ret.IntersectsWith(rs);
         }
     }
 }
