@@ -60,7 +60,7 @@ namespace Ixtelin.Evnelia.Toolkit.Windows
 
         public void Stop()
         {
-            if(!IsCompleted())
+            if(_taskSrc != null && !IsCompleted())
             {
                 RemoveEventHandler();
                 RaiseFillAction(StoryboardExecuteStates.Stoped);
@@ -71,7 +71,7 @@ namespace Ixtelin.Evnelia.Toolkit.Windows
 
         public bool IsCompleted()
         {
-            return _taskSrc.Task.IsCompleted;
+            return _taskSrc != null && _taskSrc.Task.IsCompleted;
         }
         
         private void OnElementUnloaded(object sender, RoutedEventArgs e)
