@@ -77,6 +77,7 @@ namespace Ixtelin.Evnelia.View.GameCast
                 {
                     path = folderDialog.FileName;
                 }
+                folderDialog.Dispose();
             }
             else
             {
