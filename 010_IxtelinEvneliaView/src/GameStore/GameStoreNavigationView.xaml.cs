@@ -117,6 +117,10 @@ namespace Ixtelin.Evnelia.View.GameStore
         {
             SettingNavigationHost.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnRadioButtonClick));
 
+            Ixtelin.WPF.Library.MVVM.Messaging.Messenger.Default.Unregister(this);
+            Ixtelin.WPF.Library.MVVM.Messaging.Messenger.Default.Register<GameStoreNavigationRequest>(this, "NavigateToViewToken", NavigateToView);
+            Ixtelin.WPF.Library.MVVM.Messaging.Messenger.Default.Register<Object>(this, "GameStoreClientExRegionChanged", OnRegionChanged);
+
             SettingNavigationHost.SelectedIndex = 0;
             _vm = DataContext as VMGameStoreNavigation;
             _vm.OnViewLoaded(this);         
