@@ -28,15 +28,16 @@ namespace Ixtelin.Evnelia.View.GameStore
             {
                 if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
                 {
+                    int caret = textBox.SelectionStart;
                     if (textBox.Text == null)
                     {
                         textBox.Text = "\n";
                     }
                     else
                     {
-                        textBox.Text += "\n";
+                        textBox.Text = textBox.Text.Remove(caret, textBox.SelectionLength).Insert(caret, "\n");
                     }
-                    textBox.SelectionStart = textBox.Text.Length;
+                    textBox.SelectionStart = caret + 1;
                 }
                 else
                 {
