@@ -192,7 +192,7 @@ namespace Ixtelin.Evnelia.View.GameStore
                  deleteCookie = true;
                  return true;
              }
-             return false;
+             return true;
          }
      }
    
