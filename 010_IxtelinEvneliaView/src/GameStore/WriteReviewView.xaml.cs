@@ -27,16 +27,17 @@ namespace Ixtelin.Evnelia.View.GameStore
             {
                 if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
                 {
+                    int caret = tb.SelectionStart;
                     if (tb.Text == null)
                     {
                         tb.Text = "\n";
                     }
                     else
                     {
-                        tb.Text += "\n";
+                        tb.Text = tb.Text.Insert(caret, "\n");
                     }
 
-                    tb.SelectionStart = tb.Text.Length;
+                    tb.SelectionStart = caret + 1;
                 }
                 else
                 {
