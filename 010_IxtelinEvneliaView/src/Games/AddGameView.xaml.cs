@@ -41,10 +41,13 @@ namespace Ixtelin.Evnelia.View.Games
         {
             DelayOperation.CreateDelayer(Focus_1stListBoxItem, 500).Begin();
 
-            ((INotifyCollectionChanged)AddGameView_Game_ListBox.Items).CollectionChanged += (cs, ce) =>
-                {
-                    Focus_1stListBoxItem();
-                };
+            ((INotifyCollectionChanged)AddGameView_Game_ListBox.Items).CollectionChanged -= AddGameView_Game_ListBox_Items_CollectionChanged;
+            ((INotifyCollectionChanged)AddGameView_Game_ListBox.Items).CollectionChanged += AddGameView_Game_ListBox_Items_CollectionChanged;
+        }
+
+        private void AddGameView_Game_ListBox_Items_CollectionChanged(object cs, NotifyCollectionChangedEventArgs ce)
+        {
+            Focus_1stListBoxItem();
         }
 
         void Focus_1stListBoxItem()
