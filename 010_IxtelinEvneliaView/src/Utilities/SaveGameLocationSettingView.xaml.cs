@@ -54,18 +54,19 @@ namespace Ixtelin.Evnelia.View.Utilities
             var fullPath = string.Empty;
             if (CommonFileDialog.IsPlatformSupported)
             {
-                var dlg = new CommonOpenFileDialog
+                using (var dlg = new CommonOpenFileDialog
                               {
                                   InitialDirectory = "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}",
                                   IsFolderPicker = true,
                                   ShowHiddenItems = true,
                                   Title = UtilityHelper.GetStringResources("SaveGame_LocationSettingSelectLocationTip")
-                              };
-
-                var dlgResult = dlg.ShowDialog();
-                if (dlgResult == CommonFileDialogResult.Ok)
+                              })
                 {
-                    fullPath = dlg.FileName;
+                    var dlgResult = dlg.ShowDialog();
+                    if (dlgResult == CommonFileDialogResult.Ok)
+                    {
+                        fullPath = dlg.FileName;
+                    }
                 }
             }
             else
