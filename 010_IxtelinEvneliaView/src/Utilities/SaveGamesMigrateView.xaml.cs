@@ -101,7 +101,11 @@ namespace Ixtelin.Evnelia.View.Utilities
 			MigrateTitle.Visibility = Visibility.Visible;
 			ErrorSplitLine.Visibility = Visibility.Visible;
 			TargetCloudPanel.Visibility = Visibility.Visible;
-			_normalForeground = TargetCloudRequiredSpaceTextBlock.Foreground;
+			SolidColorBrush currentForeground = TargetCloudRequiredSpaceTextBlock.Foreground as SolidColorBrush;
+			if (currentForeground == null || currentForeground.Color != Color.FromRgb(255, 0, 0))
+			{
+				_normalForeground = TargetCloudRequiredSpaceTextBlock.Foreground;
+			}
 			TargetCloudRequiredSpaceTextBlock.Foreground = new SolidColorBrush(Color.FromRgb(255, 0, 0));
 			TargetCloudRequiredSpaceTextBlock.Visibility = Visibility.Visible;
 			InsufficientPanel.Visibility = Visibility.Visible;
