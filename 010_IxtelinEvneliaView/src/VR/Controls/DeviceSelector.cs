@@ -421,9 +421,9 @@ namespace Ixtelin.Evnelia.View.VR.Controls
                 _part_devices.UnselectAll();
             }
 
-            SetSelectedDevicesView();
-
             _innerChangeView = oldValue;
+
+            SetSelectedDevicesView();
         }
 
         /// <summary>
@@ -573,6 +573,7 @@ namespace Ixtelin.Evnelia.View.VR.Controls
                 }
 
                 _part_all.IsChecked = false;
+                _part_devices.UnselectAll();
                 // ContainerFromItem returns null for items that have no generated row. Those items
                 // are skipped.
                 var ig = _part_devices.ItemContainerGenerator;
