@@ -47,9 +47,10 @@ namespace Ixtelin.Evnelia.View.VR
             {       
                 if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
                 {
-                    textBox.Text += "\n";
+                    int caretIndex = textBox.SelectionStart;
+                    textBox.SelectedText = "\n";
 
-                    textBox.SelectionStart = textBox.Text.Length; 
+                    textBox.CaretIndex = caretIndex + 1; 
                 }
                 else
                 {
