@@ -47,9 +47,10 @@ namespace Ixtelin.Evnelia.View.VR
             {
                 if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
                 {
-                    textBox.Text += "\n";
+                    int caret = textBox.SelectionStart;
+                    textBox.SelectedText = "\n";
 
-                    textBox.SelectionStart = textBox.Text.Length;
+                    textBox.Select(caret + 1, 0);
                 }
                 else
                 {
