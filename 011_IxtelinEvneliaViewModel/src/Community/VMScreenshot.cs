@@ -478,6 +478,8 @@ namespace Ixtelin.Evnelia.ViewModel.Community
 
         private void InitFileMonitor()
         {
+            if (_fsWatcher != null)
+                _fsWatcher.Dispose();
             _fsWatcher = new FileSystemWatcher(ScreenshotLocation, "*.*");
             _fsWatcher.EnableRaisingEvents = true;
             _fsWatcher.IncludeSubdirectories = true;
@@ -490,13 +492,16 @@ namespace Ixtelin.Evnelia.ViewModel.Community
         {
             if (SystemFileHelper.CheckFileIsImage(e.FullPath))
             {
-                MediaFileInfo image = RecentScreenshots.FirstOrDefault(f => f.FullPath == e.OldFullPath);
-                if (image != null)
+                DispatcherHelper.InvokeAsync(() =>
                 {
-                    FileInfo fileInfo = new FileInfo(e.FullPath);
-                    image.FullPath = fileInfo.FullName;
-                    image.Name = fileInfo.Name;
-                }
+                    MediaFileInfo image = RecentScreenshots.FirstOrDefault(f => f.FullPath == e.OldFullPath);
+                    if (image != null)
+                    {
+                        FileInfo fileInfo = new FileInfo(e.FullPath);
+                        image.FullPath = fileInfo.FullName;
+                        image.Name = fileInfo.Name;
+                    }
+                });
             }
             else if (string.IsNullOrEmpty(Path.GetExtension(e.FullPath)))
             {
@@ -508,16 +513,16 @@ namespace Ixtelin.Evnelia.ViewModel.Community
                     {
                         ScreenshotFilters.Remove(new DirectoryInfo(e.OldFullPath).Name);
                         ScreenshotFilters.Add(newDir.Name);
-                    });
 
-                    foreach (var item in this.RecentScreenshots)
-                    {
-                        if (item.DirectoryName == oldDir.Name)
+                        foreach (var item in this.RecentScreenshots)
                         {
-                            item.DirectoryName = newDir.Name;
-                            item.FullPath = string.Format("{0}\\{1}", newDir.FullName, item.Name);
+                            if (item.DirectoryName == oldDir.Name)
+                            {
+                                item.DirectoryName = newDir.Name;
+                                item.FullPath = string.Format("{0}\\{1}", newDir.FullName, item.Name);
+                            }
                         }
-                    }
+                    });
                 }
             }
         }
@@ -619,13 +624,13 @@ namespace Ixtelin.Evnelia.ViewModel.Community
                         {
                             foreach (var file in images)
                             {
-                                if (!RecentScreenshots.Any(f => f.FullPath == file.FullPath))
+                                DispatcherHelper.InvokeAsync(() =>
                                 {
-                                    DispatcherHelper.InvokeAsync(() =>
+                                    if (!RecentScreenshots.Any(f => f.FullPath == file.FullPath))
                                     {
                                         RecentScreenshots.Add(file);
-                                    });
-                                }
+                                    }
+                                });
                             }
                         }
                     }
@@ -637,6 +642,7 @@ namespace Ixtelin.Evnelia.ViewModel.Community
 
         private void LoadImage()
         {
+            var cts = _cts;
             lock (ImageOperateLock)
             {
                 try
@@ -647,9 +653,9 @@ namespace Ixtelin.Evnelia.ViewModel.Community
                     {
                         if (SystemFileHelper.CheckFileIsImage(file.FullPath))
                         {
-                            if (_cts.Token.IsCancellationRequested)
+                            if (cts.Token.IsCancellationRequested)
                             {
-                                _cts.Dispose();
+                                cts.Dispose();
                                 return;
                             }
                             DispatcherHelper.InvokeAsync(() =>
@@ -661,8 +667,10 @@ namespace Ixtelin.Evnelia.ViewModel.Community
                         }
                     }
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    UtilityHelper.PrintLog(string.Format("[VMScreenshot] [LoadImage] failed.\r\n{0}", ex), null, true);
+                }
             }
         }
 
@@ -755,7 +763,8 @@ namespace Ixtelin.Evnelia.ViewModel.Community
         {
             this.MessengerInstance.Register<NotificationMessage<LanguageType>>(this, new Action<NotificationMessage<LanguageType>>((msg) =>
             {
-                ScreenshotFilters[0] = UtilityHelper.GetStringResources("Community_MediaFileFilter");
+                if (ScreenshotFilters.Count > 0)
+                    ScreenshotFilters[0] = UtilityHelper.GetStringResources("Community_MediaFileFilter");
             }));
         }
 
