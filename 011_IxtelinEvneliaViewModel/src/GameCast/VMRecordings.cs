@@ -321,7 +321,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         RecentRecordings.Add(file);
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    UtilityHelper.PrintLog(string.Format("[VMRecording]: LoadRecords failed: {0}{1}", ex.Message, ex.StackTrace));
+                }
 
             }));
 
@@ -495,7 +498,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         {
                             foreach (var file in MediaFileService.GetVideoFiles(e.FullPath, videoExtension))
                             {
-                                if (!SystemFileHelper.CheckFileIsInUse(e.FullPath) && !RecentRecordings.Any(f => f.FullPath == file.FullPath))
+                                if (!SystemFileHelper.CheckFileIsInUse(file.FullPath))
                                 {
                                     VideoFileInfo vf = new VideoFileInfo()
                                     {
@@ -505,15 +508,20 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                                         FullPath = file.FullPath,
                                     };
 
+                                    vf.PreviewUriSource = string.Format("{0}\\{1}.png", System.IO.Path.GetDirectoryName(vf.FullPath), System.IO.Path.GetFileNameWithoutExtension(vf.FullPath));
+
                                     DispatcherHelper.InvokeAsync(new Action(() =>
                                     {
-                                        RecentRecordings.Add(vf);
+                                        if (!RecentRecordings.Any(f => f.FullPath == vf.FullPath))
+                                            RecentRecordings.Add(vf);
                                     }));
                                 }
                             }
                         }
-                        catch
-                        { }
+                        catch (Exception ex)
+                        {
+                            UtilityHelper.PrintLog(string.Format("[VMRecording]: Load folder videos failed: {0}{1}", ex.Message, ex.StackTrace));
+                        }
                     }
                     else
                     {
@@ -522,11 +530,12 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             foreach (var file in MediaFileService.GetImageFiles(e.FullPath))
                             {
                                 string extension = System.IO.Path.GetExtension(file.FullPath).ToLower();
-                                if (imageExtension.Contains(extension) && !RecentRecordings.Any(f => f.FullPath == file.FullPath))
+                                if (imageExtension.Contains(extension))
                                 {
                                     DispatcherHelper.InvokeAsync(new Action(() =>
                                     {
-                                        RecentRecordings.Add(file);
+                                        if (!RecentRecordings.Any(f => f.FullPath == file.FullPath))
+                                            RecentRecordings.Add(file);
                                     }));
                                 }
                             }
@@ -599,7 +608,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
                         for (int i = RecentRecordings.Count - 1; i >= 0; i--)
                         {
-                            if (!string.IsNullOrEmpty(RecentRecordings[i].FullPath) && (RecentRecordings[i].FullPath).Contains(newDir.FullName))
+                            if (!string.IsNullOrEmpty(RecentRecordings[i].FullPath) && (RecentRecordings[i].FullPath).StartsWith(newDir.FullName.TrimEnd('\\') + "\\"))
                             {
                                 RecentRecordings.Remove(RecentRecordings[i]);
                             }
@@ -651,16 +660,16 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                 {
                     RecordingsFilters.Remove(new DirectoryInfo(e.OldFullPath).Name);
                     RecordingsFilters.Add(newDir.Name);
-                }));
 
-                foreach (var item in RecentRecordings)
-                {
-                    if (item.DirectoryName == oldDir.Name)
+                    foreach (var item in RecentRecordings)
                     {
-                        item.DirectoryName = newDir.Name;
-                        item.FullPath = string.Format(@"{0}\{1}", newDir.FullName, item.Name);
+                        if (item.DirectoryName == oldDir.Name && string.Equals(Path.GetDirectoryName(item.FullPath), oldDir.FullName.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase))
+                        {
+                            item.DirectoryName = newDir.Name;
+                            item.FullPath = string.Format(@"{0}\{1}", newDir.FullName, item.Name);
+                        }
                     }
-                }
+                }));
             }
         }
         #endregion File create & delete monitor
