@@ -471,10 +471,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
         protected virtual void ExecuteTwitterShareCommand()
         {
-            var text = string.Format("I found {0} {1:f0}% off on Ixtelin Cortex Deals, check out where to get it!", game.SourceGame.Name, game.SourceGame.BestDeal.Discount);
-            if (game.SourceGame.BestDeal.Discount == 0)
+            var text = string.Format("I found {0} on Ixtelin Cortex Deals, check out where to get it!", game.SourceGame.Name);
+            if (game.SourceGame.BestDeal != null && game.SourceGame.BestDeal.Discount != 0)
             {
-                text = string.Format("I found {0} on Ixtelin Cortex Deals, check out where to get it!", game.SourceGame.Name, game.SourceGame.BestDeal.Discount);
+                text = string.Format("I found {0} {1:f0}% off on Ixtelin Cortex Deals, check out where to get it!", game.SourceGame.Name, game.SourceGame.BestDeal.Discount);
             }
 
             string uri = string.Format("https://twitter.com/intent/tweet?url={0}&text={1}",
