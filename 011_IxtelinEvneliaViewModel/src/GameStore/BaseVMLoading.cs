@@ -76,7 +76,6 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
             if (!loading && wait)
             {
-                waitMilliseconds = 500;
                 var duration = DateTime.Now - lastLoadStartTime;
                 if (duration.TotalMilliseconds < waitMilliseconds)
                 {
