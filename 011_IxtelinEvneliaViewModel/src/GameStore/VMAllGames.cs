@@ -294,7 +294,6 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 RaisePropertyChanging(SearchTextPropertyName);
                 searchText = value;
                 RaisePropertyChanged(SearchTextPropertyName);
-                searchKey = searchText;
             }
         }
 
