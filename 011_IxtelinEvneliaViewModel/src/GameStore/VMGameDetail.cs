@@ -43,6 +43,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 		public override void Cleanup()
 		{
 			base.Cleanup();
+			LanguageListener.Default.LanguageChangedEvent -= this.Default_LanguageChangedEvent;
 			NotInstalledGameService @default = NotInstalledGameService.Default;
 			@default.RemoveWeakNotInstalledGamesAddedHandler(new EventHandler<NotInstalledGamesArgs>(this.UninstalledGameService_UninstalledGamesAdded));
 			@default.RemoveWeakNotInstalledGamesRemovedHandler(new EventHandler<NotInstalledGamesArgs>(this.UninstalledGameService_UninstalledGamesRemoved));
@@ -406,7 +407,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 
 		private bool CanExecuteShowScreenshotsCommand()
 		{
-			global::Ixtelin.GameStore.Models.Game sourceGame = this.Game.SourceGame;
+			global::Ixtelin.GameStore.Models.Game sourceGame = this.Game != null ? this.Game.SourceGame : null;
 			return sourceGame != null && ((sourceGame.Screenshots != null && sourceGame.Screenshots.Count > 0) || (sourceGame.Videos != null && sourceGame.Videos.Count > 0));
 		}
 
@@ -858,9 +859,9 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
 					couponResponse.Status = GameStoreResponseStatuses.Failed;
 					UtilityHelper.PrintLog(string.Format("[Deals] [GameDetail] [GetGameCoupons] failed.\r\n{0}", ex4), null, true);
 				}
+				this._coupons.Clear();
 				if (couponResponse.Status == GameStoreResponseStatuses.Success && couponResponse.Data != null)
 				{
-					this._coupons.Clear();
 					foreach (Coupon current in couponResponse.Data)
 					{
 						this._coupons.Add(current);
