@@ -208,16 +208,19 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 string language = config.Language.ToString().ToLower().Replace('_', '-');
 
                 Category category = _category;
+                string title = null;
 
                 if (category.Languages != null)
                 {
                     var key = category.Languages.Keys.FirstOrDefault(p => p.ToLower() == language);
                     if (!string.IsNullOrEmpty(key))
-                        Title = category.Languages[key];
+                        title = category.Languages[key];
                 }
 
-                if (string.IsNullOrEmpty(_title))
-                    Title = category.Title;
+                if (string.IsNullOrEmpty(title))
+                    title = category.Title;
+
+                Title = title;
 
             }
             catch (Exception ex)
@@ -503,7 +506,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 if (user != null && !string.IsNullOrEmpty(user.EMailAddress))
                 {
                     string account = System.Convert.ToBase64String(Encoding.UTF8.GetBytes(user.EMailAddress));
-                    string user_exist = string.Format("account={0}", account);
+                    string user_exist = string.Format("account={0}", Uri.EscapeDataString(account));
 
                     if (url.Contains('?'))
                     {
