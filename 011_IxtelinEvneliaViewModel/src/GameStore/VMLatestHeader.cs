@@ -140,7 +140,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 if (user != null && !string.IsNullOrEmpty(user.EMailAddress))
                 {
                     var email_bytes = System.Text.Encoding.UTF8.GetBytes(user.EMailAddress);
-                    var encoded = Convert.ToBase64String(email_bytes);
+                    var encoded = Uri.EscapeDataString(Convert.ToBase64String(email_bytes));
                     var account_param = string.Format("account={0}", encoded);;
                     if (url.Contains('?'))
                     {
