@@ -175,7 +175,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
 				return false;
 			}
 
-			return (rect.Top >= 0) && (rect.Left >= 0) && (rect.Width > 0) && (rect.Height >= 0);
+			return (rect.Top >= 0) && (rect.Left >= 0) && (rect.Width > 0) && (rect.Height > 0);
 		}
 		#endregion
 
