@@ -652,7 +652,11 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                         new Uri(result.FileName, UriKind.Absolute));
                     ViewModelLocator.MainWindowVM.ShowModalWindow(cropImageVM, true);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    UtilityHelper.PrintLog(String.Format("[EditGame] load game cover image failed.\r\n{0}", ex));
+                    cropImageVM.ShowCropImageFailedTip();
+                }
             }
             else
             {
