@@ -121,6 +121,10 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     await gameBoxVM.StartBoostAsync(isShowMainWindow: true, isActivateMainWindow: true, isViaSystrayWindow: false);
                 }
             }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMSuspension] Boost failed.\r\n{0}", ex));
+            }
             finally
             {
                 _boostBusy = false;
@@ -169,6 +173,10 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                 {
                     await gameBoxVM.StartRestoreAsync(isShowMainWindow: true, isActivateMainWindow: true, isViaSystrayWindow: false);
                 }
+            }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMSuspension] Restore failed.\r\n{0}", ex));
             }
             finally
             {
