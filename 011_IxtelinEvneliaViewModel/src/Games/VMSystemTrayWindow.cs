@@ -564,7 +564,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToBoosting());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToBoosting(); });
             }
         }
 
@@ -572,7 +572,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToBoosted());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToBoosted(); });
             }
         }
 
@@ -580,7 +580,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToRestored());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToRestored(); });
             }
         }
 
@@ -588,7 +588,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToRestoring());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToRestoring(); });
             }
         }
 
@@ -596,7 +596,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToLoading());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToLoading(); });
             }
         }
 
@@ -604,7 +604,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToLoaded());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToLoaded(); });
             }
         }
 
@@ -612,7 +612,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.RefreshGamesView());
+                ViewBeginInvoke(() => { if (_view != null) _view.RefreshGamesView(); });
             }
         }
 
@@ -620,7 +620,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.ViewHide());
+                ViewBeginInvoke(() => { if (_view != null) _view.ViewHide(); });
             }
         }
 
