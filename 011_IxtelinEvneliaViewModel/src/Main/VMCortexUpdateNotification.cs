@@ -23,6 +23,8 @@ namespace Ixtelin.Evnelia.ViewModel.Main
 
         #region _closeTimer
         private System.Threading.Timer _closeTimer;
+        private readonly object _closeTimerLock = new object();
+        private bool _closedByTimer;
         #endregion
         #endregion
 
@@ -106,16 +108,23 @@ namespace Ixtelin.Evnelia.ViewModel.Main
 
                 // Stop the auto-close timer before raising Closed, so the timer callback does not
                 // raise Closed a second time after the user has dismissed the popup.
-                var closeTimer = _closeTimer;
+                System.Threading.Timer closeTimer;
+                bool closedByTimer;
+                lock (_closeTimerLock)
+                {
+                    closeTimer = _closeTimer;
+                    _closeTimer = null;
+                    closedByTimer = _closedByTimer;
+                }
                 if (closeTimer != null)
                 {
                     closeTimer.Dispose();
-                    _closeTimer = null;
                 }
 
                 // Closed is raised before the config save, so the popup goes away at once while
                 // the version is still being written.
-                OnClosed();
+                if (!closedByTimer)
+                    OnClosed();
                 // Storing the offered version in the user config is what keeps this popup from
                 // showing again for the same version; an empty version or a missing config skips
                 // the save.
@@ -193,16 +202,23 @@ namespace Ixtelin.Evnelia.ViewModel.Main
                 // only matters to bindings during the call.
                 SetIsDuringUpdate(true);
 
-                var closeTimer = _closeTimer;
+                System.Threading.Timer closeTimer;
+                bool closedByTimer;
+                lock (_closeTimerLock)
+                {
+                    closeTimer = _closeTimer;
+                    _closeTimer = null;
+                    closedByTimer = _closedByTimer;
+                }
                 if (closeTimer != null)
                 {
                     closeTimer.Dispose();
-                    _closeTimer = null;
                 }
 
                 // Update also raises Closed but does not record the version, so the popup can be
                 // offered again later.
-                OnClosed();
+                if (!closedByTimer)
+                    OnClosed();
 
                 // Brings up the main window first, so the update list has a window to appear in.
                 Ixtelin.Evnelia.Model.System.AppCommands.Show.Execute(null, Application.Current.MainWindow);
@@ -252,7 +268,11 @@ namespace Ixtelin.Evnelia.ViewModel.Main
 
             // One-shot timer: due after 5000 ms, period Infinite, so the callback runs once unless
             // Close or Update dispose it first.
-            _closeTimer = new System.Threading.Timer(CloseTimerCallback, null, 5000, System.Threading.Timeout.Infinite);
+            lock (_closeTimerLock)
+            {
+                _closedByTimer = false;
+                _closeTimer = new System.Threading.Timer(CloseTimerCallback, null, 5000, System.Threading.Timeout.Infinite);
+            }
         }
         public void ViewUnload()
         {
@@ -265,12 +285,16 @@ namespace Ixtelin.Evnelia.ViewModel.Main
         {
             // Disposing and clearing the field stops any later callback and tells Close and Update
             // there is no timer left to stop.
-            var closeTimer = _closeTimer;
-            if (closeTimer != null)
+            System.Threading.Timer closeTimer;
+            lock (_closeTimerLock)
             {
-                closeTimer.Dispose();
+                closeTimer = _closeTimer;
+                if (closeTimer == null)
+                    return;
                 _closeTimer = null;
+                _closedByTimer = true;
             }
+            closeTimer.Dispose();
 
             OnClosed();
         }
