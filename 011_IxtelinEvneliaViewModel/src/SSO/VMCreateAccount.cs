@@ -187,9 +187,22 @@ namespace Ixtelin.Evnelia.ViewModel.SSO
             progressWnd.ProgressTip = UtilityHelper.GetStringResources(@"SSO_CreateAccount");
             ViewModelLocator.MainWindowVM.ShowModalWindow(progressWnd, true, null);
 
-            var status = await _accountService.CreateNewAccountAsync(this.Account, this.Password);
-
-            ViewModelLocator.MainWindowVM.CloseModalWindow(progressWnd);
+            SSOStatus status;
+            try
+            {
+                status = await _accountService.CreateNewAccountAsync(this.Account, this.Password);
+            }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMCreateAccount] create account failed.\r\n{0}", ex), null, true);
+                this.ValidateMessage = SSOStatus.SystemError;
+                this._isProcessing = false;
+                return;
+            }
+            finally
+            {
+                ViewModelLocator.MainWindowVM.CloseModalWindow(progressWnd);
+            }
 
             this.ValidateMessage = status;
 
