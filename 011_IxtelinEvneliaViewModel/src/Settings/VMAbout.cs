@@ -216,7 +216,10 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                                {
                                    Process.Start(GetUserGuideUriOfCurrentCulture(appBarVM.Language));
                                }
-                               catch (Exception) { }
+                               catch (Exception e)
+                               {
+                                   UtilityHelper.PrintLog(string.Format("[VMAbout] ViewUserGuide failed.\r\n{0}", e), null, true);
+                               }
                            }
                            ));
             }
