@@ -179,7 +179,8 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
                 }
                 finally
                 {
-                    if (_downloadCancellationTokenSrcs.ContainsKey(client.ClientType)) { _downloadCancellationTokenSrcs.Remove(client.ClientType); }
+                    System.Threading.CancellationTokenSource currentSrc;
+                    if (_downloadCancellationTokenSrcs.TryGetValue(client.ClientType, out currentSrc) && currentSrc == downloadCancellationTokenSource) { _downloadCancellationTokenSrcs.Remove(client.ClientType); }
                 }
             }
             else
