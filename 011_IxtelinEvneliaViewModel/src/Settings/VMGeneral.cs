@@ -374,6 +374,7 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 				return;
 			}
 			this.IsGameStoreSettingsAvailable = false;
+			bool previousIsEnableWishlistNotification = gameStoreSettingsBackup.IsEnableWishlistNotification;
 			gameStoreSettingsBackup.IsEnableWishlistNotification = this.IsEnableWishlistNotification;
 			IGameStoreResponse gameStoreResponse = new GameStoreResponse();
 			try
@@ -389,6 +390,11 @@ namespace Ixtelin.Evnelia.ViewModel.Settings
 			if (gameStoreResponse.Status == GameStoreResponseStatuses.Success)
 			{
 				this.CollectChangeDealsSetting(this.IsEnableWishlistNotification);
+			}
+			else
+			{
+				gameStoreSettingsBackup.IsEnableWishlistNotification = previousIsEnableWishlistNotification;
+				this.IsEnableWishlistNotification = previousIsEnableWishlistNotification;
 			}
 			this.IsGameStoreSettingsAvailable = true;
 		}
