@@ -611,9 +611,11 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             MigrateProgressValue = 0;
             _isCancelMigrate = false;
             var games = _MigrateGame.ToArray();
+            bool migrateFailed = false;
             foreach (var game in games)
             {
                 InitMigrateData();
+                _asyncGameSize = MigratedSavesSize * 2;
                 _currentMigrateGameCoverName = game.GameName;
                 GameSaveSyncInfo sourceInfo = null;
 
@@ -636,6 +638,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         continue;
                     }
                     return;
+                }
+                else if (game.IsDire)
+                {
+                    migrateFailed = true;
                 }
 
                 GameSaveSyncInfo targetInfo = null;
@@ -709,6 +715,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                         }
                         return;
                     }
+                    else
+                    {
+                        migrateFailed = true;
+                    }
                     _currentMigrateGameCoverName = null;
                 }
                 else if (downloadSourceResult.CustomErrorCode == CustomErrorCodeEnum.OperationCancel)
@@ -719,6 +729,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                     }
                     return;
                 }
+                else
+                {
+                    migrateFailed = true;
+                }
                 //变量清零
                 sourceInfo = null;
                 targetInfo = null;
@@ -726,7 +740,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             InitMigrateData();
             _currentMigrateGameCoverName = null;
             //迁移完成后删除云服务上缓存文件夹
-            await CurrentThirdPartyCloudService.DeleteFileAsync(CurrentThirdPartyCloudService.GetCloudAppDirectory());
+            if (!migrateFailed)
+            {
+                await CurrentThirdPartyCloudService.DeleteFileAsync(CurrentThirdPartyCloudService.GetCloudAppDirectory());
+            }
             await GameSaveDirectoryService.DeleteDirectoryAsync(ConstantResource.GameSaveMigrateDirectory);
             //设置迁移状态
             MigrateStep = SaveGamesMigrateStep.Finish;
@@ -1042,7 +1059,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             }
             MigratedSavesSize = migratedSavesSize;
             MigratedGamesCount = gameCount;            
-            TotalGamesCount = _MigrateGame.Count;
+            TotalGamesCount = _MigrateGame.Count(g => g.IsDire);
             TotalSavesSize = totalSavesSize;   
             _asyncGameSize = migratedSavesSize;
 
