@@ -14,6 +14,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         private void OnClose(SyncingGameSaveTipVMCloseEventArgs args)
         {
             _remainTimeUpdateTimer.Stop();
+            if (_gameSave != null && args.Mode != SyncingGameSaveProcessMode.WaitForCompleted)
+            {
+                _gameSave.PropertyChanged -= GameSave_PropertyChanged;
+            }
 
             EventHandler<SyncingGameSaveTipVMCloseEventArgs> handler = this.Close;
             if (handler != null)
@@ -36,11 +40,17 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             {
                 if (_gameSave != value)
                 {
+                    if (_gameSave != null)
+                    {
+                        _gameSave.PropertyChanged -= GameSave_PropertyChanged;
+                    }
                     _gameSave = value;
                     RaisePropertyChanged(GameSavePropertyName);
 
-                    GameSave.PropertyChanged -= GameSave_PropertyChanged;
-                    GameSave.PropertyChanged += GameSave_PropertyChanged;
+                    if (GameSave != null)
+                    {
+                        GameSave.PropertyChanged += GameSave_PropertyChanged;
+                    }
                 }
             }
         }
