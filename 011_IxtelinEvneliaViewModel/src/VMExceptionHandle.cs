@@ -113,7 +113,10 @@ namespace Ixtelin.Evnelia.ViewModel
         private void FeedbackCompleteCallBack(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Result == null)
+            {
+                _isFeedbacking = false;
                 return;
+            }
 
             VMDialogWindow dialogWindowVM = ViewModelLocator.DialogWindowVM;
 
