@@ -2,6 +2,7 @@
 
 using System;
 using System.Diagnostics;
+using System.Windows;
 using System.Windows.Input;
 using Ixtelin.WPF.Library.MVVM;
 using Ixtelin.WPF.Library.MVVM.Command;
@@ -76,8 +77,10 @@ namespace Ixtelin.Evnelia.ViewModel
                         {
                             Process.Start(this.DownloadPageUrl);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            MessageBox.Show(ex.Message);
+                            return;
                         }
 
                         ViewModelLocator.MainWindowVM.CloseModalWindow(this);
