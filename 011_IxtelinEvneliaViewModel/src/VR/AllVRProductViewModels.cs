@@ -127,6 +127,8 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 		private string _key;
 
 		private bool _hasMoreItems = true;
+		private int _offset;
+		private int _resetCount;
 
 		public AllVRProductViewModels()
 		{
@@ -155,12 +157,13 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 				}
 			}
 
+			int resetCount = _resetCount;
 			ProductsPage page;
 			try
 			{
 				using (var client = VRService.Default.GetClient())
 				{
-					page = await client.GetProductsAsync(Count, count, _key ?? string.Empty, ProductGroups.None, _categories ?? new List<ProductCategories>(),
+					page = await client.GetProductsAsync(_offset, count, _key ?? string.Empty, ProductGroups.None, _categories ?? new List<ProductCategories>(),
 						devicesDict, _order, new[] { ProductPlatforms.PC }, _genres ?? new List<ProductGenres>());
 				}
 			}
@@ -177,13 +180,18 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 				viewModels.Add(new ProductViewModel(product));
 			}
 
-			_hasMoreItems = Count + viewModels.Count < page.Total;
+			if (resetCount != _resetCount) { return viewModels; }
+			int fetched = (page.Products ?? new List<Product>()).Count();
+			_offset += fetched;
+			_hasMoreItems = fetched > 0 && _offset < page.Total;
 			return viewModels;
 		}
 		protected override void OnReset()
 		{
 			base.OnReset();
 			_hasMoreItems = true;
+			_offset = 0;
+			_resetCount++;
 		}
 
 		protected override bool HasMoreItemsOverride()
