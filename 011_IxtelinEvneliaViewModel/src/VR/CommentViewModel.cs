@@ -34,7 +34,6 @@ namespace Ixtelin.Evnelia.ViewModel.VR
         }
 
         public CommentViewModel()
-            : this(null)
         {
         }
 
