@@ -47,7 +47,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 
 		public override bool Equals(object obj)
 		{
-			return obj is EnumViewModel && this.GetHashCode() == (obj as EnumViewModel).GetHashCode();
+			return obj is EnumViewModel && object.Equals(this._value, (obj as EnumViewModel)._value);
 		}
 
 		public static bool operator ==(EnumViewModel left, EnumViewModel right)
