@@ -46,8 +46,19 @@ namespace Ixtelin.Evnelia.ViewModel.VR
                     return;
                 }
 
+                if (_agent != null)
+                {
+                    PropertyChangedEventManager.RemoveHandler(_agent, _agent_PropertyChanged, string.Empty);
+                }
+
                 _agent = value;
                 RaisePropertyChanged(AgentPropertyName);
+
+                if (_agent != null)
+                {
+                    PropertyChangedEventManager.AddHandler(_agent, _agent_PropertyChanged, string.Empty);
+                    RaisePropertyChanged(IsCaculatingSpacePropertyName);
+                }
             }
         }
 
