@@ -125,7 +125,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             }
         }
 
-        public ProductRatingsViewModel() : this(null)
+        public ProductRatingsViewModel()
         {
         }
 
