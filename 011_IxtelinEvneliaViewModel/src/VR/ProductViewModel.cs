@@ -109,7 +109,8 @@ namespace Ixtelin.Evnelia.ViewModel.VR
         public ProductViewModel(Product product)
         {
             _product = product;
-            PropertyChangedEventManager.AddHandler(_product, Product_PropertyChanged, string.Empty);
+            if (_product != null)
+                PropertyChangedEventManager.AddHandler(_product, Product_PropertyChanged, string.Empty);
             ResetProduct();
         }
 
