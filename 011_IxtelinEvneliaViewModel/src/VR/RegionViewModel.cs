@@ -45,13 +45,15 @@ namespace Ixtelin.Evnelia.ViewModel.VR
             }
             set
             {
-                if (_region == value)
+                var normalized = value == null ? null : value.ToUpperInvariant();
+                if (_region == normalized)
                 {
                     return;
                 }
 
-                _region = value;
+                _region = normalized;
                 RaisePropertyChanged(RegionPropertyName);
+                RefreshTextProperty();
             }
         }
 
