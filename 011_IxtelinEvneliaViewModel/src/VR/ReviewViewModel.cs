@@ -131,7 +131,10 @@ namespace Ixtelin.Evnelia.ViewModel.VR
                                 comment.User.NickName = user.NickName;
                                 comment.User.Avatar = UserHelper.GetLocalUserAvatarPath();
                             }
-                            comment.User.NickName = UserHelper.GetUserDisplayName(comment.User);
+                            if (comment.User != null)
+                            {
+                                comment.User.NickName = UserHelper.GetUserDisplayName(comment.User);
+                            }
                             _comments.Add(new CommentViewModel(comment));
                         }
                     }
