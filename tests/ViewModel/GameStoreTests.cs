@@ -89,10 +89,10 @@ namespace Ixtelin.Evnelia.Tests.ViewModel
             var reply = (VMReplyComment)ViewModelLocator.MainWindowVM.ModalWindowVM;
             reply.Content = "Agreed.";
             reply.SubmitCommand.Execute(null);
-            await Until(() => item.Comments.Count > 0);
+            await Until(() => item.Comments.Count > 0 && !ViewModelLocator.MainWindowVM.ModalWindows.Contains(reply));
 
             Assert.Equal("Agreed.", item.Comments[0].Content);
-            Assert.DoesNotContain(reply, ViewModelLocator.MainWindowVM.ModalWindows);
+            Assert.False(ViewModelLocator.MainWindowVM.ModalWindows.Contains(reply));
         }
 
         // G12
