@@ -33,7 +33,13 @@ namespace Ixtelin.Evnelia.View.Community
 		/// </summary>
 		private void EventsOfScreenshot_ListBox()
 		{
-			((INotifyCollectionChanged)screenshot_ListBox.Items).CollectionChanged += (cs, ce) => this.Update_NoScreenshot();
+			((INotifyCollectionChanged)screenshot_ListBox.Items).CollectionChanged -= this.OnScreenshotItemsChanged;
+			((INotifyCollectionChanged)screenshot_ListBox.Items).CollectionChanged += this.OnScreenshotItemsChanged;
+		}
+
+		private void OnScreenshotItemsChanged(object cs, NotifyCollectionChangedEventArgs ce)
+		{
+			this.Update_NoScreenshot();
 		}
 
 		#region Event handler

@@ -48,10 +48,13 @@ namespace Ixtelin.Evnelia.View.Community
 
         private void EventsOfVideos_ListBox()
         {
-            ((System.Collections.Specialized.INotifyCollectionChanged)Videos_ListBox.Items).CollectionChanged += (cs, ce) =>
-            {
-                Update_NoScreenshot();
-            };
+            ((System.Collections.Specialized.INotifyCollectionChanged)Videos_ListBox.Items).CollectionChanged -= Videos_ListBox_Items_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)Videos_ListBox.Items).CollectionChanged += Videos_ListBox_Items_CollectionChanged;
+        }
+
+        private void Videos_ListBox_Items_CollectionChanged(object cs, System.Collections.Specialized.NotifyCollectionChangedEventArgs ce)
+        {
+            Update_NoScreenshot();
         }
 
         private void Update_NoScreenshot()
