@@ -241,11 +241,13 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 if (orientation == Orientation.Horizontal)
                 {
                     tracker.Width = trackerSize;
+                    tracker.ClearValue(FrameworkElement.HeightProperty);
                     sprite.Location = new Point(startOffset, Double.NaN);
                 }
                 else
                 {
                     tracker.Height = trackerSize;
+                    tracker.ClearValue(FrameworkElement.WidthProperty);
                     sprite.Location = new Point(Double.NaN, startOffset);
                 }
             }
