@@ -12,7 +12,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 
     public class ReviewViewModel : BaseViewModel
     {
-        public ReviewViewModel() : this(null)
+        public ReviewViewModel()
         { }
 
         public ReviewViewModel(Review review)
