@@ -131,5 +131,29 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             Assert.Equal(vm.TotalGamesCount, vm.MigratedGamesCount);
             Assert.Equal("md5-" + game, (await vm.TargetThirdPartyCloudService.GetGameCloudInformationAsync(game)).Item2.FileMD5);
         }
+
+        [Fact]
+        public async Task AMigrationWhoseUploadFailsKeepsTheSourceSaves()
+        {
+            string game = "Game" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
+            await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, new byte[1000]));
+            await new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive).SaveToken("onedrive-token", null);
+            var vm = new VMSaveGamesMigrate();
+            vm.Clearn();
+            vm.CurrentThirdPartyCloudService = dropbox;
+            vm.TargetThirdPartyCloudService = new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive);
+            vm.InitSourceCloudAsync();
+            for (int i = 0; i < 300 && vm.TotalSavesSize == -1; i++)
+                await Task.Delay(100);
+
+            var oneDrive = fixture.Server.Area<Ixtelin.Stubs.Servers.CloudDrive.OneDriveArea>();
+            long quota = oneDrive.Quota;
+            oneDrive.Quota = 0;
+            try { await vm.BeginMigrateAsync(); }
+            finally { oneDrive.Quota = quota; }
+
+            Assert.Equal(CustomErrorCodeEnum.OK, (await dropbox.GetGameCloudInformationAsync(game)).Item1.CustomErrorCode);
+        }
     }
 }
