@@ -399,8 +399,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
         private bool IsValidFilePath(string filePath)
         {
-            string videoSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Videos";
-            string imageSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Screenshots";
+            string videoSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Videos";
+            string imageSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Screenshots";
             if (filePath.StartsWith(videoSavePath) || filePath.StartsWith(imageSavePath))
             {
                 return true;
@@ -419,7 +419,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
             string ext = System.IO.Path.GetExtension(e.FullPath).ToLower();
             string rootPath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory;
-            bool isVideo = e.FullPath.Contains(rootPath.Trim(new char[] { '\\' }) + "\\" + "Videos");
+            bool isVideo = e.FullPath.Contains(rootPath.TrimEnd(new char[] { '\\' }) + "\\" + "Videos");
             if (!isVideo && imageExtension.Contains(ext))
             {
                 await WaitFileAccessable(e.FullPath);
@@ -565,7 +565,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         RecentRecordings.Remove(removeObj);
                         var directory = System.IO.Path.GetDirectoryName(removeObj.FullPath);
 
-                        var videoRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Videos" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
+                        var videoRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Videos" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
                         if (!RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == directory)
                             && !RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == videoRootDir))
                         {
@@ -589,7 +589,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             RecentRecordings.Remove(removeObj);
                             var directory = System.IO.Path.GetDirectoryName(removeObj.FullPath);
 
-                            var imageRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Screenshots" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
+                            var imageRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Screenshots" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
 
                             if (!RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == directory)
                                 && !RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == imageRootDir))
