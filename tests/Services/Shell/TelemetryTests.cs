@@ -78,6 +78,37 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
         }
 
         [Fact]
+        public async Task RecordsStayOnDiskWhenTheirMergedFileCannotBeRead()
+        {
+            if (Directory.Exists(ConstantResource.DCSCacheDirectory))
+            {
+                Directory.Delete(ConstantResource.DCSCacheDirectory, true);
+            }
+            DataRepository.Default["AppConfig"] = new AppConfig { AppVersion = "5.2.0.100" };
+            IxtelinUser first = await SignInAsync();
+            DCSService.Initlize(first.ServerID, first.ServerToken);
+            DCSService.Start();
+            DCSService.GetDetectModule<IWindowDetectModule>().MaximumViaMainUI();
+            await DCSService.Stop();
+            string merged = ConstantResource.DCSCacheDirectory + "merged_" + first.ServerID + "\\m_Window\\";
+            Directory.CreateDirectory(merged);
+            File.WriteAllText(merged + "Window.avro", "not avro");
+
+            (DataRepository.Default["AppConfig"] as AppConfig).LatestAvroUploadTimeUtc = DateTime.UtcNow.AddHours(-25);
+            IxtelinUser second = await SignInAsync();
+            DCSService.Initlize(second.ServerID, second.ServerToken);
+            DCSService.Start();
+            TelemetryArea sink = fixture.Server.Area<TelemetryArea>();
+            for (int i = 0; i < 200 && !sink.Uploads.Any(u => u.Uid == second.ServerID && u.FileName == "Window.avro"); i++)
+            {
+                await Task.Delay(50);
+            }
+            await DCSService.Stop();
+
+            Assert.True(File.Exists(merged + "Window\\Window.avro"));
+        }
+
+        [Fact]
         public async Task HeartbeatPutsAFirstRecordOnTheStreamUnderTheSignedInUser()
         {
             IxtelinUser user = await SignInAsync();
