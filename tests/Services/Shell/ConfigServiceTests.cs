@@ -79,5 +79,23 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
                 ConstantResource.CurrentUserAccount = account;
             }
         }
+
+        [Fact]
+        public async Task AProfileThatCannotBeWrittenIsReportedAsNotSaved()
+        {
+            string account = ConstantResource.CurrentUserAccount;
+            ConstantResource.CurrentUserAccount = "new-" + Guid.NewGuid().ToString("N") + "@mail.test";
+            try
+            {
+                File.WriteAllText(ConstantResource.CurrentUserConfigDirectory, "a file where the user's folder goes");
+
+                Assert.False(await ConfigService.SaveUserProfileAsync(new UserProfile { Nickname = "lost" }));
+                File.Delete(ConstantResource.CurrentUserConfigDirectory);
+            }
+            finally
+            {
+                ConstantResource.CurrentUserAccount = account;
+            }
+        }
     }
 }
