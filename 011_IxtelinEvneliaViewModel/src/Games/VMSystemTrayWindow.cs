@@ -126,6 +126,10 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     result = await _gameBox.StartRestoreAsync(isShowMainWindow : true, isActivateMainWindow : true, isViaSystrayWindow : true);
                 }
             }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMSystemTrayWindow] Restore failed.\r\n{0}", ex));
+            }
             finally
             {
                 _boostOrRestoreBusy = false;
@@ -201,6 +205,10 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     //激活状态启动
                     result = await _gameBox.StartBoostAsync(isShowMainWindow: true, isActivateMainWindow: true, isViaSystrayWindow: true);
                 }
+            }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMSystemTrayWindow] Boost failed.\r\n{0}", ex));
             }
             finally
             {
