@@ -643,13 +643,16 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
             if (SystemFileHelper.CheckFileIsImage(e.FullPath))
             {
-                var fileInRecords = RecentRecordings.FirstOrDefault(f => f.FullPath == e.OldFullPath);
-                if (null != fileInRecords)
+                DispatcherHelper.InvokeAsync(new Action(() =>
                 {
-                    FileInfo file = new FileInfo(e.FullPath);
-                    fileInRecords.FullPath = file.FullName;
-                    fileInRecords.Name = file.Name;
-                }
+                    var fileInRecords = RecentRecordings.FirstOrDefault(f => f.FullPath == e.OldFullPath);
+                    if (null != fileInRecords)
+                    {
+                        FileInfo file = new FileInfo(e.FullPath);
+                        fileInRecords.FullPath = file.FullName;
+                        fileInRecords.Name = file.Name;
+                    }
+                }));
             }
             else if (string.IsNullOrEmpty(Path.GetExtension(e.FullPath)))
             {
