@@ -634,8 +634,10 @@ namespace Ixtelin.Evnelia.ViewModel.Community
                             }
                         }
                     }
-                    catch
-                    { }
+                    catch (Exception ex)
+                    {
+                        UtilityHelper.PrintLog(string.Format("[VMScreenshot] [_fsWatcher_Created] load folder images failed.\r\n{0}", ex), null, true);
+                    }
                 });
             }
         }

@@ -540,8 +540,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                                 }
                             }
                         }
-                        catch
-                        { }
+                        catch (Exception ex)
+                        {
+                            UtilityHelper.PrintLog(string.Format("[VMRecording]: Load folder images failed: {0}{1}", ex.Message, ex.StackTrace));
+                        }
                     }
                 });
 
