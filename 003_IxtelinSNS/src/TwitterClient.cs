@@ -197,8 +197,8 @@ namespace Ixtelin.SNS
                 // "…?oauth_token=abc&oauth_verifier=xyz" splits into "…?oauth_token=abc" and
                 // "oauth_verifier=xyz", and the text after each '=' gives "abc" and "xyz".
                 string[] tempResult = url.Split('&');
-                _oauthToken = tempResult[0].Split('=')[1];
-                _oauthVerifier = tempResult[1].Split('=')[1];
+                _oauthToken = tempResult[0].Split(new[] { '=' }, 2)[1];
+                _oauthVerifier = tempResult[1].Split(new[] { '=' }, 2)[1];
                 // Exceptions from the access-token exchange are not caught here and reach the
                 // caller.
                 await GetAccessToken();
