@@ -521,6 +521,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelGetMetaFileInfoTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -542,7 +543,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelGetMetaFileInfoTokenSource.Cancel();
+                        var tokenSource = TaskCancelGetMetaFileInfoTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -586,6 +591,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelGetChildMetaFilesInfoTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -608,7 +614,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelGetChildMetaFilesInfoTokenSource.Cancel();
+                        var tokenSource = TaskCancelGetChildMetaFilesInfoTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -684,6 +694,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelUploadFileTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -705,7 +716,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelUploadFileTokenSource.Cancel();
+                        var tokenSource = TaskCancelUploadFileTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -781,6 +796,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelUploadDirectoryTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -802,7 +818,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelUploadDirectoryTokenSource.Cancel();
+                        var tokenSource = TaskCancelUploadDirectoryTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -878,6 +898,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelDownloadFileTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -899,7 +920,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelDownloadFileTokenSource.Cancel();
+                        var tokenSource = TaskCancelDownloadFileTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -1044,6 +1069,7 @@ namespace Ixtelin.CloudDrive
             }
             catch (Exception ex)
             {
+                TaskCancelDeleteFileTokenSource = null;
                 Log("leave DeleteFileAsync Exception {0}", ex.Message);
                 return new DeleteFileResult(CustomErrorCodeEnum.Exception, 0, null, ex);
             }
@@ -1060,7 +1086,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelDeleteFileTokenSource.Cancel();
+                        var tokenSource = TaskCancelDeleteFileTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
