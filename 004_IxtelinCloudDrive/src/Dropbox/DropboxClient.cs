@@ -500,8 +500,9 @@ namespace Ixtelin.CloudDrive.Dropbox
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                return ErrorResponse(ex);
             }
 
             //上传子目录
@@ -519,8 +520,9 @@ namespace Ixtelin.CloudDrive.Dropbox
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                return ErrorResponse(ex);
             }
 
             return response;
@@ -1209,10 +1211,13 @@ namespace Ixtelin.CloudDrive.Dropbox
                     Log("GetFileContinueTask write finish");
                 };
                 var response = await ExecuteTaskAsync(request, ApiContentBaseUrl, tokenSource);
+                int maxRetry = 5;
+                int currentRetry = 0;
                 while (!RestSharpHelper.IsSuccess(response)
                     && (response.ResponseStatus != ResponseStatus.Aborted)
                     && (response.ResponseStatus != ResponseStatus.Completed)
-                    && totalLength > 0)
+                    && totalLength > 0
+                    && currentRetry++ < maxRetry)
                 {
                     Log("GetFileContinueTask occur an error, retry...");
 
