@@ -48,6 +48,16 @@ namespace Ixtelin.Evnelia.Tests.Sns
         }
 
         [Fact]
+        public async Task SignsInWithAnAppKeyHoldingPlusAndEqualsSigns()
+        {
+            Twitter.RegisterApp("key+app=", SnsFixture.TwitterSecret);
+            var client = new TwitterClient("hank", "key+app=", SnsFixture.TwitterSecret);
+
+            Uri callback = await SnsFixture.FollowAsync(await client.GetLoginUriAsync());
+            Assert.True(await client.AnalyseLoginResultAsync(callback));
+        }
+
+        [Fact]
         public async Task AFailedRequestTokenGivesNoLoginUriAndClearsTheTokens()
         {
             await SignedInAsync("carol");
