@@ -93,6 +93,22 @@ namespace Ixtelin.Evnelia.Tests.CloudDrive
 
         [Theory]
         [MemberData(nameof(Drives))]
+        public void ASecondBackupWithoutAwaitReplacesTheFirst(string drive)
+        {
+            var client = fixture.Client(drive);
+            var game = NewGame();
+            var cloudDir = CloudDriveFixture.SavesFolder(drive) + game;
+            Assert.Equal(CustomErrorCodeEnum.OK, client.UploadDirectory(cloudDir, fixture.MakeDirectory(game + ".xml", 100)).CustomErrorCode);
+
+            var second = fixture.MakeDirectory(game + ".xml", 500);
+            Assert.Equal(CustomErrorCodeEnum.OK, client.UploadDirectory(cloudDir, second).CustomErrorCode);
+            var dirBack = Path.Combine(fixture.NewFolder(), game);
+            Assert.Equal(CustomErrorCodeEnum.OK, client.DownloadDirectory(cloudDir, dirBack).CustomErrorCode);
+            AssertSameFiles(second, dirBack);
+        }
+
+        [Theory]
+        [MemberData(nameof(Drives))]
         public async Task MissingFileAndFolderAreNotFound(string drive)
         {
             var client = fixture.Client(drive);
