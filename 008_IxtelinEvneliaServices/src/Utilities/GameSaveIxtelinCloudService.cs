@@ -171,6 +171,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
             try
             {
                 bool find = false;
+                string strConfigs = null;
                 lock (_configCollection)
                 {
                     for (int i = 0; i < _configCollection.Count; i++)
@@ -182,11 +183,13 @@ namespace Ixtelin.Evnelia.Services.Utilities
                             break;
                         }
                     }
+
+                    if (find)
+                        strConfigs = XmlHelper.Serialize(_configCollection);
                 }
 
                 if (find)
                 {
-                    string strConfigs = XmlHelper.Serialize(_configCollection);
                     await IxtelinCloudService.Default.WriteSettingAsync(GetIxtelinCloudKey(), strConfigs);
                 }
                 return true;
