@@ -51,6 +51,7 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             var registry = Assert.Single(GameSaveSyncService.GetGameRegistryInfo("Test Game (Steam)"));
             Assert.Equal("HKEY_CURRENT_USER\\Software\\TestGame", registry.ToString());
             Assert.Empty(GameSaveSyncService.GetGameLocalSavesPath("Unknown Game"));
+            Assert.Equal("%APPDATA%", Assert.Single(GameSaveSyncService.GetGameLocalSavesPath("Other Game")).SpecialPath);
         }
 
         [Fact]
