@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Ixtelin.Evnelia.Model.Utilities;
+using Ixtelin.Evnelia.Services;
 using Ixtelin.Evnelia.Services.System;
 using Ixtelin.Evnelia.Services.Utilities;
 using Ixtelin.Storage;
@@ -52,6 +53,13 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             Assert.Equal("HKEY_CURRENT_USER\\Software\\TestGame", registry.ToString());
             Assert.Empty(GameSaveSyncService.GetGameLocalSavesPath("Unknown Game"));
             Assert.Equal("%APPDATA%", Assert.Single(GameSaveSyncService.GetGameLocalSavesPath("Other Game")).SpecialPath);
+        }
+
+        [Fact]
+        public void ASaveTimeLongAfterTheOtherComparesAsNewer()
+        {
+            DateTime? saved = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(1, saved.DateTimeCompare(DateTime.MinValue));
         }
 
         [Fact]
