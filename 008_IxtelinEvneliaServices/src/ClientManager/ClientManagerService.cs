@@ -985,6 +985,7 @@ namespace Ixtelin.Evnelia.Services.ClientManager
                 byte[] retVal = null;
                 await Task.Run(delegate
                 {
+                    using (md5)
                     using (FileStream file = new FileStream(fileName, FileMode.Open))
                     {
                         retVal = md5.ComputeHash(file);
