@@ -319,6 +319,7 @@ namespace Ixtelin.Evnelia.Model.VR
             {
                 return products;
             }
+            lock (_configLock)
             try
             {
                 XDocument doc = LoadDBFile(dbPath);
@@ -455,6 +456,8 @@ namespace Ixtelin.Evnelia.Model.VR
 
         public void Delete2(String dbPath)
         {
+            lock (_configLock)
+            {
             if (!File.Exists(dbPath))
             {
                 CreateEmptyDBFile(dbPath);
@@ -470,6 +473,7 @@ namespace Ixtelin.Evnelia.Model.VR
                 }
             }
             SaveDBFile(doc, dbPath);
+            }
         }
 
         private static XDocument LoadDBFile(string path)
