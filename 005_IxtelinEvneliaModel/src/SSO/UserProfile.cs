@@ -2,7 +2,7 @@
  * Keeps one account holder's profile as a set of independent properties. Each setter stores a
  * value and calls RaisePropertyChanged with the property's name, but only when the new value
  * differs from the stored one. No setter checks ranges, so a month of 13 is stored as given, and
- * Age is set on its own rather than worked out from the birth fields. Clone returns a shallow copy
+ * Age is set on its own rather than worked out from the birth fields. Clone returns a new profile
  * that carries every field.
  */
 using System;
@@ -295,10 +295,26 @@ namespace Ixtelin.Evnelia.Model.SSO
 
         public UserProfile Clone()
         {
-            // MemberwiseClone copies every instance field, base-class fields included, without
-            // running the constructor or raising PropertyChanged. Setting a property on the copy
-            // replaces only the copy's field, so the original is untouched.
-            return (UserProfile)this.MemberwiseClone();
+            // Copies every field of the profile without raising PropertyChanged. A new instance
+            // starts with no listeners, so setting a property on the copy leaves the original and
+            // its listeners untouched.
+            return new UserProfile
+            {
+                _id = _id,
+                _firstName = _firstName,
+                _lastName = _lastName,
+                _nickname = _nickname,
+                _loginId = _loginId,
+                _birthYear = _birthYear,
+                _birthMonth = _birthMonth,
+                _birthDay = _birthDay,
+                _age = _age,
+                _gender = _gender,
+                _language = _language,
+                _country = _country,
+                _city = _city,
+                _aboutMe = _aboutMe
+            };
         }
 
         /// <summary>
