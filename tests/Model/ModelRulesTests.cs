@@ -5,6 +5,7 @@ using System.Text;
 using Ixtelin.Emily.Common;
 using Ixtelin.Evnelia.Model.Gamecast;
 using Ixtelin.Evnelia.Model.System;
+using Ixtelin.Evnelia.Model.Utilities;
 using Xunit;
 
 namespace Ixtelin.Evnelia.Tests.Model
@@ -53,6 +54,17 @@ namespace Ixtelin.Evnelia.Tests.Model
             Assert.NotSame(config, clone);
             Assert.Equal(config, clone);
             Assert.Equal(config.LatestAvroUploadTimeUtc, clone.LatestAvroUploadTimeUtc);
+        }
+
+        [Fact]
+        public void SyncInfoWithoutTimesReadsBackItsOwnText()
+        {
+            var info = new GameSaveSyncInfo("u1", "Space", null, "now", null, "UTC", 10, "md5");
+            var back = new GameSaveSyncInfo(info.ToString());
+
+            Assert.Null(back.FileLastModifyTimeUTC);
+            Assert.Null(back.SyncedSavesTime);
+            Assert.Equal("Space", back.GameName);
         }
     }
 }

@@ -57,6 +57,18 @@ namespace Ixtelin.Evnelia.Tests.Model
         }
 
         [Fact]
+        public void PreparingAProductWithoutDependenciesDropsEarlierOnes()
+        {
+            var wrapper = new VRProductWrapper(NewProduct(7, "Space", VRProductStatuses.Installed));
+            var withDependency = new Product { ID = 7, Cover = new ProductCover(), Package = new ProductPackage { Dependencies = new List<Dependency> { new Dependency { ID = 1 } } } };
+            wrapper.PrepareInstallation(withDependency);
+            Assert.Single(wrapper.RequiredDependencies);
+
+            wrapper.PrepareInstallation(new Product { ID = 7, Cover = new ProductCover(), Package = new ProductPackage() });
+            Assert.Null(wrapper.RequiredDependencies);
+        }
+
+        [Fact]
         public void NewProductFolderNamesAreUniqueAndValid()
         {
             var library = new VRLibraryWrapper(new VRLibrary { ID = 1, Path = _dir });
