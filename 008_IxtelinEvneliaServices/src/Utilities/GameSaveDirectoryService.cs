@@ -135,27 +135,27 @@ namespace Ixtelin.Evnelia.Services.Utilities
 
         public static string GetGameTempDirectory(GameSave game)
         {
-            string text = null;
+            string tempDirectory = null;
             try
             {
                 foreach (GameSavePathInfo item in game.GameSavesPath)
                 {
                     if (Directory.Exists(item.AbsoluteSpecialPath))
                     {
-                        text = item.AbsoluteSpecialPath;
+                        tempDirectory = item.AbsoluteSpecialPath;
                         break;
                     }
                 }
-                if (text == null)
+                if (tempDirectory == null)
                 {
-                    text = ConstantResource.GameSaveSyncDirectory;
+                    tempDirectory = ConstantResource.GameSaveSyncDirectory;
                 }
-                text = Path.Combine(text, string.Format("{0}_Temp", game.ConverterName));
+                tempDirectory = Path.Combine(tempDirectory, string.Format("{0}_Temp", game.ConverterName));
             }
             catch (Exception)
             {
             }
-            return text;
+            return tempDirectory;
         }
 
         public static async Task<string> GetGameTempDirectoryAsync(GameSave game)
@@ -241,8 +241,8 @@ namespace Ixtelin.Evnelia.Services.Utilities
                         {
                             if (item.Exists)
                             {
-                                string text = item.FullName.Substring(folderpath.Length);
-                                if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(text.TrimStart('/', '\\'), excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(text.TrimStart('/', '\\'), defineFiles)) && !IsFilterFiles(text.TrimStart('/', '\\')))
+                                string relativePath = item.FullName.Substring(folderpath.Length);
+                                if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(relativePath.TrimStart('/', '\\'), excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(relativePath.TrimStart('/', '\\'), defineFiles)) && !IsFilterFiles(relativePath.TrimStart('/', '\\')))
                                 {
                                     num += item.Length;
                                 }
@@ -355,8 +355,8 @@ namespace Ixtelin.Evnelia.Services.Utilities
                 {
                     foreach (FileInfo item in GetAllFileInfos(new DirectoryInfo(folderpath)))
                     {
-                        string text = item.FullName.Substring(folderpath.Length);
-                        if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(text.TrimStart('/', '\\'), excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(text.TrimStart('/', '\\'), defineFiles)) && !IsFilterFiles(text.TrimStart('/', '\\')))
+                        string relativePath = item.FullName.Substring(folderpath.Length);
+                        if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(relativePath.TrimStart('/', '\\'), excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(relativePath.TrimStart('/', '\\'), defineFiles)) && !IsFilterFiles(relativePath.TrimStart('/', '\\')))
                         {
                             DateTime? dateTime = null;
                             if (!dateTime.HasValue || dateTime < item.LastWriteTimeUtc)
@@ -398,31 +398,31 @@ namespace Ixtelin.Evnelia.Services.Utilities
                             if (Directory.Exists(item.FullPath))
                             {
                                 long ticks = DateTime.Now.Ticks;
-                                string text = Path.Combine(path2, ticks.ToString());
-                                while (Directory.Exists(text))
+                                string saveFolder = Path.Combine(path2, ticks.ToString());
+                                while (Directory.Exists(saveFolder))
                                 {
-                                    text = Path.Combine(path2, (++ticks).ToString());
+                                    saveFolder = Path.Combine(path2, (++ticks).ToString());
                                 }
-                                Directory.CreateDirectory(text);
-                                if (!DeepCopy(new DirectoryInfo(item.FullPath), new DirectoryInfo(text), item.DefinedFiles, item.ExcludedFiles))
+                                Directory.CreateDirectory(saveFolder);
+                                if (!DeepCopy(new DirectoryInfo(item.FullPath), new DirectoryInfo(saveFolder), item.DefinedFiles, item.ExcludedFiles))
                                 {
                                     UtilityHelper.PrintLog($"Local copy error: {currentGame.game.GameName}", null, false);
                                     return string.Empty;
                                 }
-                                XmlHelper.Serialize(Path.Combine(text, "CloudSavePath.txt"), item);
+                                XmlHelper.Serialize(Path.Combine(saveFolder, "CloudSavePath.txt"), item);
                             }
                         }
                         if (currentGame.game.GameRegistyPath != null)
                         {
-                            string text2 = Path.Combine(path2, "registry");
-                            if (!Directory.Exists(text2))
+                            string registryFolder = Path.Combine(path2, "registry");
+                            if (!Directory.Exists(registryFolder))
                             {
-                                Directory.CreateDirectory(text2);
+                                Directory.CreateDirectory(registryFolder);
                             }
                             foreach (GameSaveRegInfo item2 in currentGame.game.GameRegistyPath)
                             {
-                                string text3 = Path.Combine(text2, $"{DateTime.Now.Ticks.ToString()}.reg");
-                                RegistryService.ExportResstry(item2.ToString(), text3);
+                                string registryFile = Path.Combine(registryFolder, $"{DateTime.Now.Ticks.ToString()}.reg");
+                                RegistryService.ExportResstry(item2.ToString(), registryFile);
                                 Task.Delay(2000).Wait();
                             }
                         }
@@ -457,9 +457,9 @@ namespace Ixtelin.Evnelia.Services.Utilities
             {
                 try
                 {
-                    string text = Path.Combine(tempPath, $"{game.ConverterName}.zip");
-                    ZipFile.ExtractToDirectory(text, tempPath);
-                    File.Delete(text);
+                    string zipPath = Path.Combine(tempPath, $"{game.ConverterName}.zip");
+                    ZipFile.ExtractToDirectory(zipPath, tempPath);
+                    File.Delete(zipPath);
                     DirectoryInfo tempPathInfo = new DirectoryInfo(tempPath);
                     IEnumerable<DirectoryInfo> enumerable = tempPathInfo.EnumerateDirectories();
                     foreach (DirectoryInfo item in enumerable)
@@ -663,24 +663,24 @@ namespace Ixtelin.Evnelia.Services.Utilities
                 }
                 foreach (FileInfo allFileInfo in GetAllFileInfos(source))
                 {
-                    string text = allFileInfo.FullName.Substring(source.FullName.Length);
-                    if ((!string.IsNullOrEmpty(excludeFiles) && IsExcludedFiles(text.TrimStart('/', '\\'), excludeFiles)) || (!string.IsNullOrEmpty(defineFiles) && !IsDefinedFiles(text.TrimStart('/', '\\'), defineFiles)) || IsFilterFiles(text.TrimStart('/', '\\')))
+                    string relativePath = allFileInfo.FullName.Substring(source.FullName.Length);
+                    if ((!string.IsNullOrEmpty(excludeFiles) && IsExcludedFiles(relativePath.TrimStart('/', '\\'), excludeFiles)) || (!string.IsNullOrEmpty(defineFiles) && !IsDefinedFiles(relativePath.TrimStart('/', '\\'), defineFiles)) || IsFilterFiles(relativePath.TrimStart('/', '\\')))
                     {
                         continue;
                     }
-                    string text2 = target.FullName + text;
-                    string fullName = text2.Substring(0, text2.LastIndexOf(allFileInfo.Name));
+                    string targetPath = target.FullName + relativePath;
+                    string fullName = targetPath.Substring(0, targetPath.LastIndexOf(allFileInfo.Name));
                     if (!Directory.Exists(fullName))
                     {
                         Directory.CreateDirectory(fullName);
                     }
                     try
                     {
-                        allFileInfo.CopyTo(text2, overwrite: true);
+                        allFileInfo.CopyTo(targetPath, overwrite: true);
                     }
                     catch
                     {
-                        UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "[GameSaves] DeepCopyAsync|copy file error: " + text2, null, true);
+                        UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "[GameSaves] DeepCopyAsync|copy file error: " + targetPath, null, true);
                     }
                 }
                 return true;
@@ -700,16 +700,16 @@ namespace Ixtelin.Evnelia.Services.Utilities
                 {
                     foreach (FileInfo allFileInfo in GetAllFileInfos(source))
                     {
-                        string text = allFileInfo.FullName.Substring(source.FullName.Length);
-                        if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(text.TrimStart('/', '\\'), excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(text.TrimStart('/', '\\'), defineFiles)) && !IsFilterFiles(text.TrimStart('/', '\\')))
+                        string relativePath = allFileInfo.FullName.Substring(source.FullName.Length);
+                        if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(relativePath.TrimStart('/', '\\'), excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(relativePath.TrimStart('/', '\\'), defineFiles)) && !IsFilterFiles(relativePath.TrimStart('/', '\\')))
                         {
-                            string text2 = target.FullName + text;
-                            string fullName = text2.Substring(0, text2.LastIndexOf(allFileInfo.Name));
+                            string targetPath = target.FullName + relativePath;
+                            string fullName = targetPath.Substring(0, targetPath.LastIndexOf(allFileInfo.Name));
                             if (!Directory.Exists(fullName))
                             {
                                 Directory.CreateDirectory(fullName);
                             }
-                            allFileInfo.CopyTo(text2, overwrite: true);
+                            allFileInfo.CopyTo(targetPath, overwrite: true);
                         }
                     }
                 }
@@ -880,8 +880,8 @@ namespace Ixtelin.Evnelia.Services.Utilities
             {
                 if (item.Exists)
                 {
-                    string text = item.FullName.Substring(rootPath.Length).TrimStart('/', '\\');
-                    if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(text, excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(text, defineFiles)) && !IsFilterFiles(text))
+                    string relativePath = item.FullName.Substring(rootPath.Length).TrimStart('/', '\\');
+                    if ((string.IsNullOrEmpty(excludeFiles) || !IsExcludedFiles(relativePath, excludeFiles)) && (string.IsNullOrEmpty(defineFiles) || IsDefinedFiles(relativePath, defineFiles)) && !IsFilterFiles(relativePath))
                     {
                         num += item.Length;
                     }
