@@ -91,12 +91,15 @@ namespace Ixtelin.CloudDrive
 
         private bool EnterTask()
         {
-            if(_asyncEvent.IsSet == true)
+            lock (_asyncLock)
             {
-                _asyncEvent.Reset();
-                return true;
+                if(_asyncEvent.IsSet == true)
+                {
+                    _asyncEvent.Reset();
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
 
         private void LeaveTask()
@@ -309,10 +312,16 @@ namespace Ixtelin.CloudDrive
             Log("enter Login");
             if (EnterTask() == true)
             {
-                var result = InnerLogin();
-                LeaveTask();
-                Log("leave Login success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
-                return result;
+                try
+                {
+                    var result = InnerLogin();
+                    Log("leave Login success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
+                    return result;
+                }
+                finally
+                {
+                    LeaveTask();
+                }
             }
             else
             {
@@ -326,10 +335,16 @@ namespace Ixtelin.CloudDrive
             Log("enter LoginAsync");
             if (EnterTask() == true)
             {
-                var result = await InnerLoginAsync();
-                LeaveTask();
-                Log("leave LoginAsync success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
-                return result;
+                try
+                {
+                    var result = await InnerLoginAsync();
+                    Log("leave LoginAsync success {0} {1}", result.CustomErrorCode.ToString(), ((HttpStatusCode)result.HttpErrorCode).ToString());
+                    return result;
+                }
+                finally
+                {
+                    LeaveTask();
+                }
             }
             else
             {
@@ -404,6 +419,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelGetAccountInfoTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -425,7 +441,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelGetAccountInfoTokenSource.Cancel();
+                        var tokenSource = TaskCancelGetAccountInfoTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -501,6 +521,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelGetMetaFileInfoTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -522,7 +543,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelGetMetaFileInfoTokenSource.Cancel();
+                        var tokenSource = TaskCancelGetMetaFileInfoTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -566,6 +591,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelGetChildMetaFilesInfoTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -588,7 +614,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelGetChildMetaFilesInfoTokenSource.Cancel();
+                        var tokenSource = TaskCancelGetChildMetaFilesInfoTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -664,6 +694,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelUploadFileTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -685,7 +716,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelUploadFileTokenSource.Cancel();
+                        var tokenSource = TaskCancelUploadFileTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -761,6 +796,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelUploadDirectoryTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -782,7 +818,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelUploadDirectoryTokenSource.Cancel();
+                        var tokenSource = TaskCancelUploadDirectoryTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -858,6 +898,7 @@ namespace Ixtelin.CloudDrive
                 }
                 finally
                 {
+                    TaskCancelDownloadFileTokenSource = null;
                     LeaveTask();
                 }
             }
@@ -879,7 +920,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelDownloadFileTokenSource.Cancel();
+                        var tokenSource = TaskCancelDownloadFileTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {
@@ -1024,6 +1069,7 @@ namespace Ixtelin.CloudDrive
             }
             catch (Exception ex)
             {
+                TaskCancelDeleteFileTokenSource = null;
                 Log("leave DeleteFileAsync Exception {0}", ex.Message);
                 return new DeleteFileResult(CustomErrorCodeEnum.Exception, 0, null, ex);
             }
@@ -1040,7 +1086,11 @@ namespace Ixtelin.CloudDrive
                 {
                     if (delayCount == 0)
                     {
-                        TaskCancelDeleteFileTokenSource.Cancel();
+                        var tokenSource = TaskCancelDeleteFileTokenSource;
+                        if (tokenSource != null)
+                        {
+                            tokenSource.Cancel();
+                        }
                     }
                     else
                     {

@@ -319,6 +319,7 @@ namespace Ixtelin.Evnelia.Model.VR
             {
                 return products;
             }
+            lock (_configLock)
             try
             {
                 XDocument doc = LoadDBFile(dbPath);
@@ -397,6 +398,8 @@ namespace Ixtelin.Evnelia.Model.VR
 
         public void Save2(String dbPath)
         {
+            lock (_configLock)
+            {
             if (!File.Exists(dbPath))
             {
                 CreateEmptyDBFile(dbPath);
@@ -436,6 +439,7 @@ namespace Ixtelin.Evnelia.Model.VR
             }
             docEle.Add(element);
             SaveDBFile(doc, dbPath);
+            }
         }
 
         public override void Delete()
@@ -452,6 +456,8 @@ namespace Ixtelin.Evnelia.Model.VR
 
         public void Delete2(String dbPath)
         {
+            lock (_configLock)
+            {
             if (!File.Exists(dbPath))
             {
                 CreateEmptyDBFile(dbPath);
@@ -467,6 +473,7 @@ namespace Ixtelin.Evnelia.Model.VR
                 }
             }
             SaveDBFile(doc, dbPath);
+            }
         }
 
         private static XDocument LoadDBFile(string path)

@@ -241,11 +241,13 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 if (orientation == Orientation.Horizontal)
                 {
                     tracker.Width = trackerSize;
+                    tracker.ClearValue(FrameworkElement.HeightProperty);
                     sprite.Location = new Point(startOffset, Double.NaN);
                 }
                 else
                 {
                     tracker.Height = trackerSize;
+                    tracker.ClearValue(FrameworkElement.WidthProperty);
                     sprite.Location = new Point(Double.NaN, startOffset);
                 }
             }
@@ -266,6 +268,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 if (orientation == Orientation.Horizontal)
                 {
                     this._part_Indicator.Width = 1;
+                    this._part_Indicator.ClearValue(FrameworkElement.HeightProperty);
                     sprite.ScaleX = rect.Width;
                     sprite.ScaleY = 1;
                     sprite.Location = new Point(rect.Left, 0);
@@ -277,6 +280,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
                 else
                 {
                     this._part_Indicator.Height = 1;
+                    this._part_Indicator.ClearValue(FrameworkElement.WidthProperty);
                     sprite.ScaleX = 1;
                     sprite.ScaleY = rect.Height;
                     sprite.Location = new Point(0, rect.Top);

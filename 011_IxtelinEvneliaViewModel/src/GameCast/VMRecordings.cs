@@ -321,7 +321,10 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         RecentRecordings.Add(file);
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    UtilityHelper.PrintLog(string.Format("[VMRecording]: LoadRecords failed: {0}{1}", ex.Message, ex.StackTrace));
+                }
 
             }));
 
@@ -396,8 +399,8 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
         private bool IsValidFilePath(string filePath)
         {
-            string videoSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Videos";
-            string imageSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Screenshots";
+            string videoSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Videos";
+            string imageSavePath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Screenshots";
             if (filePath.StartsWith(videoSavePath) || filePath.StartsWith(imageSavePath))
             {
                 return true;
@@ -416,7 +419,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
             string ext = System.IO.Path.GetExtension(e.FullPath).ToLower();
             string rootPath = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory;
-            bool isVideo = e.FullPath.Contains(rootPath.Trim(new char[] { '\\' }) + "\\" + "Videos");
+            bool isVideo = e.FullPath.Contains(rootPath.TrimEnd(new char[] { '\\' }) + "\\" + "Videos");
             if (!isVideo && imageExtension.Contains(ext))
             {
                 await WaitFileAccessable(e.FullPath);
@@ -495,7 +498,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         {
                             foreach (var file in MediaFileService.GetVideoFiles(e.FullPath, videoExtension))
                             {
-                                if (!SystemFileHelper.CheckFileIsInUse(e.FullPath) && !RecentRecordings.Any(f => f.FullPath == file.FullPath))
+                                if (!SystemFileHelper.CheckFileIsInUse(file.FullPath))
                                 {
                                     VideoFileInfo vf = new VideoFileInfo()
                                     {
@@ -505,15 +508,20 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                                         FullPath = file.FullPath,
                                     };
 
+                                    vf.PreviewUriSource = string.Format("{0}\\{1}.png", System.IO.Path.GetDirectoryName(vf.FullPath), System.IO.Path.GetFileNameWithoutExtension(vf.FullPath));
+
                                     DispatcherHelper.InvokeAsync(new Action(() =>
                                     {
-                                        RecentRecordings.Add(vf);
+                                        if (!RecentRecordings.Any(f => f.FullPath == vf.FullPath))
+                                            RecentRecordings.Add(vf);
                                     }));
                                 }
                             }
                         }
-                        catch
-                        { }
+                        catch (Exception ex)
+                        {
+                            UtilityHelper.PrintLog(string.Format("[VMRecording]: Load folder videos failed: {0}{1}", ex.Message, ex.StackTrace));
+                        }
                     }
                     else
                     {
@@ -522,17 +530,20 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             foreach (var file in MediaFileService.GetImageFiles(e.FullPath))
                             {
                                 string extension = System.IO.Path.GetExtension(file.FullPath).ToLower();
-                                if (imageExtension.Contains(extension) && !RecentRecordings.Any(f => f.FullPath == file.FullPath))
+                                if (imageExtension.Contains(extension))
                                 {
                                     DispatcherHelper.InvokeAsync(new Action(() =>
                                     {
-                                        RecentRecordings.Add(file);
+                                        if (!RecentRecordings.Any(f => f.FullPath == file.FullPath))
+                                            RecentRecordings.Add(file);
                                     }));
                                 }
                             }
                         }
-                        catch
-                        { }
+                        catch (Exception ex)
+                        {
+                            UtilityHelper.PrintLog(string.Format("[VMRecording]: Load folder images failed: {0}{1}", ex.Message, ex.StackTrace));
+                        }
                     }
                 });
 
@@ -556,7 +567,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                         RecentRecordings.Remove(removeObj);
                         var directory = System.IO.Path.GetDirectoryName(removeObj.FullPath);
 
-                        var videoRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Videos" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
+                        var videoRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Videos" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
                         if (!RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == directory)
                             && !RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == videoRootDir))
                         {
@@ -580,7 +591,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                             RecentRecordings.Remove(removeObj);
                             var directory = System.IO.Path.GetDirectoryName(removeObj.FullPath);
 
-                            var imageRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.Trim(new char[] { '\\' }) + "\\" + "Screenshots" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
+                            var imageRootDir = FPSConfigManager.AllConfig.CaptureConfig.SaveDirectory.TrimEnd(new char[] { '\\' }) + "\\" + "Screenshots" + "\\" + new DirectoryInfo(System.IO.Path.GetDirectoryName(removeObj.FullPath)).Name;
 
                             if (!RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == directory)
                                 && !RecentRecordings.Any(f => System.IO.Path.GetDirectoryName(f.FullPath) == imageRootDir))
@@ -599,7 +610,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
                         for (int i = RecentRecordings.Count - 1; i >= 0; i--)
                         {
-                            if (!string.IsNullOrEmpty(RecentRecordings[i].FullPath) && (RecentRecordings[i].FullPath).Contains(newDir.FullName))
+                            if (!string.IsNullOrEmpty(RecentRecordings[i].FullPath) && (RecentRecordings[i].FullPath).StartsWith(newDir.FullName.TrimEnd('\\') + "\\"))
                             {
                                 RecentRecordings.Remove(RecentRecordings[i]);
                             }
@@ -634,13 +645,16 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
 
             if (SystemFileHelper.CheckFileIsImage(e.FullPath))
             {
-                var fileInRecords = RecentRecordings.FirstOrDefault(f => f.FullPath == e.OldFullPath);
-                if (null != fileInRecords)
+                DispatcherHelper.InvokeAsync(new Action(() =>
                 {
-                    FileInfo file = new FileInfo(e.FullPath);
-                    fileInRecords.FullPath = file.FullName;
-                    fileInRecords.Name = file.Name;
-                }
+                    var fileInRecords = RecentRecordings.FirstOrDefault(f => f.FullPath == e.OldFullPath);
+                    if (null != fileInRecords)
+                    {
+                        FileInfo file = new FileInfo(e.FullPath);
+                        fileInRecords.FullPath = file.FullName;
+                        fileInRecords.Name = file.Name;
+                    }
+                }));
             }
             else if (string.IsNullOrEmpty(Path.GetExtension(e.FullPath)))
             {
@@ -651,16 +665,16 @@ namespace Ixtelin.Evnelia.ViewModel.GameCast
                 {
                     RecordingsFilters.Remove(new DirectoryInfo(e.OldFullPath).Name);
                     RecordingsFilters.Add(newDir.Name);
-                }));
 
-                foreach (var item in RecentRecordings)
-                {
-                    if (item.DirectoryName == oldDir.Name)
+                    foreach (var item in RecentRecordings)
                     {
-                        item.DirectoryName = newDir.Name;
-                        item.FullPath = string.Format(@"{0}\{1}", newDir.FullName, item.Name);
+                        if (item.DirectoryName == oldDir.Name && string.Equals(Path.GetDirectoryName(item.FullPath), oldDir.FullName.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase))
+                        {
+                            item.DirectoryName = newDir.Name;
+                            item.FullPath = string.Format(@"{0}\{1}", newDir.FullName, item.Name);
+                        }
                     }
-                }
+                }));
             }
         }
         #endregion File create & delete monitor

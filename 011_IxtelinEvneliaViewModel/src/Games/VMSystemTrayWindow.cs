@@ -126,6 +126,10 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     result = await _gameBox.StartRestoreAsync(isShowMainWindow : true, isActivateMainWindow : true, isViaSystrayWindow : true);
                 }
             }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMSystemTrayWindow] Restore failed.\r\n{0}", ex));
+            }
             finally
             {
                 _boostOrRestoreBusy = false;
@@ -201,6 +205,10 @@ namespace Ixtelin.Evnelia.ViewModel.Games
                     //激活状态启动
                     result = await _gameBox.StartBoostAsync(isShowMainWindow: true, isActivateMainWindow: true, isViaSystrayWindow: true);
                 }
+            }
+            catch (Exception ex)
+            {
+                UtilityHelper.PrintLog(string.Format("[VMSystemTrayWindow] Boost failed.\r\n{0}", ex));
             }
             finally
             {
@@ -564,7 +572,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToBoosting());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToBoosting(); });
             }
         }
 
@@ -572,7 +580,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToBoosted());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToBoosted(); });
             }
         }
 
@@ -580,7 +588,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToRestored());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToRestored(); });
             }
         }
 
@@ -588,7 +596,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToRestoring());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToRestoring(); });
             }
         }
 
@@ -596,7 +604,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToLoading());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToLoading(); });
             }
         }
 
@@ -604,7 +612,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.StateToLoaded());
+                ViewBeginInvoke(() => { if (_view != null) _view.StateToLoaded(); });
             }
         }
 
@@ -612,7 +620,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if(_view != null)
             {
-                ViewBeginInvoke(() => _view.RefreshGamesView());
+                ViewBeginInvoke(() => { if (_view != null) _view.RefreshGamesView(); });
             }
         }
 
@@ -620,7 +628,7 @@ namespace Ixtelin.Evnelia.ViewModel.Games
         {
             if (_view != null)
             {
-                ViewBeginInvoke(() => _view.ViewHide());
+                ViewBeginInvoke(() => { if (_view != null) _view.ViewHide(); });
             }
         }
 

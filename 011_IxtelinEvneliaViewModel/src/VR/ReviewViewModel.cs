@@ -12,7 +12,7 @@ namespace Ixtelin.Evnelia.ViewModel.VR
 
     public class ReviewViewModel : BaseViewModel
     {
-        public ReviewViewModel() : this(null)
+        public ReviewViewModel()
         { }
 
         public ReviewViewModel(Review review)
@@ -131,7 +131,10 @@ namespace Ixtelin.Evnelia.ViewModel.VR
                                 comment.User.NickName = user.NickName;
                                 comment.User.Avatar = UserHelper.GetLocalUserAvatarPath();
                             }
-                            comment.User.NickName = UserHelper.GetUserDisplayName(comment.User);
+                            if (comment.User != null)
+                            {
+                                comment.User.NickName = UserHelper.GetUserDisplayName(comment.User);
+                            }
                             _comments.Add(new CommentViewModel(comment));
                         }
                     }
