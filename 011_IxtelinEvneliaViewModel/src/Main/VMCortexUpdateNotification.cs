@@ -108,18 +108,7 @@ namespace Ixtelin.Evnelia.ViewModel.Main
 
                 // Stop the auto-close timer before raising Closed, so the timer callback does not
                 // raise Closed a second time after the user has dismissed the popup.
-                System.Threading.Timer closeTimer;
-                bool closedByTimer;
-                lock (_closeTimerLock)
-                {
-                    closeTimer = _closeTimer;
-                    _closeTimer = null;
-                    closedByTimer = _closedByTimer;
-                }
-                if (closeTimer != null)
-                {
-                    closeTimer.Dispose();
-                }
+                bool closedByTimer = StopCloseTimer();
 
                 // Closed is raised before the config save, so the popup goes away at once while
                 // the version is still being written.
@@ -151,6 +140,27 @@ namespace Ixtelin.Evnelia.ViewModel.Main
             {
                 SetIsDuringClose(false);
             }
+        }
+
+        /// <summary>
+        /// Takes the auto-close timer out under its lock and disposes it; true when the timer's
+        /// callback has already raised Closed.
+        /// </summary>
+        private bool StopCloseTimer()
+        {
+            System.Threading.Timer closeTimer;
+            bool closedByTimer;
+            lock (_closeTimerLock)
+            {
+                closeTimer = _closeTimer;
+                _closeTimer = null;
+                closedByTimer = _closedByTimer;
+            }
+            if (closeTimer != null)
+            {
+                closeTimer.Dispose();
+            }
+            return closedByTimer;
         }
 
         private bool CanClose()
@@ -202,18 +212,7 @@ namespace Ixtelin.Evnelia.ViewModel.Main
                 // only matters to bindings during the call.
                 SetIsDuringUpdate(true);
 
-                System.Threading.Timer closeTimer;
-                bool closedByTimer;
-                lock (_closeTimerLock)
-                {
-                    closeTimer = _closeTimer;
-                    _closeTimer = null;
-                    closedByTimer = _closedByTimer;
-                }
-                if (closeTimer != null)
-                {
-                    closeTimer.Dispose();
-                }
+                bool closedByTimer = StopCloseTimer();
 
                 // Update also raises Closed but does not record the version, so the popup can be
                 // offered again later.
