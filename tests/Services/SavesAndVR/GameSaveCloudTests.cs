@@ -96,13 +96,20 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             }
         }
 
+        // A game's saves on a linked Dropbox, with OneDrive linked as the migration's target.
+        private async Task<GameSaveThirdPartyCloudService> DropboxSaveToMigrate(string game)
+        {
+            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
+            await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, new byte[1000]));
+            await new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive).SaveToken("onedrive-token", null);
+            return dropbox;
+        }
+
         [Fact]
         public async Task TheMigrationStepsFromLogInToDone()
         {
             string game = "Game" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
-            await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, new byte[1000]));
-            await new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive).SaveToken("onedrive-token", null);
+            var dropbox = await DropboxSaveToMigrate(game);
 
             // Set up as VMSaveGames starts it; the view, once shown, reads the source drive.
             var vm = new VMSaveGamesMigrate();
@@ -136,9 +143,7 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
         public async Task AMigrationWhoseUploadFailsKeepsTheSourceSaves()
         {
             string game = "Game" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var dropbox = await Link(GameSaveCloudKind.Dropbox, "dropbox-token");
-            await dropbox.UploadDirectoryAsync(dropbox.GetCloudBaseDirectory() + game, UploadFolder(game, new byte[1000]));
-            await new GameSaveThirdPartyCloudService(GameSaveCloudKind.OneDrive).SaveToken("onedrive-token", null);
+            var dropbox = await DropboxSaveToMigrate(game);
             var vm = new VMSaveGamesMigrate();
             vm.Clearn();
             vm.CurrentThirdPartyCloudService = dropbox;

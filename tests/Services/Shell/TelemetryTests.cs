@@ -37,8 +37,8 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
             return MainStorage.Instance.CurrentUser;
         }
 
-        [Fact]
-        public async Task RecordsOfASessionAreWrittenAndUploadedForTheirUserAtTheNextStart()
+        // A first start: no cached records, a new user signed in and telemetry started for them.
+        private static async Task<IxtelinUser> StartFirstSessionAsync()
         {
             if (Directory.Exists(ConstantResource.DCSCacheDirectory))
             {
@@ -48,15 +48,28 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
             IxtelinUser first = await SignInAsync();
             DCSService.Initlize(first.ServerID, first.ServerToken);
             DCSService.Start();
-            DCSService.GetDetectModule<IClientManagerDetectModule>().Install("Steam");
-            DCSService.GetDetectModule<IClientManagerDetectModule>().Cancel("Origin");
-            await DCSService.Stop();
+            return first;
+        }
 
-            // the next start comes after the upload interval
+        // The next start, after the upload interval, with another user signed in.
+        private static async Task<IxtelinUser> StartNextSessionAsync()
+        {
             (DataRepository.Default["AppConfig"] as AppConfig).LatestAvroUploadTimeUtc = DateTime.UtcNow.AddHours(-25);
             IxtelinUser second = await SignInAsync();
             DCSService.Initlize(second.ServerID, second.ServerToken);
             DCSService.Start();
+            return second;
+        }
+
+        [Fact]
+        public async Task RecordsOfASessionAreWrittenAndUploadedForTheirUserAtTheNextStart()
+        {
+            IxtelinUser first = await StartFirstSessionAsync();
+            DCSService.GetDetectModule<IClientManagerDetectModule>().Install("Steam");
+            DCSService.GetDetectModule<IClientManagerDetectModule>().Cancel("Origin");
+            await DCSService.Stop();
+
+            IxtelinUser second = await StartNextSessionAsync();
             TelemetryArea sink = fixture.Server.Area<TelemetryArea>();
             TelemetryArea.Upload upload = null;
             for (int i = 0; i < 200 && upload == null; i++)
@@ -80,24 +93,14 @@ namespace Ixtelin.Evnelia.Tests.Services.Shell
         [Fact]
         public async Task RecordsStayOnDiskWhenTheirMergedFileCannotBeRead()
         {
-            if (Directory.Exists(ConstantResource.DCSCacheDirectory))
-            {
-                Directory.Delete(ConstantResource.DCSCacheDirectory, true);
-            }
-            DataRepository.Default["AppConfig"] = new AppConfig { AppVersion = "5.2.0.100" };
-            IxtelinUser first = await SignInAsync();
-            DCSService.Initlize(first.ServerID, first.ServerToken);
-            DCSService.Start();
+            IxtelinUser first = await StartFirstSessionAsync();
             DCSService.GetDetectModule<IWindowDetectModule>().MaximumViaMainUI();
             await DCSService.Stop();
             string merged = ConstantResource.DCSCacheDirectory + "merged_" + first.ServerID + "\\m_Window\\";
             Directory.CreateDirectory(merged);
             File.WriteAllText(merged + "Window.avro", "not avro");
 
-            (DataRepository.Default["AppConfig"] as AppConfig).LatestAvroUploadTimeUtc = DateTime.UtcNow.AddHours(-25);
-            IxtelinUser second = await SignInAsync();
-            DCSService.Initlize(second.ServerID, second.ServerToken);
-            DCSService.Start();
+            IxtelinUser second = await StartNextSessionAsync();
             TelemetryArea sink = fixture.Server.Area<TelemetryArea>();
             for (int i = 0; i < 200 && !sink.Uploads.Any(u => u.Uid == second.ServerID && u.FileName == "Window.avro"); i++)
             {
