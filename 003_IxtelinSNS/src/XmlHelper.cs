@@ -32,16 +32,9 @@ namespace Ixtelin.SNS
         #region Serialize to file methods
         public static void Serialize(string filePath, object objectToSerialize)
         {
-            try
+            using (FileStream fileStream = File.Open(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
-                using (FileStream fileStream = File.Open(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write))
-                {
-                    Serialize(fileStream, objectToSerialize);
-                }
-            }
-            catch
-            {
-                throw;
+                Serialize(fileStream, objectToSerialize);
             }
         }
 
