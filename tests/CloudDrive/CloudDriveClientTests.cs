@@ -156,6 +156,24 @@ namespace Ixtelin.Evnelia.Tests.CloudDrive
 
         [Theory]
         [MemberData(nameof(Drives))]
+        public async Task AnEmptyFolderIsNoBackupAndAnEmptySubfolderIsPassedOver(string drive)
+        {
+            var client = fixture.Client(drive);
+            var game = NewGame();
+            var cloudDir = CloudDriveFixture.SavesFolder(drive) + game;
+
+            Assert.Equal(CustomErrorCodeEnum.NotFound, (await client.UploadDirectoryAsync(cloudDir, fixture.NewFolder())).CustomErrorCode);
+
+            var local = fixture.MakeDirectory(game + ".xml", 100);
+            Directory.CreateDirectory(Path.Combine(local, "Empty"));
+            Assert.Equal(CustomErrorCodeEnum.OK, client.UploadDirectory(cloudDir, local).CustomErrorCode);
+            var dirBack = Path.Combine(fixture.NewFolder(), game);
+            Assert.Equal(CustomErrorCodeEnum.OK, client.DownloadDirectory(cloudDir, dirBack).CustomErrorCode);
+            AssertSameFiles(local, dirBack);
+        }
+
+        [Theory]
+        [MemberData(nameof(Drives))]
         public async Task BackupPastTheFreeSpaceIsRefusedWhole(string drive)
         {
             var client = fixture.Client(drive);

@@ -335,6 +335,11 @@ namespace Ixtelin.CloudDrive.Dropbox
             string tmpCloudPath = cloudPath + "_tmp";
 
             var response = InnerUploadDirectoryNotTemporary(tmpCloudPath, localPath);
+            if (response == null)
+            {
+                EndUpload();
+                return new SyncFilesResult(CustomErrorCodeEnum.NotFound, 0, "No file in " + localPath, null);
+            }
 
             Log("In InnerUploadDirectory {0} {1} {2}", response.ResponseStatus.ToString(), response.StatusCode.ToString(), response.ErrorMessage);
 
@@ -403,8 +408,8 @@ namespace Ixtelin.CloudDrive.Dropbox
                 {
                     var cloudDirPath = cloudPath + "/" + dir.Name;
 
-                    response = InnerUploadDirectoryNotTemporary(cloudDirPath, dir.FullName);
-                    if (!RestSharpHelper.IsSuccess(response))
+                    response = InnerUploadDirectoryNotTemporary(cloudDirPath, dir.FullName) ?? response;
+                    if (response != null && !RestSharpHelper.IsSuccess(response))
                     {
                         return response;
                     }
@@ -439,6 +444,11 @@ namespace Ixtelin.CloudDrive.Dropbox
             string tmpCloudPath = cloudPath + "_tmp";
 
             var response = await InnerUploadDirectoryNotTemporaryTask(tmpCloudPath, localPath, tokenSource);
+            if (response == null)
+            {
+                EndUpload();
+                return new SyncFilesResult(CustomErrorCodeEnum.NotFound, 0, "No file in " + localPath, null);
+            }
 
             Log("In InnerUploadDirectoryAsync {0} {1} {2}", response.ResponseStatus.ToString(), response.StatusCode.ToString(), response.ErrorMessage);
 
@@ -513,8 +523,8 @@ namespace Ixtelin.CloudDrive.Dropbox
                 {
                     var cloudDirPath = cloudPath + "/" + dir.Name;
 
-                    response = await InnerUploadDirectoryNotTemporaryTask(cloudDirPath, dir.FullName, tokenSource);
-                    if (!RestSharpHelper.IsSuccess(response))
+                    response = await InnerUploadDirectoryNotTemporaryTask(cloudDirPath, dir.FullName, tokenSource) ?? response;
+                    if (response != null && !RestSharpHelper.IsSuccess(response))
                     {
                         return response;
                     }
