@@ -117,10 +117,11 @@ namespace Ixtelin.SNS
             // The value passed as refreshToken is kept as the access token secret, which
             // GenerateSingnatrueKey puts after the ampersand of the signing key.
             _accessTokenSecret = refreshToken;
-            // Consumer credentials are always replaced, with empty strings when the optional
-            // arguments are left out.
-            ConsumerSecret = customSecret;
-            ConsumerKey = customKey;
+            // Consumer credentials are replaced only when given; left out, the client's own stay.
+            if (!string.IsNullOrEmpty(customSecret))
+                ConsumerSecret = customSecret;
+            if (!string.IsNullOrEmpty(customKey))
+                ConsumerKey = customKey;
         }
 
         public override bool IsLogin(string strAccount)
@@ -226,6 +227,7 @@ namespace Ixtelin.SNS
                 }
                 var vc = ContentWinSize.IsEmpty ? new ViewController() : new ViewController(ContentWinSize);
                 bool isSuccess = false;
+                bool reported = false;
                 // Clears cookies after the sign-in window closes so the next sign-in starts
                 // without the previous browser session; failures there are ignored.
                 vc.OAuthWindow.Closed += (s, e) =>
@@ -255,14 +257,18 @@ namespace Ixtelin.SNS
                     {
                     }
                     vc.OAuthWindow.Dispatcher.BeginInvoke(new Action(() => vc.OAuthWindow.Close()));
+                    reported = true;
                     oauthResult(result == true ? AuthResult.Succeed : AuthResult.Failed);
                 };
 
                 Uri oauthUri = await GetLoginUriAsync();
                 vc.OAuthWebBrowser.Address = oauthUri.AbsoluteUri;
 
-                // ShowDialog blocks until the user closes the sign-in window.
+                // ShowDialog blocks until the user closes the sign-in window; closed before the
+                // verifier came, the sign-in is reported as cancelled.
                 vc.OAuthWindow.ShowDialog();
+                if (!reported)
+                    oauthResult(AuthResult.Canceled);
             }
             catch
             {
@@ -634,7 +640,8 @@ namespace Ixtelin.SNS
                     sb.AppendLine(boundaryString);
                     sb.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "message"));
                     sb.AppendLine();
-                    sb.AppendLine(message);
+                    // The caption's UTF-8 bytes, carried through the ISO-8859-1 text like the file's.
+                    sb.AppendLine(System.Text.Encoding.GetEncoding(encode).GetString(Encoding.UTF8.GetBytes(message)));
 
                 }
                 sb.AppendLine(boundaryStringClose);

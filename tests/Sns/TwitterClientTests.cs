@@ -77,6 +77,12 @@ namespace Ixtelin.Evnelia.Tests.Sns
             var status = Twitter.Statuses.Last();
             Assert.Equal("Victory! (round 3) ~ 100% é", status.Text);
             Assert.Null(status.Media);
+
+            // the saved tokens handed to a client of the same app, whose keys stay
+            var saved = SNSTwitterProperty.Get("dave");
+            var again = new TwitterClient("dave", SnsFixture.TwitterKey, SnsFixture.TwitterSecret);
+            again.SetAccount("dave", saved.AccessToken, saved.AccessTokenSecret);
+            Assert.True(await again.PostTextAsync("Again"));
         }
 
         [Fact]
