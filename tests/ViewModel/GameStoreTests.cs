@@ -114,5 +114,30 @@ namespace Ixtelin.Evnelia.Tests.ViewModel
             Assert.Equal(3, vm.Review.Rating);
             Assert.Equal("Slow start.", vm.Review.Content);
         }
+
+        // G12: each game's page shows its own ratings and whether it has reviews
+        [Fact]
+        public async Task AnotherGamesReviewPageShowsItsOwnRatingsAndReviews()
+        {
+            var store = new GameStoreClientEx(await SignInAsync());
+            var reviewed = new Game { ID = 9, Name = "Puzzle Parade" };
+            await store.AddCommentAsync(new Comment { Game = reviewed, Type = CommentTypes.Review, Rating = 4, Title = "Neat", Content = "Clever." });
+            var vm = new VMComments(new GameStoreClientEx(ServiceLocator.AccountService), new GameStoreClientEx(ServiceLocator.AccountService));
+            Func<Task> loaded = () => Until(() => vm.IsInitCompleted && vm.LoadStatus == VMCommentLoadStatuses.Successed);
+
+            vm.Game = new Game { ID = 12, Name = "Dust Arena" };
+            await loaded();
+            Assert.True(vm.NoReview);
+
+            vm.Game = reviewed;
+            await loaded();
+            Assert.False(vm.NoReview);
+            Assert.Equal(1, vm.Ratings.Single(r => r.Score == 4).Count);
+
+            // a game the store no longer lists: its ratings can't be had
+            vm.Game = new Game { ID = 999, Name = "Gone Game" };
+            await Until(() => vm.IsInitCompleted);
+            Assert.All(vm.Ratings, r => Assert.Equal(0, r.Count));
+        }
     }
 }

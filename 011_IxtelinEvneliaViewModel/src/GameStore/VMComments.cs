@@ -114,6 +114,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 UtilityHelper.PrintLog($"[Deals] [Comments] [GetRatingsAsync] failed.\r\n{e}");
             }
 
+            Ratings = null;
             if (ratingsResponse.Status == GameStoreResponseStatuses.Success && ratingsResponse.Data != null && ratingsResponse.Data.Any())
             {
                 Ratings = new ObservableCollection<Rating>(ratingsResponse.Data.OrderByDescending(p => p.Score));
@@ -465,10 +466,7 @@ namespace Ixtelin.Evnelia.ViewModel.GameStore
                 }
             }
 
-            if(items.Count <= 0)
-            {
-                NoReview = true;
-            }
+            NoReview = items.Count <= 0;
             LoadStatus = VMCommentLoadStatuses.Successed;
 
             ProcessMessageManager.SendSuccess(processMsgToken);
