@@ -774,8 +774,9 @@ namespace Ixtelin.Evnelia.Services.VR
                             Directory.CreateDirectory(destinationPath);
                         }
                     }
-                    else//对于空文件夹会报错
+                    else
                     {
+                        Directory.CreateDirectory(Path.GetDirectoryName(destinationPath));
                         using (Stream fileData = entry.Open())
                         {
                             using (FileStream fs = new FileStream(destinationPath, FileMode.Create, FileAccess.Write))

@@ -35,15 +35,18 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
             this.fixture = fixture;
         }
 
-        private static byte[] Zip(string launcher, int fillerBytes)
+        private static byte[] Zip(string launcher, int fillerBytes, bool folderEntries = true)
         {
             using (var memory = new MemoryStream())
             {
                 using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
                 {
-                    // folders as entries of their own, as packages are made
-                    zip.CreateEntry(launcher.Substring(0, launcher.IndexOf('/') + 1));
-                    zip.CreateEntry("Data/");
+                    // folders as entries of their own, as packages are made, or only in the paths of their files
+                    if (folderEntries)
+                    {
+                        zip.CreateEntry(launcher.Substring(0, launcher.IndexOf('/') + 1));
+                        zip.CreateEntry("Data/");
+                    }
                     using (var writer = new StreamWriter(zip.CreateEntry(launcher).Open()))
                         writer.Write("launcher " + launcher);
                     var random = new Random(fillerBytes);
@@ -154,7 +157,7 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
         {
             const int id = 501;
             var area = fixture.Server.Area<VRArea>();
-            PublishProduct(id, "1.0", Zip("Game/run.exe", 400 * 1024), "Game/run.exe");
+            PublishProduct(id, "1.0", Zip("Game/run.exe", 400 * 1024, folderEntries: false), "Game/run.exe");
             var service = await InitializedService();
             int library = service.Libraries.Single().Model.ID;
             Product product;
