@@ -681,6 +681,7 @@ namespace Ixtelin.Evnelia.Services.Utilities
                     catch
                     {
                         UtilityHelper.PrintLog(DateTime.Now.ToShortDateString() + DateTime.Now.ToLongTimeString() + "[GameSaves] DeepCopyAsync|copy file error: " + targetPath, null, true);
+                        return false;
                     }
                 }
                 return true;

@@ -63,6 +63,21 @@ namespace Ixtelin.Evnelia.Tests.Services.SavesAndVR
         }
 
         [Fact]
+        public void ASaveCopyWithAFileLockedByTheGameFails()
+        {
+            string source = fixture.NewFolder();
+            File.WriteAllText(Path.Combine(source, "slot1.sav"), "one");
+            File.WriteAllText(Path.Combine(source, "slot2.sav"), "two");
+
+            using (new FileStream(Path.Combine(source, "slot2.sav"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.False(GameSaveDirectoryService.DeepCopy(new DirectoryInfo(source), new DirectoryInfo(fixture.NewFolder())));
+
+            string target = fixture.NewFolder();
+            Assert.True(GameSaveDirectoryService.DeepCopy(new DirectoryInfo(source), new DirectoryInfo(target)));
+            Assert.Equal("two", File.ReadAllText(Path.Combine(target, "slot2.sav")));
+        }
+
+        [Fact]
         public void TheShippedDatabasesGiveTheSavesOfKnownGames()
         {
             GameSaveSyncService.InstallDatabases();
