@@ -863,7 +863,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
         {
             bool? dealResult = null;
 
-            // One view model from the locator is reused for every conflict dialog.
+            // The locator hands a new view model for each conflict dialog.
             var syncConflictTipVm = ViewModelLocator.SyncSaveGamesConflictTipVM;
 
             syncConflictTipVm.ConflictGameName = gameSave.game.GameName;
@@ -1046,7 +1046,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             var result = await this.syncThirdPartyCloudService.UploadDirectoryAsync(this.syncThirdPartyCloudService.GetCloudBaseDirectory()  + gameSave.game.ConverterName, gameSave.tempDirectory);
             this.syncThirdPartyCloudService.RemoveHttpSendProgress(this.OnSyncProgressChanged);
 
-            if (result.CustomErrorCode == CustomErrorCodeEnum.SUCCESS)
+            if (result != null && result.CustomErrorCode == CustomErrorCodeEnum.SUCCESS)
             {
                 // Clearing the conflict preference means a future conflict asks the user again.
                 gameSave.game.SyncDirectionWhenConfic = null;
@@ -1058,9 +1058,10 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 await GameSaveDirectoryService.CopyFileAsync(gameSave.tempDirectory + "\\" + gameSave.game.ConverterName + ".xml",
                     ConstantResource.GameSaveXmlDirectory + gameSave.game.ConverterName + "\\" + gameSave.game.ConverterName + ".xml", true);
             }
-            else if (result.CustomErrorCode == CustomErrorCodeEnum.CLOUD_CANCEL)
+            else if (result != null && result.CustomErrorCode == CustomErrorCodeEnum.CLOUD_CANCEL)
             {
                 await this.syncThirdPartyCloudService.DeleteFileAsync(this.syncThirdPartyCloudService.GetCloudBaseDirectory()  + gameSave.game.ConverterName);
+                uploadResult = false;
             }
             else
             {
@@ -1157,7 +1158,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
             this.syncThirdPartyCloudService.SetHttpSendProgress(this.OnSyncProgressChanged);
             var result = await this.syncThirdPartyCloudService.DownloadFileAsync(cloudZipPath, gameSave.tempDirectory);
             this.syncThirdPartyCloudService.RemoveHttpSendProgress(this.OnSyncProgressChanged);
-            if (result.CustomErrorCode == CustomErrorCodeEnum.SUCCESS)
+            if (result != null && result.CustomErrorCode == CustomErrorCodeEnum.SUCCESS)
             {
                 Messenger.Default.Send(new NotificationMessage<CoverGameSavesNotifyMesssage>(new CoverGameSavesNotifyMesssage(CoverGameSavesNotifyMesssage.CoverState.Beginning)));
                 bool success = await GameSaveDirectoryService.CoverGameSavesDirectoryAsync(gameSave.game, gameSave.tempDirectory);
@@ -1177,6 +1178,7 @@ namespace Ixtelin.Evnelia.ViewModel.Utilities
                 {
                     gameSave.game.SyncedSavesTime = null;
                     Result = GsSyncManagerResults.NotEnoughSpace;
+                    downloadResult = false;
                 }
             }
             else
