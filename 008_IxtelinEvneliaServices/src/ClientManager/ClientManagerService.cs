@@ -153,8 +153,8 @@ namespace Ixtelin.Evnelia.Services.ClientManager
             IEnumerable<Client> result;
             lock (this._clients)
             {
-                result = from p in this._clients
-                         select p.Clone();
+                result = (from p in this._clients
+                          select p.Clone()).ToList<Client>();
             }
             return result;
         }
