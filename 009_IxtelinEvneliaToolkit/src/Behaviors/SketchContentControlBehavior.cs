@@ -36,6 +36,14 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
 
         protected Image ContentImage { get; set; }
 
+        /// <summary>
+        /// The image shown when the pointer is not over the control; a derived behavior may pick another.
+        /// </summary>
+        protected virtual ImageSource RestImage
+        {
+            get { return NormalImage; }
+        }
+
         private System.EventHandler _mouseOverChanged;
 
         public ImageSource MouseOverImage
@@ -71,7 +79,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
             var ddp = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(Image.IsMouseOverProperty, typeof(FrameworkElement));
             _mouseOverChanged = (s, e) =>
             {
-                ContentImage.Source = AssociatedObject.IsMouseOver ? MouseOverImage : NormalImage;
+                ContentImage.Source = AssociatedObject.IsMouseOver ? MouseOverImage : RestImage;
             };
             ddp.AddValueChanged(AssociatedObject, _mouseOverChanged);
         }

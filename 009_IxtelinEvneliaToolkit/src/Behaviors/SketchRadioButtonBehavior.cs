@@ -1,8 +1,8 @@
 /*
  * Adds a checked state to the hover image swap. After the base behavior builds the Image, a
  * value-changed callback on IsChecked shows CheckedImage when checked and NormalImage otherwise.
- * Both callbacks write the same Source, so the last event wins. For example, moving the pointer
- * off a checked button sets NormalImage.
+ * Both callbacks write the same Source, so the last event wins. Moving the pointer off a checked
+ * button shows CheckedImage again, as RestImage follows the checked state.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -41,6 +41,11 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
         }
 
         private System.EventHandler _isCheckedChanged;
+
+        protected override ImageSource RestImage
+        {
+            get { return ((AssociatedObject as RadioButton).IsChecked ?? false) ? CheckedImage : NormalImage; }
+        }
 
         private void HandleChecked()
         {

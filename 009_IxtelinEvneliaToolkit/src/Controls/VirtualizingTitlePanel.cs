@@ -466,7 +466,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
         public void LineDown()
         {
-            SetVerticalOffset(_offset.Y - SystemParameters.WheelScrollLines * 20); // 模拟一行20像素
+            SetVerticalOffset(_offset.Y + SystemParameters.WheelScrollLines * 20); // 模拟一行20像素
         }
 
         public void LineLeft()
@@ -481,7 +481,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
 
         public void LineUp()
         {
-            SetVerticalOffset(_offset.Y + SystemParameters.WheelScrollLines * 20); // 模拟一行20像素
+            SetVerticalOffset(_offset.Y - SystemParameters.WheelScrollLines * 20); // 模拟一行20像素
         }
 
         public Rect MakeVisible(Visual visual, Rect rectangle)
@@ -494,7 +494,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             if (Orientation == Orientation.Vertical)
                 LineRight();
             else
-                LineUp();
+                LineDown();
         }
 
         public void MouseWheelLeft()
@@ -502,7 +502,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             if (Orientation == Orientation.Vertical)
                 LineLeft();
             else
-                LineDown();
+                LineUp();
         }
 
         public void MouseWheelRight()
@@ -510,7 +510,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             if (Orientation == Orientation.Vertical)
                 LineRight();
             else
-                LineUp();
+                LineDown();
         }
 
         public void MouseWheelUp()
@@ -518,7 +518,7 @@ namespace Ixtelin.Evnelia.Toolkit.Controls
             if (Orientation == Orientation.Vertical)
                 LineLeft();
             else
-                LineDown();
+                LineUp();
         }
 
         public void PageDown()

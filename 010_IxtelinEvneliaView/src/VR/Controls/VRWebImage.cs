@@ -173,7 +173,7 @@ namespace Ixtelin.Evnelia.View.VR.Controls
                 return;
             }
 
-            if (this.Status != WebImageStatuses.LoadFailed)
+            if (this.Status == WebImageStatuses.LoadFailed)
             {
                 this._noImageTip.Opacity = 1;
             }
