@@ -44,7 +44,14 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
 
         protected override ImageSource RestImage
         {
-            get { return ((AssociatedObject as RadioButton).IsChecked ?? false) ? CheckedImage : NormalImage; }
+            get
+            {
+                // The attached control must be a RadioButton, or rb is null here.
+                var rb = AssociatedObject as RadioButton;
+                // An indeterminate (null) state counts as unchecked.
+                var isChecked = rb.IsChecked ?? false;
+                return isChecked ? CheckedImage : NormalImage;
+            }
         }
 
         private void HandleChecked()
@@ -52,11 +59,7 @@ namespace Ixtelin.Evnelia.Toolkit.Behaviors
             var ddp = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(RadioButton.IsCheckedProperty, typeof(RadioButton));
             _isCheckedChanged = (s, e) =>
             {
-                // The attached control must be a RadioButton, or rb is null here.
-                var rb = AssociatedObject as RadioButton;
-                // An indeterminate (null) state counts as unchecked.
-                var isChecked = rb.IsChecked ?? false;
-                ContentImage.Source = isChecked ? CheckedImage : NormalImage;
+                ContentImage.Source = RestImage;
             };
             ddp.AddValueChanged(AssociatedObject, _isCheckedChanged);
             _isCheckedChanged(AssociatedObject, System.EventArgs.Empty);
