@@ -1650,9 +1650,19 @@ namespace Ixtelin.GameScannerClient
                 LogMessage("RzGSC_LaunchGame", string.Format("launch (url) {0} : {1}", gameSignature.LaunchUrl, launchParams));
 
                 // Process.Start with a URL hands it to the shell's registered handler. retValue
-                // becomes true once the start call returns, without waiting for the target.
-                System.Diagnostics.Process.Start(gameSignature.LaunchUrl, launchParams);
-                retValue = true;
+                // becomes true once the start call returns, without waiting for the target; a
+                // failed start is logged and stays false, as in LaunchProcess.
+                try
+                {
+                    using (System.Diagnostics.Process.Start(gameSignature.LaunchUrl, launchParams))
+                    {
+                    }
+                    retValue = true;
+                }
+                catch (Exception ex)
+                {
+                    LogMessage("RzGSC_LaunchGame", string.Format("Failed to launch {0} | Reason: {1}", gameSignature.LaunchUrl, ex.ToString()));
+                }
             }
             else if (!string.IsNullOrEmpty(gameSignature.LaunchExe) && File.Exists(gameSignature.LaunchExe))
             {
@@ -1692,6 +1702,10 @@ namespace Ixtelin.GameScannerClient
             {
                 LogMessage("LaunchProcess", string.Format("Failed to launch {0} | Reason: {1}", launchPath, ex.ToString()));
                 return false;
+            }
+            finally
+            {
+                procLaunch.Dispose();
             }
             return true;
         }

@@ -135,6 +135,11 @@ namespace Ixtelin.Evnelia.Tests.Services.SystemTools
             }
             Assert.True(SpinWait.SpinUntil(() => File.Exists(marker) && File.ReadAllText(marker).Trim() == "-user", 5000));
             Assert.False(IxtelinGameScanner.Instance.LaunchGame(Guid.NewGuid()));
+
+            // A launch URL whose start fails (no handler here) is reported as false, as a failed exe start is.
+            var urlGame = new GameSignature { DisplayName = "Url Game", LaunchUrl = "ixtelin-nohandler:play", EntryGUID = Guid.NewGuid() };
+            new Ixtelin.GameScannerClient.GameScannerClient().RzGSC_AddGame2UserGameList(urlGame);
+            Assert.False(IxtelinGameScanner.Instance.LaunchGame(urlGame.EntryGUID));
         }
     }
 }
